@@ -1,0 +1,13 @@
+namespace Discovery.BusinessLogic.Enumerations
+{
+	/// <summary>
+	/// Steps of the code of the day flow, in declared order.
+	/// </summary>
+	public enum CodeOfTheDayStep
+	{
+		License,
+		Reason,
+		TimeLimit,
+		Key
+	}
+}

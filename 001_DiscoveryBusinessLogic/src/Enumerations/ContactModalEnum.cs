@@ -1,0 +1,14 @@
+namespace Discovery.BusinessLogic.Enumerations
+{
+    /// <summary>
+    /// Identifies which contact modal to show. The values are implicit, starting at 0.
+    /// </summary>
+    public enum ContactModalEnum
+    {
+        ModalPremium,
+        ModalExpert,
+        ModalRevendeur,
+        ModalCommercial,
+        ModalRappel
+    }
+}

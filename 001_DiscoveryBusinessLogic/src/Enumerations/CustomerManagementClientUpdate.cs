@@ -1,0 +1,10 @@
+namespace Discovery.BusinessLogic.Enumerations;
+
+/// <summary>
+/// Kinds of client update in customer management.
+/// </summary>
+public enum CustomerManagementClientUpdate
+{
+    CompanyNameUpdate,
+    ContactUpdate
+}

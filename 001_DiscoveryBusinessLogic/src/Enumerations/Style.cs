@@ -1,0 +1,9 @@
+namespace Discovery.BusinessLogic.Enumerations;
+
+/// <summary>
+/// Visual styles. Success is 0, which is the default.
+/// </summary>
+public enum Style
+{
+    Success, Error, Info, Warning,
+}

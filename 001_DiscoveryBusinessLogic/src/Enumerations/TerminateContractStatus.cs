@@ -1,0 +1,9 @@
+namespace Discovery.BusinessLogic.Enumerations;
+
+/// <summary>
+/// Outcome of a termination. Ok is 0, which is the default.
+/// </summary>
+public enum TerminateContractStatus
+{
+    Ok, Cancelled, Error
+}

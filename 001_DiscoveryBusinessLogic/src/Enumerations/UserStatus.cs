@@ -1,0 +1,13 @@
+using System.ComponentModel;
+
+namespace Discovery.BusinessLogic.Enumerations;
+
+/// <summary>
+/// The attribute marks Pending as the default. It is also 0.
+/// </summary>
+[DefaultValue(Pending)]
+public enum UserStatus
+{
+    Pending,
+    Valid
+}

@@ -1,0 +1,11 @@
+namespace Discovery.BusinessLogic.Models;
+
+/// <summary>
+/// RvdContact is fixed at 0, and the other members follow at 1 and 2.
+/// </summary>
+public enum ContactType
+{
+    RvdContact = 0,
+    ExpertContact,
+    PrivivanContact
+}

@@ -1,0 +1,93 @@
+using Discovery.Dto.Enumerations;
+using Privivan.Authentification.Dtos;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Components.Authorization;
+using System.Diagnostics.CodeAnalysis;
+
+namespace Discovery.BusinessLogic.Services.Authorization.BillInformationPolicy;
+
+/// <summary>
+/// Grants bill information to users without the Client role whose loaded account is one of the
+/// kinds tested below.
+/// </summary>
+public class BillInformationAuthorizationHandler : AuthorizationHandler<BillInformationAuthorizationRequirement>
+{
+    private readonly ITierService _tierService;
+    private readonly AuthenticationStateProvider _authenticationStateProvider;
+
+    public BillInformationAuthorizationHandler(
+        ITierService tierService, AuthenticationStateProvider authenticationStateProvider)
+    {
+        _tierService = tierService;
+        _authenticationStateProvider = authenticationStateProvider;
+    }
+
+    [ExcludeFromCodeCoverage]
+    protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context,
+        BillInformationAuthorizationRequirement requirement)
+    {
+        try
+        {
+            // The role check runs first, so a user in the Client role is refused whatever the
+            // account kind.
+            if ((await _authenticationStateProvider.GetAuthenticationStateAsync()).User.IsInRole(Profile.Client.ToString()))
+            {
+                context.Fail();
+                return;
+            }
+
+            // With no account loaded there is no account kind to test, so access is refused.
+            if (_tierService.Tier == null)
+            {
+                context.Fail();
+                return;
+            }
+
+            // Each branch grants access for one account kind, so their order does not change the
+            // result.
+            if (_tierService.TierType.IsExpert())
+            {
+                context.Succeed(requirement);
+                return;
+            }
+
+            if (_tierService.TierType.IsClient())
+            {
+                context.Succeed(requirement);
+                return;
+            }
+
+            if (_tierService.TierType.IsRevendeurOrIsIntegrateur())
+            {
+                context.Succeed(requirement);
+                return;
+            }
+
+            if (_tierService.TierType.IsEducation())
+            {
+                context.Succeed(requirement);
+                return;
+            }
+
+            if (_tierService.TierType.IsGrandCompte())
+            {
+                context.Succeed(requirement);
+                return;
+            }
+
+            if (_tierService.TierType.IsGrandeDistribution())
+            {
+                context.Succeed(requirement);
+                return;
+            }
+
+            // Any account kind not matched above is refused.
+            context.Fail();
+        }
+        catch
+        {
+            // An exception from the state provider or the tier service counts as a refusal.
+            context.Fail();
+        }
+    }
+}

@@ -1,0 +1,46 @@
+using Privivan.Authentification.Dtos;
+using Microsoft.AspNetCore.Authorization;
+
+namespace Discovery.BusinessLogic.Services.Authorization.ContactsAppointmentPolicy;
+
+/// <summary>
+/// Shows the assistance section only for expert, reseller and client accounts. The account kind is
+/// read from the user service.
+/// </summary>
+public class AssistanceBlocAccessAuthorizationHandler :
+    AuthorizationHandler<AssistanceBlocAccessAuthorizationRequirement>
+{
+    private readonly IUserService _userService;
+
+    public AssistanceBlocAccessAuthorizationHandler(
+        IUserService userService)
+    {
+        _userService = userService;
+    }
+
+    protected override Task HandleRequirementAsync(AuthorizationHandlerContext context,
+        AssistanceBlocAccessAuthorizationRequirement requirement)
+    {
+        try
+        {
+            // This uses IsRevendeur, not the IsRevendeurOrIsIntegrateur check used by the billing
+            // handlers.
+            if (_userService.TierType.IsExpert()
+                || _userService.TierType.IsRevendeur()
+                || _userService.TierType.IsClient())
+            {
+                context.Succeed(requirement);
+                return Task.CompletedTask;
+            }
+
+            context.Fail();
+            return Task.CompletedTask;
+        }
+        catch
+        {
+            // If reading the account kind throws, the section is hidden.
+            context.Fail();
+            return Task.CompletedTask;
+        }
+    }
+}

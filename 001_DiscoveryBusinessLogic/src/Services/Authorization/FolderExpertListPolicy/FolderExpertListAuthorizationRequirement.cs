@@ -1,0 +1,11 @@
+using Microsoft.AspNetCore.Authorization;
+
+namespace Discovery.BusinessLogic.Services.Authorization.FolderExpertListPolicy
+{
+    /// <summary>
+    /// Documentation 'FolderExpertListAuthorizationRequirement'
+    /// </summary>
+    public class FolderExpertListAuthorizationRequirement : IAuthorizationRequirement
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using Microsoft.AspNetCore.Authorization;
+
+namespace Discovery.BusinessLogic.Services.Authorization.HubbixPolicy
+{
+    /// <summary>
+    /// Documentation 'HubbixAuthorizationRequirement'
+    /// </summary>
+    public class HubbixAuthorizationRequirement : IAuthorizationRequirement
+    {
+    }
+}

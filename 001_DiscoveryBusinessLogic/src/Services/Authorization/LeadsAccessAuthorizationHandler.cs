@@ -1,0 +1,35 @@
+using System.Diagnostics.CodeAnalysis;
+using Microsoft.AspNetCore.Authorization;
+
+namespace Discovery.BusinessLogic.Services.Authorization;
+
+public class LeadsAccessAuthorizationHandler : AuthorizationHandler<LeadsAccessAuthorizationRequirement>
+{
+    private readonly IUserService _userService;
+
+    public LeadsAccessAuthorizationHandler(IUserService userService)
+    {
+        _userService = userService;
+    }
+
+    [ExcludeFromCodeCoverage]
+    protected override Task HandleRequirementAsync(AuthorizationHandlerContext context, LeadsAccessAuthorizationRequirement requirement)
+    {
+        try
+        {
+            if (_userService.Tier.IsRvdG01 || _userService.Tier.IsRvdG10)
+            {
+                context.Succeed(requirement);
+                return Task.CompletedTask;
+            }
+
+            context.Fail();
+            return Task.CompletedTask;
+        }
+        catch
+        {
+            context.Fail();
+            return Task.CompletedTask;
+        }
+    }
+}

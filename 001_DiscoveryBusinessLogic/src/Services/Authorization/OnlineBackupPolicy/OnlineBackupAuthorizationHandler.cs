@@ -1,0 +1,42 @@
+using System.Diagnostics.CodeAnalysis;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Authorization;
+
+namespace Discovery.BusinessLogic.Services.Authorization.OnlineBackupPolicy
+{
+    /// <summary>
+    /// Documentation 'OnlineBackupAuthorizationHandler'
+    /// </summary>
+    public class OnlineBackupAuthorizationHandler : AuthorizationHandler<OnlineBackupAuthorizationRequirement>
+    {
+        #region Atribute
+        private readonly IUserService _userService;
+        #endregion
+
+        #region Constructor
+
+        public OnlineBackupAuthorizationHandler(IUserService userService)
+        {
+            _userService = userService;
+        }
+        #endregion
+
+        #region Methode
+        [ExcludeFromCodeCoverage]
+        protected override Task HandleRequirementAsync(AuthorizationHandlerContext context, OnlineBackupAuthorizationRequirement requirement)
+        {
+            // The null test comes first, so the backup flag is never read when there is no current
+            // user. There is no try/catch, so an exception propagates instead of refusing access.
+            if (_userService.CurrentUser is null || !_userService.HasBackupService)
+            {
+                context.Fail();
+                return Task.CompletedTask;
+            }
+
+            context.Succeed(requirement);
+            return Task.CompletedTask;
+        } 
+        #endregion
+
+    }
+}

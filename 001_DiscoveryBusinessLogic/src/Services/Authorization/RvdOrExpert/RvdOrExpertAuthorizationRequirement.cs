@@ -1,0 +1,11 @@
+using Microsoft.AspNetCore.Authorization;
+
+namespace Discovery.BusinessLogic.Services.Authorization.RvdOrExpert
+{
+    /// <summary>
+    /// Documentation 'RvdOrExpertAuthorizationRequirement'
+    /// </summary>
+    public class RvdOrExpertAuthorizationRequirement : IAuthorizationRequirement
+    {
+    }
+}

@@ -1,0 +1,15 @@
+using Microsoft.AspNetCore.Authorization;
+
+namespace Discovery.BusinessLogic.Services
+{
+
+    /// <summary>
+    /// Marker requirement with no data; it carries nothing for a handler to read.
+    /// </summary>
+    public class UrlAuthorizationProfileRequirement : IAuthorizationRequirement
+    {        
+        public UrlAuthorizationProfileRequirement()
+        {
+        }
+    }
+}

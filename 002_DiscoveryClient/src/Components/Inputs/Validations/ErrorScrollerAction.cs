@@ -1,0 +1,9 @@
+namespace Discovery.Client.Components.Inputs.Validations;
+
+/// <summary>
+/// Async callback run during error scrolling. It stays null until assigned.
+/// </summary>
+public class ErrorScrollerAction
+{
+    public Func<Task> Action { get; set; }
+}
