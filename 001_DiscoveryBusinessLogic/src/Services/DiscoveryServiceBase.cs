@@ -1,7 +1,7 @@
 using Discovery.BusinessLogic.Extensions;
 using Discovery.BusinessLogic.Helper;
 using Discovery.BusinessLogic.Services.Logs;
-using Ebp.Common;
+using Privivan.Common;
 using Microsoft.Extensions.Logging;
 using System;
 using System.Net;

@@ -1,9 +1,9 @@
 using Discovery.BusinessLogic.Extensions.MapperExtensions;
 using Discovery.BusinessLogic.Models;
 using Discovery.Dto.Softwares;
-using Ebp.Common;
-using Ebp.Common.Paginate;
-using Ebp.Common.Paginate.Extensions;
+using Privivan.Common;
+using Privivan.Common.Paginate;
+using Privivan.Common.Paginate.Extensions;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;

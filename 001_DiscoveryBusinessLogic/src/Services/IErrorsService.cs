@@ -1,4 +1,4 @@
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 using System;
 using System.Threading.Tasks;
 

@@ -1,5 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 
 namespace Discovery.BusinessLogic.Services
 {

@@ -1,11 +1,11 @@
 using Discovery.Client.Components.Assets;
 using Discovery.Client.ThemeManager;
-using Ebp.Blazor.Components.CallToAction;
-using Ebp.Blazor.Components.Icon;
+using Privivan.Blazor.Components.CallToAction;
+using Privivan.Blazor.Components.Icon;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 
 namespace Discovery.Client.Components
 {

@@ -7,8 +7,8 @@ using Discovery.Client.Components.Users;
 using Discovery.Client.ThemeManager;
 using Discovery.Dto.Authentification;
 using Discovery.ViewModels.ViewModel;
-using Ebp.Blazor.Components.CallToAction;
-using Ebp.Blazor.Components.Icon;
+using Privivan.Blazor.Components.CallToAction;
+using Privivan.Blazor.Components.Icon;
 using Fluxor;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
@@ -28,7 +28,7 @@ namespace Discovery.Client.Components
     /// Round user button, plus name, company and detail panel on non-mobile layouts. A click
     /// anywhere in it raises OnClick.
     /// </summary>
-    public class CurrentUser : SwiiT.Blazor.MVVM.ViewBase<ViewModels.ViewModel.ICurrentUserViewModel, object>
+    public class CurrentUser : ZalnoMex.Blazor.MVVM.ViewBase<ViewModels.ViewModel.ICurrentUserViewModel, object>
     {
         private bool? _isPersonnalInformationBatch;
 
@@ -46,7 +46,7 @@ namespace Discovery.Client.Components
         /// The markup depends on MediaQueries.IsMobile, so it must be rebuilt whenever the
         /// breakpoints change.
         /// </summary>
-        protected override void OnMediaQueriesChanged(SwiiT.Blazor.MVVM.MediaQueries mediaQueries)
+        protected override void OnMediaQueriesChanged(ZalnoMex.Blazor.MVVM.MediaQueries mediaQueries)
         {
             StateHasChanged();
         }

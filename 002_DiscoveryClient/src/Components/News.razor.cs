@@ -1,4 +1,4 @@
-using Ebp.Blazor.Components.Icon;
+using Privivan.Blazor.Components.Icon;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Routing;
@@ -8,7 +8,7 @@ namespace Discovery.Client.Components
     /// <summary>
     /// Component for news.
     /// </summary>
-    public class News : SwiiT.Blazor.MVVM.ViewBase<ViewModels.ViewModel.INewsViewModel, BusinessLogic.Models.NewsModel>
+    public class News : ZalnoMex.Blazor.MVVM.ViewBase<ViewModels.ViewModel.INewsViewModel, BusinessLogic.Models.NewsModel>
     {
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {

@@ -6,7 +6,7 @@ namespace Discovery.Client.Components
     /// <summary>
     /// Component for a list of news.
     /// </summary>
-    public class NewsList : SwiiT.Blazor.MVVM.ViewBase<ViewModels.ViewModel.INewsListViewModel, BusinessLogic.Models.NewsModel>
+    public class NewsList : ZalnoMex.Blazor.MVVM.ViewBase<ViewModels.ViewModel.INewsListViewModel, BusinessLogic.Models.NewsModel>
     {
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {

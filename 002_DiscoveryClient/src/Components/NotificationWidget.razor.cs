@@ -2,11 +2,11 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.Extensions.Configuration;
 using Discovery.BusinessLogic.Helper;
-using Ebp.Blazor.Components.Icon;
+using Privivan.Blazor.Components.Icon;
 using Discovery.ViewModels.ViewModel;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 using Discovery.Client.Components.Tooltip;
 
 namespace Discovery.Client.Components

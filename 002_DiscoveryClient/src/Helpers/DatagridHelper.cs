@@ -1,12 +1,12 @@
 using System.Globalization;
-using Ebp.Blazor.Components;
-using Ebp.Common.Paginate;
-using Ebp.Blazor.Components.DataGrid;
+using Privivan.Blazor.Components;
+using Privivan.Common.Paginate;
+using Privivan.Blazor.Components.DataGrid;
 using Microsoft.AspNetCore.Components;
 using Discovery.Dto.Saas;
 using System.ComponentModel;
-using GridCondition = Ebp.Blazor.Components.Condition;
-using PaginateCondition = Ebp.Common.Paginate.Condition;
+using GridCondition = Privivan.Blazor.Components.Condition;
+using PaginateCondition = Privivan.Common.Paginate.Condition;
 
 namespace Discovery.Client.Helpers;
 

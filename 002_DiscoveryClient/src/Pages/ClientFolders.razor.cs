@@ -1,4 +1,4 @@
-using Ebp.Blazor.Components;
+using Privivan.Blazor.Components;
 
 namespace Discovery.Client.Pages;
 

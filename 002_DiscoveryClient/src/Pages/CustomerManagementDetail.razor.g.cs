@@ -8,14 +8,14 @@ namespace Discovery.Client.Pages
     using Discovery.Client.Components.CustomerManagement.DetailTrialVersionsTab;
     using Discovery.Client.Services;
     using Discovery.ViewModels.CustomerManagement;
-    using Ebp.Authentification.Dtos.ConnectionSources;
-    using Ebp.Blazor.Components.DataGrid;
-    using Ebp.Blazor.Components.Sorting;
+    using Privivan.Authentification.Dtos.ConnectionSources;
+    using Privivan.Blazor.Components.DataGrid;
+    using Privivan.Blazor.Components.Sorting;
     using IbanNet.DependencyInjection;
     using Microsoft.AspNetCore.Authorization;
     using Microsoft.AspNetCore.Components.Authorization;
     using Microsoft.Extensions.Localization;
-    using SwiiT.Blazor.MVVM;
+    using ZalnoMex.Blazor.MVVM;
     using System.Security.Claims;
     public partial class CustomerManagementDetail : ComponentBase, IWithBreadcrumbPage
     {

@@ -3,14 +3,14 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Components;
 using Discovery.BusinessLogic.Models;
-using Ebp.Blazor.Components;
+using Privivan.Blazor.Components;
 using Discovery.Dto;
 using Microsoft.Extensions.Localization;
 using Discovery.BusinessLogic.Services;
 using Discovery.Client.Components.Inputs;
 using Discovery.BusinessLogic.Extensions;
 using Discovery.Client.Components;
-using Ebp.Blazor.Components.Icon;
+using Privivan.Blazor.Components.Icon;
 using Discovery.Client.Shared;
 
 namespace Discovery.Client.Pages

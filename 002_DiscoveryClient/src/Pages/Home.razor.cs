@@ -12,9 +12,9 @@ using Discovery.Dto;
 using Discovery.Dto.Enums;
 using Discovery.Dto.Helpers;
 using Discovery.Dto.Models;
-using Ebp.Blazor.Components.DataGrid;
-using Ebp.Blazor.Components.Paginate;
-using Ebp.Common.Paginate;
+using Privivan.Blazor.Components.DataGrid;
+using Privivan.Blazor.Components.Paginate;
+using Privivan.Common.Paginate;
 
 using Fluxor;
 
@@ -35,10 +35,10 @@ using PhoneNumbers;
 
 using SubscriptionsDtos;
 
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 
-using Ebp.Blazor.Components.DataGrid;
-using Ebp.Blazor.Components.Paginate;
+using Privivan.Blazor.Components.DataGrid;
+using Privivan.Blazor.Components.Paginate;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -47,10 +47,10 @@ using Microsoft.AspNetCore.Components.Web.Extensions.Head;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
-using Ebp.Authentification.Dtos;
-using Ebp.Blazor.Components.AlertManager;
-using Ebp.Blazor.Components.DatePicker;
-using Ebp.Blazor.Components.ModalDialog;
+using Privivan.Authentification.Dtos;
+using Privivan.Blazor.Components.AlertManager;
+using Privivan.Blazor.Components.DatePicker;
+using Privivan.Blazor.Components.ModalDialog;
 using Discovery.Dto.Models.Users;
 using Discovery.Dto.Models.Subscriptions;
 using Discovery.Dto.Models.Profiles;

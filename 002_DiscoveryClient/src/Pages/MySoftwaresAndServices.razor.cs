@@ -1,9 +1,9 @@
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Services;
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 using System.ComponentModel;
-using Ebp.Blazor.Components.CallToAction;
-using Ebp.Blazor.Components.Inputs;
+using Privivan.Blazor.Components.CallToAction;
+using Privivan.Blazor.Components.Inputs;
 using Discovery.BusinessLogic;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;

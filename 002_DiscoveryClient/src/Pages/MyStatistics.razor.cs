@@ -7,9 +7,9 @@ using Microsoft.Extensions.Localization;
 using Discovery.BusinessLogic;
 using Discovery.BusinessLogic.Services;
 using Discovery.Client.Components.Charts;
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 using Discovery.BusinessLogic.Models;
-using Ebp.Authentification.Dtos;
+using Privivan.Authentification.Dtos;
 
 namespace Discovery.Client.Pages;
 

@@ -8,7 +8,7 @@ using Discovery.ViewModels;
 using Privivan.WebApi.Si.UserAccess;
 using Fluxor;
 using Microsoft.AspNetCore.Components;
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 
 namespace Discovery.Client.Pages
 {

@@ -3,7 +3,7 @@ using Discovery.BusinessLogic.Services;
 using Discovery.Client.JsInterop;
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 
 namespace Discovery.Client.Shared;
 

@@ -13,7 +13,7 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Localization;
 using Microsoft.Extensions.Options;
 using Microsoft.JSInterop;
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 
 namespace Discovery.Client.Shared
 {

@@ -12,16 +12,16 @@ using Discovery.Client.Components.Inputs.Helper;
 using Discovery.Client.Components.Modals.SwittProfile;
 using Discovery.Dto.Webites;
 using Discovery.Shared;
-using Ebp.Blazor.Components.Buttons;
-using Ebp.Blazor.Components.Icon;
-using Ebp.Blazor.Components.Modal;
+using Privivan.Blazor.Components.Buttons;
+using Privivan.Blazor.Components.Icon;
+using Privivan.Blazor.Components.Modal;
 using Fluxor;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.Extensions.Localization;
-using SwiiT.Blazor.MVVM;
-using Ebp.Authentification.Dtos;
+using ZalnoMex.Blazor.MVVM;
+using Privivan.Authentification.Dtos;
 namespace Discovery.Client.Components.Activation;
 
 public partial class ActivationWizardModal : ComponentBase, IWithBreadcrumbPage

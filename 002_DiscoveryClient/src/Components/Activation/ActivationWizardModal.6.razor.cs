@@ -7,7 +7,7 @@ using Discovery.Client.Extensions;
 using Discovery.Dto.Licences;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Localization;
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 using DiscoveryLicencesDto = Discovery.Dto.Licences.DiscoveryLicencesDto;
 using Discovery.BusinessLogic.Models.Activation;
 using System.ComponentModel.DataAnnotations;

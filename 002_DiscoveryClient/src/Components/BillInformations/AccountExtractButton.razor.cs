@@ -1,6 +1,6 @@
 using Discovery.BusinessLogic.Services;
 using Discovery.Client.Extensions;
-using Ebp.Blazor.Components.Icon;
+using Privivan.Blazor.Components.Icon;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;

@@ -4,13 +4,13 @@ using Discovery.BusinessLogic.Services;
 using Discovery.Client.Extensions;
 using Discovery.Dto.Bill;
 using Discovery.ViewModels.ViewModel;
-using Ebp.Blazor.Components.Clickable;
-using Ebp.Blazor.Components.Icon;
+using Privivan.Blazor.Components.Clickable;
+using Privivan.Blazor.Components.Icon;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 
 namespace Discovery.Client.Components.BillInformations;
 

@@ -1,9 +1,9 @@
 using System.Linq.Expressions;
 using Discovery.BusinessLogic.Models;
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 using Discovery.Dto.Bill;
-using Ebp.Blazor.Components.CallToAction;
-using Ebp.Blazor.Components.Icon;
+using Privivan.Blazor.Components.CallToAction;
+using Privivan.Blazor.Components.Icon;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;

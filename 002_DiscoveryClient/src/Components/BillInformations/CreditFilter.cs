@@ -8,13 +8,13 @@ using Discovery.Client.Helpers;
 using Discovery.Client.Shared;
 using Discovery.Dto.Bill;
 using Discovery.ViewModels.ViewModel;
-using Ebp.Blazor.Components.CallToAction;
+using Privivan.Blazor.Components.CallToAction;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 
 namespace Discovery.Client.Components.BillInformations
 {

@@ -11,12 +11,12 @@ using Discovery.Client.Components.IBAN;
 using Discovery.Client.Components.PaymentModes;
 using Discovery.Client.Components.Spacers;
 using Discovery.Client.Shared;
-using Ebp.Blazor.Components.CallToAction;
-using Ebp.Blazor.Components.Icon;
+using Privivan.Blazor.Components.CallToAction;
+using Privivan.Blazor.Components.Icon;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.Extensions.Localization;
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 using HeadTitle = Microsoft.AspNetCore.Components.Web.Extensions.Head.Title;
 
 namespace Discovery.Client.Components.BillInformations;

@@ -19,7 +19,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 
 namespace Discovery.Client.Components.BillInformations;
 

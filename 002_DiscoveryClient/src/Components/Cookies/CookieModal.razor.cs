@@ -1,9 +1,9 @@
 using Discovery.BusinessLogic.Services.CookieService;
 using Discovery.Client.Components.Spacers;
 using Discovery.Client.Helpers;
-using Ebp.Blazor.Components.CallToAction;
-using Ebp.Blazor.Components.Icon;
-using Ebp.Blazor.Components.ToggleSwitches;
+using Privivan.Blazor.Components.CallToAction;
+using Privivan.Blazor.Components.Icon;
+using Privivan.Blazor.Components.ToggleSwitches;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;

@@ -1,16 +1,16 @@
 using System.Linq.Expressions;
 using Discovery.BusinessLogic.Services;
 using Discovery.Client.Components.Inputs;
-using Ebp.Blazor.Components.CallToAction;
-using Ebp.Blazor.Components.Icon;
-using Ebp.Common.Paginate;
+using Privivan.Blazor.Components.CallToAction;
+using Privivan.Blazor.Components.Icon;
+using Privivan.Common.Paginate;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 
 namespace Discovery.Client.Components.CustomerManagement;
 

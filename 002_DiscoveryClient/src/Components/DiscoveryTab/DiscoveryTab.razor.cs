@@ -1,4 +1,4 @@
-using Ebp.Blazor.Components.Icon;
+using Privivan.Blazor.Components.Icon;
 
 
 namespace Discovery.Client.Components.DiscoveryTab;

@@ -1,5 +1,5 @@
 using Discovery.Client.Components.DiscoveryTab;
-using Ebp.Blazor.Components.Icon;
+using Privivan.Blazor.Components.Icon;
 using Microsoft.AspNetCore.Components.Web;
 
 namespace Discovery.Client.Components.DiscoveryTab;

@@ -1,4 +1,4 @@
-using Ebp.Blazor.Components.Icon;
+using Privivan.Blazor.Components.Icon;
 using Microsoft.AspNetCore.Components.Web;
 
 

@@ -1,10 +1,10 @@
 using Discovery.ViewModels;
 using Discovery.ViewModels.Forms;
-using Ebp.Blazor.Components.Tooltip;
+using Privivan.Blazor.Components.Tooltip;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.Extensions.Localization;
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 using System.Linq.Expressions;
 
 namespace Discovery.Client.Components.Inputs

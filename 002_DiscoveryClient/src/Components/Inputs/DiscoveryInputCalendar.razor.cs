@@ -1,7 +1,7 @@
 using Discovery.Client.JsInterop;
 using Discovery.Client.Shared;
 using Discovery.ViewModels.Forms;
-using Ebp.Blazor.Components;
+using Privivan.Blazor.Components;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -28,7 +28,7 @@ public class DiscoveryInputCalendar : ComponentBase
     private IJSRuntime JSRuntime { get; set; }
 
     [Inject]
-    private SwiiT.Blazor.MVVM.IMediaQueriesService MediaQueriesService { get; set; }
+    private ZalnoMex.Blazor.MVVM.IMediaQueriesService MediaQueriesService { get; set; }
 
     [CascadingParameter]
     private EditContext CascadedEditContext { get; set; }
@@ -126,7 +126,7 @@ public class DiscoveryInputCalendar : ComponentBase
     private DateTime _from;
     private DateTime _to;
 
-    private SwiiT.Blazor.MVVM.MediaQueries MediaQueries { get; set; }
+    private ZalnoMex.Blazor.MVVM.MediaQueries MediaQueries { get; set; }
     private EditContext EditContext { get; set; }
 
     private DateTime CurrentFrom
@@ -357,7 +357,7 @@ public class DiscoveryInputCalendar : ComponentBase
         SetupBoundingRect();
     }
 
-    private void MediaQueriesService_MediaQueriesChanged(SwiiT.Blazor.MVVM.MediaQueries mediaQueries)
+    private void MediaQueriesService_MediaQueriesChanged(ZalnoMex.Blazor.MVVM.MediaQueries mediaQueries)
     {
         // A media change switches the rendering between the drop-down panel and the full-screen
         // mobile panel.

@@ -1,9 +1,9 @@
 using Discovery.BusinessLogic.Services;
-using Ebp.Blazor.Components.Icon;
+using Privivan.Blazor.Components.Icon;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.Extensions.Localization;
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 using System.ComponentModel.DataAnnotations;
 using System.Linq.Expressions;
 

@@ -1,5 +1,5 @@
-using Ebp.Blazor.Components;
-using Ebp.Blazor.Components.Tooltip;
+using Privivan.Blazor.Components;
+using Privivan.Blazor.Components.Tooltip;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.JSInterop;

@@ -1,4 +1,4 @@
-using Ebp.Blazor.Components;
+using Privivan.Blazor.Components;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using System;

@@ -1,9 +1,9 @@
-using Ebp.Blazor.Components;
-using Ebp.Blazor.Components.Icon;
-using Ebp.Blazor.Components.Tooltip;
+using Privivan.Blazor.Components;
+using Privivan.Blazor.Components.Icon;
+using Privivan.Blazor.Components.Tooltip;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;

@@ -2,11 +2,11 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 
 using Discovery.BusinessLogic.Services;
-using Ebp.Blazor.Components.Icon;
+using Privivan.Blazor.Components.Icon;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Components.Web;
 using Discovery.Client.Components.Spacers;
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 
 namespace Discovery.Client.Components.Inputs;
 

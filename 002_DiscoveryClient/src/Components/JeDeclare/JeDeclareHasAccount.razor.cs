@@ -1,9 +1,9 @@
 using Discovery.BusinessLogic;
 using Discovery.BusinessLogic.Services;
 using Discovery.Client.Components.Spacers;
-using Ebp.Blazor.Components.CallToAction;
-using Ebp.Blazor.Components.Icon;
-using Ebp.WebApi.Si.Dto;
+using Privivan.Blazor.Components.CallToAction;
+using Privivan.Blazor.Components.Icon;
+using Privivan.WebApi.Si.Dto;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.JSInterop;

@@ -1,7 +1,7 @@
 using Discovery.BusinessLogic.Models;
 using Discovery.Client.i18n.Strings;
 using Discovery.Dto.Bill;
-using Ebp.Blazor.Components.Icon;
+using Privivan.Blazor.Components.Icon;
 using Microsoft.Extensions.Localization;
 using System.Globalization;
 

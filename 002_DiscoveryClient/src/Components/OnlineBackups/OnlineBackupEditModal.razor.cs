@@ -4,7 +4,7 @@ using Discovery.Client.Components.Modals;
 using Discovery.ViewModels.ViewModel;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Localization;
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 
 namespace Discovery.Client.Components.OnlineBackups;
 

@@ -1,6 +1,6 @@
-using Ebp.Blazor.Components;
-using Ebp.Blazor.Components.Icon;
-using Ebp.Common.Paginate;
+using Privivan.Blazor.Components;
+using Privivan.Blazor.Components.Icon;
+using Privivan.Common.Paginate;
 using Discovery.BusinessLogic.Filter;
 using Discovery.BusinessLogic.Helper;
 using Discovery.BusinessLogic.Models;
@@ -17,10 +17,10 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 using System.Linq.Expressions;
-using GridCondition = Ebp.Blazor.Components.Condition;
-using SortDirection = Ebp.Blazor.Components.SortDirection;
+using GridCondition = Privivan.Blazor.Components.Condition;
+using SortDirection = Privivan.Blazor.Components.SortDirection;
 using String = System.String;
 
 namespace Discovery.Client.Components.OnlineBackups;

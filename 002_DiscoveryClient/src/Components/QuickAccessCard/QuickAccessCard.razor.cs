@@ -1,6 +1,6 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
-using Ebp.Blazor.Components.Icon;
+using Privivan.Blazor.Components.Icon;
 
 namespace Discovery.Client.Components.QuickAccessCard
 {

@@ -1,9 +1,9 @@
-using Ebp.Blazor.Components.CallToAction;
-using Ebp.Blazor.Components.Icon;
+using Privivan.Blazor.Components.CallToAction;
+using Privivan.Blazor.Components.Icon;
 using Discovery.Client.Components.Navigation;
 using Discovery.Client.Components.Spacers;
 using Discovery.ViewModels.ViewModel;
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;

@@ -1,8 +1,8 @@
 using Discovery.Client.Components.Tutorials;
-using Ebp.Blazor.Components.CallToAction;
-using Ebp.Blazor.Components.DataGrid;
-using Ebp.Blazor.Components.Icon;
-using Ebp.Common.Paginate;
+using Privivan.Blazor.Components.CallToAction;
+using Privivan.Blazor.Components.DataGrid;
+using Privivan.Blazor.Components.Icon;
+using Privivan.Common.Paginate;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;

@@ -1,12 +1,12 @@
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Services;
 using Discovery.Client.Extensions;
-using Ebp.Blazor.Components;
+using Privivan.Blazor.Components;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.Extensions.Localization;
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 using Microsoft.Extensions.Configuration;
 using Discovery.BusinessLogic.Helper;
 using Discovery.Client.Components.LicensesServices;
@@ -14,9 +14,9 @@ using Discovery.Client.Components.Modals;
 using Discovery.Client.Components.DiscoveryTab;
 using Discovery.Client.Components.Spacers;
 using Discovery.Client.Shared;
-using Ebp.Blazor.Components.Icon;
-using Ebp.Blazor.Components.CallToAction;
-using CallToActionComponent = Ebp.Blazor.Components.CallToAction.CallToAction;
+using Privivan.Blazor.Components.Icon;
+using Privivan.Blazor.Components.CallToAction;
+using CallToActionComponent = Privivan.Blazor.Components.CallToAction.CallToAction;
 
 namespace Discovery.Client.Components.SoftwareDetail;
 

@@ -3,9 +3,9 @@ using System.Linq.Expressions;
 using Discovery.BusinessLogic.Models;
 using Discovery.ViewModels.ViewModel;
 
-using Ebp.Blazor.Components;
-using Ebp.Blazor.Components.CallToAction;
-using Ebp.Blazor.Components.Icon;
+using Privivan.Blazor.Components;
+using Privivan.Blazor.Components.CallToAction;
+using Privivan.Blazor.Components.Icon;
 
 using Discovery.Client.Helpers;
 using Discovery.Client.Shared;
@@ -13,7 +13,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 
 namespace Discovery.Client.Components.SoftwareDetail
 {

@@ -4,7 +4,7 @@ using Discovery.BusinessLogic.Services;
 using Discovery.Client.Components.UserSpace;
 using Discovery.Client.ComponentsServices;
 using Discovery.ViewModels.ViewModel;
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 
 using Discovery.Dto.BaseDiscoveryDbContext.Dtos;
 

@@ -2,7 +2,7 @@ using Blazored.LocalStorage;
 using Discovery.Client.Components.UserInformations.UserProfiles;
 using Discovery.BusinessLogic.Helper;
 using Discovery.BusinessLogic.Services;
-using Ebp.Blazor.Components.Icon;
+using Privivan.Blazor.Components.Icon;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Localization;

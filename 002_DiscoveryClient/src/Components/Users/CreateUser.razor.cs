@@ -14,9 +14,9 @@ using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
-using SwiiT.Blazor.MVVM;
-using Ebp.Blazor.Components;
-using Ebp.Blazor.Components.Icon;
+using ZalnoMex.Blazor.MVVM;
+using Privivan.Blazor.Components;
+using Privivan.Blazor.Components.Icon;
 
 namespace Discovery.Client.Components.Users;
 

@@ -9,11 +9,11 @@ using Discovery.Client.Components.Spacers;
 using Discovery.Client.Shared;
 using Discovery.ViewModels.Forms;
 using Discovery.ViewModels.ViewModel;
-using Ebp.Blazor.Components.CallToAction;
+using Privivan.Blazor.Components.CallToAction;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.Extensions.Localization;
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 using HeadTitle = Microsoft.AspNetCore.Components.Web.Extensions.Head.Title;
 
 namespace Discovery.Client.Components.BillInformations.BillAddresses;

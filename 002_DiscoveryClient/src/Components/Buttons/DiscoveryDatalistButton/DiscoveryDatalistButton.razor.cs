@@ -1,5 +1,5 @@
-using Ebp.Blazor.Components.CallToAction;
-using Ebp.Blazor.Components.Clickable;
+using Privivan.Blazor.Components.CallToAction;
+using Privivan.Blazor.Components.Clickable;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 

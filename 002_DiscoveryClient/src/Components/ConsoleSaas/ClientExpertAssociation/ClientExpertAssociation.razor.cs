@@ -5,7 +5,7 @@ using Discovery.Client.Components.Forms;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Discovery.BusinessLogic.Models;
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 using Discovery.ViewModels.ViewModel;
 using Discovery.Client.Components.Inputs.Helper;
 using Microsoft.Extensions.Localization;

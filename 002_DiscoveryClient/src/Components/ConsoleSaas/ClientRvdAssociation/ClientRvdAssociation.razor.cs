@@ -2,7 +2,7 @@ using System.Linq.Expressions;
 using Discovery.BusinessLogic.Models;
 using Discovery.ViewModels.Forms;
 using Discovery.ViewModels.ViewModel;
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -12,7 +12,7 @@ using Discovery.Client.Components.Buttons;
 using Discovery.Client.Components.Inputs;
 using Discovery.Client.Components.Inputs.Helper;
 using Discovery.Client.Components.Spacers;
-using Ebp.Blazor.Components.CallToAction;
+using Privivan.Blazor.Components.CallToAction;
 
 namespace Discovery.Client.Components.ConsoleSaas.ClientRvdAssociation;
 

@@ -1,4 +1,4 @@
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 using Discovery.BusinessLogic.Models.ConsoleSaas.CollabDetails;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
@@ -6,8 +6,8 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Discovery.Dto.Saas;
 using Microsoft.Extensions.Localization;
 using Discovery.BusinessLogic.Models.DragAndDrop;
-using Ebp.Blazor.Components.Icon;
-using Ebp.Blazor.Components.CallToAction;
+using Privivan.Blazor.Components.Icon;
+using Privivan.Blazor.Components.CallToAction;
 using Microsoft.AspNetCore.Components.Forms;
 using Discovery.BusinessLogic.Extensions;
 using Discovery.BusinessLogic.Models.ConsoleSaas.Indexation;

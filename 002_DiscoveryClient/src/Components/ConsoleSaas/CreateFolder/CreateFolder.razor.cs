@@ -10,8 +10,8 @@ using Discovery.Client.Components.Spacers;
 using Discovery.ViewModels.Forms;
 using Discovery.ViewModels.ViewModel;
 using Discovery.Client.Shared;
-using Ebp.Blazor.Components.Bindings;
-using Ebp.Blazor.Components.Notifier;
+using Privivan.Blazor.Components.Bindings;
+using Privivan.Blazor.Components.Notifier;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
@@ -26,7 +26,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Security.Claims;
 using System.Threading.Tasks;
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 using Discovery.Dto.Www;
 
 

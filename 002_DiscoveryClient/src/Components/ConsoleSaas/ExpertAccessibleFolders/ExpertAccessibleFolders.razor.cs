@@ -15,18 +15,18 @@ using Discovery.Client.Helpers;
 using Discovery.Client.Shared;
 using Discovery.Dto.Saas;
 using Discovery.ViewModels.ViewModel;
-using Ebp.Blazor.Components;
+using Privivan.Blazor.Components;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.Extensions.Localization;
-using Ebp.Blazor.Components.Icon;
-using Ebp.Common.Paginate;
+using Privivan.Blazor.Components.Icon;
+using Privivan.Common.Paginate;
 using Microsoft.AspNetCore.Components.Web;
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 using Discovery.Dto.Enumerations;
 using System;
-using Condition = Ebp.Blazor.Components.Condition;
+using Condition = Privivan.Blazor.Components.Condition;
 
 namespace Discovery.Client.Components.ConsoleSaas.ExpertAccessibleFolders;
 
@@ -194,21 +194,21 @@ public partial class ExpertAccessibleFolders : ViewBase<IExpertAccessibleFolders
 	/// <summary>
 	/// Any condition not listed is sent as Equals.
 	/// </summary>
-	private static Ebp.Common.Paginate.Condition ConvertCondition(Condition condition)
+	private static Privivan.Common.Paginate.Condition ConvertCondition(Condition condition)
 	{
 		return condition switch
 		{
-			Condition.Equals => Ebp.Common.Paginate.Condition.Equals,
-			Condition.GreaterThanOrEquals => Ebp.Common.Paginate.Condition.GreaterThanOrEquals,
-			Condition.In => Ebp.Common.Paginate.Condition.In,
-			Condition.StartsWith => Ebp.Common.Paginate.Condition.StartsWith,
-			Condition.EndsWith => Ebp.Common.Paginate.Condition.EndsWith,
-			Condition.LessThanOrEquals => Ebp.Common.Paginate.Condition.LessThanOrEquals,
-			Condition.Contains => Ebp.Common.Paginate.Condition.Contains,
-			Condition.GreaterThan => Ebp.Common.Paginate.Condition.GreaterThan,
-			Condition.LessThan => Ebp.Common.Paginate.Condition.LessThan,
-			Condition.TimeSpanEquals => Ebp.Common.Paginate.Condition.TimeSpanEquals,
-			_ => Ebp.Common.Paginate.Condition.Equals
+			Condition.Equals => Privivan.Common.Paginate.Condition.Equals,
+			Condition.GreaterThanOrEquals => Privivan.Common.Paginate.Condition.GreaterThanOrEquals,
+			Condition.In => Privivan.Common.Paginate.Condition.In,
+			Condition.StartsWith => Privivan.Common.Paginate.Condition.StartsWith,
+			Condition.EndsWith => Privivan.Common.Paginate.Condition.EndsWith,
+			Condition.LessThanOrEquals => Privivan.Common.Paginate.Condition.LessThanOrEquals,
+			Condition.Contains => Privivan.Common.Paginate.Condition.Contains,
+			Condition.GreaterThan => Privivan.Common.Paginate.Condition.GreaterThan,
+			Condition.LessThan => Privivan.Common.Paginate.Condition.LessThan,
+			Condition.TimeSpanEquals => Privivan.Common.Paginate.Condition.TimeSpanEquals,
+			_ => Privivan.Common.Paginate.Condition.Equals
 		};
 	}
 

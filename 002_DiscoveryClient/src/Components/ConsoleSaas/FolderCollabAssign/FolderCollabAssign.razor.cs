@@ -16,13 +16,13 @@ using Discovery.Client.Pages;
 using Discovery.Client.Shared;
 using Discovery.Dto.Saas;
 using Discovery.ViewModels.ViewModel;
-using Ebp.Blazor.Components.CallToAction;
+using Privivan.Blazor.Components.CallToAction;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 
 namespace Discovery.Client.Components.ConsoleSaas.FolderCollabAssign
 {
@@ -1025,10 +1025,10 @@ namespace Discovery.Client.Components.ConsoleSaas.FolderCollabAssign
                 builder.OpenElement(199, "div");
                 builder.AddAttribute(200, "class", "fcaPageFooter");
                 builder.AddAttribute(201, CssScope);
-                builder.OpenComponent<Ebp.Blazor.Components.CallToAction.CallToAction>(202);
-                builder.AddAttribute(203, "CtaStyle", (Ebp.Blazor.Components.CallToAction.CtaStyle?)Ebp.Blazor.Components.CallToAction.CtaStyle.Secondary);
-                builder.AddAttribute(204, "CtaType", Ebp.Blazor.Components.CallToAction.CtaType.Button);
-                builder.AddAttribute(205, "CtaSize", Ebp.Blazor.Components.CallToAction.CtaSize.Medium);
+                builder.OpenComponent<Privivan.Blazor.Components.CallToAction.CallToAction>(202);
+                builder.AddAttribute(203, "CtaStyle", (Privivan.Blazor.Components.CallToAction.CtaStyle?)Privivan.Blazor.Components.CallToAction.CtaStyle.Secondary);
+                builder.AddAttribute(204, "CtaType", Privivan.Blazor.Components.CallToAction.CtaType.Button);
+                builder.AddAttribute(205, "CtaSize", Privivan.Blazor.Components.CallToAction.CtaSize.Medium);
                 builder.AddAttribute(206, "CtaText", (string)Loc!["CancelButton"]);
                 builder.AddAttribute(207, "OnClick", EventCallback.Factory.Create(this, OnCancel));
                 builder.CloseComponent();

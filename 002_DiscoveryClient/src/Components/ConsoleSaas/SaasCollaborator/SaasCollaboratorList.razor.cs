@@ -19,18 +19,18 @@ using Discovery.Client.Shared;
 using Discovery.Dto.Enumerations;
 using Discovery.ViewModels.State.Saas;
 using Discovery.ViewModels.ViewModel;
-using Ebp.Blazor.Components;
-using Ebp.Blazor.Components.CallToAction;
-using Ebp.Blazor.Components.Extensions;
-using Ebp.Blazor.Components.Icon;
-using Ebp.Common.Paginate;
+using Privivan.Blazor.Components;
+using Privivan.Blazor.Components.CallToAction;
+using Privivan.Blazor.Components.Extensions;
+using Privivan.Blazor.Components.Icon;
+using Privivan.Common.Paginate;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 
 namespace Discovery.Client.Components.ConsoleSaas.SaasCollaborator;
 
@@ -54,7 +54,7 @@ public partial class SaasCollaboratorList : ViewBase<ISaasCollaboratorListViewMo
     private const CtaSize HeaderCtaSize = (CtaSize)2;
     private const IconSize DetailsIconSize = (IconSize)2;
     private const Alignment FolderCountAlignment = (Alignment)1;
-    private const Ebp.Blazor.Components.Condition LastNameFilterCondition = (Ebp.Blazor.Components.Condition)32;
+    private const Privivan.Blazor.Components.Condition LastNameFilterCondition = (Privivan.Blazor.Components.Condition)32;
 
     /// <summary>
     /// RemoteFiltering makes the grid hand filtering, sorting and paging to RemoteDataAsync instead
@@ -173,8 +173,8 @@ public partial class SaasCollaboratorList : ViewBase<ISaasCollaboratorListViewMo
         foreach (var remoteFilter in filter)
         {
             // The cast converts by underlying number, so the grid's condition enum and
-            // Ebp.Common.Paginate.Condition must keep matching values for each condition used.
-            var condition = (Ebp.Common.Paginate.Condition)remoteFilter.Value.Condition;
+            // Privivan.Common.Paginate.Condition must keep matching values for each condition used.
+            var condition = (Privivan.Common.Paginate.Condition)remoteFilter.Value.Condition;
 
             var field = new Field(remoteFilter.Key, condition,
                    remoteFilter.Value.Value.ToString().RemoveDiacritics());

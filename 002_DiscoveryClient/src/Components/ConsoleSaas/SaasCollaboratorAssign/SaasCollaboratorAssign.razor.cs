@@ -6,7 +6,7 @@ using Discovery.Dto.Saas;
 using Discovery.ViewModels.ViewModel;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Localization;
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 
 namespace Discovery.Client.Components.ConsoleSaas.SaasCollaboratorAssign;
 

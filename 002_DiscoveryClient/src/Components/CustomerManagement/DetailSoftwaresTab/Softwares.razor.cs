@@ -3,13 +3,13 @@ using Discovery.BusinessLogic.Services;
 using Discovery.Client.Components.LicensesServices;
 using Discovery.Client.Shared;
 
-using Ebp.Authentification.Dtos;
+using Privivan.Authentification.Dtos;
 
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.Extensions.Localization;
 
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 
 namespace Discovery.Client.Components.CustomerManagement.DetailSoftwaresTab;
 

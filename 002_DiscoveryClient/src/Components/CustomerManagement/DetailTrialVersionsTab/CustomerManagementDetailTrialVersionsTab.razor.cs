@@ -13,8 +13,8 @@ using Discovery.Client.Components.Filter;
 using Discovery.Client.Components.Modal;
 using Discovery.Client.Components.Spinner;
 using Discovery.Client.Helpers;
-using Ebp.Blazor.Components;
-using Ebp.Common.Paginate;
+using Privivan.Blazor.Components;
+using Privivan.Common.Paginate;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -198,24 +198,24 @@ public partial class CustomerManagementDetailTrialVersionsTab : ComponentBase
         
         return sortParameters;
     }
-    private List<Ebp.Common.Paginate.Field> GetFields(IReadOnlyDictionary<string, DataGridRemoteFilter?> filter)
+    private List<Privivan.Common.Paginate.Field> GetFields(IReadOnlyDictionary<string, DataGridRemoteFilter?> filter)
     {
         SaasTrialVersionsStatus convertedSaasValue = default;
         DesktopTrialVersionsStatus convertedDesktopValue = default; 
         
         if (filter == null)
         {
-            return new List<Ebp.Common.Paginate.Field>();
+            return new List<Privivan.Common.Paginate.Field>();
         }
         
-        var fields = new List<Ebp.Common.Paginate.Field>();
+        var fields = new List<Privivan.Common.Paginate.Field>();
 
         foreach (var f in filter)
         {
             // Every entry is assumed to hold a non-null filter. Only the date branch ignores
             // Condition, because GetDateField always uses DateRange.
             var condition = f.Value.Condition;
-            Ebp.Common.Paginate.Field field;
+            Privivan.Common.Paginate.Field field;
             
             if (f.Key == nameof(CustomerManagementDetailTrialVersionModel.CreationDateUtc)
              || f.Key == nameof(CustomerManagementDetailTrialVersionModel.TestStartDateUtc)
@@ -246,7 +246,7 @@ public partial class CustomerManagementDetailTrialVersionsTab : ComponentBase
 
                 // The server filters status through IsSetup, not StatusAsString. Choosing Pending
                 // sends "True", and any other parsed status sends "False".
-                field = new Ebp.Common.Paginate.Field(propertyName: nameof(CustomerManagementDetailTrialVersionModel.IsSetup),
+                field = new Privivan.Common.Paginate.Field(propertyName: nameof(CustomerManagementDetailTrialVersionModel.IsSetup),
                     condition: condition,
                     value: testStatus.ToString());
             }
@@ -254,7 +254,7 @@ public partial class CustomerManagementDetailTrialVersionsTab : ComponentBase
             {
                 // Diacritics are stripped so that accented and plain input match the same text.
                 // This assumes every remaining filter carries a non-null value.
-                field = new Ebp.Common.Paginate.Field(propertyName: f.Key,
+                field = new Privivan.Common.Paginate.Field(propertyName: f.Key,
                                                       condition: condition,
                                                       value: StringHelper.RemoveDiacritics(f.Value!.Value!.ToString()));
             }
@@ -266,13 +266,13 @@ public partial class CustomerManagementDetailTrialVersionsTab : ComponentBase
             // With no creation date range chosen, the server still gets one, from DefaultStartDate
             // to the last second of today. If today is the 5th, the upper bound is the 5th at
             // 23:59:59.
-            fields.Add(new Ebp.Common.Paginate.Field(propertyName: nameof(CustomerManagementDetailTrialVersionModel.CreationDateUtc), condition: Ebp.Common.Paginate.Condition.DateRange, value: new[] { DefaultStartDate, DateTime.Today.AddSeconds(86399) }));
+            fields.Add(new Privivan.Common.Paginate.Field(propertyName: nameof(CustomerManagementDetailTrialVersionModel.CreationDateUtc), condition: Privivan.Common.Paginate.Condition.DateRange, value: new[] { DefaultStartDate, DateTime.Today.AddSeconds(86399) }));
         }
 
         return fields;
     }
 
-    private Ebp.Common.Paginate.Field GetDateField(string propertyName)
+    private Privivan.Common.Paginate.Field GetDateField(string propertyName)
     {
         // The bounds are read from the filter context, not from the grid's filter value. If either
         // bound is still DateTime.MinValue, the half-filled range is dropped instead of being sent
@@ -285,8 +285,8 @@ public partial class CustomerManagementDetailTrialVersionsTab : ComponentBase
         // The To date arrives at midnight, so adding 86399 seconds (one day minus one second)
         // makes the whole last day inclusive. A To of the 5th at 00:00 becomes the 5th at
         // 23:59:59.
-        return new Ebp.Common.Paginate.Field(propertyName, 
-                                             Ebp.Common.Paginate.Condition.DateRange, 
+        return new Privivan.Common.Paginate.Field(propertyName, 
+                                             Privivan.Common.Paginate.Condition.DateRange, 
                                              new[] { fromValue, toValue.AddSeconds(86399)});
     }
 

@@ -3,7 +3,7 @@ using System.Linq.Expressions;
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Services;
 
-using Ebp.Blazor.Components.CallToAction;
+using Privivan.Blazor.Components.CallToAction;
 
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
@@ -42,10 +42,10 @@ public class ValidationMessageForCustomerEmail : ComponentBase
         __builder.AddAttribute(3, "b-jvis0vdoj8");
         __builder.AddContent(4, ((Microsoft.Extensions.Localization.IStringLocalizer)Loc)["FieldEmailCustomerForbidenPart2"]);
         __builder.AddMarkupContent(5, "\n        ");
-        __builder.OpenComponent<Ebp.Blazor.Components.CallToAction.CallToAction>(6);
-        __builder.AddAttribute(7, "CtaStyle", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Nullable<Ebp.Blazor.Components.CallToAction.CtaStyle>>(new Nullable<Ebp.Blazor.Components.CallToAction.CtaStyle>(Ebp.Blazor.Components.CallToAction.CtaStyle.Link)));
-        __builder.AddAttribute(8, "CtaType", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Ebp.Blazor.Components.CallToAction.CtaType>(Ebp.Blazor.Components.CallToAction.CtaType.Href));
-        __builder.AddAttribute(9, "CtaSize", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Ebp.Blazor.Components.CallToAction.CtaSize>(Ebp.Blazor.Components.CallToAction.CtaSize.XSmall));
+        __builder.OpenComponent<Privivan.Blazor.Components.CallToAction.CallToAction>(6);
+        __builder.AddAttribute(7, "CtaStyle", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Nullable<Privivan.Blazor.Components.CallToAction.CtaStyle>>(new Nullable<Privivan.Blazor.Components.CallToAction.CtaStyle>(Privivan.Blazor.Components.CallToAction.CtaStyle.Link)));
+        __builder.AddAttribute(8, "CtaType", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Privivan.Blazor.Components.CallToAction.CtaType>(Privivan.Blazor.Components.CallToAction.CtaType.Href));
+        __builder.AddAttribute(9, "CtaSize", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Privivan.Blazor.Components.CallToAction.CtaSize>(Privivan.Blazor.Components.CallToAction.CtaSize.XSmall));
         // The link target is the customer list page, so following it leaves the current customer
         // detail.
         __builder.AddAttribute(10, "href", Discovery.BusinessLogic.Services.PageUrls.CustomerManagement);

@@ -1,6 +1,6 @@
 using System;
 using System.Threading.Tasks;
-using Ebp.Blazor.Components.Extensions;
+using Privivan.Blazor.Components.Extensions;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using System.Linq;

@@ -8,7 +8,7 @@ using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Localization;
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 using Discovery.BusinessLogic.Models;
 using Discovery.Client.Extensions;
 using Discovery.Client.Components.Errors;
@@ -17,7 +17,7 @@ using Discovery.Client.Components.Spacers;
 using Discovery.Client.Shared;
 using Discovery.ViewModels.Forms;
 using Discovery.ViewModels.ViewModel;
-using Ebp.Blazor.Components.CallToAction;
+using Privivan.Blazor.Components.CallToAction;
 using Microsoft.JSInterop;
 
 namespace Discovery.Client.Components.UserInformations.PersonalInformations;
@@ -423,7 +423,7 @@ public class ContactInformations
             builder.AddAttribute(103, "disabled", !ViewModel.CanSave());
             builder.CloseComponent();
 
-            builder.OpenComponent<Ebp.Blazor.Components.CallToAction.CallToAction>(105);
+            builder.OpenComponent<Privivan.Blazor.Components.CallToAction.CallToAction>(105);
             builder.AddAttribute(106, "CtaStyle", (CtaStyle?)CtaStyle.Tertiary);
             builder.AddAttribute(107, "CtaType", CtaType.Button);
             builder.AddAttribute(108, "CtaSize", CtaSize.Medium);

@@ -10,8 +10,8 @@ using Discovery.Client.Shared;
 using Discovery.Dto.Enumerations;
 using Discovery.Dto.Helpers;
 using Discovery.ViewModels.ViewModel;
-using Ebp.Blazor.Components.CallToAction;
-using Ebp.Blazor.Components.Icon;
+using Privivan.Blazor.Components.CallToAction;
+using Privivan.Blazor.Components.Icon;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.Extensions.Localization;
@@ -22,7 +22,7 @@ using System.Threading.Tasks;
 
 namespace Discovery.Client.Components.UserInformations.UserProfiles
 {
-    public class UserAlternativeProfile : SwiiT.Blazor.MVVM.ViewBase<IUserProfileViewModel, UserModel>, IWithBreadcrumbPage
+    public class UserAlternativeProfile : ZalnoMex.Blazor.MVVM.ViewBase<IUserProfileViewModel, UserModel>, IWithBreadcrumbPage
     {
         /// <summary>
         /// This attribute is added to every element so that the component's scoped CSS applies to

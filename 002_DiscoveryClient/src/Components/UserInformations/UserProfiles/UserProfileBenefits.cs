@@ -1,10 +1,10 @@
 using Discovery.Client.Components.Tutorials;
-using Ebp.Blazor.Components.Collapsible;
-using Ebp.Blazor.Components.Icon;
+using Privivan.Blazor.Components.Collapsible;
+using Privivan.Blazor.Components.Icon;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.Extensions.Localization;
-using static Ebp.Blazor.Components.Icon.IconsManager;
+using static Privivan.Blazor.Components.Icon.IconsManager;
 
 namespace Discovery.Client.Components.UserInformations.UserProfiles
 {

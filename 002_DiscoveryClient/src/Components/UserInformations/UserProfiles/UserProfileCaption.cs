@@ -1,9 +1,9 @@
 using System.Text;
-using Ebp.Blazor.Components.Icon;
+using Privivan.Blazor.Components.Icon;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.Extensions.Localization;
-using static Ebp.Blazor.Components.Icon.IconsManager;
+using static Privivan.Blazor.Components.Icon.IconsManager;
 
 namespace Discovery.Client.Components.UserInformations.UserProfiles
 {

@@ -1,13 +1,13 @@
 using Discovery.Client.Components.Tutorials;
 using Discovery.Dto.Helpers;
-using Ebp.Blazor.Components.Icon;
-using Ebp.Blazor.Components.Tutorial;
+using Privivan.Blazor.Components.Icon;
+using Privivan.Blazor.Components.Tutorial;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
-using SwiiT.Blazor.MVVM;
-using static Ebp.Blazor.Components.Icon.IconsManager;
+using ZalnoMex.Blazor.MVVM;
+using static Privivan.Blazor.Components.Icon.IconsManager;
 using Profile = Discovery.Dto.Enumerations.Profile;
 
 namespace Discovery.Client.Components.UserInformations.UserProfiles

@@ -1,9 +1,9 @@
 using Blazored.LocalStorage;
 using Discovery.BusinessLogic.Services;
 using Discovery.Client.Components.Editors;
-using Ebp.Blazor.Components.Icon;
-using Ebp.Blazor.Components.SelectEntity;
-using Ebp.Authentification.Dtos;
+using Privivan.Blazor.Components.Icon;
+using Privivan.Blazor.Components.SelectEntity;
+using Privivan.Authentification.Dtos;
 using Fluxor;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
@@ -14,7 +14,7 @@ using System.Security.Claims;
 using SubscriptionsDtos;
 using Discovery.Client.Lib;
 using Discovery.Client.Interfaces;
-using SwiiT.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM;
 using Discovery.Client.Components.Spacers;
 
 namespace Discovery.Client.Components.UserInformations.UserProfiles.AccessRights
@@ -105,7 +105,7 @@ namespace Discovery.Client.Components.UserInformations.UserProfiles.AccessRights
             OveringProfile = CurrentUserProfile;
         }
 
-        private void MediaQueriesService_MediaQueriesChanged(SwiiT.Blazor.MVVM.MediaQueries mediaQueries)
+        private void MediaQueriesService_MediaQueriesChanged(ZalnoMex.Blazor.MVVM.MediaQueries mediaQueries)
         {
             MediaQueries = mediaQueries;
             StateHasChanged();
