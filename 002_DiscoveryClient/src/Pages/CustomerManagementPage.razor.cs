@@ -8,8 +8,6 @@ using Privivan.Blazor.Components.DataGrid;
 using Privivan.Blazor.Components.DataGrid.Enums;
 using Privivan.Blazor.Components.Layout.BusyIndicator;
 using Privivan.Blazor.Components.Toast;
-using Privivan.Common.ClientCard.Dtos;
-using Privivan.Common.Controller;
 using Privivan.Common.Paginate;
 using Privivan.WebApi.Si.Dto.CompanyLicence;
 using Fluxor;

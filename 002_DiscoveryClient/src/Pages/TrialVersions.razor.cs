@@ -7,7 +7,6 @@ using Discovery.Client.Components.List;
 using Discovery.Client.Components.Modals;
 using Discovery.Client.Services;
 using Privivan.Blazor.Components.DataGrid;
-using Privivan.Common.Extensions.CollectionExtensions;
 using Privivan.Common.Paginate;
 using Privivan.Models;
 using Privivan.Models.Filters;

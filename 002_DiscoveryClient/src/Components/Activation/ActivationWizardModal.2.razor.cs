@@ -27,7 +27,6 @@ using System.Text;
 using System.Threading.Tasks;
 using Privivan.Common.Paginate;
 using Discovery.BusinessLogic.Helpers.Html;
-using Privivan.Common.StringsUtils;
 using Discovery.BusinessLogic.Common;
 using Discovery.Dto.Common;
 using Discovery.BusinessLogic.ViewModelFilters.Account;
