@@ -2,15 +2,11 @@ using Privivan.Common;
 using Discovery.Dto.Applications;
 using Discovery.BusinessLogic.Models;
 using Discovery.Dto;
-using Discovery.Dto.Folders;
-using Discovery.Dto.JeDeclare;
 using Discovery.Dto.Saas;
 using System.Net;
 using System.Linq;
 using Privivan.Common.Paginate;
 using Privivan.Common.Paginate.Extensions;
-using SubscriptionsDtos.Applications;
-using SubscriptionsDtos.Subscriptions;
 using System.Text.Json;
 
 

@@ -3,7 +3,6 @@ using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Helper;
 using Discovery.BusinessLogic.Services.ZendeskService;
 using Privivan.Common;
-using Privivan.WebApi.Si.Dto.Std;
 using Discovery.Dto.SoftwareAndServices;
 using System.Text;
 

@@ -8,7 +8,6 @@ using Discovery.BusinessLogic.Extensions.MapperExtensions;
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Models.Tier;
 using Discovery.Dto.Saas;
-using Discovery.Dto.Tiers;
 using System.Net;
 
 namespace Discovery.BusinessLogic.Services

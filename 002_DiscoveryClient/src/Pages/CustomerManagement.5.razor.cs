@@ -10,7 +10,6 @@ using Discovery.Client.Helpers;
 using Privivan.Blazor.Components;
 using Privivan.Blazor.Components.DataGrid;
 using Privivan.Blazor.Components.Icon;
-using Privivan.WebApi.Si.Dto.V2.Subscription.Request;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;

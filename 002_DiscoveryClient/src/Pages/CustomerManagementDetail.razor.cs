@@ -5,7 +5,6 @@ using Discovery.Client.Components.CustomerManagement.DetailSoftwaresTab;
 using Discovery.Client.Components.CustomerManagement.DetailTrialVersionsTab;
 using Discovery.Client.Services;
 using Discovery.ViewModels.CustomerManagement;
-using Privivan.Authentification.Dtos.ConnectionSources;
 using Privivan.Blazor.Components.DataGrid;
 using Privivan.Blazor.Components.Sorting;
 using IbanNet.DependencyInjection;

@@ -9,7 +9,6 @@ using Privivan.Blazor.Components.DataGrid.Enums;
 using Privivan.Blazor.Components.Layout.BusyIndicator;
 using Privivan.Blazor.Components.Toast;
 using Privivan.Common.Paginate;
-using Privivan.WebApi.Si.Dto.CompanyLicence;
 using Fluxor;
 using Discovery.Dto.Dtos.CompanyKeyword;
 using Microsoft.AspNetCore.Authorization;

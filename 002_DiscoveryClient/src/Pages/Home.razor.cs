@@ -59,7 +59,6 @@ using Discovery.Client.Navigation.Services;
 using Fluxor;
 using Discovery.BusinessLogic.Redux.Users;
 using Discovery.Dto.Dtos.HorizonWs;
-using SubscriptionsDtos.HorizonWs;
 using Microsoft.AspNetCore.Authorization;
 using Discovery.Client.Pages.Bills.Components.Wizard;
 using Discovery.BusinessLogic.Redux.Users.Actions;

@@ -5,7 +5,6 @@ using Discovery.Client.Services;
 using Discovery.Client.Store.EbConsole.Action;
 using Discovery.Client.ViewModels;
 using Discovery.ViewModels;
-using Privivan.WebApi.Si.UserAccess;
 using Fluxor;
 using Microsoft.AspNetCore.Components;
 using ZalnoMex.Blazor.MVVM;

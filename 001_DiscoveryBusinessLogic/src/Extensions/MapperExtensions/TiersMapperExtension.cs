@@ -1,7 +1,6 @@
 using Discovery.BusinessLogic.Models;
 using Discovery.Dto.Licences;
 using Discovery.Dto.Saas;
-using Discovery.Dto.Tiers;
 using Discovery.Dto.Www;
 using Privivan.WebApi.Si.Dto.Tiers;
 

@@ -18,7 +18,6 @@ using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web.Extensions.Head;
 using Microsoft.AspNetCore.Http;
-using SubscriptionsDtos.Files;
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
