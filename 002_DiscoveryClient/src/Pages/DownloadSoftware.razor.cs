@@ -1,5 +1,6 @@
 #region
 
+using ZalnoMex.Blazor.MVVM;
 using System.ComponentModel;
 using System.Linq.Expressions;
 using Discovery.BusinessLogic;

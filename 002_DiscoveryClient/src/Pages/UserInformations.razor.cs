@@ -15,7 +15,6 @@ using Microsoft.AspNetCore.Components.WebAssembly.Authentication;
 using Microsoft.JSInterop;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Localization;
-using ZalnoMex.Blazor.MVVM.Attributes;
 using System.ComponentModel;
 using ZalnoMex.Blazor.MVVM;
 using Discovery.Client.Components.UserInformations.PersonalInformations;

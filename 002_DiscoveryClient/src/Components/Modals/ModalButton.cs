@@ -1,5 +1,4 @@
 using Discovery.BusinessLogic.Services;
-using Privivan.Blazor.MVC.Mvvm;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;

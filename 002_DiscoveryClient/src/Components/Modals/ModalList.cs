@@ -1,7 +1,6 @@
 using System.Collections;
 using Discovery.BusinessLogic.Services;
 using Discovery.BusinessLogic.Services.Modals;
-using Privivan.Blazor.MVC.Mvvm;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 

@@ -18,7 +18,6 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
 using ZalnoMex.Blazor.MVVM;
-using ZalnoMex.Blazor.MVVM.DependencyInjection;
 using System;
 using System.Threading.Tasks;
 

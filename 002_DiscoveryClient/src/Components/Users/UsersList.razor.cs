@@ -1,3 +1,4 @@
+using ZalnoMex.Blazor.MVVM;
 using Blazored.LocalStorage;
 using Discovery.BusinessLogic.Enumerations;
 using Discovery.BusinessLogic.Extensions;
