@@ -6,11 +6,11 @@ namespace Discovery.BusinessLogic.Attributes;
 public static class LocalizedAttributeHelper
 {
     /// <summary>
-    /// Both values are written through ref so the attributes can fill their readonly fields from
+    /// Both values are written through out so the attributes can fill their readonly fields from
     /// inside their own constructors.
     /// </summary>
     public static void HandleInParameters(string errorMessageKey, string resourceQualifiedName,
-        ref string errorMessageKeyField, ref string resourceQualifiedNameField)
+        out string errorMessageKeyField, out string resourceQualifiedNameField)
     {
         // Empty or whitespace keys are rejected as well as null, so building the attribute fails
         // early rather than the lookup failing later.

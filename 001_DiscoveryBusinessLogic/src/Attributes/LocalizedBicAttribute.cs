@@ -12,7 +12,7 @@ public class LocalizedBicAttribute : ValidationAttribute
 
     public LocalizedBicAttribute(string errorMessageKey, string resourceQualifiedName)
     {
-        LocalizedAttributeHelper.HandleInParameters(errorMessageKey, resourceQualifiedName, ref _errorMessageKey, ref _resourceQualifiedName);        
+        LocalizedAttributeHelper.HandleInParameters(errorMessageKey, resourceQualifiedName, out _errorMessageKey, out _resourceQualifiedName);        
     }
 
     /// <summary>

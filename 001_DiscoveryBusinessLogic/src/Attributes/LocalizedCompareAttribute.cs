@@ -14,7 +14,7 @@ public class LocalizedCompareAttribute : CompareAttribute
     public LocalizedCompareAttribute(string otherProperty, string errorMessageKey, string resourceQualifiedName)
         : base(otherProperty)
     {
-        LocalizedAttributeHelper.HandleInParameters(errorMessageKey, resourceQualifiedName, ref _errorMessageKey, ref _resourceQualifiedName);
+        LocalizedAttributeHelper.HandleInParameters(errorMessageKey, resourceQualifiedName, out _errorMessageKey, out _resourceQualifiedName);
     }
 
     /// <summary>

@@ -7,5 +7,8 @@ public enum CompanyType
 {
     NoSet,
     Enterprise,
-    Association
+    Association,
+
+    // The company-name form reads the unset value under this name.
+    NotDefined = NoSet
 }

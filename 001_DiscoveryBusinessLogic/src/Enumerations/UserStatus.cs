@@ -9,5 +9,10 @@ namespace Discovery.BusinessLogic.Enumerations;
 public enum UserStatus
 {
     Pending,
-    Valid
+    Valid,
+
+    // The mapper and the views name the same two states otherwise.
+    NotChosen = Pending,
+    Created = Valid,
+    Actif = Valid
 }

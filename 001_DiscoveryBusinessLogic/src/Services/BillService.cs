@@ -3,6 +3,7 @@ using Discovery.BusinessLogic.Models;
 using Discovery.Dto.Bill;
 using Discovery.Dto.Enumerations;
 using Discovery.Dto.Exports;
+using ExportType = Discovery.Dto.Exports.ExportType;
 using Privivan.Common;
 using Privivan.Common.Paginate;
 using Privivan.Common.Paginate.Extensions;

@@ -2,6 +2,7 @@ using Privivan.Common;
 using System.Text.Json;
 using Discovery.BusinessLogic.Extensions;
 using Discovery.Dto;
+using Discovery.BusinessLogic.Extensions.MapperExtensions;
 using Discovery.Dto.Saas;
 using Privivan.WebApi.Si.Dto.Contacts;
 

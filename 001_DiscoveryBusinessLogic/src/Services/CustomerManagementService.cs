@@ -12,7 +12,6 @@ using Discovery.BusinessLogic.Enumerations;
 using Discovery.BusinessLogic.Extensions.MapperExtensions;
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Models.CustomerManagement;
-using Discovery.BusinessLogic.Services.Errors;
 using Discovery.BusinessLogic.Services.ZendeskService;
 using Discovery.Dto;
 using Discovery.Dto.CustomerManagement;

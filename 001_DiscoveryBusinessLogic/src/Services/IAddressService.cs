@@ -39,5 +39,9 @@ public enum AddressValidationErrors
     None = 0,
     ZipCodeAndCityMismatch = 1,
     NotStreetInProvidedCity = 2,
-    WrongZipCodeFormat = 4
+    WrongZipCodeFormat = 4,
+
+    // The address form reads the same flags under these names.
+    InvalidLocality = ZipCodeAndCityMismatch,
+    InvalidAddress = NotStreetInProvidedCity
 }

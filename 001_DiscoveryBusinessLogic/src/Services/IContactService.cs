@@ -37,27 +37,27 @@ public interface IContactService
     /// </summary>
     /// <param name="email"></param>
     /// <returns></returns>
-    Task<(int, bool)> IsSaasCollaborator(string email);
+    Task<(int StatusCode, bool Content)> IsSaasCollaborator(string email);
 
     /// <summary>
     /// Vérifie si l'email du client en cours est un collaborateur saas
     /// </summary>
     /// <returns></returns>
-    Task<(int, bool)> HasAnySaasCollaborator();
+    Task<(int StatusCode, bool Content)> HasAnySaasCollaborator();
 
     /// <summary>
     /// Retourne l'id du contact principal du compte
     /// </summary>
     /// <param name="pcfCode"></param>
     /// <returns></returns>
-    Task<(int, int)> GetPrimaryContactId(string pcfCode);
+    Task<(int StatusCode, int Content)> GetPrimaryContactId(string pcfCode);
 
     /// <summary>
     /// Recupere un contact depuis le BackOffice de l'email;
     /// </summary>
     /// <param name="email"></param>
     /// <returns></returns>
-    Task<(int,ContactActivationDto)> GetContactByEmail(string email);
+    Task<(int StatusCode, ContactActivationDto Content)> GetContactByEmail(string email);
 
     /// <summary>
     /// Crée un contact dans le BackOffice et rattache l'expert a ce contact
@@ -65,7 +65,7 @@ public interface IContactService
     /// <param name="contactActivationDto"></param>
     /// <param name="creator"></param>
     /// <returns></returns>
-    Task<(int, ContactActivationDto)> CreateContactWithExpertAsync(ContactActivationDto contactActivationDto, string creator);
+    Task<(int StatusCode, ContactActivationDto Content)> CreateContactWithExpertAsync(ContactActivationDto contactActivationDto, string creator);
 
     /// <summary>
     /// Change le contact principal du compte via la nouvelle source de verite <c>ActivationRequestContact</c>

@@ -5,7 +5,7 @@ namespace Discovery.BusinessLogic.Services;
 /// <summary>
 /// Publishes view-model errors to whoever subscribed to ErrorHappened.
 /// </summary>
-public interface IErrorsService
+public partial interface IErrorsService
 {
     /// <summary>
     /// Subscribers are asynchronous handlers; an error may have no subscriber at all.

@@ -4,11 +4,9 @@ using System.Threading.Tasks;
 
 namespace Discovery.BusinessLogic.Services;
 
-public interface IErrorsService
+// The members of IErrorsService are declared once, in IErrorsService.2.cs.
+public partial interface IErrorsService
 {
-	public event Func<IErrorReturn, Task> ErrorHappened;
-
-	public Task OnViewModelError(IErrorReturn error);
 }
 
 public class ErrorReturn : IErrorReturn

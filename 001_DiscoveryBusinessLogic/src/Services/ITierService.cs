@@ -70,5 +70,5 @@ public interface ITierService
     /// </summary>
     /// <param name="createTiers"></param>
     /// <returns></returns>
-    Task<(int, TierModel)> CreateTiersAsync(CreateTiersModel createTiers);
+    Task<(int StatusCode, TierModel Tier)> CreateTiersAsync(CreateTiersModel createTiers);
 }

@@ -4,7 +4,6 @@ using Discovery.Dto;
 using Discovery.Dto.Saas;
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Extensions.MapperExtensions;
-using Discovery.Dto.JeDeclare;
 using System.Web;
 
 namespace Discovery.BusinessLogic.Services

@@ -2,7 +2,6 @@ using Privivan.Common;
 using Discovery.Dto.OnlineBackup;
 
 using Discovery.BusinessLogic.Extensions.MapperExtensions;
-using Discovery.BusinessLogic.Manager;
 using Discovery.BusinessLogic.Models;
 using Privivan.Common.Paginate;
 using static Privivan.Common.Paginate.Extensions.UrlExtension;

@@ -6,7 +6,6 @@ using Discovery.Client.Components.Modals.DetachCustomer;
 using Discovery.Client.Components.Modals.TerminateContract;
 using Discovery.Client.Extensions;
 using Discovery.Client.Services;
-using Privivan.Blazor.Components.DataGrid.Models;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 

@@ -12,7 +12,6 @@ using Privivan.Common;
 using Discovery.Client.Extensions;
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Enums;
-using Privivan.Blazor.Components.Inputs;
 using System.Linq.Expressions;
 using Privivan.Common.Paginate;
 using Discovery.Client.Components.Inputs;
@@ -33,7 +32,6 @@ using PhoneNumbers;
 using JsonException = System.Text.Json.JsonException;
 using Microsoft.Extensions.Localization;
 using Microsoft.AspNetCore.Components.Routing;
-using Privivan.Blazor.Components.Drawer;
 
 
 namespace Discovery.Client.Pages;

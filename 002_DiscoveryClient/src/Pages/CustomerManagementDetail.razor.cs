@@ -6,7 +6,6 @@ using Discovery.Client.Components.CustomerManagement.DetailTrialVersionsTab;
 using Discovery.Client.Services;
 using Discovery.ViewModels.CustomerManagement;
 using Privivan.Blazor.Components.DataGrid;
-using Privivan.Blazor.Components.Sorting;
 using IbanNet.DependencyInjection;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;

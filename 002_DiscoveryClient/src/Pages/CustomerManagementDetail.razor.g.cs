@@ -8,9 +8,7 @@ namespace Discovery.Client.Pages
     using Discovery.Client.Components.CustomerManagement.DetailTrialVersionsTab;
     using Discovery.Client.Services;
     using Discovery.ViewModels.CustomerManagement;
-    using Privivan.Authentification.Dtos.ConnectionSources;
     using Privivan.Blazor.Components.DataGrid;
-    using Privivan.Blazor.Components.Sorting;
     using IbanNet.DependencyInjection;
     using Microsoft.AspNetCore.Authorization;
     using Microsoft.AspNetCore.Components.Authorization;

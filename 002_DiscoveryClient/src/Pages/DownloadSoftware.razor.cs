@@ -11,7 +11,6 @@ using Discovery.Client.Components.Spacers;
 using Discovery.Client.Helpers;
 using Privivan.Blazor.Components;
 using Privivan.Blazor.Components.Helpers;
-using Privivan.Blazor.Components.Models;
 using Privivan.Common.Paginate;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;

@@ -13,7 +13,6 @@ using Discovery.Dto.Enums;
 using Discovery.Dto.Helpers;
 using Discovery.Dto.Models;
 using Privivan.Blazor.Components.DataGrid;
-using Privivan.Blazor.Components.Paginate;
 using Privivan.Common.Paginate;
 
 using Fluxor;
@@ -38,7 +37,6 @@ using SubscriptionsDtos;
 using ZalnoMex.Blazor.MVVM;
 
 using Privivan.Blazor.Components.DataGrid;
-using Privivan.Blazor.Components.Paginate;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -48,9 +46,6 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
 using Privivan.Authentification.Dtos;
-using Privivan.Blazor.Components.AlertManager;
-using Privivan.Blazor.Components.DatePicker;
-using Privivan.Blazor.Components.ModalDialog;
 using Discovery.Dto.Models.Users;
 using Discovery.Dto.Models.Subscriptions;
 using Discovery.Dto.Models.Profiles;

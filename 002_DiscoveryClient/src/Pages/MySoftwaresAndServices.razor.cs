@@ -3,7 +3,6 @@ using Discovery.BusinessLogic.Services;
 using ZalnoMex.Blazor.MVVM;
 using System.ComponentModel;
 using Privivan.Blazor.Components.CallToAction;
-using Privivan.Blazor.Components.Inputs;
 using Discovery.BusinessLogic;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;

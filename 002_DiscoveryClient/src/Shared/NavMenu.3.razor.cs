@@ -4,7 +4,6 @@ using Discovery.Client.Services.Menu;
 using Discovery.Client.Services.Role;
 using Discovery.Client.Shared.Helpers;
 using Discovery.Client.Store.State;
-using Privivan.Blazor.Components.WaitOverlay;
 using Fluxor;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;

@@ -6,7 +6,6 @@ using Discovery.Client.Helpers;
 using Discovery.Client.Services;
 using Discovery.ViewModels.ViewModel;
 using Privivan.Blazor.Components;
-using Privivan.Blazor.Components.Tooltip;
 using Fluxor;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;

@@ -3,7 +3,6 @@ using Discovery.BusinessLogic.Extensions;
 using Discovery.BusinessLogic.Services;
 using Discovery.Client.JsInterop;
 using Discovery.Client.Components.Modals;
-using Privivan.Blazor.Components.Extensions;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Routing;
 using Privivan.Blazor.Components.Icon;

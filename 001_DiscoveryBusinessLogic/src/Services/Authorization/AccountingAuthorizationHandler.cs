@@ -1,3 +1,4 @@
+using Discovery.Dto.Enumerations;
 using System.Diagnostics.CodeAnalysis;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components.Authorization;

@@ -1,7 +1,6 @@
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Models.Contacts;
 using Discovery.BusinessLogic.Services.ZendeskService;
-using Discovery.Dto.Appointment;
 using Privivan.Authentification.Dtos;
 using Privivan.Common;
 using System.Text;

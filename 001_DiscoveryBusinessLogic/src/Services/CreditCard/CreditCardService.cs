@@ -1,3 +1,8 @@
+using System.Net;
+using Discovery.BusinessLogic.Extensions.MapperExtensions;
+using Discovery.BusinessLogic.Models.CreditCard;
+using Discovery.Dto.CreditCard;
+
 namespace Discovery.BusinessLogic.Services.CreditCard;
 
 public class CreditCardService : DiscoveryServiceBase, ICreditCardService

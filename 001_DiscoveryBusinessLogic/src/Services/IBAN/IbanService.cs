@@ -1,3 +1,8 @@
+using System.Net;
+using Discovery.BusinessLogic.Extensions.MapperExtensions;
+using Discovery.BusinessLogic.Models.IBAN;
+using Discovery.Dto.IBAN;
+
 namespace Discovery.BusinessLogic.Services.IBAN;
 
 public class IbanService : DiscoveryServiceBase, IIbanService

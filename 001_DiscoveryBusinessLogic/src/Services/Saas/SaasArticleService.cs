@@ -2,7 +2,6 @@ using Discovery.Dto;
 using Discovery.Dto.Saas;
 using System.Text.Json;
 using Privivan.Common;
-using ILoggerService = Discovery.BusinessLogic.Services.Common.ILoggerService;
 
 namespace Discovery.BusinessLogic.Services.Saas
 {

@@ -4,7 +4,6 @@ using Discovery.BusinessLogic.Services;
 using Discovery.Client.Extensions;
 using Discovery.Dto.Bill;
 using Discovery.ViewModels.ViewModel;
-using Privivan.Blazor.Components.Clickable;
 using Privivan.Blazor.Components.Icon;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Configuration;

@@ -18,7 +18,6 @@ using Discovery.ViewModels.Interfaces;
 using Discovery.ViewModels.ViewModel;
 using Privivan.Blazor.Components;
 using Privivan.Blazor.Components.Icon;
-using Privivan.Blazor.Components.Tooltip;
 using Privivan.Common.Paginate;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;

@@ -12,7 +12,6 @@ using Discovery.Client.Helpers;
 using Privivan.Blazor.Components;
 using Privivan.Blazor.Components.CallToAction;
 using Privivan.Blazor.Components.Icon;
-using Privivan.Blazor.Components.Tooltip;
 using Privivan.Common.Paginate;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;

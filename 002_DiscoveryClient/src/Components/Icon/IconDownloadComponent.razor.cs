@@ -1,5 +1,5 @@
 using Privivan.Blazor.Components.Icon;
-using Privivan.Blazor.Components.Extensions;
+using Discovery.Client.Extensions;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Discovery.BusinessLogic.Extensions;

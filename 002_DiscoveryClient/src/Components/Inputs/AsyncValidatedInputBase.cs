@@ -1,6 +1,6 @@
 using Discovery.ViewModels;
 using Discovery.ViewModels.Forms;
-using Privivan.Blazor.Components.Tooltip;
+using Privivan.Blazor.Components;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.Extensions.Localization;

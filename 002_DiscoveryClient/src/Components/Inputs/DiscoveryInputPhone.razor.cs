@@ -4,7 +4,7 @@ using Discovery.BusinessLogic.Services.PhoneService;
 using Discovery.Client.Shared;
 using Discovery.Dto;
 using Privivan.Blazor.Components.Icon;
-using Privivan.Blazor.Components.Tooltip;
+using Privivan.Blazor.Components;
 using Privivan.Common.Paginate;
 using Fluxor.Blazor.Web.ReduxDevTools;
 using IbanNet.DependencyInjection.ServiceProvider;

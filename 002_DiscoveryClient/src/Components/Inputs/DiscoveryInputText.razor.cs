@@ -1,5 +1,4 @@
 using Privivan.Blazor.Components;
-using Privivan.Blazor.Components.Tooltip;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.JSInterop;

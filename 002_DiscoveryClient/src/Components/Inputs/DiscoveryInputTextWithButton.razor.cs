@@ -1,6 +1,5 @@
 using Privivan.Blazor.Components;
 using Privivan.Blazor.Components.Icon;
-using Privivan.Blazor.Components.Tooltip;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using ZalnoMex.Blazor.MVVM;

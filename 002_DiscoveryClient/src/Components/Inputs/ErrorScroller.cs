@@ -1,10 +1,8 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
-using Privivan.Blazor.Components.JavascriptApis;
 using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
-using Privivan.Blazor.Components.Extensions;
 
 namespace Discovery.Client.Components.Inputs
 {

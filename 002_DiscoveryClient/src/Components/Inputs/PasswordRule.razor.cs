@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Privivan.Blazor.Components;
-using Privivan.Blazor.Components.Tooltip;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.Extensions.Localization;

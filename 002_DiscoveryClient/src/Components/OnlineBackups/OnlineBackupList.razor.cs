@@ -13,7 +13,6 @@ using Discovery.Client.ViewModels;
 using Discovery.ViewModels.ViewModel;
 using Privivan.Blazor.Components;
 using Privivan.Blazor.Components.Icon;
-using Privivan.Blazor.Components.Tooltip;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;

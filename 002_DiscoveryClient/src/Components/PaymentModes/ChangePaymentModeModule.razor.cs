@@ -6,7 +6,6 @@ using Discovery.Client.Extensions;
 using Discovery.ViewModels.Forms;
 using Privivan.Blazor.Components.CallToAction;
 using Privivan.Blazor.Components.Icon;
-using Privivan.Blazor.Components.Modal;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.Extensions.Localization;

@@ -8,7 +8,7 @@ using Discovery.Client.Components.Inputs;
 using Discovery.Client.Components.Modals;
 using Discovery.Client.Components.Spacers;
 using Discovery.Client.Helpers;
-using Privivan.Blazor.Components.Extensions;
+using Discovery.ViewModels.Forms;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;

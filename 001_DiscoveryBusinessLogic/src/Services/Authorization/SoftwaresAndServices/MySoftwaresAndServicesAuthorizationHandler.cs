@@ -1,3 +1,4 @@
+using Privivan.Authentification.Dtos;
 using System.Diagnostics.CodeAnalysis;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.Extensions.Configuration;

@@ -1,5 +1,4 @@
 using Privivan.Blazor.Components.CallToAction;
-using Privivan.Blazor.Components.Clickable;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 

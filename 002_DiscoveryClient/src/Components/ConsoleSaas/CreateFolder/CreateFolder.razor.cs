@@ -10,8 +10,6 @@ using Discovery.Client.Components.Spacers;
 using Discovery.ViewModels.Forms;
 using Discovery.ViewModels.ViewModel;
 using Discovery.Client.Shared;
-using Privivan.Blazor.Components.Bindings;
-using Privivan.Blazor.Components.Notifier;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;

@@ -21,7 +21,6 @@ using Discovery.ViewModels.State.Saas;
 using Discovery.ViewModels.ViewModel;
 using Privivan.Blazor.Components;
 using Privivan.Blazor.Components.CallToAction;
-using Privivan.Blazor.Components.Extensions;
 using Privivan.Blazor.Components.Icon;
 using Privivan.Common.Paginate;
 using Microsoft.AspNetCore.Components;

@@ -1,6 +1,6 @@
 using System;
 using System.Threading.Tasks;
-using Privivan.Blazor.Components.Extensions;
+using Discovery.ViewModels.Forms;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using System.Linq;

@@ -10,8 +10,6 @@ using Privivan.Blazor.Components;
 using Privivan.Blazor.Components.CallToAction;
 using Privivan.Blazor.Components.DataGrid;
 using Privivan.Blazor.Components.Icon;
-using Privivan.Blazor.Components.Tooltip;
-using Privivan.Blazor.Components.Tooltip.Models;
 using Privivan.Common.Paginate;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;

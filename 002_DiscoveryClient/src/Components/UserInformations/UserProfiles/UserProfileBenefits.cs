@@ -1,5 +1,4 @@
 using Discovery.Client.Components.Tutorials;
-using Privivan.Blazor.Components.Collapsible;
 using Privivan.Blazor.Components.Icon;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;

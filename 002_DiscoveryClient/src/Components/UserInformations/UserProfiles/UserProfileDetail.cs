@@ -1,7 +1,6 @@
 using Discovery.Client.Components.Tutorials;
 using Discovery.Dto.Helpers;
 using Privivan.Blazor.Components.Icon;
-using Privivan.Blazor.Components.Tutorial;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;

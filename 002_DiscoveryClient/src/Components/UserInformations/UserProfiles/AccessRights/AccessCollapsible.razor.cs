@@ -2,7 +2,6 @@ using Blazored.LocalStorage;
 using Discovery.BusinessLogic.Services;
 using Discovery.Client.Components.Editors;
 using Privivan.Blazor.Components.Icon;
-using Privivan.Blazor.Components.SelectEntity;
 using Privivan.Authentification.Dtos;
 using Fluxor;
 using Microsoft.AspNetCore.Authorization;
