@@ -1,4 +1,3 @@
-using Discovery.BusinessLogic.Models.GroupedLicences;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.Extensions.Configuration;
 

@@ -16,5 +16,5 @@ public interface IManageSoftwareService
     /// Les données à envoyer.
     /// </param>
     /// <returns></returns>
-    Task<(int, string, bool?)> ManageSoftwareRequest(ManageSoftwareModel manageSoftwareModel);
+    Task<(int status, string content, bool? taskCreated)> ManageSoftwareRequest(ManageSoftwareModel manageSoftwareModel);
 }

@@ -1,3 +1,9 @@
+using System.Net;
+using System.Text.Json;
+using Discovery.BusinessLogic.Extensions.MapperExtensions;
+using Discovery.BusinessLogic.Models;
+using Discovery.Dto.Cms;
+
 namespace Discovery.BusinessLogic.Services.CmsServices;
 
 public class CmsService : DiscoveryServiceBase, ICmsService

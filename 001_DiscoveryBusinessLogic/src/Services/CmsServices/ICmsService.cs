@@ -14,5 +14,5 @@ public interface ICmsService
     /// <param name="catUrl"></param>
     /// <param name="artUrl"></param>
     /// <returns></returns>
-    Task<(int, ArticleCmsModel)> GeArticleByUrlAsync(string catUrl, string artUrl);
+    Task<(int StatusCode, ArticleCmsModel Article)> GeArticleByUrlAsync(string catUrl, string artUrl);
 }

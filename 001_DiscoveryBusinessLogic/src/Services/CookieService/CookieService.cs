@@ -1,3 +1,4 @@
+using Discovery.BusinessLogic.Extensions;
 namespace Discovery.BusinessLogic.Services.CookieService;
 
 public class CookieService : ICookieService

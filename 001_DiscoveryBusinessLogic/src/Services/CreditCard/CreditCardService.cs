@@ -1,5 +1,6 @@
 using System.Net;
 using Discovery.BusinessLogic.Extensions.MapperExtensions;
+using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Models.CreditCard;
 using Discovery.Dto.CreditCard;
 

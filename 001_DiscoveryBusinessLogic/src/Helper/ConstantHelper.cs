@@ -1,0 +1,9 @@
+namespace Discovery.BusinessLogic.Helper;
+
+public static class ConstantHelper
+{
+    public static class Time
+    {
+        public const int OneDayInSecond = 24 * 60 * 60;
+    }
+}

@@ -1,0 +1,31 @@
+namespace Discovery.BusinessLogic.Models;
+
+/// <summary>
+/// A client of the current expert or reseller, as listed in the SaaS console.
+/// </summary>
+public class ClientModel
+{
+    public string? CompanyName { get; set; }
+    public string? PcfCode { get; set; }
+
+    /// <summary>
+    /// Who manages the client's folders: "P" (prescriber), "N" (client) or "M" (mixed).
+    /// </summary>
+    public string? ManagementType { get; set; }
+
+    public string? ExpertCompanyName { get; set; }
+    public string? ExpertPcfCode { get; set; }
+    public int LicenceNumber { get; set; }
+    public string LicenceNumberString => LicenceNumber.ToString();
+    public bool HasClientRvdServiceExpired { get; set; }
+
+    /// <summary>
+    /// Contact, software and licence number typed by an expert or reseller who asks to associate
+    /// this client with its account.
+    /// </summary>
+    public string? FirstName { get; set; }
+    public string? LastName { get; set; }
+    public string? Email { get; set; }
+    public string? Software { get; set; }
+    public string? ClientLicenceNumber { get; set; }
+}

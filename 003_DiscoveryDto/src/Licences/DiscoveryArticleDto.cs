@@ -1,0 +1,8 @@
+namespace Discovery.Dto.Licences;
+
+/// <summary>
+/// The article (software) a licence is for. No caller reads its fields yet, so it carries none.
+/// </summary>
+public class DiscoveryArticleDto
+{
+}

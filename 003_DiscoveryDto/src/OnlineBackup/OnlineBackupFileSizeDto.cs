@@ -1,0 +1,13 @@
+namespace Discovery.Dto.OnlineBackup;
+
+/// <summary>
+/// Online storage used by the backups of one licence's application, against the space it may
+/// use, in bytes.
+/// </summary>
+public class OnlineBackupFileSizeDto
+{
+    public int LicenceNumber { get; set; }
+    public string? ApplicationName { get; set; }
+    public long UsedSpace { get; set; }
+    public long TotalSpace { get; set; }
+}

@@ -1,0 +1,14 @@
+namespace Discovery.Dto.Softwares;
+
+/// <summary>
+/// One downloadable version of a software: its version number, its release date, the
+/// vintage (millésime) it belongs to, its installer and its release notes.
+/// </summary>
+public class SoftwareVersionDto
+{
+    public string? ArticleVersion { get; set; }
+    public DateTime ArticleReleaseDate { get; set; }
+    public int Millesim { get; set; }
+    public string? InstallerUrl { get; set; }
+    public string? ReadmeUrl { get; set; }
+}
