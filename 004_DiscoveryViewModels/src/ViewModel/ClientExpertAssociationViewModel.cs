@@ -29,7 +29,7 @@ public interface IClientExpertAssociationViewModel : IViewModel<ExpertModel>, IW
     Task OnCancel();
 }
 
-public class ClientExpertAssociationViewModel : AssociationViewModelBase<ExpertModel>, IClientExpertAssociationViewModel
+public class ClientExpertAssociationViewModel : RequestFormViewModelBase<ExpertModel>, IClientExpertAssociationViewModel
 {
     private readonly IConsoleSaasService _consoleSaasService;
 

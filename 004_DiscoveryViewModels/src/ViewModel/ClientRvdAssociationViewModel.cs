@@ -29,7 +29,7 @@ public interface IClientRvdAssociationViewModel : IViewModel<RevendeurModel>, IW
     Task OnCancel();
 }
 
-public class ClientRvdAssociationViewModel : AssociationViewModelBase<RevendeurModel>, IClientRvdAssociationViewModel
+public class ClientRvdAssociationViewModel : RequestFormViewModelBase<RevendeurModel>, IClientRvdAssociationViewModel
 {
     private readonly IConsoleSaasService _consoleSaasService;
 

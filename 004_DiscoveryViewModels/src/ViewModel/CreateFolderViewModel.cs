@@ -53,7 +53,7 @@ public interface ICreateFolderViewModel : IViewModel<CreateFolderModel>, IWithFo
     Task OnCancel();
 }
 
-public class CreateFolderViewModel : AssociationViewModelBase<CreateFolderModel>, ICreateFolderViewModel
+public class CreateFolderViewModel : RequestFormViewModelBase<CreateFolderModel>, ICreateFolderViewModel
 {
     public const string NoArticle = "None";
 
@@ -130,15 +130,8 @@ public class CreateFolderViewModel : AssociationViewModelBase<CreateFolderModel>
             }
         }
 
-        _licences = _licences
-            .GroupBy(l => l.LicenceNumero)
-            .Select(g => g.First())
-            .OrderBy(l => l.ArticleLabel)
-            .ThenBy(l => l.LicenceNumero)
-            .ToList();
-        licences = _licences.ToDictionary(
-            l => l.LicenceNumero.ToString(),
-            l => string.IsNullOrEmpty(l.ArticleLabel) ? l.LicenceNumero.ToString() : $"{l.ArticleLabel} - {l.LicenceNumero}");
+        _licences = LicenceChoices.Distinct(_licences);
+        licences = LicenceChoices.ToChoices(_licences);
     }
 
     public void SetArtShortName(string? licenceNumber)

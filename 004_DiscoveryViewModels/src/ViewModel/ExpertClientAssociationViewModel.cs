@@ -21,7 +21,7 @@ public interface IExpertClientAssociationViewModel : IViewModel<ClientModel>, IW
     Task OnCancel();
 }
 
-public class ExpertClientAssociationViewModel : AssociationViewModelBase<ClientModel>, IExpertClientAssociationViewModel
+public class ExpertClientAssociationViewModel : RequestFormViewModelBase<ClientModel>, IExpertClientAssociationViewModel
 {
     private readonly IConsoleSaasService _consoleSaasService;
 

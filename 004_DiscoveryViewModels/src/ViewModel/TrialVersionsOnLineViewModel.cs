@@ -135,7 +135,7 @@ public class TrialVersionsOnLineViewModel : ViewModelBase<TrialVersionsOnLineMod
         }
 
         var fromRetailer = _userService.Tier?.IsRetailer ?? false;
-        AvailableDemoArticles = (await _trialVersionsService.GetAvailableSaasDemoArticleAsync(PcfCode, fromRetailer, countryCode)
+        AvailableDemoArticles = (await _trialVersionsService.GetAvailableSaasDemoArticleAsync(PcfCode, fromRetailer, countryCode!)
                                  ?? Enumerable.Empty<SaasDemoArticleAvailableDto>())
             .ToList();
     }

@@ -238,14 +238,7 @@ public class CollabFolderAssignViewModel : ViewModelBase<CollabDetailsModel>, IC
             }
         }
 
-        _licences = licences
-            .GroupBy(l => l.LicenceNumero)
-            .Select(g => g.First())
-            .OrderBy(l => l.ArticleLabel)
-            .ThenBy(l => l.LicenceNumero)
-            .ToList();
-        CompanyLicenses = _licences.ToDictionary(
-            l => l.LicenceNumero.ToString(),
-            l => string.IsNullOrEmpty(l.ArticleLabel) ? l.LicenceNumero.ToString() : $"{l.ArticleLabel} - {l.LicenceNumero}");
+        _licences = LicenceChoices.Distinct(licences);
+        CompanyLicenses = LicenceChoices.ToChoices(_licences);
     }
 }

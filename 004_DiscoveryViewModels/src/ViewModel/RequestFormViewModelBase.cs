@@ -10,12 +10,12 @@ namespace Discovery.ViewModels.ViewModel;
 /// service accepts it, hands the sent model to the view (<see cref="OnSentAsync"/>); a cancel asks the
 /// view to close the form.
 /// </summary>
-public abstract class AssociationViewModelBase<TModel> : FormViewModelBase<TModel>
+public abstract class RequestFormViewModelBase<TModel> : FormViewModelBase<TModel>
     where TModel : class, new()
 {
     private ModelSnapshot _snapshot;
 
-    protected AssociationViewModelBase()
+    protected RequestFormViewModelBase()
     {
         Model = new TModel();
         _snapshot = ModelSnapshot.Take(Model);
