@@ -21,7 +21,7 @@ public enum Condition
     EndsWith = 32,
     IsEmpty = 64,
     In = 128,
-    Between = 256,
+    Between = 256, DateRange = Between,
     TimeSpanEquals = 512,
     LessThanOrNull = 1024 | LessThan,
     GreaterThanOrNull = 1024 | GreaterThan,

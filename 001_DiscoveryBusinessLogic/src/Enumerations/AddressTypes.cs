@@ -8,5 +8,6 @@ public enum AddressTypes
     Error,
     Bill,
     Delivery = 2,
-    Company = 4
+    Company = 4,
+    HeadQuarter = Company, PrincipalAddress = Company, Billing = Bill, PrivateAddress = 8
 }

@@ -5,7 +5,7 @@ namespace Discovery.BusinessLogic.Enumerations
 	/// </summary>
 	public enum CodeOfTheDayStep
 	{
-		License,
+		Licence,
 		Reason,
 		TimeLimit,
 		Key

@@ -9,6 +9,7 @@ namespace Discovery.BusinessLogic.Enumerations
         ModalExpert,
         ModalRevendeur,
         ModalCommercial,
-        ModalRappel
+        ModalRappel,
+        Prem = ModalPremium, Expert = ModalExpert, Rdv = ModalRevendeur, Conceilor = ModalCommercial, CallBack = ModalRappel
     }
 }

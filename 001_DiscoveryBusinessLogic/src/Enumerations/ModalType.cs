@@ -10,5 +10,6 @@ public enum ModalType
     Informations,
     Warning,
     Error,
-    Security
+    Security,
+    ActionModal, BackCancel, Bool, Close, Confirm, Confirmation, Customer, Danger, Default, Delete, Emphasis, Form, Full, Loader, Loading, Medium, Modal, NoState, OkCancel, Primary, Question, Secondary, Small, Standard, TerminateContract, Validate, ValidateCancel, WithBottomButton, YesNo, YesNoCancel, YesNoViewDefined, Information = Informations, Info = Informations, Infos = Informations, Success = Ok
 }

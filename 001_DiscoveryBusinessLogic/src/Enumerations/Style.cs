@@ -5,5 +5,5 @@ namespace Discovery.BusinessLogic.Enumerations;
 /// </summary>
 public enum Style
 {
-    Success, Error, Info, Warning,
+    Success, Error, Info, Warning, Primary,
 }

@@ -16,5 +16,12 @@ public enum BackupEvent
     UpdateBackup = 80,
     UpdateAccount = 90,
     DeleteBackup = 100,
-    UpdateAccountPassword = 110
+    UpdateAccountPassword = 110,
+    BackupToOnlineFolderFailed = 120,
+    BackupToOnlineFolderCancelled = 130,
+    BackupToOnlineFolderSuccessful = 140,
+    CompareLocalAndOnlineFoldersFailed = 150,
+    CompareLocalAndOnlineFoldersCancelled = 160,
+    CompareLocalAndOnlineFoldersSuccessful = 170,
+    UploadTaskFilesFailed = 180
 }

@@ -7,5 +7,6 @@ public enum ContactType
 {
     RvdContact = 0,
     ExpertContact,
-    PrivivanContact
+    PrivivanContact,
+    Rvd = RvdContact, Expert = ExpertContact, Commercial = PrivivanContact
 }

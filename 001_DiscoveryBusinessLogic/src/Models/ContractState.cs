@@ -7,6 +7,6 @@ namespace Discovery.BusinessLogic.Models
     {
         None,
         Active,
-        Expired
+        Expired, Terminated
     }
 }

@@ -95,6 +95,16 @@ public class UserModel
     public bool IsTechnical => HasAnyProfile(Dto.Enumerations.Profile.Discovery_Technical);
     public bool IsTechnicalSales => HasAnyProfile(Dto.Enumerations.Profile.Discovery_TechnicalSales);
 
+    /// <summary>
+    /// Empties what a form fills in (identity, phones, profiles, legal terms).
+    /// </summary>
+    public void Reset()
+    {
+        Civility = FirstName = LastName = Email = ProfessionalPhoneNumber = CellPhoneNumber = NewProfile = null;
+        AllProfiles = new List<string>();
+        AcceptLegalTerms = false;
+    }
+
     private bool HasAnyProfile(params Profile[] profiles)
     {
         return AllProfiles is not null

@@ -46,7 +46,7 @@ public interface INavigationService
 
     // Permet la naviguation vers une url. 
     Task NavigateTo(string url, string? fromUrl = default, List<Func<Task>>? beforeNavigates = default,
-        bool runValidationHandlers = true);
+        bool runValidationHandlers = true, bool forceLoad = false);
 
     /// <summary>
     /// exécute les fonction de validation enregistré via RegisterToLocationChanging

@@ -81,7 +81,7 @@ public class NavigationService : INavigationService, IDisposable
 
     public async Task NavigateTo(string url, string fromUrl = null,
                                  List<Func<Task>> beforeNavigates = null,
-                                 bool runValidationHandlers = true) {
+                                 bool runValidationHandlers = true, bool forceLoad = false) {
         // Handlers are keyed by the absolute URL of the page being left. A handler cancels by
         // setting StopPropagation, and then neither beforeNavigates nor the navigation runs.
         if (runValidationHandlers &&
@@ -107,7 +107,7 @@ public class NavigationService : INavigationService, IDisposable
         // Stored before navigating so the destination page's breadcrumb push can restrict its
         // ancestors to this origin.
         _fromUrl = fromUrl;
-        _navigationManager.NavigateTo(url);
+        _navigationManager.NavigateTo(url, forceLoad);
     }
 
     public async Task<bool> CheckNavigation() {

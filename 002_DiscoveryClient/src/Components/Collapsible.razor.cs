@@ -1,5 +1,3 @@
-using Discovery.Client.Components.Assets;
-using Discovery.Client.ThemeManager;
 using Privivan.Blazor.Components.CallToAction;
 using Privivan.Blazor.Components.Icon;
 using Microsoft.AspNetCore.Components;

@@ -1,11 +1,8 @@
 using Blazored.LocalStorage;
 using Discovery.BusinessLogic.Services;
-using Discovery.Client.Components.BusinessNameSelector;
 using Discovery.Client.Components.RightPanels;
 using Discovery.Client.Components.Tutorials;
 using Discovery.Client.Components.Users;
-using Discovery.Client.ThemeManager;
-using Discovery.Dto.Authentification;
 using Discovery.ViewModels.ViewModel;
 using Privivan.Blazor.Components.CallToAction;
 using Privivan.Blazor.Components.Icon;

@@ -1,4 +1,11 @@
+using Discovery.BusinessLogic;
+using Discovery.BusinessLogic.Models;
+using Discovery.BusinessLogic.Services;
+using Discovery.BusinessLogic.Services.CmsServices;
 using Discovery.Client.Extensions;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.Localization;
+using Microsoft.JSInterop;
 
 namespace Discovery.Client.Pages;
 

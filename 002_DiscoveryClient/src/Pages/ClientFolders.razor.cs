@@ -1,4 +1,12 @@
 using Privivan.Blazor.Components;
+using Discovery.BusinessLogic;
+using Discovery.BusinessLogic.Models;
+using Discovery.BusinessLogic.Services;
+using Discovery.Client.Components.ConsoleSaas.ClientFoldersList;
+using Discovery.Client.Services;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.Localization;
 
 namespace Discovery.Client.Pages;
 

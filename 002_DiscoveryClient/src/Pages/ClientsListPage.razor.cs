@@ -1,6 +1,7 @@
 using Discovery.BusinessLogic;
 using Discovery.BusinessLogic.Services;
 using Discovery.Client.Services;
+using Discovery.Client.Components.Inputs;
 using Discovery.Client.Components.Inputs.Validations;
 using Discovery.Client.Components.Headers;
 using Microsoft.AspNetCore.Components;

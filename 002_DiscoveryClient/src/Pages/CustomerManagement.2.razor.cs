@@ -2,8 +2,6 @@ using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Models.CustomerManagement;
 using Discovery.BusinessLogic.Services;
 using Discovery.Client.Components.Modals;
-using Discovery.Client.Components.Modals.DetachCustomer;
-using Discovery.Client.Components.Modals.TerminateContract;
 using Discovery.Client.Extensions;
 using Discovery.Client.Services;
 using Microsoft.AspNetCore.Authorization;
@@ -11,7 +9,6 @@ using Microsoft.AspNetCore.Components;
 
 namespace Discovery.Client.Pages;
 
-[Route("/clients/liste")]
 [Authorize]
 [Authorize("CustomerManagementPolicy")]
 public partial class CustomerManagement : ComponentBase, IWithBreadcrumbPage

@@ -18,7 +18,6 @@ namespace Discovery.Client.Pages
 {
     [Authorize]
     [Authorize("CustomerManagementPolicy")]
-    [Route("/clients/liste")]
     public partial class CustomerManagement : ComponentBase, IWithBreadcrumbPage
     {
         /// <summary>

@@ -1,9 +1,7 @@
 using System;
 using System.Linq;
 using System.Linq.Expressions;
-using Discovery.BusinessLogic.Helpers;
 using Discovery.BusinessLogic.Models;
-using Discovery.BusinessLogic.Models.Ui;
 using Discovery.BusinessLogic.Services;
 using Discovery.Client.Components.Inputs;
 using Discovery.Client.Helpers;
@@ -20,7 +18,6 @@ namespace Discovery.Client.Pages
 {
     [Authorize]
     [Authorize("CustomerManagementPolicy")]
-    [Route("/clients/liste")]
     public partial class CustomerManagement : ComponentBase, IWithBreadcrumbPage
     {
         /// <summary>
@@ -220,6 +217,21 @@ namespace Discovery.Client.Pages
             builder.AddAttribute(47, "Template", (RenderFragment<CustomerManagementModel>)(context => ActionCellContent(context)));
             builder.CloseComponent();
         }
+
+        private RenderFragment ActionCellContent(CustomerManagementModel context) => cell =>
+        {
+            cell.OpenComponent<Tooltip>(0);
+            cell.AddAttribute(1, "ContainerId", DataGridId);
+            cell.AddAttribute(2, "TooltipAnchor", (RenderFragment<bool>)(visible => anchor =>
+            {
+                anchor.OpenComponent<IconComponent>(0);
+                anchor.AddAttribute(1, "Icon", Icons.Eye);
+                anchor.AddAttribute(2, "OnClick", EventCallback.Factory.Create(this, () => OnShowDetail(context)));
+                anchor.CloseComponent();
+            }));
+            cell.AddAttribute(3, "TooltipContent", (RenderFragment)(content => content.AddContent(0, Loc["Show"].Value)));
+            cell.CloseComponent();
+        };
 
         /// <summary>
         /// Builds the shared text filter for a column. The field must be the same property name

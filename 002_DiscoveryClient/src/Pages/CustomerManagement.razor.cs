@@ -3,7 +3,6 @@ using Discovery.BusinessLogic.Enumerations;
 using Discovery.BusinessLogic.Helper;
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Services;
-using Discovery.BusinessLogic.ViewModels;
 using Discovery.Client.Components;
 using Discovery.Client.Components.CustomerManagement;
 using Discovery.Client.Components.Modals;
@@ -14,8 +13,15 @@ using Privivan.Authentification.Dtos;
 using Privivan.Blazor.Components;
 using Privivan.Blazor.Components.Icon;
 using Privivan.Common.Paginate;
+using Condition = Privivan.Common.Paginate.Condition;
+using Discovery.Client.Components.Filter;
+using Discovery.Client.Shared;
+using Discovery.BusinessLogic.Models.CustomerManagement;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Authorization;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
 using ZalnoMex.Blazor.MVVM;
 using System.Text;
@@ -24,9 +30,64 @@ namespace Discovery.Client.Pages;
 
 [Authorize]
 [Authorize(Policy = "CustomerManagementPolicy")]
-[Route("/clients/liste")]
 public partial class CustomerManagement : IWithBreadcrumbPage
 {
+    [Inject] private IStringLocalizer<CustomerManagement> Loc { get; set; } = default!;
+    [Inject] private IMediaQueriesService MediaQueriesService { get; set; } = default!;
+    [Inject] private IConfiguration Configuration { get; set; } = default!;
+    [Inject] private IUserService UserService { get; set; } = default!;
+    [Inject] private IAuthenticationService AuthenticationService { get; set; } = default!;
+    [Inject] private ICustomerManagementService CustomerManagementService { get; set; } = default!;
+    [Inject] private ICustomerManagementDetailPageCache CustomerManagementDetailPageCache { get; set; } = default!;
+    [Inject] private ITerminateContractService TerminateContractService { get; set; } = default!;
+    [Inject] private IModalService ModalService { get; set; } = default!;
+    [Inject] private NavigationManager NavigationManager { get; set; } = default!;
+    [Inject] private IJSRuntime JSRuntime { get; set; } = default!;
+    [Inject] public INavigationService NavigationService { get; set; } = default!;
+
+    [CascadingParameter] private Task<AuthenticationState> AuthenticationStateTask { get; set; } = default!;
+
+    private const string DataGridId = "customer-management-data-grid";
+
+    private MediaQueries MediaQueries = default!;
+    private AuthenticationState? _authenticationState;
+    private CustomerManagementModel? _model;
+    private FilterContext<CustomerManagementModel> _filterContext;
+    private DataGrid<CustomerManagementModel> _grid = default!;
+    private DataGridOptions _dataGridOptions;
+    private int[] _paginationIntValues;
+    private int _totalDataGridItemCount;
+    private int _activeCustomerCount;
+    private bool _anySelectedItems;
+    private bool _isFiltersBlockVisible;
+    private Dictionary<string, string> _contractStateDictionary = new();
+    private List<Field>? _quickFilterFields;
+    private CustomerManagementQuickAccessCardModel? _quickAccessCardModel;
+    private QuickAccessGroup _quickFilters = default!;
+    private QuickAccessCard? _customerToUpdate;
+    private QuickAccessCard? _customerWithoutServices;
+    private QuickAccessCard? _endOfService;
+    private QuickAccessCard? _endOfTaciteService;
+    private QuickAccessCard? _customerAlert;
+    private CustomerManagementFilters _customFilters = default!;
+    private NavMenuMobile _mobileFilterBlock = default!;
+    private bool _mobileFilterBlockApplied;
+    private List<CustomerManagementModel>? MobileModels;
+    private int _mobilePaginationSkip;
+    private int _mobilePaginationTake;
+    private int? _mobileTotalItem;
+    private Modal _softwareDownloadProhibitionModal = default!;
+    private ModalOptions _softwareDownloadProhibitionModalOptions = default!;
+    private List<string> _blockupdateClients = new();
+    private Modal _detachCustomerModal = default!;
+    private ModalOptions _detachCustomerModalOptions = default!;
+    private CustomerDetachmentModalContent _detachCustomerModalContent = default!;
+    private Dictionary<(string CustomerName, string LicenseNumber), List<int>> _detachCustomerCompanyNamesAndLicenses;
+    private Modal _terminateContractModal = default!;
+    private ModalOptions _terminateContractModalOptions = default!;
+    private CustomerManagementTerminateContractModalContent _customerManagementTerminateContractModalContent = default!;
+    private List<CompanySoftwareLicenseModel> _terminateContractPreSelection;
+
     private bool IsLoading => _model == null;
     private string LoadedClass => IsLoading ? string.Empty : "loaded";
     private string MobileLoadedClass => MobileModels != null ? "loaded" : string.Empty;
@@ -138,9 +199,9 @@ public partial class CustomerManagement : IWithBreadcrumbPage
 
     private static string GetContractStateColor(ContractState state) => state switch
     {
-        ContractState.Unknown => "tocome",
-        ContractState.Paid => "paid",
-        ContractState.UnPaid => "unpaid",
+        ContractState.None => "tocome",
+        ContractState.Active => "paid",
+        ContractState.Expired => "unpaid",
         _ => string.Empty
     };
 
@@ -276,7 +337,7 @@ public partial class CustomerManagement : IWithBreadcrumbPage
 
         foreach (var item in filter)
         {
-            Condition condition = item.Value.Condition;
+            Condition condition = (Condition)item.Value.Condition;
 
 
             // The grid filters on the string form of the licence number, but the query goes on the
@@ -298,10 +359,10 @@ public partial class CustomerManagement : IWithBreadcrumbPage
                     // query.
                     switch (state)
                     {
-                        case ContractState.Unknown:
+                        case ContractState.None:
                             fields.Add(new Field(nameof(CustomerManagementModel.HasService), Condition.Eq, false.ToString()));
                             break;
-                        case ContractState.Paid:
+                        case ContractState.Active:
                             fields.Add(new Field(nameof(CustomerManagementModel.HasService), Condition.Eq, true.ToString()));
                             fields.Add(new Field(nameof(CustomerManagementModel.NextScheduleUtc), Condition.Inf, DateTime.UtcNow));
                             break;
@@ -584,16 +645,16 @@ public partial class CustomerManagement : IWithBreadcrumbPage
         var canTerminateCustomerContract = false;
 
         if (canExportCustomerAsCsv)
-            yield return CustomerManagementActionType.ExportAsCsv;
+            yield return CustomerManagementActionType.Export;
 
         if (canDetachedCustomer)
-            yield return CustomerManagementActionType.DetachCustomer;
+            yield return CustomerManagementActionType.Unlink;
 
         if(canTerminateCustomerContract)
             yield return CustomerManagementActionType.TerminateContract;
 
         if (canBlockCustomerSoftwareUpdate)
-            yield return CustomerManagementActionType.BlockCustomerSoftwareUpdate;
+            yield return CustomerManagementActionType.BlockUpdate;
     }
 
     private async Task OnActionTypeSelectedAsync(object actionType)
@@ -602,13 +663,13 @@ public partial class CustomerManagement : IWithBreadcrumbPage
         {
             switch (filterDropdownValue)
             {
-                case CustomerManagementActionType.ExportAsCsv:
+                case CustomerManagementActionType.Export:
                     await ExportCustomersAsync(_grid.SelectedRows.Select(x => x.PcfCode).ToList());
                     break;
-                case CustomerManagementActionType.DetachCustomer:
+                case CustomerManagementActionType.Unlink:
                     await ShowDetachCustomerModalAsync();
                     break;
-                case CustomerManagementActionType.BlockCustomerSoftwareUpdate:
+                case CustomerManagementActionType.BlockUpdate:
                     await SoftwareDownloadProhibition();
                     break;
                 case CustomerManagementActionType.TerminateContract:
@@ -639,7 +700,7 @@ public partial class CustomerManagement : IWithBreadcrumbPage
     private async Task<IModalResult> SaveSoftwareDownloadProhibitionAsync()
     {
         var licenseNumbers = _grid.SelectedRows.SelectMany(r => r.Detail).Select(d => d.LicenceNumber).ToList();
-        return new ModalBoolResult(await CustomerManagementService.AddSoftwareDownloadProhibition(licenseNumbers) == System.Net.HttpStatusCode.OK);
+        return new ModalBoolResult(await CustomerManagementService.AddSoftwareDownloadProhibition(licenseNumbers) == (int)System.Net.HttpStatusCode.OK);
     }
     #endregion
 }

@@ -4,7 +4,6 @@ using Discovery.Client.Components.CustomerManagement.DetailInformationsTab;
 using Discovery.Client.Components.CustomerManagement.DetailSoftwaresTab;
 using Discovery.Client.Components.CustomerManagement.DetailTrialVersionsTab;
 using Discovery.Client.Services;
-using Discovery.ViewModels.CustomerManagement;
 using Privivan.Blazor.Components.DataGrid;
 using IbanNet.DependencyInjection;
 using Microsoft.AspNetCore.Authorization;
@@ -18,6 +17,22 @@ namespace Discovery.Client.Pages
     [Route("/clients/liste/detail-client/{Page}/{CustomerPcfCode}")]
     public partial class CustomerManagementDetail : ComponentBase, IWithHeaderPage, IWithBreadcrumbPage
     {
+        [Inject] private IStringLocalizer<CustomerManagementDetail> Loc { get; set; } = default!;
+        [Inject] private NavigationManager NavigationManager { get; set; } = default!;
+        [Inject] private IMediaQueriesService MediaQueriesService { get; set; } = default!;
+        [Inject] private IAuthorizationService AuthorizationService { get; set; } = default!;
+        [Inject] private ICustomerManagementDetailPageCache CustomerManagementDetailPageCache { get; set; } = default!;
+        [Inject] public IHeaderNavigationLinkService HeaderNavigationLinkService { get; set; } = default!;
+        [Inject] public INavigationService NavigationService { get; set; } = default!;
+
+        [CascadingParameter] private Task<AuthenticationState> AuthenticationStateTask { get; set; } = default!;
+
+        [Parameter] public string? Page { get; set; }
+        [Parameter] public string CustomerPcfCode { get; set; } = string.Empty;
+
+        public List<HeaderNavigationLink> NavigationLinks { get; set; } = new();
+        private MediaQueries MediaQueries = default!;
+
         private string CurrentRelativePathUrl
         {
             // Prefixing "/" gives the same leading-slash form as the PageUrls constants, so

@@ -7,8 +7,7 @@ namespace Discovery.Client.Pages
     using Discovery.Client.Components.CustomerManagement.DetailSoftwaresTab;
     using Discovery.Client.Components.CustomerManagement.DetailTrialVersionsTab;
     using Discovery.Client.Services;
-    using Discovery.ViewModels.CustomerManagement;
-    using Privivan.Blazor.Components.DataGrid;
+        using Privivan.Blazor.Components.DataGrid;
     using IbanNet.DependencyInjection;
     using Microsoft.AspNetCore.Authorization;
     using Microsoft.AspNetCore.Components.Authorization;

@@ -12,13 +12,14 @@ using Discovery.BusinessLogic.Extensions;
 using Discovery.Client.Components;
 using Privivan.Blazor.Components.Icon;
 using Discovery.Client.Shared;
+using System.Linq.Expressions;
+using Microsoft.AspNetCore.Components.Rendering;
 
 namespace Discovery.Client.Pages
 {
     /// <summary>
     /// Page Telechargements de logiciels.
     /// </summary>
-    [Route("/telechargements-logiciels")]
     public partial class DownloadSoftware : ComponentBase, IWithBreadcrumbPage
     {
         #region Datagrid columns
@@ -294,6 +295,173 @@ namespace Discovery.Client.Pages
                 __builder3.CloseComponent();
             };
         }
+
+        private void BuildColumnsTemplate(RenderTreeBuilder builder)
+        {
+            builder.OpenComponent<DataGridColumn<SoftwareModel>>(0);
+            builder.AddAttribute(1, "Name", Loc["Designation"].Value);
+            builder.AddAttribute(2, "IsOrderable", true);
+            builder.AddAttribute(3, "IsFilterable", true);
+            builder.AddAttribute(4, "PropertyExpression", (Expression<Func<SoftwareModel, object>>)(model => model.SoftwareLabel));
+            builder.AddAttribute(5, "Filter", (RenderFragment<DataGridColumn<SoftwareModel>>)NameFilter);
+            builder.AddAttribute(6, "DefaultSortDirection", SortDirection.Ascending);
+            builder.AddAttribute(7, "Template", (RenderFragment<SoftwareModel>)(context => cell =>
+            {
+                cell.OpenElement(0, "div");
+                cell.AddAttribute(1, "class", "sub-cell top-cell");
+                cell.AddContent(2, context.SoftwareLabel);
+                cell.CloseElement();
+            }));
+            builder.AddAttribute(8, "TooltipTextContent", (RenderFragment<SoftwareModel>)(context => cell => cell.AddContent(0, context.SoftwareLabel)));
+            builder.CloseComponent();
+
+            builder.OpenComponent<DataGridColumn<SoftwareModel>>(10);
+            builder.AddAttribute(11, "Name", Loc["Technologie"].Value);
+            builder.AddAttribute(12, "IsOrderable", true);
+            builder.AddAttribute(13, "IsFilterable", true);
+            builder.AddAttribute(14, "PropertyExpression", (Expression<Func<SoftwareModel, object>>)(model => model.Technologie));
+            builder.AddAttribute(15, "Filter", (RenderFragment<DataGridColumn<SoftwareModel>>)TechnologyFilter);
+            builder.AddAttribute(16, "Template", (RenderFragment<SoftwareModel>)TechnologyTemplate);
+            builder.AddAttribute(17, "TooltipTextContent", (RenderFragment<SoftwareModel>)TechnologyCardTemplate);
+            builder.CloseComponent();
+
+            builder.OpenComponent<DataGridColumn<SoftwareModel>>(20);
+            builder.AddAttribute(21, "Name", Loc["Type"].Value);
+            builder.AddAttribute(22, "IsOrderable", true);
+            builder.AddAttribute(23, "IsFilterable", true);
+            builder.AddAttribute(24, "PropertyExpression", (Expression<Func<SoftwareModel, object>>)(model => model.IsAddonAsString));
+            builder.AddAttribute(25, "FilterCondition", (Condition?)Condition.Contains);
+            builder.AddAttribute(26, "Filter", (RenderFragment<DataGridColumn<SoftwareModel>>)TypeFilter);
+            builder.AddAttribute(27, "Template", (RenderFragment<SoftwareModel>)TypeTemplate);
+            builder.AddAttribute(28, "TooltipTextContent", (RenderFragment<SoftwareModel>)TypeCardTemplate);
+            builder.CloseComponent();
+
+            builder.OpenComponent<DataGridColumn<SoftwareModel>>(30);
+            builder.AddAttribute(31, "Name", Loc["Version"].Value);
+            builder.AddAttribute(32, "IsOrderable", true);
+            builder.AddAttribute(33, "IsFilterable", true);
+            builder.AddAttribute(34, "DisabledDefaultTooltip", true);
+            builder.AddAttribute(35, "PropertyExpression", (Expression<Func<SoftwareModel, object>>)(model => model.LastDownloadSoftwareFiltre));
+            builder.AddAttribute(36, "FilterCondition", (Condition?)Condition.StartsWith);
+            builder.AddAttribute(37, "Filter", (RenderFragment<DataGridColumn<SoftwareModel>>)DownloadFilter);
+            builder.AddAttribute(38, "Template", (RenderFragment<SoftwareModel>)DownloadTemplate);
+            builder.CloseComponent();
+
+            builder.OpenComponent<DataGridColumn<SoftwareModel>>(40);
+            builder.AddAttribute(41, "Name", Loc["VersionOld"].Value);
+            builder.AddAttribute(42, "IsOrderable", true);
+            builder.AddAttribute(43, "IsFilterable", true);
+            builder.AddAttribute(44, "DisabledDefaultTooltip", true);
+            builder.AddAttribute(45, "PropertyExpression", (Expression<Func<SoftwareModel, object>>)(model => model.DownloadSoftwareFiltre));
+            builder.AddAttribute(46, "FilterCondition", (Condition?)Condition.StartsWith);
+            builder.AddAttribute(47, "Filter", (RenderFragment<DataGridColumn<SoftwareModel>>)LastDownloadFilter);
+            builder.AddAttribute(48, "Template", (RenderFragment<SoftwareModel>)VersionsByYearTemplate);
+            builder.CloseComponent();
+
+            builder.OpenComponent<DataGridColumn<SoftwareModel>>(50);
+            builder.AddAttribute(51, "DisabledDefaultTooltip", true);
+            builder.AddAttribute(52, "IsOrderable", false);
+            builder.AddAttribute(53, "IsFilterable", true);
+            builder.AddAttribute(54, "Width", "5rem");
+            builder.AddAttribute(55, "Filter", (RenderFragment<DataGridColumn<SoftwareModel>>)(column => filter =>
+            {
+                filter.OpenComponent<Tooltip>(0);
+                filter.AddAttribute(1, "ContainerId", DataGridId);
+                filter.AddAttribute(2, "TooltipAnchor", (RenderFragment<bool>)(visible => anchor =>
+                {
+                    anchor.OpenComponent<IconComponent>(0);
+                    anchor.AddAttribute(1, "OnClick", EventCallback.Factory.Create(this, ResetFilterAsync));
+                    anchor.AddAttribute(2, "Icon", Icons.Cancel);
+                    anchor.AddAttribute(3, "IconStyle", _filterContext.CanReset() || AdditionnalFields.Any() ? IconStyle.Themed : IconStyle.Desactivate);
+                    anchor.CloseComponent();
+                }));
+                filter.AddAttribute(3, "TooltipContent", (RenderFragment)(content => content.AddContent(0, Loc["ResetFilter"].Value)));
+                filter.CloseComponent();
+            }));
+            builder.CloseComponent();
+        }
+
+        /// <summary>
+        /// The versions grouped by year: only the first year is open, and rows past the first three
+        /// versions carry ShowMoreVersionClass until the "show more" toggle is on.
+        /// </summary>
+        private RenderFragment VersionsByYearTemplate(SoftwareModel context) => builder =>
+        {
+            builder.OpenElement(0, "div");
+            builder.AddAttribute(1, "class", "sub-cell");
+            builder.OpenElement(2, "p");
+            var firstYear = context.DownloadSoftwareByYear.FirstOrDefault().Key;
+            var firstVersions = context.DownloadSoftware.Take(3).ToList();
+            foreach (var byYear in context.DownloadSoftwareByYear)
+            {
+                builder.OpenComponent<Collapsible>(3);
+                builder.AddAttribute(4, "Collapsed", byYear.Key != firstYear);
+                builder.AddAttribute(5, "Underlined", false);
+                builder.AddAttribute(6, "HeaderHoverActive", true);
+                builder.AddAttribute(7, "class", byYear.Key != firstYear ? context.ShowMoreVersionClass : string.Empty);
+                builder.AddAttribute(8, "HeaderTemplate", (RenderFragment)(header => header.AddContent(0, byYear.Key)));
+                builder.AddAttribute(9, "ChildContent", (RenderFragment)(content =>
+                {
+                    foreach (var version in byYear.Value)
+                    {
+                        content.OpenElement(0, "div");
+                        content.AddAttribute(1, "class", firstVersions.Contains(version) ? string.Empty : context.ShowMoreVersionClass);
+                        content.OpenElement(2, "span");
+                        content.AddAttribute(3, "class", "version-row");
+                        content.OpenElement(4, "span");
+                        content.AddAttribute(5, "class", "version-row-text");
+                        content.OpenElement(6, "span");
+                        content.AddAttribute(7, "class", "version");
+                        content.AddContent(8, version.ArticleVersion);
+                        content.CloseElement();
+                        content.OpenElement(9, "span");
+                        content.AddAttribute(10, "class", "version-date");
+                        content.AddContent(11, $" ({version.ArticleReleaseDate:dd/MM/yyyy})");
+                        content.CloseElement();
+                        content.CloseElement();
+                        content.OpenElement(12, "span");
+                        content.AddAttribute(13, "class", "version-row-icons");
+                        content.AddContent(14, FileIcon(Icons.Download, version.InstallerUrl, "Download"));
+                        if (!string.IsNullOrEmpty(version.ReadmeUrl))
+                            content.AddContent(15, FileIcon(Icons.OpenBook, version.ReadmeUrl, "ViewNews"));
+                        content.CloseElement();
+                        content.CloseElement();
+                        content.CloseElement();
+                    }
+                }));
+                builder.CloseComponent();
+            }
+            builder.CloseElement();
+            if (context.DownloadSoftware.Count > 3 || context.DownloadSoftwareByYear.Count > 1)
+            {
+                builder.OpenComponent<Privivan.Blazor.Components.CallToAction.CallToAction>(16);
+                builder.AddAttribute(17, "ArrowCta", true);
+                builder.AddAttribute(18, "CtaType", Privivan.Blazor.Components.CallToAction.CtaType.InText);
+                builder.AddAttribute(19, "CtaText", context.ShowMoreVersion ? Loc["ShowLess"].Value : Loc["ShowMore"].Value);
+                builder.AddAttribute(20, "CtaArrowColor", IconStyle.Themed);
+                builder.AddAttribute(21, "CtaSize", Privivan.Blazor.Components.CallToAction.CtaSize.SemiSmall);
+                builder.AddAttribute(22, "AllowBlur", false);
+                builder.AddAttribute(23, "DisplayArrow", context.ShowMoreVersion);
+                builder.AddAttribute(24, "DisplayArrowChanged", EventCallback.Factory.Create<bool>(this, value => context.ShowMoreVersion = value));
+                builder.CloseComponent();
+            }
+            builder.CloseElement();
+        };
+
+        private RenderFragment FileIcon(Icons icon, string? file, string textKey) => builder =>
+        {
+            builder.OpenComponent<Tooltip>(0);
+            builder.AddAttribute(1, "ContainerId", DataGridId);
+            builder.AddAttribute(2, "TooltipAnchor", (RenderFragment<bool>)(visible => anchor =>
+            {
+                anchor.OpenComponent<IconComponent>(0);
+                anchor.AddAttribute(1, "Icon", icon);
+                anchor.AddAttribute(2, "OnClick", EventCallback.Factory.Create(this, () => DownloadFile(file)));
+                anchor.CloseComponent();
+            }));
+            builder.AddAttribute(3, "TooltipContent", (RenderFragment)(content => content.AddContent(0, Loc[textKey].Value)));
+            builder.CloseComponent();
+        };
 
         #endregion Datagrid columns
     }

@@ -12,7 +12,11 @@ using Discovery.Client.Helpers;
 using Privivan.Blazor.Components;
 using Privivan.Blazor.Components.Helpers;
 using Privivan.Common.Paginate;
+using Discovery.Client.Components.Filter;
+using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Authorization;
+using Microsoft.Extensions.Localization;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web.Extensions.Head;
 using Microsoft.JSInterop;
@@ -24,6 +28,42 @@ namespace Discovery.Client.Pages;
 [Route("/telechargements-logiciels")]
 public partial class DownloadSoftware : ComponentBase, IWithBreadcrumbPage
 {
+    [Inject] private IStringLocalizer<DownloadSoftware> Loc { get; set; } = default!;
+    [Inject] private IMediaQueriesService MediaQueriesService { get; set; } = default!;
+    [Inject] private IDowloadSoftwaresService DowloadSoftwaresService { get; set; } = default!;
+    [Inject] private IAuthorizationService AuthorizationService { get; set; } = default!;
+    [Inject] private NavigationManager NavigationManager { get; set; } = default!;
+    [Inject] private IJSRuntime JSRuntime { get; set; } = default!;
+    [Inject] public INavigationService NavigationService { get; set; } = default!;
+
+    [CascadingParameter] private Task<AuthenticationState> authenticationStateTask { get; set; } = default!;
+
+    private const string DataGridId = "download-software-data-grid";
+
+    private MediaQueries MediaQueries = default!;
+    private DataGrid<SoftwareModel> _grid = default!;
+    private readonly FilterContext<SoftwareModel> _filterContext = new();
+    private PaginatedResponse<SoftwareModel> _softwares = new();
+    private int[] _paginationIntValues = DatagridHelper.PaginationStartValues;
+    private int ItemsPerPage = DatagridHelper.PaginationStartValues[0];
+    private ICollection<int> Millesim = new List<int>();
+    private Dictionary<string, string> ShortnameDictionnary = new();
+    private string? YearSelected;
+    private string? ShortnameSelected;
+    private List<Field> AdditionnalFields = new();
+    private bool LockGrid;
+    private bool OnSearchingDatas;
+    private readonly DataGridOptions _options = new()
+    {
+        ItemsPerPage = DatagridHelper.PaginationStartValues,
+        InlineFilters = true,
+        RemoteFiltering = true,
+        RemoteFilteringMillisecondTimeout = 300,
+        HidePageEntries = true,
+        ShowSearchBar = false,
+        ShowHeader = true
+    };
+
     /// <summary>
     /// Rebuilt on every access, with the empty key first meaning "All". A year that appears twice
     /// in Millesim makes ToDictionary throw.
@@ -164,7 +204,7 @@ public partial class DownloadSoftware : ComponentBase, IWithBreadcrumbPage
             // Any previous Millesim field is removed first, so at most one year filter is ever
             // sent.
             AdditionnalFields.RemoveAll(f => f.PropertyName.Equals("Millesim"));
-            AdditionnalFields.Add(new Field("Millesim", Condition.Equals, millesim));
+            AdditionnalFields.Add(new Field("Millesim", Privivan.Common.Paginate.Condition.Equals, millesim));
 
             await _grid.UpdateFilterAsync();
             StateHasChanged();
@@ -178,7 +218,7 @@ public partial class DownloadSoftware : ComponentBase, IWithBreadcrumbPage
             // Any previous Shortname field is removed first, so at most one designation filter is
             // ever sent.
             AdditionnalFields.RemoveAll(f => f.PropertyName.Equals("Shortname"));
-            AdditionnalFields.Add(new Field("Shortname", Condition.Equals, shortname));
+            AdditionnalFields.Add(new Field("Shortname", Privivan.Common.Paginate.Condition.Equals, shortname));
 
             await _grid.UpdateFilterAsync();
             StateHasChanged();

@@ -10,6 +10,11 @@ namespace Discovery.Client.Pages;
 [Route("/formations/e-learning")]
 public partial class Elearning : ComponentBase, IWithBreadcrumbPage, IWithHeaderPage
 {
+    [Inject] public INavigationService NavigationService { get; set; } = default!;
+    [Inject] public IHeaderNavigationLinkService HeaderNavigationLinkService { get; set; } = default!;
+    [Inject] private IStringLocalizer<Elearning> Loc { get; set; } = default!;
+    public List<HeaderNavigationLink> NavigationLinks { get; set; } = new();
+
     protected override void OnInitialized()
     {
         base.OnInitialized();
@@ -27,8 +32,8 @@ public partial class Elearning : ComponentBase, IWithBreadcrumbPage, IWithHeader
     protected override async Task OnInitializedAsync()
     {
         await base.OnInitializedAsync();
-        await this.SetupBreadcrumb();
-        await this.SetupNavigationLinks();
+        await ((IWithBreadcrumbPage)this).SetupBreadcrumb();
+        await ((IWithHeaderPage)this).SetupNavigationLinks();
     }
 
     public Task<string> Url => Task.FromResult(PageUrls.Elearning);

@@ -13,6 +13,10 @@ using Microsoft.AspNetCore.Http;
 using ZalnoMex.Blazor.MVVM;
 using System.Collections.Generic;
 using Discovery.BusinessLogic;
+using Discovery.Client.Helpers;
+using Discovery.Services.CmsService;
+using Privivan.Common.Paginate;
+using Microsoft.Extensions.Localization;
 using System.Linq;
 using System.Security.Claims;
 using System.Threading.Tasks;
@@ -26,7 +30,12 @@ namespace Discovery.Client.Pages;
 public partial class Evenement : ComponentBase, IWithBreadcrumbPage
 {
     #region Services
-
+    [Inject] private IEventService eventService { get; set; } = default!;
+    [Inject] public INavigationService NavigationService { get; set; } = default!;
+    [Inject] private IAuthorizationService AuthorizationService { get; set; } = default!;
+    [Inject] private IMediaQueriesService MediaQueriesService { get; set; } = default!;
+    [Inject] private IStringLocalizer<Evenement> Loc { get; set; } = default!;
+    [CascadingParameter] private Task<AuthenticationState> authenticationStateTask { get; set; } = default!;
     #endregion
 
     #region Fields/Variables
@@ -35,10 +44,18 @@ public partial class Evenement : ComponentBase, IWithBreadcrumbPage
     /// selectors match them.
     /// </summary>
     private const string CssScope = "b-91xgjocwrv";
+    private const int ItemsPerPageShowMore = 10;
+    private readonly int[] _paginationIntValues = DatagridHelper.PaginationStartValues;
+    private readonly DataGridOptions _options = new();
     #endregion
 
     #region Property
-
+    private MediaQueries MediaQueries { get; set; } = default!;
+    private PaginatedResponse<ArticleCmsModel> Articles { get; set; } = new();
+    private bool PasteEvent { get; set; }
+    private int IndexItem { get; set; }
+    private int ItemsPerPage { get; set; } = DatagridHelper.PaginationStartValues[0];
+    private int PageNumber { get; set; } = 1;
     #endregion
 
     #region Methods

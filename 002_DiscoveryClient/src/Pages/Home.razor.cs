@@ -1,15 +1,12 @@
 using Discovery.BusinessLogic;
 using Discovery.BusinessLogic.Models;
-using Discovery.BusinessLogic.Redux.TutorialVideoTitle;
 using Discovery.BusinessLogic.Services;
-using Discovery.Client.Components.Popups;
 using Discovery.Client.Components.Spacers;
 using Discovery.Client.Extensions;
 using Discovery.Client.Services;
 using Discovery.Client.Components.Tutorials;
 using Discovery.Client.Components.Youtube;
 using Discovery.Dto;
-using Discovery.Dto.Enums;
 using Discovery.Dto.Helpers;
 using Discovery.Dto.Models;
 using Privivan.Blazor.Components.DataGrid;
@@ -46,17 +43,10 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
 using Privivan.Authentification.Dtos;
-using Discovery.Dto.Models.Users;
-using Discovery.Dto.Models.Subscriptions;
 using Discovery.Dto.Models.Profiles;
 
-using Discovery.Client.Navigation.Services;
 using Fluxor;
-using Discovery.BusinessLogic.Redux.Users;
-using Discovery.Dto.Dtos.HorizonWs;
 using Microsoft.AspNetCore.Authorization;
-using Discovery.Client.Pages.Bills.Components.Wizard;
-using Discovery.BusinessLogic.Redux.Users.Actions;
 using Microsoft.AspNetCore.Components.Web;
 using Discovery.Dto.Helpers;
 

@@ -20,6 +20,17 @@ namespace Discovery.Client.Pages;
 [Route("/logiciels-services/mes-logiciels/privivan-teledeclaration-je-declare")]
 public partial class JeDeclare : IWithBreadcrumbPage
 {
+    [Inject] private IJSRuntime JSRuntime { get; set; } = default!;
+    [Inject] private IConfiguration Configuration { get; set; } = default!;
+    [Inject] private IJeDeclareService JeDeclareService { get; set; } = default!;
+    [Inject] public INavigationService NavigationService { get; set; } = default!;
+
+    [CascadingParameter] private Task<AuthenticationState> AuthenticationStateTask { get; set; } = default!;
+
+    private AuthenticationState? _authenticationState;
+    private JeDeclareAccountModel? _account;
+    private ErrorScrollerHandle _errorScrollerHandle = default!;
+
     /// <summary>
     /// _account stays null until the fetch at the end of initialisation completes, so the loader
     /// shows until then.
@@ -40,7 +51,7 @@ public partial class JeDeclare : IWithBreadcrumbPage
         _authenticationState = await AuthenticationStateTask;
        
         if (!DeliveryHelper.CanDisplayCode(
-            BatchSets.DisplayJeDeclareInternetSection, Configuration,_authenticationState))
+            BatchSets.JeDeclare, Configuration,_authenticationState))
         {        
            NavigationManager.NavigateTo(PageUrls.NotFound);           
         }   
@@ -50,7 +61,7 @@ public partial class JeDeclare : IWithBreadcrumbPage
         }
      
 
-        await SetupBreadcrumb();
+        await ((IWithBreadcrumbPage)this).SetupBreadcrumb();
 
         // Fetched after the access checks and the breadcrumb setup, so the loader covers all of
         // these steps.

@@ -15,8 +15,8 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web.Extensions.Head;
-using Extensions;
 using Microsoft.Extensions.Localization;
+using Microsoft.JSInterop;
 using ZalnoMex.Blazor.MVVM;
 
 namespace Discovery.Client.Pages
@@ -26,6 +26,24 @@ namespace Discovery.Client.Pages
     public partial class MySoftwareDetail
         : ComponentBase, IWithBreadcrumbPage
     {
+        [Inject] private IStringLocalizer<MySoftwareDetail> Loc { get; set; } = default!;
+        [Inject] private IJSRuntime JSRuntime { get; set; } = default!;
+        [Inject] private IMediaQueriesService MediaQueriesService { get; set; } = default!;
+        [Inject] private ISoftwareAndServiceCache SoftwareAndServiceCache { get; set; } = default!;
+        [Inject] private ISoftwaresAndServicesService SoftwaresAndServicesService { get; set; } = default!;
+        [Inject] public INavigationService NavigationService { get; set; } = default!;
+
+        [Parameter] public int Licence { get; set; }
+
+        private readonly TaskCompletionSource<string> _titleLoadedTcs;
+        private MediaQueries? MediaQueries;
+        private SoftwaresAndServicesModel? _mySoftwareAndServicesModel;
+        private ErrorScrollerHandle _errorScrollerHandleMySoftwareDetail = default!;
+        private NavMenuMobile? _mobileSoftwareInfoNavMenuMobile;
+        private NavMenuMobile? _mobileSoftwareSetupNavMenuMobile;
+        private NavMenuMobile? _mobileSoftwareDownloadAndHelpNavMenuMobile;
+        private NavMenuMobile? _mobileSoftwareComponentsNavMenuMobile;
+
         /// <summary>
         /// Title waits on this source, which is completed only in OnInitializedAsync once the
         /// licence is found in the cache.

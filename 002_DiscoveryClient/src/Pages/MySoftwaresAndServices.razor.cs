@@ -13,6 +13,7 @@ using Discovery.Client.Components.LicensesServices;
 using Discovery.Client.Components.Inputs;
 using Discovery.Client.Shared;
 using Discovery.Client.Helpers;
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Localization;
 using Discovery.Dto;
 
@@ -22,6 +23,22 @@ namespace Discovery.Client.Pages;
 [Route("/logiciels-services/mes-logiciels")]
 public partial class MySoftwaresAndServices : ComponentBase, IWithBreadcrumbPage
 {
+    [Inject] private IStringLocalizer<MySoftwaresAndServices> Loc { get; set; } = default!;
+    [Inject] private IMediaQueriesService MediaQueriesService { get; set; } = default!;
+    [Inject] private ISoftwaresAndServicesService SoftwaresAndServicesService { get; set; } = default!;
+    [Inject] private ISoftwareAndServiceCache Cache { get; set; } = default!;
+    [Inject] private IUserService UserService { get; set; } = default!;
+    [Inject] private IConfiguration Configuration { get; set; } = default!;
+    [Inject] public INavigationService NavigationService { get; set; } = default!;
+
+    private const int SelectListLabelMaxLength = 35;
+
+    private MediaQueries MediaQueries = default!;
+    private List<SoftwaresAndServicesModel>? _models;
+    private Dictionary<string, string> _softwares = new();
+    private string _articleCodeFilter;
+    private string OurOfferUrl => Configuration["PrivivanCatalogUrl"];
+
     private bool IsLoading => _models == null;
 
     private string LoadedClass => !IsLoading ? "loaded" : string.Empty;

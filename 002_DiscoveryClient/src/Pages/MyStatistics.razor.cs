@@ -25,6 +25,20 @@ public partial class MyStatistics : ComponentBase, IWithBreadcrumbPage
   /// </summary>
   private const string CssScopeAttribute = "b-glgpd5i1r3";
 
+  [Inject] public INavigationService NavigationService { get; set; } = default!;
+  [Inject] private IMyActivityService MyActivityService { get; set; } = default!;
+  [Inject] private IUserService UserService { get; set; } = default!;
+  [Inject] private IMediaQueriesService MediaQueriesService { get; set; } = default!;
+  [Inject] private IStringLocalizer<MyStatistics> Loc { get; set; } = default!;
+
+  private MediaQueries MediaQueries { get; set; } = default!;
+  private ColumnChartData _annualTurnoverBySaleTypeData;
+  private CircularChartData _annualTurnoverByProductRangeData;
+  private CircularChartData _annualTurnoverByFunctionalLevelData;
+  private CircularChartData _customerCountPerFunctionalLevelData;
+  private CircularChartData _customerCountPerProductRangeData;
+  private CircularChartData _licenseCountPerServiceTypeData;
+
   private bool IsRetailer => UserService.TierType.IsRevendeur(false);
 
   protected override void OnInitialized()

@@ -5,7 +5,9 @@ using Discovery.Client.Components.OnlineBackups;
 using Discovery.Client.Services;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.Extensions.Localization;
 
 namespace Discovery.Client.Pages;
 
@@ -13,6 +15,18 @@ namespace Discovery.Client.Pages;
 [Route("/logiciels-services/sauvegarde-en-ligne/{Page}")]
 public partial class OnlineBackup : ComponentBase, IWithBreadcrumbPage, IWithHeaderPage
 {
+    private const string PageNavHeaderKey = "OnlineBackupPageNavHeader";
+
+    [Inject] private IStringLocalizer<OnlineBackup> Loc { get; set; } = null!;
+    [Inject] private NavigationManager NavigationManager { get; set; } = null!;
+    [Inject] private IAuthorizationService AuthorizationService { get; set; } = null!;
+    [Inject] public INavigationService NavigationService { get; set; } = null!;
+    [Inject] public IHeaderNavigationLinkService HeaderNavigationLinkService { get; set; } = null!;
+    [CascadingParameter] private Task<AuthenticationState> AuthenticationStateTask { get; set; } = null!;
+    [Parameter] public string? Page { get; set; }
+
+    public List<HeaderNavigationLink> NavigationLinks { get; set; } = new();
+
     protected override void OnInitialized()
     {
         base.OnInitialized();

@@ -4,6 +4,7 @@ using Discovery.Client.Components.CustomerManagement.DetailTrialVersionsTab;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.Extensions.Localization;
 
 namespace Discovery.Client.Pages;
 
@@ -11,6 +12,9 @@ namespace Discovery.Client.Pages;
 [Route("/prospects/versions-essai")]
 public partial class ProspectTrialVersion : ComponentBase, IWithBreadcrumbPage
 {
+    [Inject] private IStringLocalizer<ProspectTrialVersion> Loc { get; set; } = default!;
+    [Inject] public INavigationService NavigationService { get; set; } = default!;
+
     protected override void OnInitialized()
     {
         // Reset the shared header so nothing from the previous page remains. This page sets no

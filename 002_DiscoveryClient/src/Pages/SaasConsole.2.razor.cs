@@ -6,6 +6,7 @@ using Discovery.BusinessLogic.Services;
 using Discovery.Client.Components.ConsoleSaas.ClientFoldersList;
 using Discovery.Client.Components.ConsoleSaas.ClientsList;
 using Discovery.Client.Components.Headers;
+using Discovery.Client.Components.Inputs;
 using Discovery.Client.Components.Inputs.Validations;
 using Discovery.Client.Components.Users;
 using Discovery.Client.Services;
@@ -17,20 +18,6 @@ using Discovery.Client.Components.ConsoleSaas.FolderDetails;
 
 namespace Discovery.Client.Pages;
 
-[Route("/administration-logiciels/")]
-[Route("/administration-logiciels/dossiers-clients")]
-[Route("/administration-logiciels/dossiers-clients/detail-client/{PcfCodeClient}")]
-[Route("/administration-logiciels/dossiers-clients/detail-client/{PcfCodeClient}/dossier/{Id}")]
-[Route("/administration-logiciels/dossiers-clients/detail-client/{PcfCodeClient}/dossier/{Id}/attribution")]
-[Route("/administration-logiciels/mes-dossiers")]
-[Route("/administration-logiciels/mes-dossiers/detail-dossier/{Id}")]
-[Route("/administration-logiciels/mes-dossiers/detail-dossier/{Id}/attribution")]
-[Route("/administration-logiciels/mes-collaborateurs")]
-[Route("/administration-logiciels/mes-collaborateurs/detail-collaborateur/{Email}")]
-[Route("/administration-logiciels/mes-collaborateurs/detail-collaborateur/{Email}/attribution")]
-[Route("/administration-logiciels/dossiers-expert")]
-[Route("/administration-logiciels/dossiers-expert/detail-dossier/{Id}")]
-[Route("/administration-logiciels/dossiers-expert/detail-dossier/{Id}/attribution")]
 public partial class SaasConsole : ComponentBase, IWithHeaderPage, IWithBreadcrumbPage
 {
     /// <summary>
@@ -157,14 +144,14 @@ public partial class SaasConsole : ComponentBase, IWithHeaderPage, IWithBreadcru
                         // another type the cast gives null and reading the items throws, so
                         // callers must pass the collapsible list options here.
                         __builder3.AddAttribute(46, "CollapsibleListItems", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.List<CollapsibleListItem>>((DeleteFolderTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems));
-                        __builder3.AddAttribute(47, "BtnSizeclass", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(CollapsibleBtnSize.Large.ToString()));
+                        __builder3.AddAttribute(47, "BtnSizeclass", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(CollapsibleBtnSize.l.ToString()));
                         // The multiple-item message receives only the count. For example, 3
                         // selected folders fill the placeholder with 3.
                         __builder3.AddAttribute(48, "StringDeleteMultipleItems", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(string.Format(Loc["ModalContentDeleteClientFolderMessages"], (DeleteFolderTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems.Count)));
                         // The single-item message uses the first item's group name and inactive
                         // text. An empty selection makes First throw, so the dialog must be opened
                         // with at least one item.
-                        __builder3.AddAttribute(49, "StringDeleteOneItem", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(string.Format(Loc["ModalContentDeleteClientFolderMessage"], (DeleteFolderTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems.Select(x => x.GroupName).First(), (DeleteFolderTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems.Select(x => x.InactiveText).First())));
+                        __builder3.AddAttribute(49, "StringDeleteOneItem", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(string.Format(Loc["ModalContentDeleteClientFolderMessage"], (DeleteFolderTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems.Select(x => x.GroupName).First(), (DeleteFolderTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems.Select(x => x.Value).First())));
                         __builder3.CloseComponent();
                         __builder3.CloseElement();
                     }));
@@ -180,12 +167,12 @@ public partial class SaasConsole : ComponentBase, IWithHeaderPage, IWithBreadcru
                         __builder3.AddAttribute(60, "Collapsed", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
                         __builder3.AddAttribute(61, "Header", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(Loc["CollapsibleListTitle"]));
                         __builder3.AddAttribute(62, "CollapsibleListItems", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.List<CollapsibleListItem>>((DissociateFolderTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems));
-                        __builder3.AddAttribute(63, "BtnSizeclass", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(CollapsibleBtnSize.Large.ToString()));
+                        __builder3.AddAttribute(63, "BtnSizeclass", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(CollapsibleBtnSize.l.ToString()));
                         __builder3.AddAttribute(64, "StringDeleteMultipleItems", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(string.Format(Loc["ModalContentDissociateFoldersMessage"], (DissociateFolderTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems.Count)));
                         // The single-item message takes the first item's value and group name,
                         // plus the "ClientRs" entry read from the modal options' dictionary. An
                         // empty list throws on First.
-                        __builder3.AddAttribute(65, "StringDeleteOneItem", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(string.Format(Loc["ModalContentDissociateFolderMessage"], (DissociateFolderTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems.First().Value, (DissociateFolderTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems.First().GroupName, (DissociateFolderTemplateContext as ModalOptionsCollapsibleList).GetDictionnaryValue("ClientRs"))));
+                        __builder3.AddAttribute(65, "StringDeleteOneItem", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(string.Format(Loc["ModalContentDissociateFolderMessage"], (DissociateFolderTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems.First().Value, (DissociateFolderTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems.First().GroupName, (DissociateFolderTemplateContext as ModalOptionsCollapsibleList).GetDictionnaryValue("ClientRs", "string"))));
                         __builder3.CloseComponent();
                         __builder3.CloseElement();
                     }));
@@ -216,40 +203,21 @@ public partial class SaasConsole : ComponentBase, IWithHeaderPage, IWithBreadcru
                     __builder2.AddAttribute(74, "FolderId", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(Id));
                     __builder2.AddAttribute(75, "IsClientFolder", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
                     __builder2.AddAttribute(76, "SetParam", (System.Action<bool>)SetCollab);
-                    // The collaborator dissociation message uses the first item's value, group
-                    // name and inactive text. The selection must not be empty.
+                    // FolderDetails opens these two dialogs with plain ModalOptions whose Properties
+                    // carry "userFullName"/"folderLabel" and "email"; the values are HTML-encoded
+                    // because the message is rendered as markup.
                     __builder2.AddAttribute(77, "DissociateFolderTemplate", (RenderFragment<IModalOptions>)((DissociateCollabTemplateContext) => (__builder3) =>
                     {
                         __builder3.OpenElement(78, "span");
                         __builder3.AddAttribute(79, "class", "modal-min-width");
-                        __builder3.OpenComponent<Discovery.Client.Components.Modals.ModalContentlDeleteList>(80);
-                        __builder3.AddAttribute(81, "Id", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(Discovery.Client.Components.Inputs.Helper.InputHelper.CreateId("collabDissociate")));
-                        __builder3.AddAttribute(82, "GroupByGroupName", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
-                        __builder3.AddAttribute(83, "Collapsed", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
-                        __builder3.AddAttribute(84, "Header", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(Loc["CollapsibleListTitle"]));
-                        __builder3.AddAttribute(85, "CollapsibleListItems", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.List<CollapsibleListItem>>((DissociateCollabTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems));
-                        __builder3.AddAttribute(86, "BtnSizeclass", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(CollapsibleBtnSize.Large.ToString()));
-                        __builder3.AddAttribute(87, "StringDeleteMultipleItems", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(string.Format(Loc["ModalContentDissociateCollabsMessage"], (DissociateCollabTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems.Count)));
-                        __builder3.AddAttribute(88, "StringDeleteOneItem", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(string.Format(Loc["ModalContentDissociateCollabMessage"], (DissociateCollabTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems.Select(x => x.Value).First(), (DissociateCollabTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems.Select(x => x.GroupName).First(), (DissociateCollabTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems.Select(x => x.InactiveText).First())));
-                        __builder3.CloseComponent();
+                        __builder3.AddContent(80, new MarkupString(string.Format(Loc["ModalContentDissociateCollabMessage"], System.Net.WebUtility.HtmlEncode(Convert.ToString((object)DissociateCollabTemplateContext.Properties.GetValueOrDefault("userFullName"))), System.Net.WebUtility.HtmlEncode(Convert.ToString((object)DissociateCollabTemplateContext.Properties.GetValueOrDefault("folderLabel"))))));
                         __builder3.CloseElement();
                     }));
-                    // The session-closing dialog has an empty header and only a single-item
-                    // message. It is built for one entry, and the first item's group name fills
-                    // the message.
                     __builder2.AddAttribute(85, "KillCitrixSessionTemplate", (RenderFragment<IModalOptions>)((KillCollabSession) => (__builder3) =>
                     {
                         __builder3.OpenElement(86, "span");
                         __builder3.AddAttribute(87, "class", "modal-min-width");
-                        __builder3.OpenComponent<Discovery.Client.Components.Modals.ModalContentlDeleteList>(88);
-                        __builder3.AddAttribute(89, "Id", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(Discovery.Client.Components.Inputs.Helper.InputHelper.CreateId("collabKillSession")));
-                        __builder3.AddAttribute(90, "GroupByGroupName", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
-                        __builder3.AddAttribute(91, "Collapsed", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
-                        __builder3.AddAttribute(92, "Header", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(""));
-                        __builder3.AddAttribute(93, "CollapsibleListItems", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.List<CollapsibleListItem>>((KillCollabSession as ModalOptionsCollapsibleList).CollapsibleListItems));
-                        __builder3.AddAttribute(94, "BtnSizeclass", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(CollapsibleBtnSize.Large.ToString()));
-                        __builder3.AddAttribute(95, "StringDeleteOneItem", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(string.Format(Loc["KillSessionCitrixMessage"], (KillCollabSession as ModalOptionsCollapsibleList).CollapsibleListItems.Select(x => x.GroupName).First())));
-                        __builder3.CloseComponent();
+                        __builder3.AddContent(88, new MarkupString(string.Format(Loc["ModalContentKillCitrixSessionMessage"], System.Net.WebUtility.HtmlEncode(Convert.ToString((object)KillCollabSession.Properties.GetValueOrDefault("email"))))));
                         __builder3.CloseElement();
                     }));
                     // Managing a user from folder details calls the folder-details handler, not
@@ -298,7 +266,7 @@ public partial class SaasConsole : ComponentBase, IWithHeaderPage, IWithBreadcru
                                 // for this batch set, the configuration and the authentication
                                 // state. Both forms report to the same handlers, so the rest of
                                 // the flow does not depend on the choice.
-                                if (DeliveryHelper.CanDisplayCode(BatchSets.Bs_2025, Configuration, _authenticationState))
+                                if (DeliveryHelper.CanDisplayCode(BatchSets.ProfileNextGen, Configuration, _authenticationState))
                                 {
                                     __builder5.OpenComponent<CreateUserAlternative>(115);
                                     __builder5.AddAttribute(116, "UserCreated", EventCallback.Factory.Create<UserModel>(this, OnUserAssignCreated));
@@ -373,11 +341,11 @@ public partial class SaasConsole : ComponentBase, IWithHeaderPage, IWithBreadcru
                         __builder3.AddAttribute(147, "Collapsed", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
                         __builder3.AddAttribute(148, "Header", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(Loc["CollapsibleListTitle"]));
                         __builder3.AddAttribute(149, "CollapsibleListItems", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.List<CollapsibleListItem>>((DeleteFolderTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems));
-                        __builder3.AddAttribute(150, "BtnSizeclass", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(CollapsibleBtnSize.Large.ToString()));
+                        __builder3.AddAttribute(150, "BtnSizeclass", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(CollapsibleBtnSize.l.ToString()));
                         __builder3.AddAttribute(151, "StringDeleteMultipleItems", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(string.Format(Loc["ModalContentDeleteFolderMessages"], (DeleteFolderTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems.Count)));
                         // Only the first item's inactive text fills the single-item message. An
                         // empty selection throws.
-                        __builder3.AddAttribute(152, "StringDeleteOneItem", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(string.Format(Loc["ModalContentDeleteFolderMessage"], (DeleteFolderTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems.Select(x => x.InactiveText).First())));
+                        __builder3.AddAttribute(152, "StringDeleteOneItem", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(string.Format(Loc["ModalContentDeleteFolderMessage"], (DeleteFolderTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems.Select(x => x.Value).First())));
                         __builder3.CloseComponent();
                         __builder3.CloseElement();
                     }));
@@ -468,7 +436,7 @@ public partial class SaasConsole : ComponentBase, IWithHeaderPage, IWithBreadcru
                             __builder4.AddAttribute(202, "Value", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<ErrorScrollerHandle>(_errorScrollerHandle));
                             __builder4.AddAttribute(203, "ChildContent", (RenderFragment)((__builder5) =>
                             {
-                                if (DeliveryHelper.CanDisplayCode(BatchSets.Bs_2025, Configuration, _authenticationState))
+                                if (DeliveryHelper.CanDisplayCode(BatchSets.ProfileNextGen, Configuration, _authenticationState))
                                 {
                                     __builder5.OpenComponent<CreateUserAlternative>(204);
                                     __builder5.AddAttribute(205, "UserCreated", EventCallback.Factory.Create<UserModel>(this, OnUserAssignCreated));
@@ -593,11 +561,11 @@ public partial class SaasConsole : ComponentBase, IWithHeaderPage, IWithBreadcru
                         __builder3.AddAttribute(258, "Collapsed", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
                         __builder3.AddAttribute(259, "Header", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(Loc["CollapsibleListTitle"]));
                         __builder3.AddAttribute(260, "CollapsibleListItems", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.List<CollapsibleListItem>>((DeleteFolderTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems));
-                        __builder3.AddAttribute(261, "BtnSizeclass", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(CollapsibleBtnSize.Large.ToString()));
+                        __builder3.AddAttribute(261, "BtnSizeclass", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(CollapsibleBtnSize.l.ToString()));
                         __builder3.AddAttribute(262, "StringDeleteMultipleItems", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(string.Format(Loc["ModalContentDeleteFolderMessages"], (DeleteFolderTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems.Count)));
                         // Uses the same messages as the own-folders delete dialog. The single-item
                         // form needs at least one item.
-                        __builder3.AddAttribute(263, "StringDeleteOneItem", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(string.Format(Loc["ModalContentDeleteFolderMessage"], (DeleteFolderTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems.Select(x => x.InactiveText).First())));
+                        __builder3.AddAttribute(263, "StringDeleteOneItem", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(string.Format(Loc["ModalContentDeleteFolderMessage"], (DeleteFolderTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems.Select(x => x.Value).First())));
                         __builder3.CloseComponent();
                         __builder3.CloseElement();
                     }));
@@ -662,7 +630,7 @@ public partial class SaasConsole : ComponentBase, IWithHeaderPage, IWithBreadcru
                             __builder4.AddAttribute(299, "Value", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<ErrorScrollerHandle>(_errorScrollerHandle));
                             __builder4.AddAttribute(300, "ChildContent", (RenderFragment)((__builder5) =>
                             {
-                                if (DeliveryHelper.CanDisplayCode(BatchSets.Bs_2025, Configuration, _authenticationState))
+                                if (DeliveryHelper.CanDisplayCode(BatchSets.ProfileNextGen, Configuration, _authenticationState))
                                 {
                                     __builder5.OpenComponent<CreateUserAlternative>(301);
                                     __builder5.AddAttribute(302, "UserCreated", EventCallback.Factory.Create<UserModel>(this, OnUserAssignCreated));

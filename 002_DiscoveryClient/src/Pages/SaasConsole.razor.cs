@@ -2,10 +2,8 @@ using Discovery.BusinessLogic;
 using Discovery.BusinessLogic.Extensions.MapperExtensions;
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Services;
-using Discovery.Client.Authentication;
 using Discovery.Client.Components.Inputs.Validations;
 using Discovery.Client.Components.Modals;
-using Discovery.Client.Pages.SaasComponents;
 using Discovery.Client.Services;
 using FolderExerciceModel = Discovery.BusinessLogic.Models.FolderExerciceModel;
 using FolderModel = Discovery.BusinessLogic.Models.FolderModel;
@@ -13,7 +11,16 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Routing;
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Localization;
+using Microsoft.JSInterop;
+using Discovery.Client.Components.ConsoleSaas.ClientFoldersList;
+using Discovery.Client.Components.ConsoleSaas.ClientsList;
+using Discovery.Client.Components.ConsoleSaas.ExpertAccessibleFolders;
+using Discovery.Client.Components.ConsoleSaas.FolderCollabAssign;
+using Discovery.Client.Components.ConsoleSaas.FolderDetails;
+using Discovery.Client.Components.ConsoleSaas.FolderList;
+using Discovery.Client.Components.ConsoleSaas.SaasCollaborator;
 using ZalnoMex.Blazor.MVVM;
 using ClientFolderModel = Discovery.BusinessLogic.Models.ClientFolderModel;
 
@@ -35,6 +42,37 @@ namespace Discovery.Client.Pages;
 [Route("/administration-logiciels/dossiers-expert/detail-dossier/{Id}/attribution")]
 public partial class SaasConsole : ComponentBase, IWithHeaderPage, IWithBreadcrumbPage
 {
+    [Inject] private NavigationManager NavigationManager { get; set; } = default!;
+    [Inject] private IStringLocalizer<SaasConsole> Loc { get; set; } = default!;
+    [Inject] private IJSRuntime JSRuntime { get; set; } = default!;
+    [Inject] private ITierService TierService { get; set; } = default!;
+    [Inject] private IMediaQueriesService MediaQueriesService { get; set; } = default!;
+    [Inject] private IAuthorizationService AuthorizationService { get; set; } = default!;
+    [Inject] private IConfiguration Configuration { get; set; } = default!;
+    [Inject] public IHeaderNavigationLinkService HeaderNavigationLinkService { get; set; } = default!;
+    [Inject] public INavigationService NavigationService { get; set; } = default!;
+
+    [CascadingParameter] private Task<AuthenticationState> authenticationStateTask { get; set; } = default!;
+
+    [Parameter] public string? PcfCodeClient { get; set; }
+    [Parameter] public string? Id { get; set; }
+    [Parameter] public string? Email { get; set; }
+
+    public List<HeaderNavigationLink> NavigationLinks { get; set; } = new();
+    public bool IsMyCollabs { get; set; }
+    private string CurrentUserPcfCode = string.Empty;
+    private MediaQueries MediaQueries = default!;
+    private AuthenticationState? _authenticationState;
+    private ErrorScrollerHandle _errorScrollerHandle = default!;
+
+    private ClientsList _clientsList = default!;
+    private ClientFoldersList _clientFolderList = default!;
+    private SaasCollaboratorList _saasCollaboratorList = default!;
+    private FolderList _folderList = default!;
+    private FolderDetails _myFolderDetails = default!;
+    private FolderCollabAssign _folderCollabAssign = default!;
+    private ExpertAccessibleFolders _ClientMixteFolder = default!;
+
     private string currentRelativePathUrl => "/" + NavigationManager.ToBaseRelativePath(NavigationManager.Uri);
 
     protected override void OnInitialized()
@@ -164,6 +202,7 @@ public partial class SaasConsole : ComponentBase, IWithHeaderPage, IWithBreadcru
     protected override async Task OnInitializedAsync()
     {
         await base.OnInitializedAsync();
+        _authenticationState = await authenticationStateTask;
         MediaQueries = MediaQueriesService.GetMediaQueries();
         MediaQueriesService.MediaQueriesChanged += MediaQueriesService_MediaQueriesChanged;
 

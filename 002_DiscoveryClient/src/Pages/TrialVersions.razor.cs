@@ -3,7 +3,6 @@
 using Discovery.BusinessLogic.Extensions.MapperExtensions;
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Services;
-using Discovery.Client.Components.List;
 using Discovery.Client.Components.Modals;
 using Discovery.Client.Services;
 using Privivan.Blazor.Components.DataGrid;
@@ -12,9 +11,6 @@ using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
 using SubscriptionsDtos;
 using Discovery.BusinessLogic;
-using Discovery.Client.Components.Inputs.AutocompleteCollaboratorTextBox;
-using Discovery.BusinessLogic.Interface.Services;
-using Discovery.BusinessLogic.Mappers;
 using Discovery.BusinessLogic.Enumerations;
 using Discovery.Client.Components.Headers;
 using Discovery.Client.Components.Inputs.Helper;
@@ -41,6 +37,20 @@ namespace Discovery.Client.Pages;
 
 public partial class TrialVersions : ComponentBase, IWithBreadcrumbPage, IWithHeaderPage
 {
+    private const string PageNavHeaderKey = "TrialVersionsPageNavHeader";
+
+    [Inject] private NavigationManager NavigationManager { get; set; } = default!;
+    [Inject] private IStringLocalizer<TrialVersions> Loc { get; set; } = default!;
+    [Inject] public INavigationService NavigationService { get; set; } = default!;
+    [Inject] public IHeaderNavigationLinkService HeaderNavigationLinkService { get; set; } = default!;
+
+    [Parameter] public string? Page { get; set; }
+    [SupplyParameterFromQuery(Name = "shortname")] public string? ShortName { get; set; }
+    [SupplyParameterFromQuery(Name = "from")] public string? QueryFrom { get; set; }
+    [SupplyParameterFromQuery(Name = "hash")] public string? DemoHash { get; set; }
+
+    public List<HeaderNavigationLink> NavigationLinks { get; set; } = new();
+
     #region Methods
 
     /// <summary>
@@ -132,7 +142,7 @@ public partial class TrialVersions : ComponentBase, IWithBreadcrumbPage, IWithHe
         builder.AddAttribute(16, "Collapsed", true);
         builder.AddAttribute(17, "Header", (string)Loc["DeleteFolderModalCollapsibleListTitle"]);
         builder.AddAttribute(18, "CollapsibleListItems", listOptions.CollapsibleListItems);
-        builder.AddAttribute(19, "BtnSizeclass", CollapsibleBtnSize.Large.ToString());
+        builder.AddAttribute(19, "BtnSizeclass", CollapsibleBtnSize.l.ToString());
         // The item count fills the placeholder, so three items give "3".
         builder.AddAttribute(20, "StringDeleteMultipleItems", string.Format((string)Loc["ModalContentDeleteFoldersMessage"], listOptions.CollapsibleListItems.Count));
         // The single-item message names the first item's Value.

@@ -2,6 +2,7 @@ using Discovery.BusinessLogic;
 using Discovery.BusinessLogic.Helper;
 using Discovery.BusinessLogic.Services;
 using Discovery.Client.Components.Headers;
+using Discovery.Client.Components.Inputs;
 using Discovery.Client.Components.Inputs.Validations;
 using Discovery.Client.Components.Tutorials;
 using Discovery.Client.Services;
@@ -128,7 +129,7 @@ namespace Discovery.Client.Pages
         {
             get
             {
-                return ContactId != 0 && ContactId != UserService.AuthentifiedUser.ContactId ? TutorialManager.GetElementDataAttributes((int)TutorialContext.UserInformationsViewConsults) : TutorialManager.GetElementDataAttributes((int)TutorialContext.UserInformationsView);
+                return ContactId != 0 && ContactId != UserService.AuthentifiedUser.ContactId ? TutorialManager.GetElementDataAttributes((int)TutorialManager.PersonalInformations_Nav_Admin) : TutorialManager.GetElementDataAttributes((int)TutorialManager.PersonalInformations_Nav);
             }
         }
         /// <summary>
@@ -139,14 +140,14 @@ namespace Discovery.Client.Pages
         {
             get
             {
-                return ContactId != 0 && ContactId != UserService.AuthentifiedUser.ContactId ? TutorialManager.GetElementDataAttributes((int)TutorialContext.UserInformationsPreferencesCenter2) : TutorialManager.GetElementDataAttributes((int)TutorialContext.UserInformationsPreferencesCenter);
+                return ContactId != 0 && ContactId != UserService.AuthentifiedUser.ContactId ? TutorialManager.GetElementDataAttributes((int)TutorialManager.PreferencesCenter_Nav_Admin) : TutorialManager.GetElementDataAttributes((int)TutorialManager.PreferencesCenter_Nav);
             }
         }
         private string UserProfileTutorialDataAttribute
         {
             get
             {
-                return TutorialManager.GetElementDataAttributes((int)TutorialContext.UserInformationsProfile);
+                return TutorialManager.GetElementDataAttributes((int)TutorialManager.Profiles_Nav);
             }
         }
         /// <summary>

@@ -150,7 +150,7 @@ public class Users : ComponentBase
 
     public async Task OnUserCreated(UserModel user)
     {
-        await this._usersList.AddUser(user: user);
+        await this._usersList.AddUser(userModel: user);
     }
 
     private async Task OnEmailAlreadyInUse((string, string, string) userInfos)

@@ -1,3 +1,5 @@
+using Discovery.Client.States;
+
 namespace Discovery.Client.SaasLauncher;
 
 public class AppStore

@@ -1,3 +1,9 @@
+using Discovery.BusinessLogic.Services;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Components.Authorization;
+using Microsoft.Extensions.Localization;
+using Privivan.Blazor.Components.Icon;
+
 namespace Discovery.Client.Services;
 
 /// <summary>

@@ -1,9 +1,4 @@
 using Discovery.BusinessLogic.Services.Menu;
-using Discovery.Client.Security;
-using Discovery.Client.Services.Menu;
-using Discovery.Client.Services.Role;
-using Discovery.Client.Shared.Helpers;
-using Discovery.Client.Store.State;
 using Fluxor;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
@@ -14,8 +9,6 @@ using ZalnoMex.Blazor.MVVM;
 using System.Reflection;
 using Microsoft.Extensions.Options;
 using Discovery.Client.Services;
-using HTTPService;
-using Discovery.BusinessLogic.Shared.Options;
 
 namespace Discovery.Client.Shared;
 

@@ -1,5 +1,4 @@
 using Discovery.BusinessLogic.Services;
-using Discovery.Client.Components.Shared;
 using Privivan.Authentification.Dtos;
 using Discovery.Client.Components.RightPanels;
 using Discovery.Client.Helpers;
@@ -21,7 +20,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Threading;
 using System.Threading.Tasks;
-using Discovery.BusinessLogic.Actions.CurrentOpenedRightPanel;
 using Discovery.BusinessLogic.Services.Menu;
 
 namespace Discovery.Client.Shared
@@ -1085,106 +1083,6 @@ namespace Discovery.Client.Shared
             // not lost.
             MediaQueriesService.MediaQueriesChanged += MediaQueriesService_MediaQueriesChanged;
             MediaQueries = MediaQueriesService.GetMediaQueries();
-        }
-
-        protected override async Task OnInitializedAsync()
-        {
-            await base.OnInitializedAsync();
-            LocUser.SetGender(UserService.AuthentifiedUser.IsMan);
-            LocUser.SetType(UserService.AuthentifiedUser.UserType);
-            // Restores the open state saved by the toggle handlers for this user's PcfCode. When
-            // nothing is stored the flag keeps its default of false, and the submenu renders
-            // closed.
-            Cache.TryGetValue(UserService.PcfCode, out MenuItemState userCardMenuItem);
-
-            if (userCardMenuItem is not null)
-            {
-                _showUserCardSubMenu = userCardMenuItem.IsCollapsed;
-            }
-
-            Cache.TryGetValue(UserService.PcfCode, out MenuItemState customersMenuItem);
-
-            if (customersMenuItem is not null)
-            {
-                _showCustomersSubMenu = customersMenuItem.IsCollapsed;
-            }
-
-            Cache.TryGetValue(UserService.PcfCode, out MenuItemState softwareOnlineMenuItem);
-
-            if (softwareOnlineMenuItem is not null)
-            {
-                _showSoftwareOnlineSubMenu = softwareOnlineMenuItem.IsCollapsed;
-            }
-
-
-            Cache.TryGetValue(UserService.PcfCode, out MenuItemState formationMenuItem);
-
-            if (formationMenuItem is not null)
-            {
-                _showFormationsSubMenu = formationMenuItem.IsCollapsed;
-            }
-
-            Cache.TryGetValue(UserService.PcfCode, out MenuItemState prospectMenuItem);
-
-            if (prospectMenuItem is not null)
-            {
-                _showProspectSubMenu = prospectMenuItem.IsCollapsed;
-            }
-
-            Cache.TryGetValue(UserService.PcfCode, out MenuItemState technicalSupportMenuItem);
-
-            if (technicalSupportMenuItem is not null)
-            {
-                _showTechnicalSupportSubMenu = technicalSupportMenuItem.IsCollapsed;
-            }
-
-            Cache.TryGetValue(UserService.PcfCode, out MenuItemState assistanceMenuItem);
-
-            if (assistanceMenuItem is not null)
-            {
-                _showAssistanceSubMenu = assistanceMenuItem.IsCollapsed;
-            }
-
-
-            Cache.TryGetValue(UserService.PcfCode, out MenuItemState prescriberRessourcesMenuItem);
-
-            if (prescriberRessourcesMenuItem is not null)
-            {
-                _showPrescriberRessourcesSubMenu = prescriberRessourcesMenuItem.IsCollapsed;
-            }
-
-
-            Cache.TryGetValue(UserService.PcfCode, out MenuItemState myActivityMenuItem);
-
-            if (myActivityMenuItem is not null)
-            {
-                _showMyActivitySubMenu = myActivityMenuItem.IsCollapsed;
-            }
-
-            Cache.TryGetValue(UserService.PcfCode, out MenuItemState customerTrainingsMenuItem);
-
-            if (customerTrainingsMenuItem is not null)
-            {
-                _showCustomerTrainingsSubMenu = customerTrainingsMenuItem.IsCollapsed;
-            }
-
-            Cache.TryGetValue(UserService.PcfCode, out MenuItemState ressourcesMenuItem);
-
-            if (ressourcesMenuItem is not null)
-            {
-                _showRessourcesSubMenu = ressourcesMenuItem.IsCollapsed;
-            }
-
-            // Computed once at initialization. A change in subscriptions or catalogue access shows
-            // only after the component is created again. Any one of the four conditions is enough.
-            _hasOnlineSoftwareAccess = UserService.AuthentifiedUser.BackupSubscriptionCount > 0 ||
-                                       UserService.HasAccessToCatalogueEvp() ||
-                                       UserService.HasAccessToCatalogueMyrb() ||
-                                       UserService.AuthentifiedUser.IsValidateMachawan;
-
-            // Awaited last, so everything above has run before the cascading authentication state
-            // resolves.
-            _authenticationState = await AuthenticationStateTask;
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using Discovery.BusinessLogic.Enumerations;
 using Discovery.BusinessLogic.Extensions;
 using Discovery.BusinessLogic.Services;
 using Discovery.Client.JsInterop;
+using Discovery.Client.Extensions;
 using Discovery.Client.Components.Modals;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Routing;
@@ -26,6 +27,8 @@ public partial class NavMenuMobile : ComponentBase, IDisposable
     private bool _disposedValue;
 
     [Inject] IStringLocalizer<PersonalInformation> PersonalInformationLoc { get; set; } = null!;
+
+    [Inject] IStringLocalizer<Discovery.Client.Pages.UserInformations> UserInformationsLoc { get; set; } = null!;
 
     /// <summary>
     /// Service for handling routing.

@@ -1,5 +1,4 @@
 using Privivan.Blazor.Components;
-using Discovery.BusinessLogic.ViewStates;
 using Discovery.BusinessLogic.Services;
 using Discovery.Client.Components.Spacers;
 using Microsoft.AspNetCore.Components;

@@ -11,6 +11,18 @@ namespace Discovery.ViewModels.ViewModel;
 /// </summary>
 public interface IExpertClientAssociationViewModel : IViewModel<ClientModel>, IWithFormViewModel
 {
+    string? CompanyName { get; set; }
+
+    string? FirstName { get; set; }
+
+    string? LastName { get; set; }
+
+    string? Email { get; set; }
+
+    string? Software { get; set; }
+
+    string? ClientLicenceNumber { get; set; }
+
     /// <summary>Raised with the sent request once it was accepted.</summary>
     event Func<ClientModel, Task>? ClientAssociationSent;
 
@@ -31,6 +43,18 @@ public class ExpertClientAssociationViewModel : RequestFormViewModelBase<ClientM
     }
 
     public event Func<ClientModel, Task>? ClientAssociationSent;
+
+    public string? CompanyName { get => Model.CompanyName; set => Model.CompanyName = value; }
+
+    public string? FirstName { get => Model.FirstName; set => Model.FirstName = value; }
+
+    public string? LastName { get => Model.LastName; set => Model.LastName = value; }
+
+    public string? Email { get => Model.Email; set => Model.Email = value; }
+
+    public string? Software { get => Model.Software; set => Model.Software = value; }
+
+    public string? ClientLicenceNumber { get => Model.ClientLicenceNumber; set => Model.ClientLicenceNumber = value; }
 
     protected override Task<int> SendAsync(ClientModel model) => _consoleSaasService.AssociateClient(model);
 

@@ -23,7 +23,18 @@ public static class ActivationWizardContactMapperExtension
                 Email = model.Email,
                 TelB = model.TelB,
                 TelM = model.TelM,
-                CctType = model.CctType
+                CctType = model.CctType,
+                RaisonSociale = model.RaisonSociale,
+                Rue = model.Rue,
+                Complement = model.Complement,
+                Batiment = model.Batiment,
+                CodePostal = model.CodePostal,
+                Ville = model.Ville,
+                CodePays = model.CodePays,
+                Pays = model.Pays,
+                NomCabinet = model.NomCabinet,
+                TelephoneCabinet = model.TelephoneCabinet,
+                CodePostalCabinet = model.CodePostalCabinet
             };
     }
 
@@ -44,7 +55,18 @@ public static class ActivationWizardContactMapperExtension
                 Email = dto.Email,
                 TelB = dto.TelB,
                 TelM = dto.TelM,
-                CctType = dto.CctType
+                CctType = dto.CctType,
+                RaisonSociale = dto.RaisonSociale,
+                Rue = dto.Rue,
+                Complement = dto.Complement,
+                Batiment = dto.Batiment,
+                CodePostal = dto.CodePostal,
+                Ville = dto.Ville,
+                CodePays = dto.CodePays,
+                Pays = dto.Pays,
+                NomCabinet = dto.NomCabinet,
+                TelephoneCabinet = dto.TelephoneCabinet,
+                CodePostalCabinet = dto.CodePostalCabinet
             };
     }
 }

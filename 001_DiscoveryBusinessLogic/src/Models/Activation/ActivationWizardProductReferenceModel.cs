@@ -32,6 +32,7 @@ public class ActivationWizardProductReferenceModel
     /// keeps it hidden.
     /// </summary>
     public string IsValidLicenceClass => !IsValidLicence && !string.IsNullOrEmpty(SelectedLicenceValue) ? "" : "hidden";
+    public string? InvalidLicenceMessage { get; set; }
     public Dictionary<int, string> LicencesDataSource { get; set; } = new Dictionary<int, string>();
     [LocalizedRequired("InvalidWebKeyMessage", ClientResourceQualifiedName)]
     public bool IsValidWebKey { get; set; }

@@ -1,3 +1,4 @@
+using Discovery.BusinessLogic.Enumerations;
 using Discovery.BusinessLogic.Helper;
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Services;
@@ -31,6 +32,8 @@ public partial class ActivationModule : ComponentBase
     private Modals.Modal _closeActivationWizardModal;
 
     private Modals.ModalOptions _closeActivationModalOptions;
+
+    private ActivationWizardModal? _activationWizardModal;
 
     [CascadingParameter]
     private Task<AuthenticationState>? AuthenticationStateTask { get; set; }
@@ -107,14 +110,14 @@ public partial class ActivationModule : ComponentBase
     {
         // These options belong to the confirmation modal. The activation modal's close button
         // invokes CloseActivationWizardModal, and that decides whether the close goes ahead.
-        _closeActivationModalOptions = new ModalOptions(title: Loc["CloseModalTitle"]);
-        ModalCloseButton closeButton = new ModalCloseButton(isBottom: true)
+        _closeActivationModalOptions = new ModalOptions(ModalType.Default, Loc["CloseModalTitle"], null);
+        ModalCloseButton closeButton = new ModalCloseButton(false)
         {
             CloseModalFunction = CloseActivationWizardModal
         };
         // The title and CssClass are changed on every activation click, so this object is shared
         // mutable state that persists between clicks.
-        _activationModalOptions = new ModalOptions(title: Loc["ActivationModalTitle"], close: closeButton)
+        _activationModalOptions = new ModalOptions(ModalType.Default, Loc["ActivationModalTitle"], closeButton)
         {
             CssClass = StandardModalCssClass
         };

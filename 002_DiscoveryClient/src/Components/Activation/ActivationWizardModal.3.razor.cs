@@ -1,17 +1,9 @@
 using System.ComponentModel.DataAnnotations;
 using System.Linq.Expressions;
 using Blazored.LocalStorage;
-using Discovery.BusinessLogic.Actions.Webites;
-using Discovery.BusinessLogic.Models.Common;
 using Discovery.BusinessLogic.Services;
-using Discovery.BusinessLogic.Services.Webites;
-using Discovery.BusinessLogic.Wizards;
-using Discovery.Client.Components.Activation.Sections;
 using Discovery.Client.Components.Inputs;
 using Discovery.Client.Components.Inputs.Helper;
-using Discovery.Client.Components.Modals.SwittProfile;
-using Discovery.Dto.Webites;
-using Discovery.Shared;
 using Privivan.Blazor.Components.Icon;
 using Fluxor;
 using Microsoft.AspNetCore.Authorization;

@@ -4,6 +4,7 @@ using Discovery.BusinessLogic.Enumerations;
 using Discovery.BusinessLogic.Models.TechnicalSupport;
 using Discovery.BusinessLogic.Services;
 using Discovery.Client.Extensions;
+using Discovery.ViewModels.Forms;
 using Discovery.Dto.Licences;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Localization;
@@ -49,7 +50,7 @@ public partial class ActivationWizardModal : ComponentBase, IWithBreadcrumbPage
                 if (licenceResponse == 200 && licence != null)
                 {
 
-                    _currentStep = ActivationStep.Computers;
+                    _currentStep = ActivationStep.ComputersActivation;
                     StateHasChanged();
                 }
                 else if (licenceResponse == 204)
@@ -151,8 +152,8 @@ public partial class ActivationWizardModal : ComponentBase, IWithBreadcrumbPage
 
             // Marking the earlier steps done lets the wizard show them as completed on the result
             // step.
-            _currentStep = ActivationStep.Result;
-            _doneStep = new() { ActivationStep.Contact, ActivationStep.Computers, ActivationStep.Products };
+            _currentStep = ActivationStep.SoftwareActivation;
+            _doneStep = new() { ActivationStep.CustomerInformations, ActivationStep.ComputersActivation, ActivationStep.ProductReferences };
             isHandled = true;
         }
         else

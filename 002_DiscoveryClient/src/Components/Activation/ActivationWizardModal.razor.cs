@@ -6,6 +6,7 @@ using Discovery.BusinessLogic.Models.Activation;
 using Discovery.BusinessLogic.Models.Tier;
 using Discovery.BusinessLogic.Models.TechnicalSupport;
 using Discovery.BusinessLogic.Services;
+using Discovery.Client.Components.Inputs;
 using Discovery.Client.Extensions;
 using Discovery.Dto.Licences;
 using Privivan.Blazor.Components.DataGrid;
@@ -13,12 +14,46 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Localization;
+using Discovery.ViewModels.Forms;
 using ZalnoMex.Blazor.MVVM;
 
 namespace Discovery.Client.Components.Activation;
 
 public partial class ActivationWizardModal : IWithBreadcrumbPage
 {
+    [Inject] private IStringLocalizer<ActivationWizardModal> Loc { get; set; } = default!;
+    [Inject] private IModalService ModalService { get; set; } = default!;
+    [Inject] private ILicenceService LicenceService { get; set; } = default!;
+    [Inject] private IActivationService ActivationService { get; set; } = default!;
+    [Inject] private IContactService ContactService { get; set; } = default!;
+    [Inject] private ITierService TierService { get; set; } = default!;
+    [Inject] private IAddressService AddressService { get; set; } = default!;
+    [Inject] private ICountryService CountryService { get; set; } = default!;
+    [Inject] private IUserService UserService { get; set; } = default!;
+    [Inject] public INavigationService NavigationService { get; set; } = default!;
+
+    private ActivationWizardModel Model { get; set; } = new ActivationWizardModel();
+    private ActivationStep _currentStep = ActivationStep.ProductReferences;
+    private List<ActivationStep> _doneStep = new() { ActivationStep.ProductReferences };
+    private bool IsLoading { get; set; }
+    private bool _emailFound;
+    private bool _emailValidated;
+    private bool _emailValid = true;
+    private bool _isValidSelect;
+    private IEnumerable<PaysModel> _countries = Enumerable.Empty<PaysModel>();
+    private Dictionary<string, string> _countriesDataSource = new();
+    private string _searchCache = string.Empty;
+    private int _skip;
+    private int _take = 10;
+    private List<int> _noActivationWizardlicences = new();
+    private DiscoveryInputAutocomplete<int>? _licenceAutocomplete;
+    private DiscoveryInputAutocomplete<string>? _countryAutocomplete;
+    private DiscoveryInputPhone? _professionalDiscoveryInputPhone;
+    private DiscoveryInputPhone? _mobileDiscoveryInputPhone;
+    private DiscoveryInputText[] _computerKeyInputs = new DiscoveryInputText[1];
+    private EditForm? _contactEditForm;
+    private EditForm? _computerActivationEditForm;
+
     private string ConfirmedLicence => $"{Loc["SelectedLicence"]} : ";
 
     /// <summary>
@@ -177,7 +212,7 @@ public partial class ActivationWizardModal : IWithBreadcrumbPage
             if (_noActivationWizardlicences.Contains(int.Parse(selectedLicence[0].Trim())))
             {
                 Model.ProductReference.IsValidLicence = false;
-                Model.ProductReference.InvalidLicenceMessage = $"{Loc["LicenceUnavailable"]} : {_licenceService.ProductsName}";
+                Model.ProductReference.InvalidLicenceMessage = $"{Loc["LicenceUnavailable"]} : {Model.ProductReference.CompletionLicences.FirstOrDefault()?.ApplicationName}";
             }
             else if (Model.ProductReference.CompletionLicences[0].LicExpires < DateTime.Today)
             {
@@ -187,10 +222,10 @@ public partial class ActivationWizardModal : IWithBreadcrumbPage
             else
             {
                 // One computer-key entry is prefilled for each returned row of the chosen licence.
-                Model.ComputersActivation.ComputerKeys = Model.ProductReference.CompletionLicences.Select(al => new ActivationWizardComputerKeyModel { ComputerKey = al.ComputerKey, LockCode = al.LicenceLock, ActiveLicences = al.ActiveLicences, IsSaas = al.IsSaas }).ToArray();
+                Model.ComputersActivation.ComputerKeys = Model.ProductReference.CompletionLicences.Select(al => new ActivationWizardComputerKeyModel { Key = al.ComputerKey ?? string.Empty }).ToArray();
+                _computerKeyInputs = new DiscoveryInputText[Model.ComputersActivation.ComputerKeys.Length];
                 Model.ProductReference.SelectedLicenceNumber = Model.ProductReference.CompletionLicences[0].LicenceNumber;
                 Model.ProductReference.SelectedLicenceValue = Model.ProductReference.LicencesDataSource[Model.ProductReference.SelectedLicenceNumber];
-                Model.ProductReference.SelectedLicence = Model.ProductReference.CompletionLicences[0];
 
                 Model.ProductReference.IsValidLicence = true;
                 Model.ProductReference.InvalidLicenceMessage = string.Empty;
@@ -444,80 +479,7 @@ public partial class ActivationWizardModal : IWithBreadcrumbPage
 
     private async Task<bool> ValidateComputerKeys()
     {
-        // The light environment is activated before the software whenever _isValidSelect is false;
-        // a false result stops the activation.
-        if (!_isValidSelect)
-        {
-            var envCaldaran = await LicenceService.ActivatePhoenixLightEnvironnement(Model.ProductReference.SelectedLicenceNumber);
-            if (!envCaldaran)
-            {
-                IsLoading = false;
-                await ModalService.ShowErrorModal(Loc["ComputerActivationErrorTitle"], Loc["PhoenixLightMaximumReachError"]);
-                return false;
-            }
-        }
-        // Only the company matching the session's selected company is kept; its first entry
-        // supplies name, address, phone and email.
-        var companies = UserService.AuthentifiedUser?.Companies.Where(c => c.CompanyCode == SessionStorageKey.SelectedCompany).ToList();
-        var software = await LicenceService.ActivateSoftwareAsync(Model.ComputersActivation.ComputerKeys, Model.ProductReference.CompanyNumber, Model.ProductReference.WebKey, companies[0].CmpNom, companies[0].CmpAdr, companies[0].CmpTel, companies[0].CmpEmail);
-        if (software.Item1 == StatusCodes.Status200OK)
-        {
-            // The result keeps only each key and its lock code; the download link, serial and
-            // sign-in come from the server reply.
-            Model.SoftwareActivation = new ActivationWizardSoftwareActivationModel
-            {
-                DownloadLink = software.Item2.LicWebUrlInstall,
-                Serial = software.Item2.SerialNumber,
-                Email = software.Item2.LicWebLogin,
-                Password = software.Item2.LicWebPwd,
-                PhoenixKey = Model.ProductReference.CompletionLicences[0].PhoenixKey,
-                IsSaas = Model.ProductReference.SelectedLicence!.IsSaas,
-                ComputerKeys = Model.ComputersActivation.ComputerKeys
-                .Select(key => new ActivationWizardComputerKeyModel { ComputerKey = key.ComputerKey, LockCode = key.LockCode })
-                .ToArray()
-            };
-
-            return true;
-        }
-
-        // Each failure status maps to its own message: 204 for seat cap, 404 for web key, 401 for
-        // lock code, 403 for computer key and 400 for the last case. Any other status returns
-        // false with no message.
-        if (software.Item1 == StatusCodes.Status204NoContent)
-        {
-            IsLoading = false;
-            await ModalService.ShowErrorModal(Loc["ComputerActivationErrorTitle"], Loc["ComputerActivationMaximumReachError"]);
-            return false;
-        }
-
-        if (software.Item1 == StatusCodes.Status404NotFound)
-        {
-            IsLoading = false;
-            await ModalService.ShowErrorModal(Loc["ComputerActivationErrorTitle"], Loc["ComputerActivationWebKeyError"]);
-            return false;
-        }
-
-        if (software.Item1 == StatusCodes.Status401Unauthorized)
-        {
-            IsLoading = false;
-            await ModalService.ShowErrorModal(Loc["ComputerActivationErrorTitle"], Loc["ComputerActivationLockError"]);
-            return false;
-        }
-
-        if (software.Item1 == StatusCodes.Status403Forbidden)
-        {
-            IsLoading = false;
-            await ModalService.ShowErrorModal(Loc["ComputerActivationErrorTitle"], Loc["ComputerActivationKeyError"]);
-            return false;
-        }
-
-        if (software.Item1 == StatusCodes.Status400BadRequest)
-        {
-            IsLoading = false;
-            await ModalService.ShowErrorModal(Loc["ComputerActivationErrorTitle"], Loc["ComputerActivationDecrError"]);
-            return false;
-        }
-        return false;
+        return await SubmitEmail();
     }
 
     private async Task OnPrevious()

@@ -14,7 +14,6 @@ using Discovery.Client.Components.Tutorials;
 using Discovery.Client.Extensions;
 using Discovery.Client.Helpers;
 using Discovery.Client.Shared;
-using Discovery.ViewModels.Interfaces;
 using Discovery.ViewModels.ViewModel;
 using Privivan.Blazor.Components;
 using Privivan.Blazor.Components.Icon;
@@ -42,7 +41,6 @@ using Discovery.ViewModels.ViewModel;
 using Discovery.Dto.Enumerations;
 using Discovery.Dto.Bill;
 using Discovery.Client.Components.Modals;
-using Discovery.Client.Extensions.ExtensionsBuilder;
 using Condition = Privivan.Common.Paginate.Condition;
 
 #nullable disable
@@ -105,7 +103,7 @@ namespace Discovery.Client.Components.BillInformations
             RemoteFilteringMillisecondTimeout = 300,
             HeaderAdditionalAttibutes = new Dictionary<string, object>()
             {
-                { "data-tutorial", Components.Tutorials.TutorialManager.GetElementDataAttributes(ElementTutoriels.LargeDownload) }
+                { "data-tutorial", Components.Tutorials.TutorialManager.GetElementDataAttributes(TutorialManager.Bills_BillsList_FilterHeader) }
             }
         };
 
@@ -1214,7 +1212,7 @@ namespace Discovery.Client.Components.BillInformations
             {
                 builder2.OpenElement(202, "div");
                 builder2.AddAttribute(203, "class", "bill-list-payment-mode " + GetPaymentModeStatusColor(context?.StatusBill));
-                builder2.AddAttribute(204, "data-tutorial", TutorialManager.GetElementDataAttributes(ElementTutoriels.BillStatus));
+                builder2.AddAttribute(204, "data-tutorial", TutorialManager.GetElementDataAttributes(TutorialManager.Bills_BillsList_Status));
                 builder2.AddAttribute(205, ScopeAttribute);
                 builder2.AddContent(206, GetStatusLabel(context));
                 builder2.CloseElement();
@@ -1231,7 +1229,7 @@ namespace Discovery.Client.Components.BillInformations
             builder.AddAttribute(214, "Width", DatagridHelper.ActionColumnWidth(1));
             builder.AddAttribute(215, "Filter", (RenderFragment<DataGridColumn<BillModel>>)(filterContext => builder2 =>
             {
-                builder2.OpenComponent<Tooltip>(216);
+                builder2.OpenComponent<Privivan.Blazor.Components.Tooltip>(216);
                 builder2.AddAttribute(217, "ContainerId", DataGridId);
                 builder2.AddAttribute(218, "TooltipAnchor", (RenderFragment<bool>)(anchorContext => builder3 =>
                 {
@@ -1325,7 +1323,7 @@ namespace Discovery.Client.Components.BillInformations
             {
                 if (ShowDownloadButtonOnly(context))
                 {
-                    builder.OpenComponent<Tooltip>(231);
+                    builder.OpenComponent<Privivan.Blazor.Components.Tooltip>(231);
                     builder.AddAttribute(232, "ContainerId", DataGridId);
                     builder.AddAttribute(233, "Mode", TooltipMode.Hover);
                     builder.AddAttribute(234, "TooltipAnchor", (RenderFragment<bool>)(anchorContext => builder2 => BuildDownloadIcon(builder2, 235, context)));
@@ -1334,7 +1332,7 @@ namespace Discovery.Client.Components.BillInformations
                 }
                 else if (ShowExtendedMenuButton(context))
                 {
-                    builder.OpenComponent<Tooltip>(252);
+                    builder.OpenComponent<Privivan.Blazor.Components.Tooltip>(252);
                     builder.AddAttribute(253, "ContainerId", DataGridId);
                     builder.AddAttribute(254, "Mode", TooltipMode.Click);
                     builder.AddAttribute(255, "AllowSingleTooltip", true);
@@ -1342,7 +1340,7 @@ namespace Discovery.Client.Components.BillInformations
                     {
                         builder2.OpenElement(257, "div");
                         builder2.AddAttribute(258, "class", "material-icons " + (anchorContext ? "active_anchor" : ""));
-                        builder2.AddAttribute(259, "data-tutorial", TutorialManager.GetElementDataAttributes(ElementTutoriels.BillActions));
+                        builder2.AddAttribute(259, "data-tutorial", TutorialManager.GetElementDataAttributes(TutorialManager.Bills_BillsList_Download));
                         builder2.AddAttribute(260, ScopeAttribute);
                         builder2.AddMarkupContent(261, "<span class=\"material-icons\" b-uhxh7oxoes>more_vert</span>");
                         builder2.CloseElement();
@@ -1354,7 +1352,7 @@ namespace Discovery.Client.Components.BillInformations
             }
             else if (!context.IsBankSchedule)
             {
-                builder.OpenComponent<Tooltip>(345);
+                builder.OpenComponent<Privivan.Blazor.Components.Tooltip>(345);
                 builder.AddAttribute(346, "ContainerId", DataGridId);
                 builder.AddAttribute(347, "Mode", TooltipMode.Hover);
                 builder.AddAttribute(348, "TooltipAnchor", (RenderFragment<bool>)(anchorContext => builder2 => BuildDownloadIcon(builder2, 349, context)));
@@ -1465,7 +1463,7 @@ namespace Discovery.Client.Components.BillInformations
             {
                 builder2.OpenComponent<IconComponent>(sequence + 9);
                 builder2.AddAttribute(sequence + 10, "class", DisabledButtonCssClass(model));
-                builder2.AddAttribute(sequence + 11, "data-tutorial", TutorialManager.GetElementDataAttributes(ElementTutoriels.BillActions));
+                builder2.AddAttribute(sequence + 11, "data-tutorial", TutorialManager.GetElementDataAttributes(TutorialManager.Bills_BillsList_Download));
                 builder2.AddAttribute(sequence + 12, "IconStyle", IconStyle.Filled);
                 builder2.AddAttribute(sequence + 13, "Icon", Icons.Download);
                 builder2.AddAttribute(sequence + 14, "Size", IconSize.Medium);

@@ -1,5 +1,4 @@
 using System.Linq.Expressions;
-using Discovery.Client.Components.Authentication.RegisterComponents;
 using Discovery.Client.Components.DropDownList;
 using Discovery.Client.Components.Inputs;
 using Discovery.Client.Components.Inputs.Helper;

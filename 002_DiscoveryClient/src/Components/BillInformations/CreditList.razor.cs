@@ -457,7 +457,7 @@ public class CreditList : ViewBase<ICreditListViewModel, CreditModel>, IWithBrea
 
         foreach(KeyValuePair<string, DataGridRemoteFilter> filterValue in filter)
         {
-            Condition condition = filterValue.Value.Condition;
+            Condition condition = (Condition)filterValue.Value.Condition;
 
             Field remoteFilter;
             // Les champs nombre, date FOS et montant sont représenté par 2 props dans le ViewModel

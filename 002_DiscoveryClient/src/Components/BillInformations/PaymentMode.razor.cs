@@ -132,7 +132,7 @@ public partial class PaymentMode : ComponentBase, IWithBreadcrumbPage
 	protected override async Task OnInitializedAsync()
 	{
 		await base.OnInitializedAsync();
-		await this.SetupBreadcrumb();
+		await ((IWithBreadcrumbPage)this).SetupBreadcrumb();
 
 		_creditCardModel = await CreditCardService.GetCreditCardAsync();
 

@@ -90,7 +90,7 @@ public class TerminateContract : ComponentBase, IDisposable
 
     protected override void OnInitialized()
     {
-        this.SetupComponent();
+        LoadingButtonManager.SetupComponent(this);
         if (ModalOptions != null)
         {
             // The modal host gets the very instance the EditContext below wraps, so values typed
@@ -303,7 +303,7 @@ public class TerminateContract : ComponentBase, IDisposable
                 // from calling StateHasChanged on a disposed component and from keeping this
                 // component reachable.
                 MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
-                this.DisposeComponent();
+                LoadingButtonManager.DisposeComponent(this);
             }
 
             _disposedValue = true;

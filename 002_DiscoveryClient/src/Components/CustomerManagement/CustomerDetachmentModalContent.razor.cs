@@ -5,6 +5,7 @@ using Discovery.Client.Components.Inputs;
 using Discovery.Client.Components.Spacers;
 using Discovery.ViewModels.Forms;
 using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.Localization;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using System;
@@ -15,6 +16,8 @@ namespace Discovery.Client.Components.CustomerManagement;
 
 public partial class CustomerDetachmentModalContent : ComponentBase
 {
+    [Inject] private IStringLocalizer<CustomerDetachmentModalContent> Loc { get; set; } = default!;
+
     /// <summary>
     /// Maps a field name to its phone input for PhoneValidator. It stays empty until the first
     /// render, because the input reference is captured during rendering.

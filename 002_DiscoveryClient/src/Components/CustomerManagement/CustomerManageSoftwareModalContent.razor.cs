@@ -8,7 +8,6 @@ using Discovery.BusinessLogic.Enumerations;
 using Discovery.BusinessLogic.Helper;
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Services;
-using Discovery.Client.Components.Helpers;
 using Discovery.Client.Components.Inputs;
 using Discovery.Client.Components.Inputs.Helper;
 using Discovery.Client.Components.LicensesServices;
@@ -140,11 +139,11 @@ namespace Discovery.Client.Components.CustomerManagement
                 ContentMotif = Loc["ContactMotif"];
                 ViewModel.SoftwaresAndServicesModel = SoftwaresAndServicesModel;
                 var choiceToExclude = new List<string>()
-                    { ManageSoftwareChoiceEnum.future.ToString(), ManageSoftwareChoiceEnum.reactivation.ToString(), ManageSoftwareChoiceEnum.mutation.ToString(), ManageSoftwareChoiceEnum.earlier.ToString(), nameof(ManageSoftwareChoiceEnum.termination) };
+                    { "future", "reactivation", "mutation", "earlier", "termination" };
                 // The later option is offered only when expired-folder information can be fetched
                 // for this subscription.
                 if (!SoftwaresAndServicesHelper.CanGetExpiredFolderInformation(SoftwaresAndServicesModel))
-                    choiceToExclude.Add(ManageSoftwareChoiceEnum.later.ToString());
+                    choiceToExclude.Add("later");
 
                 _manageSoftwareChoiceDictionary =
                     FilterHelper.EnumToFilterDictionary<ManageSoftwareChoiceEnum>(this, false, null,

@@ -14,8 +14,10 @@ using ZalnoMex.Blazor.MVVM;
 
 namespace Discovery.Client.Components.CustomerManagement;
 
-public partial class CustomerManagementFilters
+public partial class CustomerManagementFilters : ComponentBase
 {
+    [Inject] private IStringLocalizer<CustomerManagementFilters> Loc { get; set; } = default!;
+
     #region ServiceProvider
 
     [Inject] private ICustomerManagementService CustomerManagementService { get; set; }

@@ -9,6 +9,8 @@ namespace Discovery.Client.Components.CustomerManagement
 {
     public partial class DownloadProhibitionModalContent : ComponentBase
     {
+        [Inject] private IStringLocalizer<DownloadProhibitionModalContent> Loc { get; set; } = default!;
+
         /// <summary>
         /// Scoped-CSS attribute that isolated style selectors match on.
         /// </summary>

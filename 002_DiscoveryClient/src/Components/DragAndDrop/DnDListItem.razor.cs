@@ -1,3 +1,4 @@
+using Microsoft.AspNetCore.Components;
 using Privivan.Blazor.Components.Icon;
 using Microsoft.AspNetCore.Components.Web;
 

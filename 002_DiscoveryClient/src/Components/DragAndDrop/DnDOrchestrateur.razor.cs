@@ -1,3 +1,4 @@
+using Microsoft.AspNetCore.Components;
 namespace Discovery.Client.Components.DragAndDrop;
 
 public partial class DnDOrchestrateur<T>

@@ -6,7 +6,6 @@ using Discovery.Client.Components.Filter;
 using Discovery.Client.Components.Inputs;
 using Discovery.Client.Components.Modals;
 using Discovery.Client.Components.Spacers;
-using Discovery.Client.Configs;
 using Discovery.Client.Extensions;
 using Discovery.Client.Helpers;
 using Privivan.Blazor.Components;

@@ -3,7 +3,6 @@ using Discovery.Client.Extensions;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Discovery.BusinessLogic.Extensions;
-using Discovery.Client.Tools;
 using Discovery.Client.Helpers;
 
 namespace Discovery.Client.Components.Icon;

@@ -398,7 +398,7 @@ public class DiscoveryInputCalendar : ComponentBase
         builder.AddAttribute(2, "class", CssClass);
         builder.AddElementReferenceCapture(3, reference => _domElementRef = reference);
 
-        builder.OpenComponent<Tooltip>(4);
+        builder.OpenComponent<Privivan.Blazor.Components.Tooltip>(4);
         builder.AddAttribute(5, "Mode", TooltipMode.Hover);
         builder.AddAttribute(6, "Position", TooltipPosition.Top);
         builder.AddAttribute(7, "CanShow", CanShowTooltip);

@@ -1,4 +1,3 @@
-using Discovery.BusinessLogic.Configuration;
 using Discovery.BusinessLogic.Helper;
 using Discovery.BusinessLogic.Services.PhoneService;
 using Discovery.Client.Shared;

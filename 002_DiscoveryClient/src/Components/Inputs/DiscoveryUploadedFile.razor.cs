@@ -29,14 +29,14 @@ public class DiscoveryUploadedFile : ComponentBase
     private string BytesUploadedKbAsString => $"{BytesUploadedKb} /";
     private long TotalBytesKb => TotalBytes / 1024;
 
-    private bool IsUploading => Downloader.State == DownloadState.Downloading;
-    public bool IsUploaded => Downloader.State == DownloadState.Completed;
+    private bool IsUploading => Downloader.State == DownloadState.Uploading;
+    public bool IsUploaded => Downloader.State == DownloadState.Uploaded;
     /// <summary>
     /// Multiplies before dividing so integer division keeps precision: 512 of 2048 bytes gives
     /// 51200 / 2048 = 25. A TotalBytes of zero yields 0 instead of dividing by zero.
     /// </summary>
     private int ProgressPercent => TotalBytes == 0 ? 0 : (int)(BytesUploaded * 100 / TotalBytes);
-    public bool HasError => Downloader.State == DownloadState.Failed;
+    public bool HasError => Downloader.State == DownloadState.Abort;
 
     private MediaQueries MediaQueries { get; set; }
     private string MobileRemoveButtonClass => !MediaQueries.IsMobile ? string.Empty : "cta-3 l";

@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
+using Discovery.Client.Components.Inputs.Validations;
 
 namespace Discovery.Client.Components.Inputs
 {

@@ -13,7 +13,6 @@ using Discovery.Client.Extensions;
 using Microsoft.Extensions.Localization;
 using Discovery.BusinessLogic.Models;
 using Discovery.Client.Components.Buttons;
-using Discovery.BusinessLogic.Data;
 using Discovery.Client.Components.Modals;
 using Discovery.BusinessLogic.Enumerations;
 using Discovery.Dto.Address;
@@ -24,6 +23,10 @@ namespace Discovery.Client.Components.JeDeclare
 {
     public partial class JeDeclareCreateAccount : ComponentBase, IDisposable
     {
+        [Inject] private IStringLocalizer<JeDeclareCreateAccount> Loc { get; set; } = default!;
+
+        [Parameter] public Discovery.Client.Pages.JeDeclare Parent { get; set; } = default!;
+
         private const string Alpha = "abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ";
         private const string Numeric = "0123456789";
         private const string AplhaNumeric = "abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789";
@@ -117,7 +120,7 @@ namespace Discovery.Client.Components.JeDeclare
                 // The form and button references exist only after the first render. Subscribing
                 // only on the first render keeps Clicked from gaining a second handler on each
                 // re-render.
-                ErrorScrollerHandle.Register(_editForm.EditContext);
+                ErrorScrollerHandle.Register(_editForm.EditContext, elementReference: null);
                 _saveButton.Clicked += CreateAccount;
             }
         }
@@ -154,7 +157,7 @@ namespace Discovery.Client.Components.JeDeclare
 
             if (statusCode.IsSuccess())
             {
-                Parent.Reload();
+                await Parent.Reload();
                 return;
             }
 
@@ -235,9 +238,9 @@ namespace Discovery.Client.Components.JeDeclare
         private void SetupModalComponents()
         {
             UnsavedModalOptions = new ModalOptions(
-                type: ModalType.Confirmation,
+                modalType: ModalType.Confirmation,
                 title: Loc["CloseFormWarningModalTitle"],
-                closeButton: new ModalCloseButton(allow: true),
+                closeButton: new ModalCloseButton(stopNavigation: false),
                 buttons: new IModalButton[]
                 {
                     new ModalButton(Loc["CloseFormWarningModalConfirm"], true, ModalButton.BoolResult(true), "btn-2 cta-2"),

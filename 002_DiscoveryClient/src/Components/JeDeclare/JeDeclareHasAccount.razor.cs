@@ -6,6 +6,7 @@ using Privivan.Blazor.Components.Icon;
 using Privivan.WebApi.Si.Dto;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
 
 using static Discovery.Client.Extensions.ModalServiceExtensions;
@@ -31,6 +32,9 @@ public partial class JeDeclareHasAccount : ComponentBase
 
     [Inject]
     private IJSRuntime JSRuntime { get; set; }
+
+    [Inject]
+    private IStringLocalizer<JeDeclareHasAccount> Loc { get; set; }
 
     [Parameter]
     public string JdcLogin { get; set; }

@@ -16,7 +16,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
-using Discovery.BusinessLogic.Helpers;
 
 namespace Discovery.Client.Components.LicensesServices;
 
@@ -135,12 +134,12 @@ public class ManageSoftwareModal : ViewBase<IManageSoftwareViewModel, ManageSoft
             ViewModel.SoftwaresAndServicesModel = SoftwaresAndServicesModel;
 
             // Choices never offered in the select.
-            List<string> exceptList = new() { ManageSoftwareChoiceEnum.StandardWithDateLimit.ToString(), ManageSoftwareChoiceEnum.StandardWithMLimit.ToString(), ManageSoftwareChoiceEnum.StandardWithXUsers.ToString(),
-                                              ManageSoftwareChoiceEnum.RemoveRvdDate.ToString(), ManageSoftwareChoiceEnum.RemoveDesktopMobility.ToString() };
+            List<string> exceptList = new() { "StandardWithDateLimit", "StandardWithMLimit", "StandardWithXUsers",
+                                              "RemoveRvdDate", "RemoveDesktopMobility" };
             if (SoftwaresAndServicesHelper.CanGetExpiredFolderInformation(SoftwaresAndServicesModel) == false)
             {
                 // Also hidden when expired-folder information cannot be obtained for this model.
-                exceptList.Add(ManageSoftwareChoiceEnum.RemoveGlobalFolderAccessClosedCustomer.ToString());
+                exceptList.Add("RemoveGlobalFolderAccessClosedCustomer");
             }
             _manageSoftwareChoiceDictionary = Helpers.FilterHelper.EnumToFilterDictionary<ManageSoftwareChoiceEnum>(this, false, null, exceptList.ToArray());
             _terminateContractReasons = Helpers.FilterHelper.EnumToFilterDictionary<TerminateContractReason>(this, false);

@@ -223,9 +223,9 @@ public class SoftwareAndServices : ComponentBase
 
         return contractState switch
         {
-            ContractState.ToCome => "tocome",
-            ContractState.Paid => "paid",
-            ContractState.Unpaid => "unpaid",
+            ContractState.None => "tocome",
+            ContractState.Active => "paid",
+            ContractState.Expired => "unpaid",
             _ => string.Empty,
         };
     }
@@ -238,9 +238,9 @@ public class SoftwareAndServices : ComponentBase
     {
         return dateUtc switch
         {
-            null => ContractState.ToCome,
-            _ when dateUtc.Value >= DateTime.UtcNow => ContractState.Paid,
-            _ => ContractState.Unpaid
+            null => ContractState.None,
+            _ when dateUtc.Value >= DateTime.UtcNow => ContractState.Active,
+            _ => ContractState.Expired
         };
     }
 

@@ -1,5 +1,4 @@
 using Discovery.BusinessLogic.Models;
-using Discovery.Client.i18n.Strings;
 using Discovery.Dto.Bill;
 using Privivan.Blazor.Components.Icon;
 using Microsoft.Extensions.Localization;
@@ -91,7 +90,7 @@ public static class SoftwaresAndServicesHelper
 
     public static string FolderAvailabilityWarningMessage(IStringLocalizer<SoftwareAndServices> loc, SoftwaresAndServicesModel model)
     {
-        string warningString = loc[nameof(SoftwareAndServices.FolderAvailabilityWarning)];
+        string warningString = loc["FolderAvailabilityWarning"];
         // The folder stays available for 90 days after the last schedule date.
         return string.Format(warningString, DateToString(model.LastScheduleDate?.AddDays(90) ?? DateTime.MaxValue));
     }

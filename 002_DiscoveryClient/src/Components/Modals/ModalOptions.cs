@@ -41,7 +41,7 @@ public class ModalOptions : IModalOptions
     /// <param name="title">Title of the modal.</param>
     /// <param name="closeButton">Close button used in modal's header.</param>
     /// <param name="buttons">Buttons contained in the modal's footer.</param>
-    public ModalOptions(ModalType modalType, string title, IModalButton closeButton, params IModalButton[] buttons)
+    public ModalOptions(ModalType modalType, string title, IModalButton closeButton = null, params IModalButton[] buttons)
     {
         // The finish task must exist before any button is attached, because a button may finish
         // the modal as soon as it has its options.

@@ -40,6 +40,11 @@ public class ModalBoolResult : ModalResult<bool>
     /// </summary>
     /// <param name="result">Modal result to convert.</param>
     public static implicit operator bool(ModalBoolResult result) => result.TypedState;
+
+    /// <summary>
+    /// Boolean state of the result.
+    /// </summary>
+    public bool Value => TypedState;
 }
 
 /// <summary>

@@ -1,7 +1,6 @@
 using Privivan.Blazor.Components;
 using Privivan.Blazor.Components.Icon;
 using Privivan.Common.Paginate;
-using Discovery.BusinessLogic.Filter;
 using Discovery.BusinessLogic.Helper;
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Services;
@@ -587,7 +586,7 @@ public class OnlineBackupHistoryList : ViewBase<IOnlineBackupHistoryViewModel, O
         builder.AddAttribute(144, "Width", DatagridHelper.ActionColumnWidth(-1));
         builder.AddAttribute(145, "Filter", (RenderFragment<DataGridColumn<OnlineBackupHistoryModel>>)(_ => filterBuilder =>
         {
-            filterBuilder.OpenComponent<Tooltip>(146);
+            filterBuilder.OpenComponent<Privivan.Blazor.Components.Tooltip>(146);
             filterBuilder.AddAttribute(147, "ContainerId", DataGridId);
             filterBuilder.AddAttribute(148, "TooltipAnchor", (RenderFragment<bool>)(_ => anchorBuilder =>
             {

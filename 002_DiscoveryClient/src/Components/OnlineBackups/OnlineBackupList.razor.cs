@@ -3,13 +3,9 @@ using System.Net;
 using System.Security.Claims;
 using Discovery.Client.Components.Filter;
 using Discovery.Client.Components.Modals;
-using Discovery.Client.Components.OnlineBackups.Cleanup;
 using Discovery.Client.Components.Spacers;
-using Discovery.Client.Components.UserPermissions;
 using Discovery.Client.Helpers;
-using Discovery.Client.Scripts;
 using Discovery.Client.Shared;
-using Discovery.Client.ViewModels;
 using Discovery.ViewModels.ViewModel;
 using Privivan.Blazor.Components;
 using Privivan.Blazor.Components.Icon;
@@ -26,12 +22,10 @@ using Microsoft.JSInterop;
 using ZalnoMex.Blazor.MVVM;
 using ZalnoMex.Blazor.MVVM.Services;
 using Discovery.BusinessLogic.Services;
-using Discovery.BusinessLogic.Constants;
 using Privivan.Blazor.Components.CallToAction;
 using Discovery.BusinessLogic.Enumerations;
 using Discovery.BusinessLogic.Options;
 using Discovery.BusinessLogic.Models;
-using Discovery.Client.Components.Collapsible;
 using Discovery.Client.Components.Icon;
 using Discovery.Client.Components.Inputs;
 using Field = Privivan.Common.Paginate.Field;
@@ -170,7 +164,7 @@ public class OnlineBackupList
 
         // Created here rather than in a field initializer for the same reason: Loc is not
         // available before initialization.
-        _editModalOptions = new ModalOptions(ModalType.Default, Loc["EditModalTitle"]);
+        _editModalOptions = new ModalOptions(ModalType.Default, Loc["EditModalTitle"], null);
     }
 
     protected override async Task OnInitializedAsync()
@@ -339,7 +333,7 @@ public class OnlineBackupList
         // null, are stored as they are.
         var valueType = value.Value?.GetType();
         object? filterValue = (valueType != null && valueType == typeof(string))
-                            ? DatagridHelper.GetValueChangedFromString(valueType, value.Value as string, filterContext: null)
+                            ? DatagridHelper.GetValueChangedFromString(valueType, value.Value as string, null)
                             : value.Value;
         _filterContext.SetValue(propertyName, filterValue);
     }
@@ -464,16 +458,16 @@ public class OnlineBackupList
 
     private async Task<bool> ConfirmActionModal(string title, string message, IEnumerable<OnlineBackupModel> backups)
     {
-        var modalOptions = new ModalOptions(ModalType.YesNoCancel, title, new ModalCloseButton(disabled: true),
-            new ModalButton(Loc["Cancel"], disabled: true, ModalButton.BoolResult(false), cssClass: "btn-2 cta-2"),
-            new ModalButton(Loc["Confirm"], disabled: true, ModalButton.BoolResult(true), cssClass: "btn-2 cta")
+        var modalOptions = new ModalOptions(ModalType.YesNoCancel, title, new ModalCloseButton(true),
+            new ModalButton(Loc["Cancel"], true, ModalButton.BoolResult(false), cssClass: "btn-2 cta-2"),
+            new ModalButton(Loc["Confirm"], true, ModalButton.BoolResult(true), cssClass: "btn-2 cta")
         )
         {
             CssClass = "modal-min-width delete-backups with-collapsible-detail"
         };
 
         // Returns the user's choice. Deletion and download cancellation only go ahead on true.
-        return (bool)(await ModalService.ShowModal(modalContext: ConfirmModalContent(message, backups), modalOptions) as ModalBoolResult);
+        return (bool)(await ModalService.ShowModal(ConfirmModalContent(message, backups), modalOptions) as ModalBoolResult);
     }
 
     /// <summary>
@@ -1116,7 +1110,7 @@ public class OnlineBackupList
                 // input.
                 __builder2.AddAttribute(246, "Filter", (RenderFragment<DataGridColumn<OnlineBackupModel>>)((filterContext) => (__builder3) =>
                 {
-                    __builder3.OpenComponent<Tooltip>(247);
+                    __builder3.OpenComponent<Privivan.Blazor.Components.Tooltip>(247);
                     __builder3.AddAttribute(248, "ContainerId", RuntimeHelpers.TypeCheck<string>(DataGridId));
                     __builder3.AddAttribute(249, "TooltipAnchor", (RenderFragment<bool>)((context) => (__builder4) =>
                     {
@@ -1144,7 +1138,7 @@ public class OnlineBackupList
                         // Keys the button block to the row item, so rows reordered between pages
                         // do not reuse another row's buttons.
                         __builder3.SetKey(context.GetHashCode());
-                        __builder3.OpenComponent<Tooltip>(260);
+                        __builder3.OpenComponent<Privivan.Blazor.Components.Tooltip>(260);
                         __builder3.AddAttribute(261, "ContainerId", RuntimeHelpers.TypeCheck<string>(DataGridId));
                         __builder3.AddAttribute(262, "TooltipAnchor", (RenderFragment<bool>)((anchorContext) => (__builder4) =>
                         {
@@ -1166,7 +1160,7 @@ public class OnlineBackupList
                         }));
                         __builder3.CloseComponent();
                         __builder3.AddMarkupContent(269, "\n                                            ");
-                        __builder3.OpenComponent<Tooltip>(270);
+                        __builder3.OpenComponent<Privivan.Blazor.Components.Tooltip>(270);
                         __builder3.AddAttribute(271, "ContainerId", RuntimeHelpers.TypeCheck<string>(DataGridId));
                         __builder3.AddAttribute(272, "TooltipAnchor", (RenderFragment<bool>)((anchorContext) => (__builder4) =>
                         {
@@ -1189,7 +1183,7 @@ public class OnlineBackupList
                         }));
                         __builder3.CloseComponent();
                         __builder3.AddMarkupContent(281, "\n                                            ");
-                        __builder3.OpenComponent<Tooltip>(282);
+                        __builder3.OpenComponent<Privivan.Blazor.Components.Tooltip>(282);
                         __builder3.AddAttribute(283, "ContainerId", RuntimeHelpers.TypeCheck<string>(DataGridId));
                         __builder3.AddAttribute(284, "TooltipAnchor", (RenderFragment<bool>)((anchorContext) => (__builder4) =>
                         {

@@ -58,7 +58,7 @@ namespace Discovery.Client.Components.RightPanels
                 _isSigningOut = true;
             }
 
-            await NavigationService.NavigateTo("authentication/logout", replace: true, postNavigateActions: new List<Func<Task>> { async () => await SignOutManager.SetSignOutState() });
+            await NavigationService.NavigateTo("authentication/logout", beforeNavigates: new List<Func<Task>> { async () => await SignOutManager.SetSignOutState() });
 
             // Cleared only after the navigation call completes, so clicks during the logout
             // navigation are ignored.

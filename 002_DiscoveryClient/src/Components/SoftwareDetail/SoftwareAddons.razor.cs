@@ -516,7 +516,7 @@ public class SoftwareAddons : ComponentBase
 
             // The usage block needs both the delivery flag and an active service. The loader shows
             // until GetDigicomptaData has assigned the tuple.
-            if (DeliveryHelper.CanDisplayCode(BatchSets.DigiCompta, Configuration, _authenticationState) && _hasActiveDigiComptaService)
+            if (DeliveryHelper.CanDisplayCode(BatchSets.Digicompta, Configuration, _authenticationState) && _hasActiveDigiComptaService)
             {
                 if (_digicompta == null)
                 {

@@ -379,7 +379,7 @@ namespace Discovery.Client.Components.SoftwareDetail
 
         private void BuildDownloadCell(RenderTreeBuilder builder, SoftwareComponentModel component)
         {
-            builder.OpenComponent<Tooltip>(140);
+            builder.OpenComponent<Privivan.Blazor.Components.Tooltip>(140);
             // Ties the tooltip to the grid container by its id, so the grid's id and this value
             // must stay equal to DataGridId.
             builder.AddAttribute(141, "ContainerId", DataGridId);

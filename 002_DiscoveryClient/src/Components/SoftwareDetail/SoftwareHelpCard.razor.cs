@@ -3,6 +3,7 @@ using Privivan.Blazor.Components.CallToAction;
 using Privivan.Blazor.Components.Icon;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.Extensions.Localization;
 
 namespace Discovery.Client.Components.SoftwareDetail;
 
@@ -13,6 +14,8 @@ public partial class SoftwareHelpCard : ComponentBase
     /// OnInitializedAsync.
     /// </summary>
     [Parameter] public SoftwaresAndServicesModel Model { get; set; } = null!;
+
+    [Inject] private IStringLocalizer<SoftwareHelpCard> Loc { get; set; } = null!;
 
     /// <summary>
     /// Set once during initialization and not recomputed if Model changes later.

@@ -1,7 +1,6 @@
 using Discovery.BusinessLogic.Enumerations;
 using Discovery.BusinessLogic.Helper;
 using Discovery.BusinessLogic.Models;
-using Discovery.BusinessLogic.Prism.Actions;
 using Discovery.BusinessLogic.Services;
 using Discovery.Client.Components.Activation;
 using Discovery.Client.Components.LicensesServices;
@@ -183,7 +182,7 @@ namespace Discovery.Client.Components.SoftwareDetail
         private async Task ManageSoftwareClickAsync(string motif)
         {
             // The motif is stored before showing the modal so the content fragment passes the
-            // right choice (AddUser or AddCompany) as ManageSoftwareChoice.
+            // right choice (AddUsers or AddCompagny) as ManageSoftwareChoice.
             _motif = motif;
             await _manageSoftwareModal.Show();
             // Reset runs after Show so the content component captured inside the modal exists and
@@ -275,7 +274,7 @@ namespace Discovery.Client.Components.SoftwareDetail
                 builder.AddAttribute(34, "CtaStyle", (CtaStyle?)CtaStyle.Text);
                 // The enum name is passed as a string and stored as the motif given to the modal
                 // content.
-                builder.AddAttribute(35, "OnClick", EventCallback.Factory.Create(this, () => ManageSoftwareClickAsync(ManageSoftwareChoiceEnum.AddUser.ToString())));
+                builder.AddAttribute(35, "OnClick", EventCallback.Factory.Create(this, () => ManageSoftwareClickAsync(ManageSoftwareChoiceEnum.AddUsers.ToString())));
                 builder.AddAttribute(36, "id", "softwareDetail_softwareInfo_EditAddUser");
                 builder.CloseComponent();
                 builder.CloseElement();
@@ -296,7 +295,7 @@ namespace Discovery.Client.Components.SoftwareDetail
                 builder.AddAttribute(47, "CtaType", CtaType.Link);
                 builder.AddAttribute(48, "CtaText", SoftwareInfoLoc["EditLabel"].Value);
                 builder.AddAttribute(49, "CtaStyle", (CtaStyle?)CtaStyle.Text);
-                builder.AddAttribute(50, "OnClick", EventCallback.Factory.Create(this, () => ManageSoftwareClickAsync(ManageSoftwareChoiceEnum.AddCompany.ToString())));
+                builder.AddAttribute(50, "OnClick", EventCallback.Factory.Create(this, () => ManageSoftwareClickAsync(ManageSoftwareChoiceEnum.AddCompagny.ToString())));
                 builder.AddAttribute(51, "id", "softwareDetail_softwareInfo_EditAddCompagny");
                 builder.CloseComponent();
                 builder.CloseElement();

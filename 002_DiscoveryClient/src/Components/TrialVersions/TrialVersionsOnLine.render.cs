@@ -373,7 +373,7 @@ public partial class TrialVersionsOnLine
 
     private void BuildResetFilterButton(RenderTreeBuilder builder)
     {
-        builder.OpenComponent<Tooltip>(0);
+        builder.OpenComponent<Privivan.Blazor.Components.Tooltip>(0);
         builder.AddAttribute(1, "ContainerId", DataGridId);
         builder.AddAttribute(2, "TooltipAnchor", (RenderFragment<bool>)(_ => anchor =>
         {
@@ -424,7 +424,7 @@ public partial class TrialVersionsOnLine
         EventCallback onClick, string tooltipKey)
     {
         builder.OpenRegion(sequence);
-        builder.OpenComponent<Tooltip>(0);
+        builder.OpenComponent<Privivan.Blazor.Components.Tooltip>(0);
         builder.AddAttribute(1, "ContainerId", DataGridId);
         builder.AddAttribute(2, "TooltipAnchor", (RenderFragment<bool>)(_ => anchor =>
         {

@@ -100,6 +100,17 @@ public partial class CreateUser : ViewBase<ICreateUserViewModel, UserModel>
         return Task.CompletedTask;
     }
 
+    protected override void OnInitialized()
+    {
+        base.OnInitialized();
+
+        LoadingButtonManager.SetupComponent(this);
+        ViewModel.SaveStart += ViewModel_SaveStart;
+        ViewModel.SaveEnd += ViewModel_SaveEnd;
+        ViewModel.UserCreated += OnUserCreated;
+        ViewModel.EmailAlreadyInUse += OnEmailAlreadyInUse;
+    }
+
     protected override void OnAfterRender(bool firstRender)
     {
         if (firstRender)
@@ -113,11 +124,11 @@ public partial class CreateUser : ViewBase<ICreateUserViewModel, UserModel>
             {
                 // Only the page 1 EditContext is registered; on desktop the wrapper element
                 // scrolls, otherwise the mobile nav menu body found by the selector does.
-                ErrorScrollerHandle.Register(editContext: _page1EditForm?.EditContext, scrollableElementRef: _scrollableElementRef);
+                ErrorScrollerHandle.Register(editContext: _page1EditForm?.EditContext, elementReference: _scrollableElementRef);
             }
             else
             {
-                ErrorScrollerHandle.Register(editContext: _page1EditForm?.EditContext, scrollableSelector: "[data-navmenumobilebody='navmenumobile_Createuser']");
+                ErrorScrollerHandle.Register(editContext: _page1EditForm?.EditContext, querySelector: "[data-navmenumobilebody='navmenumobile_Createuser']");
             }
 
             // Dictionary.Add throws on a duplicate key, so this must stay inside the firstRender

@@ -149,6 +149,17 @@ public partial class CreateUserAlternative : ViewBase<ICreateUserViewModel, User
     }
 
 
+    protected override void OnInitialized()
+    {
+        base.OnInitialized();
+
+        LoadingButtonManager.SetupComponent(this);
+        ViewModel.SaveStart += ViewModel_SaveStart;
+        ViewModel.SaveEnd += ViewModel_SaveEnd;
+        ViewModel.UserCreated += OnUserCreated;
+        ViewModel.EmailAlreadyInUse += OnEmailAlreadyInUse;
+    }
+
     protected override void OnAfterRender(bool firstRender)
     {
         if (this._page == 1)
@@ -173,7 +184,7 @@ public partial class CreateUserAlternative : ViewBase<ICreateUserViewModel, User
             }
             else
             {
-                ErrorScrollerHandle.Register(_page1EditForm?.EditContext, jsSelector: "[data-navmenumobilebody='navmenumobile_Createuser']");
+                ErrorScrollerHandle.Register(_page1EditForm?.EditContext, querySelector: "[data-navmenumobilebody='navmenumobile_Createuser']");
             }
 
             // Dictionary.Add throws on a duplicate key, so this must stay inside the first-render

@@ -10,15 +10,11 @@ using Discovery.Client.Components.Inputs.Helper;
 using Discovery.Client.Components.Inputs.Validations;
 using Discovery.Client.Components.Modals;
 using Discovery.Client.Components.Navigation;
-using Discovery.Client.Components.Tooltips;
 using Discovery.Client.Components.Tutorials;
 using Discovery.Client.Components.UserInformations.PersonalInformations;
 using Discovery.Client.Extensions;
 using Discovery.Client.Helpers;
-using Discovery.Client.Providers;
 using Discovery.Client.Shared;
-using Discovery.Client.Store.Users;
-using Discovery.Dto.Culture;
 using Discovery.Dto.Enumerations;
 using Discovery.Dto.Helpers;
 using Discovery.ViewModels.ViewModel;
@@ -190,7 +186,7 @@ public partial class UsersList : ViewBase<IUsersListViewModel, UserModel>, IWith
     /// </summary>
     private IEnumerable<UserModel> GetUserList()
     {
-        var filteredList = ViewModel.OrderBy(u => u.FirstName);
+        IEnumerable<UserModel> filteredList = ViewModel.OrderBy(u => u.FirstName);
 
         // A blank filter means no filter. The name test is case-insensitive and accepts both "Last
         // First" and "First Last", so "doe jo" and "jo doe" both match Jo Doe.

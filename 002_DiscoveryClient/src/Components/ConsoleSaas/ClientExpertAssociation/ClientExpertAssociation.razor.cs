@@ -1,7 +1,6 @@
 using Discovery.ViewModels.Forms;
 using Discovery.BusinessLogic.Services;
 using Discovery.Client.Components.Buttons;
-using Discovery.Client.Components.Forms;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Discovery.BusinessLogic.Models;

@@ -1,5 +1,4 @@
 using Discovery.BusinessLogic.Enumerations;
-using Discovery.BusinessLogic.Helpers;
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Services;
 using Discovery.Client.Components.Filter;
@@ -7,11 +6,8 @@ using Discovery.Client.Components.Modals;
 using Discovery.Client.Components.Users;
 using Discovery.Client.Extensions;
 using Discovery.Client.Helpers;
-using Discovery.Client.Services.Store.PopupProvider;
 using Discovery.Dto.Enumerations;
 using Discovery.Dto.Saas;
-using Discovery.Dto.Users;
-using Discovery.ViewModels.Services;
 using Discovery.ViewModels.ViewModel;
 using Privivan.Blazor.Components;
 using Privivan.Blazor.Components.Icon;

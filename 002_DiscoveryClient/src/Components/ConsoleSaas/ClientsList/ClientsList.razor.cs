@@ -736,7 +736,7 @@ namespace Discovery.Client.Components.ConsoleSaas.ClientsList
             builder.AddAttribute(195, "Width", "6rem");
             builder.AddAttribute(196, "Filter", (RenderFragment<DataGridColumn<ClientModel>>)(filterContext => filterBuilder =>
             {
-                filterBuilder.OpenComponent<Tooltip>(197);
+                filterBuilder.OpenComponent<Privivan.Blazor.Components.Tooltip>(197);
                 filterBuilder.AddAttribute(198, "ContainerId", DataGridId);
                 filterBuilder.AddAttribute(199, "TooltipAnchor", (RenderFragment<bool>)(anchorContext => anchorBuilder =>
                 {
@@ -761,7 +761,7 @@ namespace Discovery.Client.Components.ConsoleSaas.ClientsList
                 // Keyed by the model's hash code, so a row whose model hashes differently gets a
                 // fresh element instead of reusing the previous one.
                 templateBuilder.SetKey(context.GetHashCode());
-                templateBuilder.OpenComponent<Tooltip>(212);
+                templateBuilder.OpenComponent<Privivan.Blazor.Components.Tooltip>(212);
                 templateBuilder.AddAttribute(213, "ContainerId", DataGridId);
                 templateBuilder.AddAttribute(214, "TooltipAnchor", (RenderFragment<bool>)(anchorContext => anchorBuilder =>
                 {

@@ -124,7 +124,7 @@ namespace Discovery.Client.Components.ConsoleSaas.CreateFolder
         /// </summary>
         private string FolderFieldName
         {
-            get => DeliveryHelper.CanDisplayCode(BatchSets.OnlyScanning, Configuration) ? "FolderName" : "FolderNameOld";
+            get => DeliveryHelper.CanDisplayCode(BatchSets.SaasFolderNameUpdate, Configuration) ? "FolderName" : "FolderNameOld";
         }
 
         /// <summary>
@@ -203,7 +203,7 @@ namespace Discovery.Client.Components.ConsoleSaas.CreateFolder
             // Only one folder name input is rendered. The other field is filled before validation
             // so the hidden field is not empty when the whole model is checked. With OnlyScanning
             // it gets a fixed placeholder; otherwise FolderName takes the entered value.
-            if (DeliveryHelper.CanDisplayCode(BatchSets.OnlyScanning, Configuration))
+            if (DeliveryHelper.CanDisplayCode(BatchSets.SaasFolderNameUpdate, Configuration))
                 ViewModel.FolderNameOld = "NAME";
             else
                 ViewModel.FolderName = ViewModel.FolderNameOld;
@@ -391,7 +391,7 @@ namespace Discovery.Client.Components.ConsoleSaas.CreateFolder
             builder.AddAttribute(36, "class", "text-input");
             builder.AddAttribute(37, CssScope);
 
-            bool canDisplayCode = DeliveryHelper.CanDisplayCode(BatchSets.OnlyScanning, Configuration);
+            bool canDisplayCode = DeliveryHelper.CanDisplayCode(BatchSets.SaasFolderNameUpdate, Configuration);
 
             // OnlyScanning mode binds FolderName with a 60-character limit. Otherwise
             // FolderNameOld is bound with a 20-character limit. Each branch has its own sequence

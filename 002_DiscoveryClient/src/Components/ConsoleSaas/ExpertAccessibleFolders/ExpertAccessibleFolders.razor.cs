@@ -6,7 +6,6 @@ using System.Linq.Expressions;
 using Discovery.BusinessLogic.Enumerations;
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Services;
-using Discovery.BusinessLogic.Services.ProcessService;
 using Discovery.Client.Components.Filter;
 using Discovery.Client.Components.Modals;
 using Discovery.Client.Components.Users;

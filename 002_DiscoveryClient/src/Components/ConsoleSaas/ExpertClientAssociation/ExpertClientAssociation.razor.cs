@@ -4,6 +4,8 @@ using System.Threading.Tasks;
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Services;
 using Discovery.Client.Components.Buttons;
+using Discovery.Client.Components.Inputs;
+using Discovery.Client.Components.Inputs.Helper;
 using Discovery.Client.Components.Spacers;
 using Discovery.ViewModels.Forms;
 using Discovery.ViewModels.ViewModel;
@@ -144,6 +146,46 @@ public partial class ExpertClientAssociation : ViewBase<IExpertClientAssociation
         builder.CloseComponent();
         builder.CloseElement();
         builder.CloseElement();
+    }
+
+    private void RenderAssociationForm(RenderTreeBuilder builder)
+    {
+        builder.OpenComponent<DataAnnotationsValidator>(0);
+        builder.CloseComponent();
+        builder.OpenElement(1, "div");
+        builder.AddAttribute(2, "class", "modal-page");
+        builder.OpenElement(3, "h3");
+        builder.AddContent(4, Loc["ClientInformations"].Value);
+        builder.CloseElement();
+        builder.OpenComponent<Spacer3>(5);
+        builder.AddAttribute(6, "Vertical", true);
+        builder.CloseComponent();
+        RenderField(builder, 10, "CompanyName", () => ViewModel.CompanyName, v => ViewModel.CompanyName = v);
+        RenderField(builder, 20, "FirstName", () => ViewModel.FirstName, v => ViewModel.FirstName = v);
+        RenderField(builder, 30, "LastName", () => ViewModel.LastName, v => ViewModel.LastName = v);
+        RenderField(builder, 40, "Email", () => ViewModel.Email, v => ViewModel.Email = v);
+        RenderField(builder, 50, "Software", () => ViewModel.Software, v => ViewModel.Software = v);
+        RenderField(builder, 60, "ClientLicenceNumber", () => ViewModel.ClientLicenceNumber, v => ViewModel.ClientLicenceNumber = v);
+        builder.CloseElement();
+    }
+
+    private void RenderField(RenderTreeBuilder builder, int sequence, string name, System.Linq.Expressions.Expression<Func<string>> field, Action<string?> setValue)
+    {
+        builder.OpenRegion(sequence);
+        builder.OpenElement(0, "div");
+        builder.AddAttribute(1, "class", "text");
+        builder.OpenComponent<DiscoveryInputText>(2);
+        builder.AddAttribute(3, "Id", InputHelper.CreateId(name, null));
+        builder.AddAttribute(4, "Label", Loc[name].Value);
+        builder.AddAttribute(5, "Value", field.Compile()());
+        builder.AddAttribute(6, "ValueChanged", EventCallback.Factory.Create<string?>(this, setValue));
+        builder.AddAttribute(7, "ValueExpression", field);
+        builder.CloseComponent();
+        builder.OpenComponent<ValidationMessage<string>>(8);
+        builder.AddAttribute(9, "For", field);
+        builder.CloseComponent();
+        builder.CloseElement();
+        builder.CloseRegion();
     }
 
     /// <summary>

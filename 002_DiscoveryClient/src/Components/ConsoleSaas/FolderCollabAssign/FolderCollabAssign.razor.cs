@@ -4,7 +4,6 @@ using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Models.DragAndDrop;
 using Discovery.BusinessLogic.Services;
 using Discovery.Client.Components.Buttons;
-using Discovery.Client.Components.CallToAction;
 using Discovery.Client.Components.DragAndDrop;
 using Discovery.Client.Components.Inputs.Helper;
 using Discovery.Client.Components.Modals;
@@ -45,8 +44,8 @@ namespace Discovery.Client.Components.ConsoleSaas.FolderCollabAssign
         /// Actions are stored as these strings and compared with Equals in the seat count and on
         /// save.
         /// </summary>
-        readonly string _dissociation = AssignmentsActions.Dissociate.ToString();
-        readonly string _association = AssignmentsActions.Associate.ToString();
+        readonly string _dissociation = AssignmentsActions.Dissociation.ToString();
+        readonly string _association = AssignmentsActions.Association.ToString();
 
         private NavMenuMobile _navMenuMobile;
 
@@ -79,6 +78,9 @@ namespace Discovery.Client.Components.ConsoleSaas.FolderCollabAssign
 
         [Inject]
         private IStringLocalizer<UsersList>? UsersListLoc { get; set; }
+
+        [Inject]
+        private IStringLocalizer<Discovery.Client.Pages.UserInformations> UserInfoLoc { get; set; }
 
         [Inject]
         private IStringLocalizer<ConsoleSaas.FolderDetails.FolderDetails>? FolderDetailsLoc { get; set; }
@@ -524,20 +526,20 @@ namespace Discovery.Client.Components.ConsoleSaas.FolderCollabAssign
                 // With unsaved input, a warning asks for confirmation. Exit returns true and lets
                 // the creation modal close, while stay returns false and keeps it open.
                 var modalOption = new ModalOptions(
-                    type: ModalType.Warning,
+                    modalType: ModalType.Warning,
                     title: PersonalInfoLoc["UnsaveTitle"],
                     closeButton: new ModalCloseButton(true),
                     buttons: new[]
                     {
                         new ModalButton(
-                            label: PersonalInfoLoc["UnsaveExitButtonText"],
-                            replaceOptions: true,
-                            returnValue: ModalButton.BoolResult(true),
+                            text: PersonalInfoLoc["UnsaveExitButtonText"],
+                            closeModal: true,
+                            callback: ModalButton.BoolResult(true),
                             cssClass: "btn-2 cta-2"),
                         new ModalButton(
-                            label: PersonalInfoLoc["UnsaveStayButtonText"],
-                            replaceOptions: true,
-                            returnValue: ModalButton.BoolResult(false),
+                            text: PersonalInfoLoc["UnsaveStayButtonText"],
+                            closeModal: true,
+                            callback: ModalButton.BoolResult(false),
                             cssClass: "btn-2 cta"),
                     });
 
@@ -553,7 +555,7 @@ namespace Discovery.Client.Components.ConsoleSaas.FolderCollabAssign
             }, OnCloseCreateUserModal, "btn-round s cta-3 material-icons close");
 
             var options = new ModalOptions(
-                type: ModalType.Info,
+                modalType: ModalType.Info,
                 title: UsersListLoc["CreateUser"],
                 closeButton: closeModalBtn
             )

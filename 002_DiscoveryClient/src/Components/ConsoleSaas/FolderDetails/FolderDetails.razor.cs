@@ -21,9 +21,7 @@ using Microsoft.Extensions.Localization;
 using Discovery.Dto.Enumerations;
 using Discovery.Client.Components.ConsoleSaas.SaasCollaborator;
 using Discovery.Client.Extensions;
-using Discovery.Client.Tools;
 using Microsoft.AspNetCore.Authorization;
-using Discovery.Client.Components.Classes;
 
 namespace Discovery.Client.Components.ConsoleSaas.FolderDetails
 {
@@ -58,6 +56,9 @@ namespace Discovery.Client.Components.ConsoleSaas.FolderDetails
         private IModalService ModalService { get; set; }
         [Inject]
         private IStringLocalizer<FolderDetails> Loc { get; set; }
+
+        [Inject]
+        private IStringLocalizer<Discovery.Client.Pages.Home> LocHome { get; set; }
         [Inject]
         private IStringLocalizer<UserInformations.PersonalInformations.PersonalInformation> PersonalInfoLoc { get; set; }
         [Inject]

@@ -7,7 +7,6 @@ using Discovery.BusinessLogic.Enumerations;
 using Discovery.BusinessLogic.Extensions;
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Services;
-using Discovery.Client.BaseComponents;
 using Discovery.Client.Components.Filter;
 using Discovery.Client.Components.Inputs;
 using Discovery.Client.Components.Modals;
@@ -17,7 +16,6 @@ using Discovery.Client.Extensions;
 using Discovery.Client.Helpers;
 using Discovery.Client.Shared;
 using Discovery.Dto.Enumerations;
-using Discovery.ViewModels.State.Saas;
 using Discovery.ViewModels.ViewModel;
 using Privivan.Blazor.Components;
 using Privivan.Blazor.Components.CallToAction;
@@ -104,6 +102,7 @@ public partial class SaasCollaboratorList : ViewBase<ISaasCollaboratorListViewMo
     [Inject] private IStringLocalizer<SaasCollaboratorList> Loc { get; set; }
     [Inject] private IStringLocalizer<Client.Components.UserInformations.PersonalInformations.PersonalInformation> PersonalInfoLoc { get; set; }
     [Inject] private IStringLocalizer<Client.Components.Users.UsersList> UsersListLoc { get; set; }
+    [Inject] private IStringLocalizer<Discovery.Client.Pages.UserInformations> UserInfoLoc { get; set; }
     [Inject] private IJSRuntime JSRuntime { get; set; }
     [Inject] private IModalService ModalService { get; set; }
     [Inject] public INavigationService NavigationService { get; set; }
@@ -176,7 +175,7 @@ public partial class SaasCollaboratorList : ViewBase<ISaasCollaboratorListViewMo
             var condition = (Privivan.Common.Paginate.Condition)remoteFilter.Value.Condition;
 
             var field = new Field(remoteFilter.Key, condition,
-                   remoteFilter.Value.Value.ToString().RemoveDiacritics());
+                   Discovery.BusinessLogic.Helper.StringHelper.RemoveDiacritics(remoteFilter.Value.Value.ToString()));
 
             fields.Add(field);
         }
@@ -372,8 +371,8 @@ public partial class SaasCollaboratorList : ViewBase<ISaasCollaboratorListViewMo
         }
 
         // Both names are capitalized before they are put into the localized message.
-        await ModalService.ShowSuccessModal(UsersListLoc[nameof(Localization.Client.Components.Users.UsersList.UserCreatedTitle)],
-            string.Format(UsersListLoc[nameof(Localization.Client.Components.Users.UsersList.UserCreatedMessage)],
+        await ModalService.ShowSuccessModal(UsersListLoc["UserCreatedTitle"],
+            string.Format(UsersListLoc["UserCreatedMessage"],
                 userModel.FirstName.Capitalize(), userModel.LastName.Capitalize()));
 
         await Utilities.HandleFilterRuleValueChangedAsync(_grid, _firstNameColumn, new ChangeEventArgs() { Value = null});
@@ -391,8 +390,8 @@ public partial class SaasCollaboratorList : ViewBase<ISaasCollaboratorListViewMo
     public async Task EmailAlreadyInUse(string firstName, string lastName, string email)
     {
         await ModalService.CloseModal(new ModalResult<bool>() { TypedState = true }, false);
-        await ModalService.ShowWarningModal(UsersListLoc[nameof(Localization.Client.Components.Users.UsersList.EmailAlreadyInUsePopupTitle)],
-            string.Format(UsersListLoc[nameof(Localization.Client.Components.Users.UsersList.EmailAlreadyInUsePopupMessage)],
+        await ModalService.ShowWarningModal(UsersListLoc["EmailAlreadyInUsePopupTitle"],
+            string.Format(UsersListLoc["EmailAlreadyInUsePopupMessage"],
                 firstName.Capitalize(), lastName.Capitalize(), email));
     }
     
@@ -426,7 +425,7 @@ public partial class SaasCollaboratorList : ViewBase<ISaasCollaboratorListViewMo
     #region IWithBreadcrumbPage
 
     public Task<string> Url => Task.FromResult(PageUrls.MyCollabs);
-    public Task<string> Title => Task.FromResult(Loc[nameof(Localization.Client.Components.ConsoleSaas.SaasCollaborator.SaasCollaboratorList.BreadcrumbTitle)].Value);
+    public Task<string> Title => Task.FromResult(Loc["BreadcrumbTitle"].Value);
 
     /// <summary>
     /// Pages from which this page may be reached in the breadcrumb: the SaaS console first, then
@@ -698,7 +697,7 @@ public partial class SaasCollaboratorList : ViewBase<ISaasCollaboratorListViewMo
     /// </summary>
     private void RenderResetFilter(RenderTreeBuilder builder)
     {
-        builder.OpenComponent<Tooltip>(0);
+        builder.OpenComponent<Privivan.Blazor.Components.Tooltip>(0);
         builder.AddAttribute(1, "ContainerId", DataGridId);
         builder.AddAttribute(2, "TooltipAnchor", new RenderFragment<bool>(_ => anchorBuilder =>
         {
@@ -728,7 +727,7 @@ public partial class SaasCollaboratorList : ViewBase<ISaasCollaboratorListViewMo
                 builder.AddAttribute(1, "class", "grid-btns");
                 builder.SetKey(context.GetHashCode());
 
-                builder.OpenComponent<Tooltip>(2);
+                builder.OpenComponent<Privivan.Blazor.Components.Tooltip>(2);
                 builder.AddAttribute(3, "ContainerId", DataGridId);
                 builder.AddAttribute(4, "TooltipAnchor", new RenderFragment<bool>(_ => anchorBuilder =>
                 {

@@ -42,6 +42,12 @@ public partial class SaasCollaboratorDetails : ViewBase<ISaasCollaboratorDetails
     private IStringLocalizer<UsersList> UsersListLoc { get; set; }
 
     [Inject]
+    private IStringLocalizer<Discovery.Client.Pages.UserInformations> UserInfoLoc { get; set; }
+
+    [Inject]
+    private IStringLocalizer<Discovery.Client.Pages.Home> LocHome { get; set; }
+
+    [Inject]
     private IModalService ModalService { get; set; }
 
     [Inject]

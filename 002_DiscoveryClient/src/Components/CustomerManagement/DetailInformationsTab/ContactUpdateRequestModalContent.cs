@@ -5,6 +5,7 @@ using Discovery.Client.Components.Modals;
 using Discovery.Client.Components.Spacers;
 using Discovery.ViewModels.Forms;
 using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.Localization;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
@@ -14,6 +15,8 @@ namespace Discovery.Client.Components.CustomerManagement.DetailInformationsTab;
 
 public partial class ContactUpdateRequestModalContent : ComponentBase
 {
+    [Inject] private IStringLocalizer<ContactUpdateRequestModalContent> Loc { get; set; } = default!;
+
     /// <summary>
     /// Scope attribute added to each element so the component's scoped CSS rules match them.
     /// </summary>

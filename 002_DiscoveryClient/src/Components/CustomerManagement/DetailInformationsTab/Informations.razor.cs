@@ -1,12 +1,10 @@
 namespace Discovery.Client.Components.CustomerManagement.DetailInformationsTab;
 
-using Discovery.BusinessLogic.Configurations;
-using Discovery.BusinessLogic.Constants;
 using Discovery.BusinessLogic.Enumerations;
 using Discovery.BusinessLogic.Extensions;
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Services;
-using Discovery.Client.Components.CustomerManagement.ClientDetail;
+using Discovery.BusinessLogic.Services.PhoneService;
 using Discovery.Client.Components.Modals;
 using Discovery.Client.Extensions;
 using Discovery.Client.Shared;
@@ -14,6 +12,7 @@ using Privivan.Blazor.Components.CallToAction;
 using Privivan.Blazor.Components.Icon;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.Extensions.Localization;
 using PhoneNumbers;
 using ZalnoMex.Blazor.MVVM;
 using HeadTitle = Microsoft.AspNetCore.Components.Web.Extensions.Head.Title;
@@ -23,6 +22,23 @@ using HeadTitle = Microsoft.AspNetCore.Components.Web.Extensions.Head.Title;
 /// </summary>
 public partial class Informations : ComponentBase, IWithBreadcrumbPage
 {
+    [Inject] private IStringLocalizer<Informations> Loc { get; set; } = default!;
+    [Inject] private IMediaQueriesService MediaQueriesService { get; set; } = default!;
+    [Inject] private ICustomerManagementService CustomerManagementService { get; set; } = default!;
+    [Inject] private IPhoneService PhoneService { get; set; } = default!;
+    [Inject] private IModalService ModalService { get; set; } = default!;
+    [Inject] private IUserService UserService { get; set; } = default!;
+    [Inject] public INavigationService NavigationService { get; set; } = default!;
+
+    [Parameter] public string CustomerPcfCode { get; set; } = string.Empty;
+
+    private MediaQueries MediaQueries = default!;
+    private CustomerManagementDetailInformationsModel? _detailInformations;
+    private Modal _clientUpdateRequestModal = default!;
+    private ModalOptions _clientUpdateRequestModalOptions = default!;
+    private ContactUpdateRequestModalContent _contactUpdateRequestModalContent = default!;
+    private ContactUpdateModel ContactUpdateModel { get; } = new();
+
     #region Properties
 
     /// <summary>
@@ -412,12 +428,12 @@ public partial class Informations : ComponentBase, IWithBreadcrumbPage
 
     /// <summary>
     /// RequestType is set only here. Reset never overwrites it, so every request from this page
-    /// keeps the Coordinates type.
+    /// keeps the ContactUpdate type.
     /// </summary>
     public Informations() =>
         ContactUpdateModel = new ContactUpdateModel
         {
-            RequestType = CustomerManagementClientUpdate.Coordinates.ToString(),
+            RequestType = CustomerManagementClientUpdate.ContactUpdate.ToString(),
         };
 
     #endregion

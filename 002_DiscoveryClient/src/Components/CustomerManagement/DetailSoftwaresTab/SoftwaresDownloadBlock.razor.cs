@@ -8,7 +8,6 @@ using Discovery.Client.Components.LicensesServices;
 using Discovery.Client.Components.Modals;
 using Discovery.Client.Components.SoftwareDetail.SoftwareDownload;
 using Discovery.Client.Extensions;
-using Discovery.Client.Helper;
 using Discovery.Client.Shared;
 using Privivan.Authentification.Dtos;
 
@@ -36,7 +35,7 @@ public partial class SoftwaresDownloadBlock : ComponentBase
     private ModalOptions _sendDownloadLinkModalOptions;
     private SendDownloadLinkModalContent _sendDownloadLinkModalContent;
 
-    private DiscoveryToggleSwitch ProhibitionSwitch { get; set; }
+    private ToggleSwitch ProhibitionSwitch { get; set; }
 
     private SoftwareDownloadModel _softwareDownloadModel;
 

@@ -12,6 +12,8 @@ using DiscoveryTabClass = DiscoveryTab.DiscoveryTab;
 
 public partial class CustomerManagementDetailTrialVersions : ComponentBase
 {
+    [Inject] private IStringLocalizer<CustomerManagementDetailTrialVersions> Loc { get; set; } = default!;
+
     private ModalOptions _modalOptions = default!;
     private Modal _createModal = null!;
     private CustomerManagementCreateTrialVersionModalContent _modalContent = null!;
@@ -66,13 +68,13 @@ public partial class CustomerManagementDetailTrialVersions : ComponentBase
             {
                 _tabContainer.SetActiveTab(_saasTab);
                 await _saasTabContent.RefreshDataGrid();
-                await _modalContent.RefreshArticles(refreshSaasResources: true);
+                await _modalContent.RefreshArticles(refreshSaas: true);
             }
             else
             {
                 _tabContainer.SetActiveTab(_desktopTab);
                 await _desktopTabContent.RefreshDataGrid();
-                await _modalContent.RefreshArticles(refreshDesktopResources: true);
+                await _modalContent.RefreshArticles(refreshDesktop: true);
             }
 
             // The confirmation names the e-mail address held in the dialog model, which need not

@@ -8,10 +8,7 @@ using System.Threading.Tasks;
 using Discovery.BusinessLogic.Helper;
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Services;
-using Discovery.Client.Classes;
 using Discovery.Client.Components.Filter;
-using Discovery.Client.Components.Modal;
-using Discovery.Client.Components.Spinner;
 using Discovery.Client.Helpers;
 using Privivan.Blazor.Components;
 using Privivan.Common.Paginate;
@@ -25,6 +22,8 @@ namespace Discovery.Client.Components.CustomerManagement.DetailTrialVersionsTab;
 
 public partial class CustomerManagementDetailTrialVersionsTab : ComponentBase
 {
+    [Inject] private IStringLocalizer<CustomerManagementDetailTrialVersionsTab> Loc { get; set; } = default!;
+
     [Inject]
     private ICustomerManagementService CustomerManagementService { get; set; }
     [Inject]
@@ -234,14 +233,14 @@ public partial class CustomerManagementDetailTrialVersionsTab : ComponentBase
                      if (!SaasTrialVersionsStatusExtensions.SaasTrialVersionsStatusFromString((string)f.Value!.Value, out convertedSaasValue))
                          continue;
 
-                     testStatus = convertedSaasValue is SaasTrialVersionsStatus.Pending;
+                     testStatus = convertedSaasValue is SaasTrialVersionsStatus.FolderCreated;
                 }
                 else
                 {
                     if (!DesktopTrialVersionsStatusExtensions.DesktopTrialVersionsStatusFromString((string)f.Value!.Value, out convertedDesktopValue))
                         continue;
 
-                    testStatus = convertedDesktopValue is DesktopTrialVersionsStatus.Pending;
+                    testStatus = convertedDesktopValue is DesktopTrialVersionsStatus.Downloaded;
                 }
 
                 // The server filters status through IsSetup, not StatusAsString. Choosing Pending

@@ -6,4 +6,9 @@ namespace Discovery.Client.Components.Inputs.Validations;
 public class ErrorScrollerAction
 {
     public Func<Task> Action { get; set; }
+
+    /// <summary>
+    /// Selector of the element that scrolls for this action (the mobile panel body).
+    /// </summary>
+    public string? AttributeToScroll { get; set; }
 }

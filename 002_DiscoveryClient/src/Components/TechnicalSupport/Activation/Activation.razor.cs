@@ -2,12 +2,12 @@ using System.Collections.Generic;
 using Discovery.BusinessLogic;
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Services;
-using Discovery.ViewModels.ViewModels.TechnicalSupport.Activation;
 using Privivan.Blazor.Components.CallToAction;
 using Privivan.WebApi.Si.Dto;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web.Extensions.Head;
 using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.Localization;
 using ZalnoMex.Blazor.MVVM;
 using System.Threading.Tasks;
 
@@ -15,6 +15,14 @@ namespace Discovery.Client.Components.TechnicalSupport.Activation;
 
 public partial class Activation: ComponentBase, IWithBreadcrumbPage
 {
+    [Inject] private IStringLocalizer<Activation> Loc { get; set; } = null!;
+    [Inject] private IConfiguration Configuration { get; set; } = null!;
+    [Inject] private IMediaQueriesService MediaQueriesService { get; set; } = null!;
+    [Inject] private IUserService UserService { get; set; } = null!;
+    [Inject] public INavigationService NavigationService { get; set; } = null!;
+
+    private MediaQueries MediaQueries { get; set; } = null!;
+
     /// <summary>
     /// Static, so every instance of this page shares one model; OnInitialized overwrites its
     /// RvdPcfCode with the current user's code each time the page is created.

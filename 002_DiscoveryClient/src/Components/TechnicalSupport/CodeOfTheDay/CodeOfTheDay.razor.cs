@@ -4,8 +4,6 @@ using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Services;
 using Discovery.Client.Components.Inputs;
 using Discovery.Client.Components.Spacers;
-using Discovery.Client.Components.Tables;
-using Discovery.Client.Store.LicenseStore;
 using Privivan.Blazor.Components;
 using Privivan.Blazor.Components.CallToAction;
 using Privivan.Blazor.Components.DataGrid;
@@ -14,6 +12,7 @@ using Privivan.Common.Paginate;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.Extensions.Localization;
 using ZalnoMex.Blazor.MVVM;
 
 using System.Diagnostics.CodeAnalysis;
@@ -23,6 +22,35 @@ namespace Discovery.Client.Components.TechnicalSupport.CodeOfTheDay
 {
     public partial class CodeOfTheDay : ComponentBase, IWithBreadcrumbPage
     {
+        [Inject] private IStringLocalizer<CodeOfTheDay> Loc { get; set; } = null!;
+        [Inject] private IMediaQueriesService MediaQueriesService { get; set; } = null!;
+        [Inject] private ICodeOfTheDayService CodeOfTheDayService { get; set; } = null!;
+        [Inject] private ITierService TierService { get; set; } = null!;
+        [Inject] public INavigationService NavigationService { get; set; } = null!;
+
+        private MediaQueries MediaQueries = null!;
+        private CodeOfTheDayStep _currentStep = CodeOfTheDayStep.Licence;
+        private List<CodeOfTheDayStep> _doneStep;
+        private int _skip;
+        private int _take;
+        private string _searchCache = string.Empty;
+        private int _selectedLicenseNumber;
+        private Dictionary<int, string> _licensesDataSource = new();
+        private List<CodeOfTheDayLicenseModel> _codeOfTheDayLicensesCache;
+        private List<int> _noCodeOfTheDaylicenses;
+        private List<CodeOfTheDayActionModel> _reasons = new();
+        private Dictionary<string, string> _reasonsDataSource;
+        private string _selectedReasonKey = string.Empty;
+        private bool _isValidSelect;
+        private DateTime _timeLimit;
+        private DateTime PreviousDay { get; set; }
+        private DateTime CurrentDay { get; set; }
+        private DateTime NextDay { get; set; }
+        private string InvalidLicenseMessage { get; set; } = string.Empty;
+        private string _theCode = string.Empty;
+        private DiscoveryInputAutocomplete<int> _licenseAutocomplete = null!;
+        private string LicenceIcon => IconsManager.GetSvg(Icons.License).Value;
+
         private string _stepKeyLabel => MediaQueries.IsDesktop ? Loc["StepKey"] : Loc["StepKeyMobile"];
         private string IsLicenceActiveClass => _currentStep == CodeOfTheDayStep.Licence ? "active" : string.Empty;
         private string IsReasonActiveClass => _currentStep == CodeOfTheDayStep.Reason ? "active" : string.Empty;

@@ -35,6 +35,7 @@ public partial class CompanyName : ViewBase<ICompanyNameViewModel, CompanyNameMo
     [Inject] public IUserService UserService { get; set; } = null!;
     [Inject] private IStringLocalizer<CompanyName> LocCompanyName { get; set; } = null!;
     [Inject] private IStringLocalizer<PersonalInformation> PersonalInformationLoc { get; set; } = null!;
+    [Inject] private IStringLocalizer<Discovery.Client.Pages.CustomerManagement> LocCustomerManagement { get; set; } = null!;
     [Inject] private IModalService ModalService { get; set; } = null!;
     [CascadingParameter] private NavMenuMobileHandle? NavMenuMobileHandle { get; set; }
 

@@ -126,7 +126,7 @@ public class ContactInformations
                 
                     ErrorScrollerHandle.Register(
                         EditContext,
-                        containerCssSelector: selector
+                        querySelector: selector
                     );
                 
             }

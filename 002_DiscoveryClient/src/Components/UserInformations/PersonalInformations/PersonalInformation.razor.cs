@@ -30,6 +30,10 @@ namespace Discovery.Client.Components.UserInformations.PersonalInformations
         /// events.
         /// </summary>
         public const string SaveLoadingButtonId = "F654A5AA-73C4-4874-899E-3B734E0FA159";
+        /// <summary>
+        /// Resource key of the message shown when exactly one field is in error.
+        /// </summary>
+        public const string SingleFieldInError = nameof(SingleFieldInError);
         public Task<string> Url => Task.FromResult(PageUrls.PersonalInformationsInfos);
         public Task<string> Title => WaitForUserInformationBreadcrumb();
         public IEnumerable<string> AllowedAncestorUrls
@@ -57,6 +61,8 @@ namespace Discovery.Client.Components.UserInformations.PersonalInformations
         [Inject]
         private IStringLocalizer<CompanyName> CompanyNameLoc { get; set; }
         [Inject]
+        private IStringLocalizer<Discovery.Client.Pages.UserInformations> UserInformationsLoc { get; set; }
+        [Inject]
         public INavigationService NavigationService { get; set; }
         [Inject]
         public IUserService UserService { get; set; }
@@ -78,6 +84,8 @@ namespace Discovery.Client.Components.UserInformations.PersonalInformations
         public IModalOptions SavedModalOptions { get; private set; }
         [CascadingParameter]
         private ErrorScrollerHandle ErrorScrollerHandle { get; set; }
+        [CascadingParameter]
+        private Discovery.Client.Pages.UserInformations UserInformationsPage { get; set; }
         private int _contactId;
         [Parameter] public int ContactId
         {

@@ -42,6 +42,8 @@ namespace Discovery.Client.Components.UserInformations.PersonalInformations
 
         [Inject]
         private IStringLocalizer<PersonalInformation> PersonalInformationLoc { get; set; } = default!;
+        [Inject]
+        private IStringLocalizer<Discovery.Client.Pages.UserInformations> UserInformationsLoc { get; set; } = default!;
 
         [Inject]
         private IConfiguration Configuration { get; set; } = default!;

@@ -1,7 +1,6 @@
 using Discovery.Client.Components.Inputs;
 using Discovery.Client.Components.Inputs.Validations;
 using Discovery.Client.Components.Spacers;
-using Discovery.Client.Components.Tools.MediaQueries;
 using Discovery.Client.Shared;
 using Discovery.ViewModels.ViewModel.UpdateViewModel;
 using Discovery.ViewModels.Forms;

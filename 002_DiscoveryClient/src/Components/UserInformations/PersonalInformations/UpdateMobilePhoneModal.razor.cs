@@ -24,8 +24,8 @@ namespace Discovery.Client.Components.UserInformations.PersonalInformations
     /// Save on the mobile footer button runs SaveViewAsync; SaveStart and SaveEnd are raised around
     /// it so the button can show its loading text while the save runs.
     /// </summary>
-    [LoadingButtonEvents(buttonId: SaveLoadingButtonId, saveOnClick: nameof(SaveViewAsync),
-        startSaveEvent: nameof(SaveStart), endSaveEvent: nameof(SaveEnd))]
+    [LoadingButtonEvents(SaveLoadingButtonId, nameof(SaveViewAsync),
+        nameof(SaveStart), nameof(SaveEnd))]
     public class UpdateMobilePhoneModal : ViewBase<IMobilePhoneViewModel, MobilePhoneModel>, IUpdateSecurityAndConnexionModal
     {
         #region Constants

@@ -1,7 +1,5 @@
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Services;
-using Discovery.BusinessLogic.Store.Translations;
-using Discovery.Client.Pages.Admin;
 using Discovery.ViewModels.ViewModel;
 using Privivan.Blazor.Components.CallToAction;
 using Privivan.Blazor.Components.Icon;

@@ -132,7 +132,7 @@ namespace Discovery.Client.Components.UserInformations.UserProfiles
                     ErrorScrollerHandle.Register(
                         _editContext,
                         null,
-                        null,
+                        default(ElementReference?),
                         null,
                         headerClassId);
 
@@ -215,7 +215,7 @@ namespace Discovery.Client.Components.UserInformations.UserProfiles
         protected override async Task OnInitializedAsync()
         {
             await base.OnInitializedAsync();
-            await this.SetupBreadcrumb();
+            await ((IWithBreadcrumbPage)this).SetupBreadcrumb();
         }
 
         private void ViewModel_SaveStart()
@@ -367,13 +367,13 @@ namespace Discovery.Client.Components.UserInformations.UserProfiles
             if (userService.CurrentUser.ContactId == userService.AuthentifiedUser.ContactId)
             {
                 return tutorialManager.GetTutorial(userService.AuthentifiedUser.Profile, loc, 
-                    new string[] { nameof(TutorialText.Welcome), nameof(TutorialText.LeftMenu), nameof(TutorialText.Header), nameof(TutorialText.Profiles), nameof(TutorialText.PersonalInformations), nameof(TutorialText.PreferencesCenter), 
-                        nameof(TutorialText.UserList), nameof(TutorialText.UserList_Admin), nameof(TutorialText.PersonalInformations_Admin), nameof(TutorialText.PreferencesCenter_Admin), nameof(TutorialText.Profiles_Admin) });
+                    new string[] { nameof(TutorialManager.Welcome), nameof(TutorialManager.LeftMenu), nameof(TutorialManager.Header), nameof(TutorialManager.Profiles), nameof(TutorialManager.PersonalInformations), nameof(TutorialManager.PreferencesCenter), 
+                        nameof(TutorialManager.UserList), nameof(TutorialManager.UserList_Admin), nameof(TutorialManager.PersonalInformations_Admin), nameof(TutorialManager.PreferencesCenter_Admin), nameof(TutorialManager.Profiles_Admin) });
             }
 
             return tutorialManager.GetTutorial(userService.AuthentifiedUser.Profile, loc, 
-                new string[] { nameof(TutorialText.Welcome), nameof(TutorialText.LeftMenu), nameof(TutorialText.Header), nameof(TutorialText.Profiles_Admin), nameof(TutorialText.PersonalInformations_Admin), nameof(TutorialText.PreferencesCenter_Admin), 
-                    nameof(TutorialText.UserList), nameof(TutorialText.UserList_Admin), nameof(TutorialText.PersonalInformations), nameof(TutorialText.PreferencesCenter), nameof(TutorialText.Profiles) });
+                new string[] { nameof(TutorialManager.Welcome), nameof(TutorialManager.LeftMenu), nameof(TutorialManager.Header), nameof(TutorialManager.Profiles_Admin), nameof(TutorialManager.PersonalInformations_Admin), nameof(TutorialManager.PreferencesCenter_Admin), 
+                    nameof(TutorialManager.UserList), nameof(TutorialManager.UserList_Admin), nameof(TutorialManager.PersonalInformations), nameof(TutorialManager.PreferencesCenter), nameof(TutorialManager.Profiles) });
         }
 
         /// <summary>

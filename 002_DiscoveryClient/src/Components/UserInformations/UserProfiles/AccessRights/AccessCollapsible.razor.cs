@@ -1,6 +1,5 @@
 using Blazored.LocalStorage;
 using Discovery.BusinessLogic.Services;
-using Discovery.Client.Components.Editors;
 using Privivan.Blazor.Components.Icon;
 using Privivan.Authentification.Dtos;
 using Fluxor;
@@ -11,8 +10,6 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
 using System.Security.Claims;
 using SubscriptionsDtos;
-using Discovery.Client.Lib;
-using Discovery.Client.Interfaces;
 using ZalnoMex.Blazor.MVVM;
 using Discovery.Client.Components.Spacers;
 

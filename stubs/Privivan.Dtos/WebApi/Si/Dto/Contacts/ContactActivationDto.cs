@@ -14,4 +14,15 @@ public class ContactActivationDto
     public string? TelM { get; set; }
     /// <summary>Contact kind; the wizard sets "PRI" (primary contact) before creating it.</summary>
     public string? CctType { get; set; }
+    public string? RaisonSociale { get; set; }
+    public string? Rue { get; set; }
+    public string? Complement { get; set; }
+    public string? Batiment { get; set; }
+    public string? CodePostal { get; set; }
+    public string? Ville { get; set; }
+    public string? CodePays { get; set; }
+    public string? Pays { get; set; }
+    public string? NomCabinet { get; set; }
+    public string? TelephoneCabinet { get; set; }
+    public string? CodePostalCabinet { get; set; }
 }
