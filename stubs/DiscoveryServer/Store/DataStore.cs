@@ -44,8 +44,30 @@ public partial class DataStore
     public List<StoredUser> Users => Data.Users;
     public List<StoredArticle> Articles => Data.Articles;
 
+    /// <summary>Reads seed.json, then adds the lists of each seed.area.json beside it.</summary>
     public static DataStore Load(string path)
-        => new(JsonSerializer.Deserialize<SeedData>(File.ReadAllText(path), JsonOptions) ?? new SeedData());
+    {
+        var data = Read(path);
+        foreach (var areaPath in Directory.GetFiles(Path.GetDirectoryName(path)!, "seed.*.json").Order())
+        {
+            var area = Read(areaPath);
+            foreach (var property in typeof(SeedData).GetProperties())
+            {
+                if (property.GetValue(area) is System.Collections.IList items && property.GetValue(data) is System.Collections.IList list)
+                {
+                    foreach (var item in items)
+                    {
+                        list.Add(item);
+                    }
+                }
+            }
+        }
+
+        return new(data);
+    }
+
+    private static SeedData Read(string path)
+        => JsonSerializer.Deserialize<SeedData>(File.ReadAllText(path), JsonOptions) ?? new SeedData();
 
     public StoredTier? FindTier(string? pcfCode)
         => Tiers.FirstOrDefault(t => string.Equals(t.Tier.PcfCode, pcfCode, StringComparison.OrdinalIgnoreCase));

@@ -7,10 +7,10 @@ using Privivan.Authentification.Dtos.Users;
 namespace DiscoveryServer.Store;
 
 /// <summary>
-/// Everything the server knows at start. A job issue that needs more data adds a list here and
-/// the matching array to seed.json.
+/// Everything the server knows at start. A job issue that needs more data adds its lists in a
+/// partial file of its own (SeedData.Area.cs) and their arrays in Data/seed.area.json.
 /// </summary>
-public class SeedData
+public partial class SeedData
 {
     public List<StoredTier> Tiers { get; set; } = new();
     public List<StoredUser> Users { get; set; } = new();
