@@ -75,7 +75,7 @@ namespace Discovery.Client
             // The tutorial services and user profile provider are single instances, so tutorial
             // progress and the loaded profile stay shared across pages.
             services.AddSingleton<TutorialManager>();
-            services.AddSingleton<TutorialLauncher>();
+            services.AddScoped<TutorialLauncher>();
             services.AddSingleton<UserProfileProvider>();
             // Singletons are created once per app instance, which in WebAssembly means once per
             // browser tab. Any transient they take in their constructor is captured for that whole

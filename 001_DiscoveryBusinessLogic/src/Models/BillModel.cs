@@ -23,7 +23,15 @@ public class BillModel
     public string? Number { get; set; }
     public PaymentModeDto PaymentMode { get; set; }
     public PaymentStatusDto StatusBill { get; set; }
-    public string StatusBillAsString => StatusBill.ToString();
+    /// <summary>
+    /// What the bills list's filters hold (its FilterContext&lt;BillModel&gt;), not bill data.
+    /// </summary>
+    public string? StatusBillAsString { get; set; }
+    public string? PaymentModeAsString { get; set; }
+    public string? TypologyAsString { get; set; }
+    public string? FilterAmountAllTaxes { get; set; }
+    public DateTime StartDateLocal { get; set; }
+    public DateTime EndDateLocal { get; set; }
     public TypologyDto Typology { get; set; }
     public bool IsBankSchedule { get; set; }
 

@@ -20,6 +20,14 @@ public class CreditModel
     public TypologyDto Typology { get; set; }
 
     /// <summary>
+    /// What the credits list's filters hold (its FilterContext&lt;CreditModel&gt;), not credit data.
+    /// </summary>
+    public string? TypologyAsString { get; set; }
+    public string? AmountAllTaxesAsString { get; set; }
+    public DateTime StartDateLocal { get; set; }
+    public DateTime EndDateLocal { get; set; }
+
+    /// <summary>
     /// Link to the credit's document; HasDownloadLink tells whether it can be downloaded.
     /// </summary>
     public string DowloadLink { get; set; } = string.Empty;

@@ -217,7 +217,7 @@ public class NavigationService : INavigationService, IDisposable
 
     void NavigationManager_LocationChanged(object sender, LocationChangedEventArgs e) {
         // Links are refreshed before LocationChanged subscribers run.
-        foreach (var navLink in _linkComponents) {
+        foreach (var navLink in _linkComponents.ToList()) {
             navLink.Refresh();
         }
 

@@ -35,12 +35,14 @@ public class UsersListViewModel : ViewModelBase<UserModel>, IUsersListViewModel
 {
     private readonly IUserService _userService;
     private readonly ILoginService _loginService;
+    private readonly IContactService _contactService;
     private readonly List<UserModel> _users = new();
 
-    public UsersListViewModel(IUserService userService, ILoginService loginService)
+    public UsersListViewModel(IUserService userService, ILoginService loginService, IContactService contactService)
     {
         _userService = userService;
         _loginService = loginService;
+        _contactService = contactService;
     }
 
     public event Action? DeleteStart;
@@ -78,6 +80,8 @@ public class UsersListViewModel : ViewModelBase<UserModel>, IUsersListViewModel
         if (!string.IsNullOrWhiteSpace(pcfCode))
         {
             _users.AddRange(await _loginService.GetUsers(pcfCode) ?? Array.Empty<UserModel>());
+            var primaryContactId = (await _contactService.GetPrimaryContactId(pcfCode)).Content;
+            _users.ForEach(u => u.IsPrimaryContact = primaryContactId != 0 && u.ContactId == primaryContactId);
         }
     }
 

@@ -16,8 +16,15 @@ public static class ApiEndpoints
             .RequireAuthorization(policy => policy.AddAuthenticationSchemes(JwtBearerDefaults.AuthenticationScheme).RequireAuthenticatedUser());
 
         api.MapLogin();
+        api.MapUsers();
         api.MapTier();
         api.MapCms();
+        api.MapDemoLinks();
+        api.MapAccount(app);
+        api.MapZendesk();
+        api.MapTrialVersions();
+        api.MapOnlineBackup();
+        api.MapBilling(app);
 
         // An API route nobody wrote answers 404 (not the client's index.html) and is logged, so a
         // missing endpoint shows in the server's output.

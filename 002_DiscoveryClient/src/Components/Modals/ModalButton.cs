@@ -148,7 +148,8 @@ public class ModalButton : ComponentBase, IModalButton
     {
         builder.OpenElement(0, "button");
         builder.AddAttribute(1, "class", CssClass);
-        builder.AddAttribute(2, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, Execute));
+        // A button built in code is never attached, so the modal that shows it handles the click.
+        builder.AddAttribute(2, "onclick", EventCallback.Factory.Create<MouseEventArgs>((object?)Modal ?? this, Execute));
         builder.AddMultipleAttributes(3, AdditionalAttributes);
         builder.AddContent(4, Text);
         builder.CloseElement();

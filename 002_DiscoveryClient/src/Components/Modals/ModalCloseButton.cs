@@ -16,6 +16,7 @@ public class ModalCloseButton : ModalButton
     /// <summary>
     /// Leaves Callback null; SetParametersAsync fills it from StopNavigation.
     /// </summary>
+    [Microsoft.Extensions.DependencyInjection.ActivatorUtilitiesConstructor]
     public ModalCloseButton() : base("close", true, null, "btn-round s cta-3 material-icons close")
     {
     }
@@ -43,7 +44,9 @@ public class ModalCloseButton : ModalButton
     {
         builder.OpenElement(0, "div");
         builder.AddAttribute(1, "class", CssClass);
-        builder.AddAttribute(2, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, Execute));
+        // Built in code (never attached, no parameters set): the modal handles the click, default result.
+        Callback ??= BoolResult(StopNavigation);
+        builder.AddAttribute(2, "onclick", EventCallback.Factory.Create<MouseEventArgs>((object?)Modal ?? this, Execute));
         builder.AddContent(3, Text);
         builder.CloseElement();
     }

@@ -29,6 +29,7 @@ public class ModalLoadingButton : ComponentBase, IModalButton, IDisposable
 
     #region Constructor(s)
 
+    [Microsoft.Extensions.DependencyInjection.ActivatorUtilitiesConstructor]
     public ModalLoadingButton()
         : base()
     {

@@ -502,7 +502,8 @@ public class OnlineBackupList
 
     private string CreateFileDownloadUrl(OnlineBackupModel backup)
     {
-        return $"{ServerOptions.Value.Host}/api/v1/OnlineBackup/download/{backup.Id}";
+        // Host ends with a slash in the settings; "//api" would not reach the API.
+        return $"{ServerOptions.Value.Host.TrimEnd('/')}/api/v1/OnlineBackup/download/{backup.Id}";
     }
 
     private bool CanDeleteBackup(OnlineBackupModel backup)

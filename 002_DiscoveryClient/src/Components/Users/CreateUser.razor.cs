@@ -75,7 +75,7 @@ public partial class CreateUser : ViewBase<ICreateUserViewModel, UserModel>
     private string Page1ActiveClass => _page == 0 ? "active" : string.Empty;
     private string Page2ActiveClass => _page == 1 ? "active" : string.Empty;
 
-    private Profile[] Profiles { get; set; }
+    private Profile[] Profiles { get; set; } = { Profile.Discovery_Administrator, Profile.Discovery_Accounting, Profile.Discovery_Sales, Profile.Discovery_Technical, Profile.Discovery_TechnicalSales };
 
     private string Page1VisibilityClass => _page == 0 ? string.Empty : "collapsed";
     private string Page2VisibilityClass => _page == 1 ? string.Empty : "collapsed";

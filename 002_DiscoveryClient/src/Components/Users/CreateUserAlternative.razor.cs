@@ -112,7 +112,7 @@ public partial class CreateUserAlternative : ViewBase<ICreateUserViewModel, User
 
     private Profile[] Profiles { get; set; }
 
-    private List<string> _profiles = new();
+    private List<string> _profiles = new() { nameof(Profile.Discovery_Administrator), nameof(Profile.Discovery_Accounting), nameof(Profile.Discovery_Technical), nameof(Profile.Discovery_Sales), nameof(Profile.Discovery_TechnicalSales) };
 
 
     private string Page1VisibilityClass => (_page == 0) 

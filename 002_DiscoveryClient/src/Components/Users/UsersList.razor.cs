@@ -90,7 +90,7 @@ public partial class UsersList : ViewBase<IUsersListViewModel, UserModel>, IWith
     private ModalOptions _editPrimaryUserModalOptions = null!;
     private EditPrimaryUserModalContent _editPrimaryUserModalContent = null!;
     private NavMenuMobile _navMenuMobile = null!;
-    private Dictionary<string, string> UserStatusDictionary = null!;
+    private Dictionary<string, string> UserStatusDictionary = new();
 
     public event Action? DeleteStart;
     public event Action? DeleteEnd;
@@ -146,7 +146,7 @@ public partial class UsersList : ViewBase<IUsersListViewModel, UserModel>, IWith
     public IEnumerable<string> AllowedAncestorUrls => Enumerable.Empty<string>();
 
     private string LoadedClass => !ViewModel.IsLoading ? "loaded" : string.Empty;
-    private List<Select> Profiles { get; set; } = null!;
+    private List<Select> Profiles { get; set; } = new();
     private bool DeleteButtonDisabled => !this.ViewModel.Any(a => a.Selected);
     private bool IsCurrentUserAdmin => ProfileHelper.ProfileFromString(UserService.AuthentifiedUser.Profile) == Profile.Admin;
 

@@ -119,6 +119,8 @@
             element._lastScrollTop = element.scrollTop;
         }
     }, { capture: true, passive: true });
+    // The capturing listener above reports every element's scroll: binding one has nothing more to do.
+    window.bindElementScroll = window.unbindElementScroll = function () { };
     window.addEventListener('keydown', e => {
         if (e.key === 'Control' && !ctrlDown) {
             ctrlDown = true;
@@ -169,11 +171,12 @@
         const top = element.getBoundingClientRect().top - base - (Number(offset) || 0);
         scroller.scrollTo({ top: top, behavior: behavior || 'smooth' });
     }
-    window.scrollToY = function (id, container, offset, behavior) {
-        scrollElementToY(byId(id), container, offset, behavior);
+    // extra: more pixels kept above the element (a fixed header's height).
+    window.scrollToY = function (id, container, offset, extra, behavior) {
+        scrollElementToY(byId(id), container, (Number(offset) || 0) + (Number(extra) || 0), behavior);
     };
     window.scrollToYByQuerySelector = function (selector, container, offset, extra, behavior) {
-        scrollElementToY(selector ? document.querySelector(selector) : null, container, offset, behavior);
+        scrollElementToY(selector ? document.querySelector(selector) : null, container, (Number(offset) || 0) + (Number(extra) || 0), behavior);
     };
     window.getElementBoundingRect = element => rect(element);
     window.getElementBoundingRectByQuerySelector = selector => rect(selector ? document.querySelector(selector) : null);
@@ -645,7 +648,7 @@
         const button = (label, action) => {
             const b = document.createElement('button');
             b.type = 'button';
-            b.textContent = label;
+            b.innerHTML = label;
             b.addEventListener('click', action);
             buttons.appendChild(b);
         };

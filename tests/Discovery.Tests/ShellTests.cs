@@ -1,0 +1,56 @@
+using Bunit;
+using Discovery.Client.Shared;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Xunit;
+
+namespace Discovery.Tests;
+
+/// <summary>
+/// The shell for a user signed in through the stand-in: the policies decided by the program's
+/// handlers from the user's claims and loaded tier, and the layout and menu the user then sees.
+/// </summary>
+public class ShellTests(WebApplicationFactory<Program> factory) : IClassFixture<WebApplicationFactory<Program>>
+{
+    private const string Client = "claire.martin@boulangerie-martin.test";
+    private const string Prospect = "lucie.durand@atelier-durand.test";
+
+    [Theory]
+    [InlineData(Client, true)]
+    [InlineData(Prospect, false)]
+    public async Task A_client_gets_the_billing_address_and_client_policies_and_a_prospect_the_prospect_policy(string email, bool isClient)
+    {
+        using var ctx = new PortalTestContext(factory).AddPolicies("BillingAddressPolicy", "ClientPolicy", "ProspectPolicy", "ProspectOrClientPolicy");
+        await ctx.SignInAsync(email);
+        await ctx.WaitTiersLoadedAsync();
+
+        Assert.Equal(isClient, await ctx.IsAllowedAsync("BillingAddressPolicy"));
+        Assert.Equal(isClient, await ctx.IsAllowedAsync("ClientPolicy"));
+        Assert.Equal(!isClient, await ctx.IsAllowedAsync("ProspectPolicy"));
+        Assert.True(await ctx.IsAllowedAsync("ProspectOrClientPolicy"));
+    }
+
+    [Theory]
+    [InlineData(Client, "Claire Martin", "Boulangerie Martin", true)]
+    [InlineData(Prospect, "Lucie Durand", "Atelier Durand", false)]
+    public async Task The_layout_shows_the_user_their_company_and_the_links_of_their_kind_the_bills_link_only_to_a_client(string email, string name, string company, bool isClient)
+    {
+        using var ctx = new PortalTestContext(factory).AddPolicies(PortalTestContext.ShellPolicies);
+        await ctx.SignInAsync(email);
+
+        var layout = ctx.Render<MainLayout>(p => p.Add(l => l.Body, (RenderFragment)(b => b.AddMarkupContent(0, "<p id=\"page-body\">page</p>"))));
+        await ctx.WaitTiersLoadedAsync();
+
+        layout.WaitForAssertion(() =>
+        {
+            Assert.Equal(name, layout.Find(".nav-user-info .user-name").TextContent.Trim());
+            Assert.Equal(company, layout.Find(".nav-user-info .company-name").TextContent.Trim());
+            Assert.NotNull(layout.Find("#page-body"));
+            Assert.NotNull(layout.Find("#Shared_NavMenu_PersonalInformations"));
+            // Once the menu's policies are decided: the client's links for a client, the prospect's for a prospect.
+            Assert.Single(layout.FindAll(isClient ? "#Shared_NavMenu_Ressources_ClientNews" : "#Shared_NavMenu_Ressources_HelpCenter"));
+            Assert.Empty(layout.FindAll(isClient ? "#Shared_NavMenu_Ressources_HelpCenter" : "#Shared_NavMenu_Ressources_ClientNews"));
+            Assert.Equal(isClient, layout.FindAll("#Shared_NavMenu_Bills").Count == 1);
+        }, TimeSpan.FromSeconds(10));
+    }
+}
