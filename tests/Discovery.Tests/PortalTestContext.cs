@@ -42,12 +42,14 @@ public sealed class PortalTestContext : BunitContext
     /// <summary>The requirement that Program.cs adds for each policy name, for the names the tests use.</summary>
     private static readonly Dictionary<string, Func<IAuthorizationRequirement>> Requirements = new()
     {
+        ["AccountingAccessPolicy"] = () => new AccountingAuthorizationRequirement(),
         ["ActivationPolicy"] = () => new ActivationAuthorizationRequirement(),
         ["AmplifyPolicy"] = () => new Discovery.BusinessLogic.Services.Authorization.AmplifyPolicy.AmplifyAuthorizationRequirement(),
         ["BillingAddressPolicy"] = () => new Discovery.BusinessLogic.Services.Authorization.BillingAddressPolicy.BillingAddressAuthorizationRequirement(),
         ["BillInformationPolicy"] = () => new Discovery.BusinessLogic.Services.Authorization.BillInformationPolicy.BillInformationAuthorizationRequirement(),
         ["BillPaymentModePolicy"] = () => new Discovery.BusinessLogic.Services.Authorization.BillPaymentModePolicy.BillPaymentModeAuthorizationRequirement(),
         ["CheckTiersCanAccessSaasConsole"] = () => new SaasConsoleAuthorizationRequirement(),
+        ["CheckUserIsAdmin"] = () => new AdminCheckAuthorizationRequirement(),
         ["CheckTiersIsSaasExpertOrSaasRvd"] = () => new SaasExpertOrSaasRvdCheckAuthorizationRequirement(),
         ["CreditInformationPolicy"] = () => new CreditInformationAuthorizationRequirement(),
         ["FolderExpertListPolicy"] = () => new Discovery.BusinessLogic.Services.Authorization.FolderExpertListPolicy.FolderExpertListAuthorizationRequirement(),

@@ -195,6 +195,7 @@ namespace Discovery.Client.Shared
         {
             ErrorsService.ErrorHappened -= ErrorsService_ErrorHappened;
             MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
+            ViewBag.Unregister(StateHasChanged);
         }
     }
 }

@@ -46,7 +46,7 @@ public static class BillingEndpoints
             {
                 var bills = store.BillsOf(pcfCode);
                 var credits = store.CreditsOf(pcfCode);
-                var due = bills.Where(b => b.StatusBill != PaymentStatusDto.Paid && b.StatusBill != PaymentStatusDto.Payed).Sum(b => b.AmountAllTaxes)
+                var due = bills.Where(b => b.StatusBill is PaymentStatusDto.Unpaid or PaymentStatusDto.Payable or PaymentStatusDto.ToBePaid or PaymentStatusDto.Expired).Sum(b => b.AmountAllTaxes)
                           - credits.Sum(c => c.AmountAllTaxes);
                 var lines = new[] { $"Relevé de compte {pcfCode} au {DateTime.Today.ToString("d", French)}" }
                     .Concat(Lines(bills).Skip(1)).Concat(Lines(credits).Skip(1))

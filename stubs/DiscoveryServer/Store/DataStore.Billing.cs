@@ -9,14 +9,14 @@ public partial class DataStore
     public List<BillDto> BillsOf(string pcfCode) => Data.Bills
         .Where(b => string.Equals(b.PcfCode, pcfCode, StringComparison.OrdinalIgnoreCase))
         .Select(b => Copy(b.Bill))
-        .Select(b => { b.DocumentLink = b.IsValidLink ? $"api/v1/bills/document/{pcfCode}/{b.Number}" : null; return b; })
+        .Select(b => { b.DocumentLink = $"api/v1/bills/document/{pcfCode}/{b.Number}"; return b; })
         .ToList();
 
     /// <summary>Copies of the tier's credits, each with the link of its document (call under Sync).</summary>
     public List<CreditDto> CreditsOf(string pcfCode) => Data.Credits
         .Where(c => string.Equals(c.PcfCode, pcfCode, StringComparison.OrdinalIgnoreCase))
         .Select(c => Copy(c.Credit))
-        .Select(c => { c.DocumentLink = c.IsValidLink ? $"api/v1/credits/document/{pcfCode}/{c.Number}" : null; return c; })
+        .Select(c => { c.DocumentLink = $"api/v1/credits/document/{pcfCode}/{c.Number}"; return c; })
         .ToList();
 
     /// <summary>The tier's card and bank details, added when <paramref name="create"/> and missing (call under Sync).</summary>

@@ -30,7 +30,7 @@ public partial class DataStore
         {
             User = new UserDto
             {
-                Id = $"user-{contactId}",
+                Id = FindUserById($"user-{contactId}") is null ? $"user-{contactId}" : Guid.NewGuid().ToString("N"),
                 PcfCode = dto.PcfCode,
                 ContactId = contactId,
                 Civility = dto.Civility,

@@ -148,8 +148,9 @@ public class ModalButton : ComponentBase, IModalButton
     {
         builder.OpenElement(0, "button");
         builder.AddAttribute(1, "class", CssClass);
-        // A button built in code is never attached, so the modal that shows it handles the click.
-        builder.AddAttribute(2, "onclick", EventCallback.Factory.Create<MouseEventArgs>((object?)Modal ?? this, Execute));
+        // A button built in code is never attached, so the modal that shows it handles the click (given
+        // as receiver: the factory would take the delegate's target, this button).
+        builder.AddAttribute(2, "onclick", new EventCallback<MouseEventArgs>(Modal as IHandleEvent ?? this, new Func<Task>(Execute)));
         builder.AddMultipleAttributes(3, AdditionalAttributes);
         builder.AddContent(4, Text);
         builder.CloseElement();

@@ -46,7 +46,7 @@ public class ModalCloseButton : ModalButton
         builder.AddAttribute(1, "class", CssClass);
         // Built in code (never attached, no parameters set): the modal handles the click, default result.
         Callback ??= BoolResult(StopNavigation);
-        builder.AddAttribute(2, "onclick", EventCallback.Factory.Create<MouseEventArgs>((object?)Modal ?? this, Execute));
+        builder.AddAttribute(2, "onclick", new EventCallback<MouseEventArgs>(Modal as IHandleEvent ?? this, new Func<Task>(Execute)));
         builder.AddContent(3, Text);
         builder.CloseElement();
     }

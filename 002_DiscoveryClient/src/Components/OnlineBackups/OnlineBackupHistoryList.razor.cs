@@ -294,6 +294,8 @@ public class OnlineBackupHistoryList : ViewBase<IOnlineBackupHistoryViewModel, O
         // The context is cleared before the grid refreshes, so the refetch and the bound filter
         // inputs both see empty values.
         _filterContext.Reset();
+        // The event picker reports no value set from outside, so the grid's rules are cleared here.
+        foreach (var rule in _grid.FilterRules) rule.Value = null;
         await _grid.UpdateFilterAsync();
     }
 

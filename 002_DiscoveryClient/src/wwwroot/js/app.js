@@ -166,6 +166,8 @@
         if (!element) {
             return;
         }
+        // The container may come as a query selector (ErrorScrollerHandle) or an element.
+        container = typeof container === 'string' ? document.querySelector(container) : container;
         const scroller = container || window;
         const base = container ? container.getBoundingClientRect().top - container.scrollTop : -window.scrollY;
         const top = element.getBoundingClientRect().top - base - (Number(offset) || 0);

@@ -1,0 +1,104 @@
+using System.Net;
+using Bunit;
+using Discovery.BusinessLogic.Services.Authorization.SaasPolicy;
+using Discovery.Client.Pages;
+using DiscoveryServer.Store;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+// The client's ViewBag is static: a page that refreshes it reaches every layout still rendered, so
+// tests that render components must not run at the same time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Discovery.Tests;
+
+/// <summary>
+/// Home dashboard (issue 10): the CMS article, the quick-access cards that the policies allow, and
+/// the demo-download link of a mailed trial; then the server's rules for that link.
+/// </summary>
+public class HomeTests(WebApplicationFactory<Program> factory) : IClassFixture<WebApplicationFactory<Program>>
+{
+    private const string Prospect = "lucie.durand@atelier-durand.test";
+    private const string Expert = "marc.leroy@cabinet-leroy.test";
+    private const string ValidHash = "5f2c9a71d04e4b8e";
+    private const string ExpiredHash = "0a9e33c6b17d42f1";
+    private const string Link = "https://downloads.example.com/demo/setup.exe";
+
+    private DataStore Store => factory.Services.GetRequiredService<DataStore>();
+
+    private async Task<(PortalTestContext Ctx, IRenderedComponent<Home> Page)> RenderHomeAsync(string email, string query = "")
+    {
+        var ctx = new PortalTestContext(factory).AddPolicies("CheckTiersCanAccessSaasConsole", "HorizonPolicy", "BillInformationPolicy");
+        ctx.Services.Configure<AuthorizationOptions>(o =>
+        {
+            o.AddPolicy("CheckTiersIsSaasExpert", p => p.Requirements.Add(new SaasExpertCheckAuthorizationRequirement()));
+            o.AddPolicy("CheckTiersIsSaasRvd", p => p.Requirements.Add(new SaasRvdCheckAuthorizationRequirement()));
+        });
+        // A desktop window: the download and the tutorial run only there.
+        ctx.JSInterop.Setup<double>("registerMediaQueriesListener", _ => true).SetResult(1366);
+        await ctx.SignInAsync(email);
+        await ctx.WaitTiersLoadedAsync();
+        ctx.Services.GetRequiredService<NavigationManager>().NavigateTo("/" + query);
+        var page = ctx.Render<Home>();
+        page.WaitForAssertion(() => Assert.Contains("Welcome to your customer area", page.Markup), TimeSpan.FromSeconds(10));
+        return (ctx, page);
+    }
+
+    [Fact]
+    public async Task A_mailed_demo_link_shows_the_home_article_records_the_click_and_starts_the_download()
+    {
+        int clicks;
+        lock (Store.Sync) clicks = Store.FindDemoLink(Prospect, ValidHash)!.Clicks.Count;
+
+        var (ctx, page) = await RenderHomeAsync(Prospect, $"?cmd=dl&hash={ValidHash}&link={Uri.EscapeDataString(Link)}");
+        using var _ = ctx;
+
+        page.WaitForAssertion(() => Assert.Equal(Link, ctx.JSInterop.VerifyInvoke("basicBrowserDownload").Arguments[0]), TimeSpan.FromSeconds(10));
+        Assert.Contains("The new release of your software is available", page.Markup);
+        // A prospect: the help centre only.
+        Assert.Equal("QuickAccess", page.Find(".bottom-part h2").TextContent);
+        Assert.Single(page.FindAll(".quick-access a"));
+        lock (Store.Sync) Assert.Equal(clicks + 1, Store.FindDemoLink(Prospect, ValidHash)!.Clicks.Count);
+        ctx.JSInterop.VerifyInvoke("startTutorial");
+    }
+
+    [Fact]
+    public async Task An_expert_gets_the_console_and_Horizon_cards_and_a_bad_link_starts_no_download()
+    {
+        var (ctx, page) = await RenderHomeAsync(Expert);
+        using (ctx)
+        {
+            page.WaitForAssertion(() => Assert.Equal(3, page.FindAll(".quick-access a").Count), TimeSpan.FromSeconds(10));
+            Assert.Contains("column-3", page.Find(".btn-ctn").ClassName);
+            Assert.Equal("https://horizon.example.com/", page.FindAll(".quick-access a")[2].GetAttribute("href"));
+        }
+
+        // Expired, or a link that is not absolute: no download, and the expired click is not recorded.
+        foreach (var query in new[] { $"?cmd=dl&hash={ExpiredHash}&link={Uri.EscapeDataString(Link)}", $"?cmd=dl&hash={ValidHash}&link=setup.exe" })
+        {
+            var (other, _) = await RenderHomeAsync(Prospect, query);
+            using (other)
+            {
+                other.JSInterop.VerifyNotInvoke("basicBrowserDownload");
+            }
+        }
+        lock (Store.Sync) Assert.Empty(Store.FindDemoLink(Prospect, ExpiredHash)!.Clicks);
+    }
+
+    [Fact]
+    public async Task The_server_accepts_only_the_users_own_live_demo_link()
+    {
+        using var api = ServerSignIn.ApiClient(factory, (await ServerSignIn.SignInAsync(factory, Prospect)).AccessToken);
+        const string url = "api/v1/customerManagement/trialVersions/notifyDemoCustomerEmailClicked/";
+
+        Assert.Equal(HttpStatusCode.OK, (await api.PostAsync(url + $"lucie.durand%40atelier-durand.test/{ValidHash}", null)).StatusCode);
+        Assert.Equal(HttpStatusCode.Gone, (await api.PostAsync(url + $"lucie.durand%40atelier-durand.test/{ExpiredHash}", null)).StatusCode);
+        Assert.Equal(HttpStatusCode.NotFound, (await api.PostAsync(url + "lucie.durand%40atelier-durand.test/unknown", null)).StatusCode);
+        // Claire's link, asked by Lucie.
+        Assert.Equal(HttpStatusCode.Forbidden, (await api.PostAsync(url + "claire.martin%40boulangerie-martin.test/c81d4e02a9f35b67", null)).StatusCode);
+        lock (Store.Sync) Assert.Empty(Store.FindDemoLink("claire.martin@boulangerie-martin.test", "c81d4e02a9f35b67")!.Clicks);
+    }
+}
