@@ -1,3 +1,4 @@
+using Discovery.BusinessLogic.Extensions;
 using Discovery.BusinessLogic.Enumerations;
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Services;
@@ -78,7 +79,7 @@ public class CompanyNameViewModel : FormViewModelBase<CompanyNameModel>, ICompan
         }
 
         var status = await _companyService.UpdateCompanyName(Model);
-        if (!status.IsSuccessStatusCode())
+        if (!status.IsSuccess())
         {
             return false;
         }

@@ -1,3 +1,4 @@
+using Discovery.BusinessLogic.Extensions;
 using Discovery.BusinessLogic.Attributes;
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Services;
@@ -106,7 +107,7 @@ public class ContactInformationsViewModel : FormViewModelBase<UserModel>, IConta
         }
         else
         {
-            saved = (await _loginService.UpdateOtherUser(contact, _userService.AuthentifiedUser)).IsSuccessStatusCode();
+            saved = (await _loginService.UpdateOtherUser(contact, _userService.AuthentifiedUser)).IsSuccess();
         }
 
         if (!saved)

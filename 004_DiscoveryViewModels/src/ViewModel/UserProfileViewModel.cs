@@ -1,3 +1,4 @@
+using Discovery.BusinessLogic.Extensions;
 using Discovery.BusinessLogic.Attributes;
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Services;
@@ -172,7 +173,7 @@ public class UserProfileViewModel : FormViewModelBase<UserModel>, IUserProfileVi
 
         var saved = IsSelfUser
             ? await _loginService.UpdateUser(user)
-            : (await _loginService.UpdateOtherUser(user, _userService.AuthentifiedUser)).IsSuccessStatusCode();
+            : (await _loginService.UpdateOtherUser(user, _userService.AuthentifiedUser)).IsSuccess();
         if (!saved)
         {
             return false;

@@ -12,7 +12,4 @@ internal static class ViewModelExtensions
             current.StateHasChanged();
         }
     }
-
-    /// <summary>True for the 2xx status codes that the services return for a done request.</summary>
-    public static bool IsSuccessStatusCode(this int statusCode) => statusCode is >= 200 and < 300;
 }

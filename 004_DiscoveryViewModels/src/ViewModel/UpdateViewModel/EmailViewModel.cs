@@ -1,3 +1,4 @@
+using Discovery.BusinessLogic.Extensions;
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Services;
 using Discovery.ViewModels.Forms;
@@ -77,6 +78,6 @@ public class EmailViewModel : FormViewModelBase<EmailModel>, IEmailViewModel
             ConfirmEmail = ConfirmEmail,
             ActualPassword = ActualPassword,
         });
-        return status.IsSuccessStatusCode();
+        return status.IsSuccess();
     }
 }

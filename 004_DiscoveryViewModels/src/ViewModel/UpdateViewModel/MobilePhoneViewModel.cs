@@ -1,3 +1,4 @@
+using Discovery.BusinessLogic.Extensions;
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Services;
 using Discovery.ViewModels.Forms;
@@ -78,7 +79,7 @@ public class MobilePhoneViewModel : FormViewModelBase<MobilePhoneModel>, IMobile
             ConfirmMobilePhone = ConfirmMobilePhone,
             ActualPassword = ActualPassword,
         });
-        if (!status.IsSuccessStatusCode())
+        if (!status.IsSuccess())
         {
             return false;
         }

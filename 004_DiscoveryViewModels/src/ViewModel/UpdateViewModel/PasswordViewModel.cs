@@ -1,3 +1,4 @@
+using Discovery.BusinessLogic.Extensions;
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Services;
 using Discovery.ViewModels.Forms;
@@ -64,6 +65,6 @@ public class PasswordViewModel : FormViewModelBase<PasswordModel>, IPasswordView
             Password = Password,
             ConfirmPassword = ConfirmPassword,
         });
-        return status.IsSuccessStatusCode();
+        return status.IsSuccess();
     }
 }
