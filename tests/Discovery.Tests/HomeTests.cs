@@ -1,6 +1,7 @@
 using System.Net;
 using Bunit;
 using Discovery.BusinessLogic.Services.Authorization.SaasPolicy;
+using Discovery.Client.Components.Tutorials;
 using Discovery.Client.Pages;
 using DiscoveryServer.Store;
 using Microsoft.AspNetCore.Authorization;
@@ -39,6 +40,8 @@ public class HomeTests(WebApplicationFactory<Program> factory) : IClassFixture<W
         });
         // A desktop window: the download and the tutorial run only there.
         ctx.JSInterop.Setup<double>("registerMediaQueriesListener", _ => true).SetResult(1366);
+        // The sticky header measures itself and its blocks.
+        ctx.JSInterop.Setup<Discovery.Client.JsInterop.DomRect>(i => i.Identifier.StartsWith("getElementBoundingRect")).SetResult(new());
         await ctx.SignInAsync(email);
         await ctx.WaitTiersLoadedAsync();
         ctx.Services.GetRequiredService<NavigationManager>().NavigateTo("/" + query);
@@ -86,6 +89,29 @@ public class HomeTests(WebApplicationFactory<Program> factory) : IClassFixture<W
             }
         }
         lock (Store.Sync) Assert.Empty(Store.FindDemoLink(Prospect, ExpiredHash)!.Clicks);
+    }
+
+    [Fact]
+    public async Task The_sticky_header_scrolls_to_a_block_shows_the_video_and_replays_the_bills_tutorial()
+    {
+        var (ctx, page) = await RenderHomeAsync("julien.petit@informatique-petit.test");
+        using var _ = ctx;
+        var modals = ctx.Render<Discovery.Client.Components.Modals.ModalList>();
+        // The console tour ran by itself (Julien's Discovery_Administrator profile gives it its step); the browser ends it.
+        var tour = ctx.JSInterop.VerifyInvoke("startTutorial");
+        Assert.Single(((TutorialOptions)tour.Arguments[1]!).Steps);
+        ctx.Services.GetRequiredService<TutorialManager>().OnIntroJsExit(1, "");
+
+        await page.InvokeAsync(() => page.FindAll(".sticky-header a")[1].Click());
+        Assert.Equal(".opening-times", ctx.JSInterop.VerifyInvoke("scrollToYByQuerySelector").Arguments[0]);
+        await page.InvokeAsync(() => page.Find(".youtube-btn").Click());
+        modals.WaitForAssertion(() => Assert.NotNull(modals.Find("#modal-youtube-player-aqz-KE-bpKQ")));
+        // Asked from its button, the bills tour runs even after another tour: an administrator's steps.
+        await page.InvokeAsync(() => page.Find(".bills-tutorial-btn").Click());
+        page.WaitForAssertion(() => Assert.Equal(2, ctx.JSInterop.Invocations["startTutorial"].Count));
+        var bills = (TutorialOptions)ctx.JSInterop.Invocations["startTutorial"][1].Arguments[1]!;
+        Assert.Contains(bills.Steps, s => s.Key == "Bills_RightMenu");
+        Assert.Contains(bills.Steps, s => s.Key == "Bills_BillsAddress_Admin");
     }
 
     [Fact]

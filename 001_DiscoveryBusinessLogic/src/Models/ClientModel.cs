@@ -17,6 +17,9 @@ public class ClientModel
     public string? ExpertPcfCode { get; set; }
     public int LicenceNumber { get; set; }
     public string LicenceNumberString => LicenceNumber.ToString();
+
+    /// <summary>The licence number typed in the reseller's client list filter.</summary>
+    public string? FilterLicenceNumber { get; set; }
     public bool HasClientRvdServiceExpired { get; set; }
 
     /// <summary>

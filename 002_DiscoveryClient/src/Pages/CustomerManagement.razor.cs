@@ -364,11 +364,11 @@ public partial class CustomerManagement : IWithBreadcrumbPage
                             break;
                         case ContractState.Active:
                             fields.Add(new Field(nameof(CustomerManagementModel.HasService), Condition.Eq, true.ToString()));
-                            fields.Add(new Field(nameof(CustomerManagementModel.NextScheduleUtc), Condition.Inf, DateTime.UtcNow));
+                            fields.Add(new Field(nameof(CustomerManagementModel.NextScheduleUtc), Condition.Sup, DateTime.UtcNow));
                             break;
                         default:
                             fields.Add(new Field(nameof(CustomerManagementModel.HasService), Condition.Eq, true.ToString()));
-                            fields.Add(new Field(nameof(CustomerManagementModel.NextScheduleUtc), Condition.Sup, DateTime.UtcNow));
+                            fields.Add(new Field(nameof(CustomerManagementModel.NextScheduleUtc), Condition.Inf, DateTime.UtcNow));
                             break;
                     }
                 }

@@ -1,6 +1,7 @@
 using Discovery.BusinessLogic;
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Services;
+using Discovery.Client.Components.Headers;
 using Discovery.Client.Components.Spacers;
 using Discovery.Client.Extensions;
 using Discovery.Client.Services;
@@ -687,6 +688,44 @@ public partial class Home : ComponentBase, IWithBreadcrumbPage
         }
         builder.CloseElement();
         builder.AddMarkupContent(10, "\n\n");
+
+        // The sticky header: anchors to the page's blocks, the video and the bills tutorial.
+        builder.OpenComponent<StickyHeader>(103);
+        builder.AddAttribute(104, "class", StickyHeaderCssClass);
+        builder.AddAttribute(105, "ChildContent", (RenderFragment)(header =>
+        {
+            foreach (var (selector, label) in new[] { (".quick-access", QuickAccessTitle), (".opening-times", Loc["Contacts"].Value) })
+            {
+                header.OpenComponent<StickyHeaderNode>(106);
+                header.AddAttribute(107, "LinkedElementQuerySelector", selector);
+                header.AddAttribute(108, "Template", (RenderFragment<bool>)(active => node =>
+                {
+                    node.OpenElement(109, "a");
+                    node.AddAttribute(110, "class", $"sticky-node {NodeActiveClass(active)}");
+                    node.AddAttribute(111, "onclick", EventCallback.Factory.Create(this, () => OnStickyHeaderNodeClicked(selector)));
+                    node.AddContent(112, label);
+                    node.CloseElement();
+                }));
+                header.CloseComponent();
+            }
+            header.OpenElement(113, "button");
+            header.AddAttribute(114, "class", "btn-2 cta-2 youtube-btn");
+            header.AddAttribute(115, "onclick", EventCallback.Factory.Create(this, ShowYoutubeModal));
+            header.AddContent(116, Loc["DiscoverWithVideoBtn"].Value);
+            header.CloseElement();
+            header.OpenComponent<AuthorizeView>(117);
+            header.AddAttribute(118, "Policy", "BillInformationPolicy");
+            header.AddAttribute(119, "Authorized", (RenderFragment<AuthenticationState>)(context => bill =>
+            {
+                bill.OpenElement(120, "button");
+                bill.AddAttribute(121, "class", "btn-2 cta-2 bills-tutorial-btn");
+                bill.AddAttribute(122, "onclick", EventCallback.Factory.Create(this, OnBill_AddressClick));
+                bill.AddContent(123, Loc["BillsTutorial"].Value);
+                bill.CloseElement();
+            }));
+            header.CloseComponent();
+        }));
+        builder.CloseComponent();
 
         builder.OpenElement(11, "div");
         builder.AddAttribute(12, "class", "bottom-part");

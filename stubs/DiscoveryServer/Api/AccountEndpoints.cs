@@ -218,7 +218,7 @@ public static class AccountEndpoints
         return Results.NoContent();
     }
 
-    /// <summary>AddressService: a tier's addresses, read by its users (or the expert managing it), changed by its administrators.</summary>
+    /// <summary>AddressService: a tier's addresses, read by its users (or the expert managing it), changed by its administrators (or the managing tier's).</summary>
     private static void MapAddresses(RouteGroupBuilder api)
     {
         var addresses = api.MapGroup("/address");
@@ -258,7 +258,7 @@ public static class AccountEndpoints
             lock (store.Sync)
             {
                 var caller = store.CurrentUser(context);
-                if (caller is null || !DataStore.IsAdmin(caller) || !DataStore.SameTier(caller.User.PcfCode, pcfCode))
+                if (caller is null || !DataStore.IsAdmin(caller) || !store.Manages(caller, pcfCode))
                 {
                     return Results.Forbid();
                 }

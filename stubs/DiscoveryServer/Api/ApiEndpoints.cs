@@ -18,6 +18,7 @@ public static class ApiEndpoints
         api.MapLogin();
         api.MapUsers();
         api.MapTier();
+        api.MapSaas();
         api.MapCms();
         api.MapDemoLinks();
         api.MapAccount(app);
@@ -25,6 +26,14 @@ public static class ApiEndpoints
         api.MapTrialVersions();
         api.MapOnlineBackup();
         api.MapBilling(app);
+        api.MapCustomerManagement();
+        api.MapActivation();
+        api.MapSoftware();
+        api.MapAppointments();
+        api.MapActivity();
+        api.MapElearning(app);
+        api.MapDownloads(app);
+        api.MapSaasLauncher(app);
 
         // An API route nobody wrote answers 404 (not the client's index.html) and is logged, so a
         // missing endpoint shows in the server's output.

@@ -1,4 +1,4 @@
-// Stand-in for the web API: CMS articles (api/v1/cms…), read by CmsService.
+// Stand-in for the web API: CMS articles (api/v1/cms…), read by CmsService and EventService.
 using DiscoveryServer.Store;
 
 namespace DiscoveryServer.Api;
@@ -30,6 +30,19 @@ public static class CmsEndpoints
                 }
 
                 return Results.Ok(DataStore.Copy(article.Article));
+            }
+        });
+
+        // The articles of a category that the tier's kind may read (events: filtered on their dates), as a page.
+        api.MapGet("/cms/GetArticlesByUrlCategorie/{catUrl}", (string catUrl, HttpContext context, DataStore store) =>
+        {
+            lock (store.Sync)
+            {
+                var tier = store.FindTier(store.CurrentUser(context)?.User.PcfCode);
+                return Results.Ok(context.Request.Paginate(store.Articles
+                    .Where(a => string.Equals(a.CatUrl, catUrl, StringComparison.OrdinalIgnoreCase))
+                    .Where(a => a.TierTypes.Count == 0 || (tier is not null && a.TierTypes.Contains(tier.TierType)))
+                    .Select(a => DataStore.Copy(a.Article))));
             }
         });
     }

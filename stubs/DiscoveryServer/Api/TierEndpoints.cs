@@ -53,7 +53,7 @@ public static class TierEndpoints
     }
 
     /// <summary>"P" managed by the prescriber (administered), "M" mixed, "N" by the client itself.</summary>
-    private static string ManagementType(string? saasType) => saasType switch
+    internal static string ManagementType(string? saasType) => saasType switch
     {
         "CAD" => "P",
         "CMI" => "M",

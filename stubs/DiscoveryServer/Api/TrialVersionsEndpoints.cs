@@ -96,12 +96,12 @@ public static class TrialVersionsEndpoints
             }
         });
 
-        // Whether the tier already has a folder of that name.
+        // Whether the tier already has a trial or SaaS folder of that name.
         api.MapPost("/saas/folders/exist", (DiscoveryFilteredSaasDossierDto folder, DataStore store) =>
         {
             lock (store.Sync)
             {
-                return Results.Ok(store.TrialFolderExists(folder.PcfCode, folder.FolderLabel));
+                return Results.Ok(store.TrialFolderExists(folder.PcfCode, folder.FolderLabel) || store.SaasFolderExists(folder.PcfCode, folder.FolderLabel));
             }
         });
     }

@@ -13,13 +13,13 @@ public static class UsersEndpoints
     {
         var users = api.MapGroup("/login/users");
 
-        // An administrator adds a user to their tier; 409 when the e-mail already has a login.
+        // An administrator adds a user to their tier (or to a tier it manages: the activation wizard's new customer); 409 when the e-mail already has a login.
         users.MapPost("", (UserDto dto, HttpContext context, DataStore store) =>
         {
             lock (store.Sync)
             {
                 var caller = store.CurrentUser(context);
-                if (caller is null || !DataStore.IsAdmin(caller) || !DataStore.SameTier(dto.PcfCode, caller.User.PcfCode))
+                if (caller is null || !DataStore.IsAdmin(caller) || !store.Manages(caller, dto.PcfCode))
                 {
                     return Results.Forbid();
                 }

@@ -533,7 +533,7 @@ namespace Discovery.Client.Components.ElearningManager
                         builder.CloseElement();
                     }
                 }
-                else if (IsUserAllowed && Users.Length > 0)
+                else if (IsUserAllowed && Users?.Length > 0)
                 {
                     // The assign button appears only on valid, unassigned courses, and only for
                     // admin or accounting users once the user list has loaded with at least one

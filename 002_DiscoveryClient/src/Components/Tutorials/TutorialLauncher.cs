@@ -95,7 +95,7 @@ namespace Discovery.Client.Components.Tutorials
 				options = Pages.Home.GetTutorialOptions(_tutorialManager, _userService, _tutorialLoc);
 				navigationInfo = Pages.Home.GetTutorialNavigationInfos();
 			}
-			await _tutorialManager.StartTutorial(options, navigationInfo, 0, _localStorageService, _configuration);
+			await _tutorialManager.StartTutorial(options, navigationInfo, 0, _localStorageService, _configuration, true);
 		}
 		/// <summary>
 		/// The cast to IJSInProcessRuntime needs the in-process WebAssembly JS runtime. With any
@@ -107,7 +107,7 @@ namespace Discovery.Client.Components.Tutorials
 			(_jsRuntime as Microsoft.JSInterop.IJSInProcessRuntime).InvokeVoid("foldUpMainHeader");
 			var options = Pages.Home.GetBillsTutorialOptions(_tutorialManager, _userService, _tutorialLoc);
 			var navigationInfo = Pages.Home.GetBillTutorialNavigationInfos(_userService, _navigationManager);
-			await _tutorialManager.StartTutorial(options, navigationInfo, 0, _localStorageService, _configuration);
+			await _tutorialManager.StartTutorial(options, navigationInfo, 0, _localStorageService, _configuration, true);
 		}
 		/// <summary>
 		/// The signed-in principal is read first because the console options are built from it and
@@ -120,7 +120,7 @@ namespace Discovery.Client.Components.Tutorials
 			(_jsRuntime as Microsoft.JSInterop.IJSInProcessRuntime).InvokeVoid("foldUpMainHeader");
 			var options = await Pages.Home.GetConsoleTutorialOptions(_tutorialManager, _userService, _tutorialLoc, principal, _authorizationService);
 			var navigationInfo = Pages.Home.GetConsoleTutorialNavigationInfos(_userService, _navigationManager);
-			await _tutorialManager.StartTutorial(options, navigationInfo, 0, _localStorageService, _configuration);
+			await _tutorialManager.StartTutorial(options, navigationInfo, 0, _localStorageService, _configuration, true);
 		}
 	}
 }

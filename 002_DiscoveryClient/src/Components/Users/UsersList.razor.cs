@@ -148,7 +148,7 @@ public partial class UsersList : ViewBase<IUsersListViewModel, UserModel>, IWith
     private string LoadedClass => !ViewModel.IsLoading ? "loaded" : string.Empty;
     private List<Select> Profiles { get; set; } = new();
     private bool DeleteButtonDisabled => !this.ViewModel.Any(a => a.Selected);
-    private bool IsCurrentUserAdmin => ProfileHelper.ProfileFromString(UserService.AuthentifiedUser.Profile) == Profile.Admin;
+    private bool IsCurrentUserAdmin => UserService.AuthentifiedUser.IsAdmin;
 
     private string FilterFieldsHiddenClass
     {
@@ -229,7 +229,7 @@ public partial class UsersList : ViewBase<IUsersListViewModel, UserModel>, IWith
         ViewModel.DeleteEnd += ViewModel_DeleteEnd;
         LoadingButtonManager.SetupComponent(this);
         // Selection checkboxes, and with them bulk delete, are offered only to admins.
-        _options.ShowSelectBoxes = UserService.AuthentifiedUser.Profile == Profile.Admin.ToString();
+        _options.ShowSelectBoxes = IsCurrentUserAdmin;
 
         base.OnInitialized();
         // Created before the first render, because OnAfterRender passes it to JavaScript.
@@ -771,7 +771,7 @@ public partial class UsersList : ViewBase<IUsersListViewModel, UserModel>, IWith
     {
         var navigationInfos = new NavigationInfos { StartUrl = PageUrls.Users };
 
-        if (userService.AuthentifiedUser.Profile == Profile.Admin.ToString())
+        if (userService.AuthentifiedUser.IsAdmin)
         {
             navigationInfos.Infos.AddRange(new[]
             {

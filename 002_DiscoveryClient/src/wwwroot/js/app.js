@@ -608,7 +608,8 @@
         tutorial = { ref: managerRef, options: options, steps: steps, navigation: navigationInfos, index: Math.max(0, Math.min((startStep || 1) - 1, steps.length - 1)), box: box };
         showStep();
     };
-    const stepAttribute = step => step.key || step.Key || step.elementQuerySelector || '';
+    // Navigation infos name a step by its data-tutorial value (element_N), or "start" for a step with no element.
+    const stepAttribute = step => { const m = /data-tutorial~='([^']+)'/.exec(step.elementQuerySelector || ''); return m ? m[1] : 'start'; };
     const stepElement = step => {
         const selector = step.elementQuerySelector || (step.key ? `[data-tutorial="${step.key}"]` : null);
         return selector ? document.querySelector(selector) : null;
@@ -667,8 +668,12 @@
         runClicks(navigation && (delta > 0 ? navigation.nextClicks : navigation.previousClicks));
         tutorial.index += delta;
         const next = tutorial.steps[tutorial.index];
-        callRef(tutorial.ref, delta > 0 ? 'OnNextStep' : 'OnPreviousStep', tutorial.index + 1, stepAttribute(next));
-        setTimeout(showStep, 150);
+        callRef(tutorial.ref, delta > 0 ? 'OnNextStep' : 'OnPreviousStep', tutorial.index + 1, next.elementQuerySelector || '');
+        // A click that changes the page names the element to wait for before the step shows.
+        const wait = ((navigation && (delta > 0 ? navigation.nextClicks : navigation.previousClicks)) || []).map(c => c.waitForElementQuerySelector).filter(w => w).pop();
+        let tries = 0;
+        const show = () => (wait && !document.querySelector(wait) && tries++ < 40 ? setTimeout(show, 150) : showStep());
+        setTimeout(show, 150);
     }
     function endTutorial(isLastStep) {
         if (!tutorial) {
@@ -678,6 +683,6 @@
         tutorial = null;
         t.box.remove();
         document.querySelectorAll('.tutorial-highlight').forEach(e => e.classList.remove('tutorial-highlight'));
-        callRef(t.ref, 'OnIntroJsExit', t.index + 1, stepAttribute(t.steps[t.index]), isLastStep);
+        callRef(t.ref, 'OnIntroJsExit', t.index + 1, t.steps[t.index].elementQuerySelector || '', isLastStep);
     }
 })();

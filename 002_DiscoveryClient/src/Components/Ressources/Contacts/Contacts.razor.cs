@@ -24,6 +24,11 @@ namespace Discovery.Client.Components.Ressources.Contacts;
 /// user's expert/RVD role, VIP or premium tier, the assistance service flag and the route it was
 /// reached through. Each form modal is declared once in the render tree and opened on demand.
 /// </summary>
+[Authorize]
+[Route("/assistance/contacts")]
+[Route("/ressources/contacts")]
+[Route("/activite/contacts")]
+[Route("/support-technique/assistance")]
 public class Contacts : ViewBase<IContactsViewModel, Discovery.BusinessLogic.Models.ContactsModel>, IWithBreadcrumbPage
 {
     private ModalOptions _contactConceilorModalOptions;
@@ -63,7 +68,7 @@ public class Contacts : ViewBase<IContactsViewModel, Discovery.BusinessLogic.Mod
     
     private bool _isTierPremium { get; set; }
     private bool _hasAssistanceService { get; set; }
-    private Dictionary<string, string> _licences { get; set; }
+    private Dictionary<string, string> _licences { get; set; } = new();
 
     private ContactsCreateModalContent _contactsCommercialContactModalContent { get; set; }
     private ContactsCreateModalContent _contactsRvdContactModalContent { get; set; }
@@ -97,7 +102,7 @@ public class Contacts : ViewBase<IContactsViewModel, Discovery.BusinessLogic.Mod
     {
         // The licence keys are later sent with every contact request, and the whole dictionary is
         // handed to the premium callback form. Any send before this call completes would find
-        // _licences still null.
+        // _licences still empty.
         _licences = await ViewModel.GetUserLicences();
         _hasAssistanceService = await ViewModel.HasAssistanceService();
         _isTierPremium = await ViewModel.IsContactPremium();

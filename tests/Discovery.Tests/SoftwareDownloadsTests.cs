@@ -1,0 +1,102 @@
+using System.Net;
+using System.Net.Http.Json;
+using Bunit;
+using Discovery.BusinessLogic.Services;
+using Discovery.Client.Pages;
+using Discovery.Dto.Softwares;
+using DiscoveryServer.Store;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.DependencyInjection;
+using Privivan.Common.Paginate;
+using Privivan.Common.Paginate.Extensions;
+using Xunit;
+
+namespace Discovery.Tests;
+
+/// <summary>
+/// Software downloads (issue 22): the page as an expert uses it (latest releases, pages, a filter
+/// that finds nothing, an installer downloaded through its link), then the rules it rests on.
+/// </summary>
+public class SoftwareDownloadsTests(WebApplicationFactory<Program> factory) : IClassFixture<WebApplicationFactory<Program>>
+{
+    private const string Expert = "marc.leroy@cabinet-leroy.test";
+    private const string Reseller = "julien.petit@informatique-petit.test";
+    private const string Client = "claire.martin@boulangerie-martin.test";
+
+    private DataStore Store => factory.Services.GetRequiredService<DataStore>();
+
+    private static async Task<(PortalTestContext Ctx, IRenderedComponent<DownloadSoftware> Page)> OpenAsync(WebApplicationFactory<Program> factory, string email)
+    {
+        var ctx = new PortalTestContext(factory).AddPolicies("RvdOrExpertPolicy");
+        await ctx.SignInAsync(email);
+        await ctx.WaitTiersLoadedAsync();
+        ctx.Services.GetRequiredService<NavigationManager>().NavigateTo(PageUrls.DownloadSoftware);
+        return (ctx, ctx.Render<DownloadSoftware>());
+    }
+
+    [Fact]
+    public async Task An_expert_pages_filters_and_downloads_an_installer_through_its_link()
+    {
+        var (ctx, page) = await OpenAsync(factory, Expert);
+        using var _ = ctx;
+        var rows = () => page.FindAll("tr.datagrid-row").Select(r => r.QuerySelector("td")!.TextContent.Trim()).ToList();
+        page.WaitForAssertion(() => Assert.Equal(10, rows().Count), TimeSpan.FromSeconds(10));
+        page.WaitForAssertion(() => Assert.Equal(["Paie", "Déclarations sociales", "Comptabilité"],
+            page.FindAll(".latest-releases .title").Select(t => t.TextContent)));
+
+        page.FindAll(".datagrid-pagination *").Last(e => e.TextContent == "2").Click();
+        page.WaitForAssertion(() => Assert.Equal(["Notes de frais"], rows()));
+
+        // A version that no software has: nothing, and the page says so; the designation then finds one.
+        var filters = () => page.FindAll("tr.datagrid-filter-row th");
+        filters()[3].QuerySelector("input")!.Input("2099");
+        page.WaitForAssertion(() => Assert.Contains("NoResult", page.Find(".no-result").TextContent), TimeSpan.FromSeconds(5));
+        filters()[5].QuerySelector(".icon")!.Click();
+        page.WaitForAssertion(() => Assert.Equal(10, rows().Count), TimeSpan.FromSeconds(5));
+        filters()[0].QuerySelector("input")!.Input("compta");
+        page.WaitForAssertion(() => Assert.Equal(["Comptabilité"], rows()), TimeSpan.FromSeconds(5));
+
+        // The row's latest installer: the page goes to the link the server hands out, which serves the file.
+        page.Find("tr.datagrid-row td:nth-child(4) .version-row-icons .icon").Click();
+        var navigation = ctx.Services.GetRequiredService<NavigationManager>();
+        page.WaitForAssertion(() => Assert.Contains("/files/", navigation.Uri), TimeSpan.FromSeconds(5));
+        using var files = factory.CreateClient();
+        Assert.Contains("Comptabilité 2026.2", await files.GetStringAsync(navigation.Uri));
+        lock (Store.Sync)
+        {
+            var link = Store.Data.DownloadLinks.Single(l => navigation.Uri.Contains(l.Key));
+            Assert.Equal(("compta/2026.2/setup.exe", Expert), (link.File, link.Email));
+            Assert.Single(link.Downloads);
+        }
+    }
+
+    [Fact]
+    public async Task Only_experts_and_resellers_get_the_list_and_filters_name_the_versions()
+    {
+        // A client lands on the unauthorized page, and the server refuses it too.
+        var (ctx, page) = await OpenAsync(factory, Client);
+        using (ctx)
+        {
+            var navigation = ctx.Services.GetRequiredService<NavigationManager>();
+            page.WaitForAssertion(() => Assert.EndsWith(PageUrls.Unauthorized, navigation.Uri), TimeSpan.FromSeconds(10));
+        }
+        using var client = ServerSignIn.ApiClient(factory, (await ServerSignIn.SignInAsync(factory, Client)).AccessToken);
+        Assert.Equal(HttpStatusCode.Forbidden, (await client.GetAsync("api/v1/softwares/get-millesim")).StatusCode);
+
+        using var reseller = ServerSignIn.ApiClient(factory, (await ServerSignIn.SignInAsync(factory, Reseller)).AccessToken);
+        Assert.Equal(new[] { 2026, 2025, 2024 }, await reseller.GetFromJsonAsync<int[]>("api/v1/softwares/get-millesim"));
+        async Task<string?[]> Labels(params Field[] fields) => (await reseller.GetFromJsonAsync<PaginatedResponse<SoftwaresDto>>("api/v1/softwares/download-softwares".AppendQueryToUrl(
+            new PaginateQuery(0, 0, [new SortParameter("SoftwareLabel", System.ComponentModel.ListSortDirection.Ascending)], fields.ToList()), true)))!
+            .Datas.Select(s => s.SoftwareLabel).ToArray();
+
+        // A vintage or an older version keeps the software that has one; "All" (empty) filters nothing.
+        Assert.Equal(new[] { "Comptabilité", "Export FEC", "Gestion commerciale", "Immobilisations", "Notes de frais" }, await Labels(new Field("Millesim", Condition.Equal, "2024")));
+        Assert.Equal(new[] { "Immobilisations" }, await Labels(new Field("DownloadSoftware", Condition.StartsWith, "2024.2"), new Field("Shortname", Condition.Equal, "IMMO")));
+        Assert.Equal(11, (await Labels(new Field("Millesim", Condition.Equal, ""))).Length);
+
+        // A link only for a file the versions offer.
+        Assert.Equal(HttpStatusCode.NotFound, (await reseller.PostAsJsonAsync("api/v1/softwares/download-link-file", "compta/2099.1/setup.exe")).StatusCode);
+        Assert.Equal(HttpStatusCode.NotFound, (await factory.CreateClient().GetAsync("/files/unknown/setup.exe")).StatusCode);
+    }
+}
