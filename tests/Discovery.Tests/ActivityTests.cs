@@ -43,10 +43,9 @@ public class ActivityTests(WebApplicationFactory<Program> factory) : IClassFixtu
         using var ctx = await SignedInAsync(factory, Reseller);
         var page = ctx.Render<MyStatistics>();
 
-        // A column chart and five circular ones (the functional-level pair is a reseller's), each drawn with data.
-        page.WaitForAssertion(() => Assert.Equal(5, ctx.JSInterop.Invocations["setupCircularChart"].Select(i => i.Arguments[0]).Distinct().Count()), TimeSpan.FromSeconds(10));
-        Assert.Equal(6, page.FindAll(".disco-chart").Count);
-        Assert.Empty(page.FindAll(".center-wrapper"));
+        // A column chart and five circular ones (the functional-level pair is a reseller's), none loading nor empty.
+        page.WaitForAssertion(() => Assert.Empty(page.FindAll(".center-wrapper")), TimeSpan.FromSeconds(10));
+        Assert.Equal((1, 5), (page.FindAll(".disco-chart:not(.circular)").Count, page.FindAll(".disco-chart.circular").Count));
     }
 
     [Fact]

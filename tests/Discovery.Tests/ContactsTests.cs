@@ -56,6 +56,11 @@ public class ContactsTests(WebApplicationFactory<Program> factory) : IClassFixtu
     {
         await ClickAsync(page, "Confirm", Modal(page));
         page.WaitForAssertion(() => Assert.Contains(expected, Modal(page).TextContent), TimeSpan.FromSeconds(10));
+        if (expected == "RequestSuccess")
+        {
+            await page.InvokeAsync(() => Modal(page).QuerySelector(".modal-header > div[class]:last-child")!.Click());
+            page.WaitForAssertion(() => Assert.Empty(page.FindAll(".modal-bg.visible")));
+        }
     }
 
     [Fact]

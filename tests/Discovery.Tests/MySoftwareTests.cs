@@ -61,8 +61,14 @@ public class MySoftwareTests(WebApplicationFactory<Program> factory) : IClassFix
 
         await page.InvokeAsync(() => page.Find("#licensesServices_softwareAndServices_manageMyOffer").Click());
         page.WaitForElement(".modal-bg.visible .manage-software-modal");
+        var confirm = () => page.InvokeAsync(() => page.FindAll(".modal-bg.visible .modal-footer button").First(b => b.TextContent == "Confirm").Click());
+        // No reason and a number too short: the form stays open and says both.
+        await page.InvokeAsync(() => page.Find(".modal-bg.visible #PhoneNumber").Change("12"));
+        await confirm();
+        page.WaitForAssertion(() => Assert.Equal(["FieldMotifMandatory", "InvalidPhoneNumberError"], page.FindAll(".modal-bg.visible .validation-message").Select(m => m.TextContent)));
+        await page.InvokeAsync(() => page.Find(".modal-bg.visible #PhoneNumber").Change("0610000101"));
         await page.InvokeAsync(() => page.FindAll(".modal-bg.visible .option").First(o => o.TextContent == "ManageSoftwareChoiceEnum_ChangeOffer").MouseDown());
-        await page.InvokeAsync(() => page.FindAll(".modal-bg.visible .modal-footer button").First(b => b.TextContent == "Confirm").Click());
+        await confirm();
         page.WaitForAssertion(() => Assert.Contains("ManageSoftwareValidatedTitle", page.Find(".modal-bg.visible").TextContent), TimeSpan.FromSeconds(10));
 
         lock (Store.Sync)

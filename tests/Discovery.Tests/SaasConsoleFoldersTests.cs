@@ -2,6 +2,7 @@ using System.Net;
 using System.Net.Http.Json;
 using Bunit;
 using Discovery.BusinessLogic.Services;
+using Discovery.Client.Pages;
 using Discovery.Client.Components.ConsoleSaas.ClientFoldersList;
 using Discovery.Client.Components.Modals;
 using Discovery.Dto.Saas;
@@ -15,12 +16,15 @@ namespace Discovery.Tests;
 
 /// <summary>
 /// SaaS console, clients and folders (issue 14): an expert's client folders as the page shows them
-/// (delete one), then the server rules the folder lists, creation and deletion rest on.
+/// (delete one), an autonomous client asking from its folders for an expert (a ticket), the console
+/// root sending each kind of user to its first tab or the unauthorized page, then the server rules
+/// the folder lists, creation and deletion rest on.
 /// </summary>
 public class SaasConsoleFoldersTests(WebApplicationFactory<Program> factory) : IClassFixture<WebApplicationFactory<Program>>
 {
     private const string Expert = "marc.leroy@cabinet-leroy.test";
     private const string Rvd = "julien.petit@informatique-petit.test";
+    private const string Autonomous = "emma.moreau@fleurs-moreau.test";
 
     private DataStore Store => factory.Services.GetRequiredService<DataStore>();
 
@@ -57,6 +61,95 @@ public class SaasConsoleFoldersTests(WebApplicationFactory<Program> factory) : I
         {
             Assert.DoesNotContain(Store.SaasFolders, f => f.Name == "Garage paie");
             Assert.Contains(Store.SaasFolders, f => f.Name == "Garage compta");
+        }
+    }
+
+    private static IRenderedComponent<SaasConsole> RenderConsole(PortalTestContext ctx, string url)
+    {
+        ctx.Services.GetRequiredService<NavigationManager>().NavigateTo(url);
+        return ctx.Render<SaasConsole>();
+    }
+
+    [Fact]
+    public async Task The_autonomous_client_lands_on_its_folders_and_asks_for_an_expert_which_sends_a_ticket()
+    {
+        using var ctx = new PortalTestContext(factory).AddPolicies(PortalTestContext.ShellPolicies);
+        await ctx.SignInAsync(Autonomous);
+        await ctx.WaitTiersLoadedAsync();
+        var modal = ctx.Render<ModalList>();
+        var page = RenderConsole(ctx, "/administration-logiciels");
+
+        page.WaitForAssertion(() => Assert.Contains("Fleurs gestion", page.Find("table").TextContent), TimeSpan.FromSeconds(10));
+        Assert.EndsWith("/administration-logiciels/mes-dossiers", ctx.Services.GetRequiredService<NavigationManager>().Uri);
+        await page.InvokeAsync(() => page.FindAll("button").First(b => b.TextContent.Contains("AssociatePrivivanExpert")).Click());
+        modal.WaitForAssertion(() => Assert.Equal(4, modal.FindAll(".create-user-modal input").Count), TimeSpan.FromSeconds(5));
+        var validate = () => modal.FindAll(".create-user-footer button").Last(b => b.TextContent.Contains("Validate")).Click();
+        await modal.InvokeAsync(validate);
+        modal.WaitForAssertion(() => Assert.Contains("FieldFirmNameMandatory", modal.Markup));
+
+        string[] values = ["Cabinet Leroy Expertise", "Marc", "Leroy", "marc.leroy@cabinet-leroy.test"];
+        for (var i = 0; i < values.Length; i++)
+        {
+            await modal.InvokeAsync(() => modal.FindAll(".create-user-modal input")[i].Change(values[i]));
+        }
+        await modal.InvokeAsync(validate);
+        modal.WaitForAssertion(() => Assert.Contains("AssociationCreatedTitle", modal.Markup), TimeSpan.FromSeconds(10));
+        lock (Store.Sync)
+        {
+            var ticket = Store.Data.Tickets.Last(t => t.Field("From") == "AssociateExpert");
+            Assert.Equal(Autonomous, ticket.Field("RequesterEmail"));
+            Assert.Contains("Cabinet Leroy Expertise", ticket.Field("Comment"));
+            Assert.Contains("SAU001", ticket.Field("Comment"));
+        }
+    }
+
+    [Fact]
+    public async Task The_expert_lists_its_clients_and_asks_to_associate_another_which_sends_a_ticket()
+    {
+        using var ctx = new PortalTestContext(factory).AddPolicies(PortalTestContext.ShellPolicies);
+        await ctx.SignInAsync(Expert);
+        await ctx.WaitTiersLoadedAsync();
+        var modal = ctx.Render<ModalList>();
+        var page = RenderConsole(ctx, "/administration-logiciels");
+
+        page.WaitForAssertion(() => Assert.Contains("Pharmacie Roux", page.Find("table").TextContent), TimeSpan.FromSeconds(10));
+        await page.InvokeAsync(() => page.FindAll("button").First(b => b.TextContent.Contains("AssociatePrivivanClient")).Click());
+        modal.WaitForAssertion(() => Assert.Equal(6, modal.FindAll(".create-user-modal input").Count), TimeSpan.FromSeconds(5));
+        await modal.InvokeAsync(() => modal.FindAll(".create-user-modal input")[0].Change("Menuiserie Blanc"));
+        await modal.InvokeAsync(() => modal.FindAll(".create-user-footer button").Last(b => b.TextContent.Contains("Validate")).Click());
+
+        modal.WaitForAssertion(() => Assert.Contains("AssociationCreatedTitle", modal.Markup), TimeSpan.FromSeconds(10));
+        lock (Store.Sync)
+        {
+            var ticket = Store.Data.Tickets.Last(t => t.Field("From") == "AssociateClient");
+            Assert.Equal("Un expert souhaite associer un client à son compte PRIVIVAN", ticket.Field("Subject"));
+            Assert.Contains("Raison Sociale : Menuiserie Blanc", ticket.Field("Comment"));
+        }
+    }
+
+    [Fact]
+    public async Task The_console_sends_each_kind_to_its_first_tab_and_refuses_the_tabs_its_policies_refuse()
+    {
+        const string Unauthorized = "/mon-compte/acces-non-autorise";
+        (string Email, string Url, string Lands)[] cases =
+        [
+            (Expert, "/administration-logiciels", "/administration-logiciels/dossiers-clients"),
+            (Rvd, "/administration-logiciels", "/administration-logiciels/dossiers-clients"),
+            ("hugo.lambert@garage-lambert.test", "/administration-logiciels", "/administration-logiciels/dossiers-expert"),
+            ("lea.roux@pharmacie-roux.test", "/administration-logiciels", "/administration-logiciels/mes-dossiers"),
+            ("lucie.durand@atelier-durand.test", "/administration-logiciels", Unauthorized),
+            ("claire.martin@boulangerie-martin.test", "/administration-logiciels/dossiers-clients", Unauthorized),
+            ("claire.martin@boulangerie-martin.test", "/administration-logiciels/mes-dossiers", Unauthorized),
+            ("claire.martin@boulangerie-martin.test", "/administration-logiciels/dossiers-expert", Unauthorized),
+        ];
+        foreach (var (email, url, lands) in cases)
+        {
+            using var ctx = new PortalTestContext(factory).AddPolicies(PortalTestContext.ShellPolicies);
+            await ctx.SignInAsync(email);
+            await ctx.WaitTiersLoadedAsync();
+            var page = RenderConsole(ctx, url);
+            var navigation = ctx.Services.GetRequiredService<NavigationManager>();
+            page.WaitForAssertion(() => Assert.EndsWith(lands, navigation.Uri, StringComparison.Ordinal), TimeSpan.FromSeconds(10));
         }
     }
 

@@ -1,10 +1,13 @@
 using System.Net;
+using Bunit;
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Models.Activation;
 using Discovery.BusinessLogic.Models.Tier;
 using Discovery.BusinessLogic.Services;
 using Discovery.BusinessLogic.Extensions.MapperExtensions;
+using Discovery.Client.Pages;
 using DiscoveryServer.Store;
+using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
@@ -12,8 +15,8 @@ using Xunit;
 namespace Discovery.Tests;
 
 /// <summary>
-/// Technical support (issue 23): the activation wizard's and the code of the day's calls, through the
-/// program's services, as a reseller makes them; the licence server's steps are always refused.
+/// Technical support (issue 23): the code of the day through its page and the activation wizard's calls
+/// through the program's services, as a reseller makes them; the licence server's steps are always refused.
 /// </summary>
 public class TechnicalSupportTests(WebApplicationFactory<Program> factory) : IClassFixture<WebApplicationFactory<Program>>
 {
@@ -59,18 +62,49 @@ public class TechnicalSupportTests(WebApplicationFactory<Program> factory) : ICl
     }
 
     [Fact]
-    public async Task The_code_of_the_day_lists_reasons_but_is_never_given_and_the_policies_admit_their_kinds()
+    public async Task The_code_of_the_day_page_finds_the_licence_and_its_reason_then_shows_the_refusal()
     {
+        using var ctx = new PortalTestContext(factory).AddPolicies(PortalTestContext.ShellPolicies);
+        await ctx.SignInAsync(Reseller);
+        await ctx.WaitTiersLoadedAsync();
+        ctx.Services.GetRequiredService<NavigationManager>().NavigateTo(PageUrls.TechnicalSupportCodeOfTheDay);
+        int mails;
+        lock (Store.Sync)
+        {
+            mails = Store.Data.Mails.Count;
+        }
+        var page = ctx.Render<TechnicalSupport>();
+        var button = (string text) => page.FindAll(".buttons.active button").First(b => b.TextContent == text);
+
+        await page.InvokeAsync(() => button("Validate").Click());
+        Assert.Equal("MandatoryLicenseMessage", page.Find(".invalide-message").TextContent);
+        await page.InvokeAsync(() => page.Find(".license-input input").Input("Boul"));
+        page.WaitForAssertion(() => Assert.Contains("500101", page.Find(".license-input .option").TextContent), TimeSpan.FromSeconds(10));
+        await page.InvokeAsync(() => page.Find(".license-input .option").MouseDown());
+        await page.InvokeAsync(() => button("Validate").Click());
+        page.WaitForAssertion(() => Assert.Equal(["Réinstallation du logiciel", "Changement de poste"], page.FindAll(".select.active .option").Select(o => o.TextContent)), TimeSpan.FromSeconds(10));
+        await page.InvokeAsync(() => page.FindAll(".select.active .option")[0].MouseDown());
+        await page.InvokeAsync(() => button("Next").Click());
+        await button("GetCode").ClickAsync(new());
+
+        // The licence server refuses: no code, and no other code to ask for.
+        Assert.Equal("", page.Find(".key.active strong").TextContent);
+        Assert.True(button("GetAnotherCode").HasAttribute("disabled"));
+        lock (Store.Sync)
+        {
+            Assert.Equal(mails, Store.Data.Mails.Count);
+        }
+    }
+
+    [Fact]
+    public async Task Each_kind_sees_its_own_licences_and_the_policies_admit_their_kinds()
+    {
+        // An expert: the licences of the tiers it manages, technical support and code of the day, not activation.
         using var ctx = await SignInAsync("marc.leroy@cabinet-leroy.test");
-        var codes = ctx.Services.GetRequiredService<ICodeOfTheDayService>();
-        Assert.Empty((await codes.GetLicencesAsync("999999", 0, 50))!.Datas);
-        var licence = Assert.Single((await codes.GetLicencesAsync("Garage", 0, 50))!.Datas);
-        Assert.Empty(await codes.GetReasonsAsync(licence.ArtProduct, licence.FunctionalLevelCode, licence.MajorVersion));
-        Assert.Equal(2, (await codes.GetReasonsAsync("GC", "S", 12)).Count);
-        Assert.Equal(string.Empty, await codes.GetCodeAsync(new CodeOfTheDayRequestModel { PcfCode = licence.PcfCode, LicenseNumber = licence.LicenseNumber, CodeOfTheDayDate = DateTime.Today }));
-        // An expert: technical support and code of the day, not activation; a client: none.
+        Assert.Single((await ctx.Services.GetRequiredService<ICodeOfTheDayService>().GetLicencesAsync("Garage", 0, 50))!.Datas);
         Assert.True(await ctx.IsAllowedAsync("TechnicalSupportPolicy") && await ctx.IsAllowedAsync("CodeOfTheDayPolicy"));
         Assert.False(await ctx.IsAllowedAsync("ActivationPolicy"));
+        // A reseller: activation, and not the licences it did not sell; a client: none.
         using var reseller = await SignInAsync(Reseller);
         Assert.True(await reseller.IsAllowedAsync("ActivationPolicy"));
         Assert.Empty((await reseller.Services.GetRequiredService<ICodeOfTheDayService>().GetLicencesAsync("Garage", 0, 50))!.Datas);

@@ -85,6 +85,34 @@ public class UsersTests(WebApplicationFactory<Program> factory) : IClassFixture<
     }
 
     [Fact]
+    public async Task The_administrator_sees_a_colleagues_profile_and_gives_him_another()
+    {
+        using var ctx = new PortalTestContext(factory).AddPolicies("PersonalInformationsPolicy");
+        await ctx.SignInAsync(Admin);
+        await ctx.WaitTiersLoadedAsync();
+
+        var page = ctx.Render(b =>
+        {
+            b.OpenComponent<ModalList>(0);
+            b.CloseComponent();
+            b.OpenComponent<UserInformations>(1);
+            b.AddAttribute(2, nameof(UserInformations.Page), "profil");
+            b.AddAttribute(3, nameof(UserInformations.ContactId), 102);
+            b.CloseComponent();
+        });
+        page.WaitForAssertion(() => Assert.True(page.Find("#Discovery_Accounting").HasAttribute("checked")), TimeSpan.FromSeconds(10));
+        await page.InvokeAsync(() => page.FindAll("button").First(b => b.TextContent.Trim() == "Modify").Click());
+        page.WaitForAssertion(() => page.Find(".modal-bg.visible #Discovery_Sales"), TimeSpan.FromSeconds(10));
+        await page.InvokeAsync(() => page.Find(".modal-bg.visible #Discovery_Sales").Closest(".profile-edit-radio")!.Click());
+        await page.InvokeAsync(() => page.FindAll(".modal-bg.visible button").First(b => b.TextContent.Contains("SaveButtonTextShort")).Click());
+
+        page.WaitForAssertion(() =>
+        {
+            lock (Store.Sync) Assert.Equal(["Discovery_Sales"], Store.FindUserByContactId(102)!.User.Roles);
+        }, TimeSpan.FromSeconds(10));
+    }
+
+    [Fact]
     public async Task Creation_deletion_mails_and_the_primary_contact_keep_to_the_rules()
     {
         using var admin = ServerSignIn.ApiClient(factory, (await ServerSignIn.SignInAsync(factory, Admin)).AccessToken);

@@ -17,8 +17,8 @@ public class FolderDetailsModel
     public int? LicUserNumber { get; set; }
 
     /// <summary>
-    /// "P" (prescriber), "N" (client) or "M" (mixed).
+    /// "P" (prescriber), "N" (client) or "M" (mixed); empty until the folder is read (the view compares it at once).
     /// </summary>
-    public string? ManagementType { get; set; }
+    public string ManagementType { get; set; } = string.Empty;
     public bool HasExpertOnFolder { get; set; }
 }

@@ -12,18 +12,19 @@ namespace Discovery.BusinessLogic.Services
         {
             _userService = userService;
         }
-        protected override Task HandleRequirementAsync(
+        protected override async Task HandleRequirementAsync(
             AuthorizationHandlerContext context, JeDeclareAuthorizationRequirement requirement)
         {
+            // The flags are read once the user is loaded (a direct visit decides before that).
+            await _userService.WaitTiersLoadedTask;
             // Any one of the three flags is enough; every other user fails the requirement.
-            if (_userService.AuthentifiedUser.IsAdmin || _userService.AuthentifiedUser.IsTechnical || _userService.AuthentifiedUser.IsTechnicalSales)
+            if (_userService.AuthentifiedUser is { } user && (user.IsAdmin || user.IsTechnical || user.IsTechnicalSales))
             {
                 context.Succeed(requirement);
-                return Task.CompletedTask;
+                return;
             }
               
             context.Fail();
-            return Task.CompletedTask;
         }
     }
 }

@@ -1,3 +1,4 @@
+using Discovery.BusinessLogic.Attributes;
 using Discovery.BusinessLogic.Extensions;
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Services;
@@ -67,6 +68,7 @@ public class ManageSoftwareViewModel : ViewModelBase<ManageSoftwareModel>, IMana
         }
     }
 
+    [LocalizedRequired("FieldMotifMandatory", "Discovery.Client.Components.LicensesServices.ManageSoftwareModal")]
     public string? Motif { get => Model.Motif; set => Model.Motif = value; }
 
     public string? PhoneNumber { get => Model.PhoneNumber; set => Model.PhoneNumber = value; }

@@ -19,6 +19,7 @@ public static class ApiEndpoints
         api.MapUsers();
         api.MapTier();
         api.MapSaas();
+        api.MapSaasCollab(app);
         api.MapCms();
         api.MapDemoLinks();
         api.MapAccount(app);
@@ -27,6 +28,7 @@ public static class ApiEndpoints
         api.MapOnlineBackup();
         api.MapBilling(app);
         api.MapCustomerManagement();
+        api.MapCustomerDetail();
         api.MapActivation();
         api.MapSoftware();
         api.MapAppointments();

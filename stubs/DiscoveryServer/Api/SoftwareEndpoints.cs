@@ -69,7 +69,7 @@ public static class SoftwareEndpoints
         {
             lock (store.Sync)
             {
-                return OwnSoftware(store, context, licenceId)?.Software.SoftwareDownload is { } download
+                return (OwnSoftware(store, context, licenceId)?.Software.SoftwareDownload ?? store.PartnerCustomerDownload(context, licenceId)) is { } download
                     ? Results.Ok(DataStore.Copy(download))
                     : Results.NotFound();
             }

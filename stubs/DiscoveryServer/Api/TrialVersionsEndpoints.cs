@@ -1,5 +1,6 @@
-// Stand-in for the web API: online trial versions (api/v1/trialVersions…) and the folder-name check
-// (api/v1/saas/folders/exist), read and written by TrialVersionsService and SaasFolderService.
+// Stand-in for the web API: online trial versions (api/v1/trialVersions…), the demo articles and desktop
+// trial sheets, and the folder-name check (api/v1/saas/folders/exist), read and written by
+// TrialVersionsService and SaasFolderService.
 using Discovery.Dto.Saas;
 using Discovery.Dto.TrialVersions;
 using DiscoveryServer.Store;
@@ -93,6 +94,16 @@ public static class TrialVersionsEndpoints
             lock (store.Sync)
             {
                 return Results.Ok(store.AvailableSaasDemoArticles(pcfCode, countryCode).Select(DataStore.Copy).ToList());
+            }
+        });
+
+        trials.MapGet("/desktopDemoArticles", (DataStore store) => { lock (store.Sync) { return Results.Ok(store.Data.DesktopDemoArticles.Select(DataStore.Copy).ToList()); } });
+
+        trials.MapGet("/desktopDemoArticles/available/{pcfCode}", (string pcfCode, DataStore store) =>
+        {
+            lock (store.Sync)
+            {
+                return Results.Ok(store.AvailableDesktopDemoArticles(pcfCode).Select(DataStore.Copy).ToList());
             }
         });
 

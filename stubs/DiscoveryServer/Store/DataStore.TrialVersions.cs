@@ -1,4 +1,4 @@
-// Stand-in for the web API's database: the online trial folders and the SaaS demo articles.
+// Stand-in for the web API's database: the online trial folders, the SaaS demo articles and the desktop trial sheets.
 using Discovery.Dto.TrialVersions;
 
 namespace DiscoveryServer.Store;
@@ -14,11 +14,16 @@ public partial class DataStore
     public IEnumerable<StoredTrialFolder> TrialFoldersOf(string? pcfCode)
         => TrialFolders.Where(f => !f.Deleted && string.Equals(f.PcfCode, pcfCode, StringComparison.OrdinalIgnoreCase));
 
-    /// <summary>The demo articles of a country (all when null) that the tier never had a trial of, deleted or not.</summary>
+    /// <summary>The demo articles of a country (all when null) that the tier never had a trial of, deleted or not, nor its partner for it.</summary>
     public IEnumerable<SaasDemoArticleAvailableDto> AvailableSaasDemoArticles(string? pcfCode, string? countryCode)
         => Data.SaasDemoArticles
             .Where(a => string.IsNullOrEmpty(countryCode) || string.Equals(a.CountryCode, countryCode, StringComparison.OrdinalIgnoreCase))
-            .Where(a => !TrialFolders.Any(f => f.Folder.ArticleCode == a.ArtCode && string.Equals(f.PcfCode, pcfCode, StringComparison.OrdinalIgnoreCase)));
+            .Where(a => !TrialFolders.Any(f => f.Folder.ArticleCode == a.ArtCode && string.Equals(f.PcfCode, pcfCode, StringComparison.OrdinalIgnoreCase)))
+            .Where(a => !CustomerTrialsOf(pcfCode).Any(t => t.IsSaas && t.ArtCode == a.ArtCode));
+
+    /// <summary>The desktop trial sheets that no partner opened for the customer.</summary>
+    public IEnumerable<DesktopDemoAvailableArticleDto> AvailableDesktopDemoArticles(string? pcfCode)
+        => Data.DesktopDemoArticles.Where(a => !CustomerTrialsOf(pcfCode).Any(t => !t.IsSaas && t.ArtCode == a.ArtCode));
 
     /// <summary>True when the tier has a trial folder of that name (case and outer spaces ignored).</summary>
     public bool TrialFolderExists(string? pcfCode, string? folderName)

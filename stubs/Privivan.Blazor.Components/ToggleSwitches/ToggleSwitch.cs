@@ -7,7 +7,10 @@ namespace Privivan.Blazor.Components.ToggleSwitches;
 /// <summary>A check box styled as a switch; a change raises ValueChanged with the new value.</summary>
 public class ToggleSwitch : ComponentBase
 {
-    [Parameter] public bool Value { get; set; }
+    private bool _value;
+
+    /// <summary>A caller may also set it from code (through a reference): the switch then shows it at once.</summary>
+    [Parameter] public bool Value { get => _value; set { if (_value != value) { _value = value; _ = InvokeAsync(StateHasChanged); } } }
     [Parameter] public EventCallback<bool> ValueChanged { get; set; }
     [Parameter(CaptureUnmatchedValues = true)] public IReadOnlyDictionary<string, object>? AdditionalAttributes { get; set; }
 

@@ -22,7 +22,7 @@ public static class FolderDetailsMapperExtension
             License = dto.License,
             LicFolderNumber = dto.LicFolderNumber,
             LicUserNumber = dto.LicUserNumber,
-            ManagementType = dto.ManagementType,
+            ManagementType = dto.ManagementType ?? string.Empty,
             PcfCode = dto.PcfCode,
             HasExpertOnFolder = dto.HasExpertOnFolder
         };

@@ -108,13 +108,15 @@ namespace Discovery.Client.Components.CustomerManagement
                 MotifCache = ViewModel.Motif;
             }
 
-            // Refreshes the hosting modal only when the reason or phone actually changed since the
-            // last render. On the first render the caches were just set, so this is skipped.
+            // Refreshes the hosting modal and drops earlier messages only when the reason or phone
+            // actually changed since the last render. On the first render the caches were just set,
+            // so this is skipped.
             if (MotifCache != ViewModel.Motif || PhoneNumberCache != ViewModel.PhoneNumber)
             {
                 Modal.Refresh();
                 PhoneNumberCache = ViewModel.PhoneNumber;
                 MotifCache = ViewModel.Motif;
+                _editForm.EditContext.ResetValidation();
             }
 
             // A preset choice overrides the reason after every render. It is written straight to
@@ -124,7 +126,6 @@ namespace Discovery.Client.Components.CustomerManagement
             {
                 ViewModel.Motif = ManageSoftwareChoice;
             }
-            _editForm.EditContext.ResetValidation();
         }
 
         /// <summary>

@@ -480,16 +480,16 @@ namespace Discovery.Client.Components.DragAndDrop
         {
             // Sequence numbers restart at zero because this runs once per item inside a loop.
             builder.OpenComponent<DnDListItem<T>>(0);
-            builder.AddAttribute(1, "Item", item);
+            builder.AddAttribute(1, "DnDropListItem", item);
             builder.AddAttribute(2, "NameProperty", NameProperty);
-            builder.AddAttribute(3, "SetIsHover", new Action<bool>(SetChildItemIsHover));
-            builder.AddAttribute(4, "OnDragEnter", new Action(HandleDragEnter));
+            builder.AddAttribute(3, "SetChildItemIsHover", new Action<bool>(SetChildItemIsHover));
+            builder.AddAttribute(4, "HandleDragEnter", new Action(HandleDragEnter));
             // Each handler captures its own item, so a click moves the item that was clicked.
-            builder.AddAttribute(5, "OnClick", EventCallback.Factory.Create(this, () => JobMove(item)));
+            builder.AddAttribute(5, "OnJobMove", EventCallback.Factory.Create(this, () => JobMove(item)));
             builder.AddAttribute(6, "IsYellowBorder", IsYellowBorder);
-            builder.AddAttribute(7, "IsOnActionList", IsItemOnActionList(item));
-            builder.AddAttribute(8, "IsOnActionHistoryList", IsItemOnActionHistoryList(item));
-            builder.AddAttribute(9, "IsEnabled", CanDisableItem ? IsItemDisabled(item) : true);
+            builder.AddAttribute(7, "IsInActionList", IsItemOnActionList(item));
+            builder.AddAttribute(8, "IsInActionHistoryList", IsItemOnActionHistoryList(item));
+            builder.AddAttribute(9, "IsDesabledItem", CanDisableItem ? IsItemDisabled(item) : true);
             builder.AddAttribute(10, "ToolTipText", ToolTipText);
             builder.CloseComponent();
         }

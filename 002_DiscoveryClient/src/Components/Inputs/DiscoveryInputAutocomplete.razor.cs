@@ -776,7 +776,7 @@ public class DiscoveryInputAutocomplete<TKey> : AsyncValidatedInputBase
     }
 
     /// <summary>
-    /// Timer callback, so it is async void and runs outside the render cycle. Exceptions other than
+    /// Timer callback (through the dispatcher), so it is async void. Exceptions other than
     /// cancellation are not caught here.
     /// </summary>
     private async void RecomputeData(object? state)
@@ -897,8 +897,8 @@ public class DiscoveryInputAutocomplete<TKey> : AsyncValidatedInputBase
                 {
                     _searchTimerCanceller = new CancellationTokenSource();
                     // A period of -1 makes the timer fire once. The input text travels as the
-                    // timer state.
-                    _searchTimer = new Timer(RecomputeData, inputValue, SearchMillisSpan, -1);
+                    // timer state; the search runs on the renderer's dispatcher, as it re-renders.
+                    _searchTimer = new Timer(state => InvokeAsync(() => RecomputeData(state)), inputValue, SearchMillisSpan, -1);
                 }
             }
         }

@@ -99,13 +99,14 @@ public class ManageSoftwareModal : ViewBase<IManageSoftwareViewModel, ManageSoft
             MotifCache = ViewModel.Motif;
         }
 
-        // Refreshes the modal only when reason or phone changed since the last render; updating
-        // the caches keeps it to one refresh per change.
+        // Refreshes the modal and drops earlier messages only when reason or phone changed since the
+        // last render (not on the render that shows the messages); one refresh per change.
         if (MotifCache != ViewModel.Motif || PhoneNumberCache != ViewModel.PhoneNumber)
         {
             Modal.Refresh();
             PhoneNumberCache = ViewModel.PhoneNumber;
             MotifCache = ViewModel.Motif;
+            _editForm.EditContext.ResetValidation();
         }
 
         if(!string.IsNullOrEmpty(ManageSoftwareChoice))
@@ -114,8 +115,6 @@ public class ManageSoftwareModal : ViewBase<IManageSoftwareViewModel, ManageSoft
             // that case.
             ViewModel.Motif = ManageSoftwareChoice;
         }
-
-        _editForm.EditContext.ResetValidation();
     }
 
     private Dictionary<string, string> _terminateContractReasons;

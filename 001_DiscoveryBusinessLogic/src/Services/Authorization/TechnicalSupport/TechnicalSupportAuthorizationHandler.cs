@@ -13,23 +13,23 @@ namespace Discovery.BusinessLogic.Services.Authorization.TechnicalSupport
         }
 
         [ExcludeFromCodeCoverage]
-        protected override Task HandleRequirementAsync(AuthorizationHandlerContext context, TechnicalSupportAuthorizationRequirement requirement)
+        protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context, TechnicalSupportAuthorizationRequirement requirement)
         {
             try
             {
+                // The account kind is read once the user is loaded (a direct visit decides before that).
+                await _userService.WaitTiersLoadedTask;
                 if (_userService.TierType.IsExpert() || _userService.TierType.IsRevendeur())
                 {
                     context.Succeed(requirement);
-                    return Task.CompletedTask;
+                    return;
                 }
 
                 context.Fail();
-                return Task.CompletedTask;
             }
             catch
             {
                 context.Fail();
-                return Task.CompletedTask;
             }
         }
     }

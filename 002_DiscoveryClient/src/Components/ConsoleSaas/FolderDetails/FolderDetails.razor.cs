@@ -144,7 +144,7 @@ namespace Discovery.Client.Components.ConsoleSaas.FolderDetails
         private bool _forceReload { get; set; }
         private string NotFoundMessage => NotFoundMessageFunc();
         public bool IsRvd { get; set; }
-        private string _lastBreadcrumbUrl { get; set; }
+        private string _lastBreadcrumbUrl { get; set; } = string.Empty;
         /// <summary>
         /// Decides whether the folder access button may show; expert-managed folders hide it for
         /// RVD and mixed clients, while expert tiers see it only for their own folders or
@@ -292,8 +292,8 @@ namespace Discovery.Client.Components.ConsoleSaas.FolderDetails
 
         /// <summary>
         /// Order matters: a return from the user details page wins over every tier rule, then each
-        /// tier decides. _lastBreadcrumbUrl must be set before this runs, which OnInitializedAsync
-        /// does before the first OnParametersSet.
+        /// tier decides. _lastBreadcrumbUrl is empty until OnInitializedAsync sets it (a parent
+        /// render during the first load runs OnParametersSet before).
         /// </summary>
         private bool IsSelectedCollabTabFunc()
         {

@@ -1,0 +1,152 @@
+using System.Net;
+using System.Net.Http.Json;
+using Bunit;
+using Discovery.BusinessLogic.Models;
+using Discovery.BusinessLogic.Services;
+using Discovery.Client.Components.ConsoleSaas.CollabFolderAssign;
+using Discovery.Client.Components.ConsoleSaas.FolderDetails;
+using Discovery.Client.Components.Modals;
+using Discovery.Dto.Saas;
+using DiscoveryServer.Store;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.DependencyInjection;
+using Privivan.Common.Paginate;
+using Xunit;
+
+namespace Discovery.Tests;
+
+/// <summary>
+/// SaaS console, folder details, collaborators and assignments (issue 15): a collaborator given a
+/// folder by moving it, a reseller ending a client collaborator's session from the folder details,
+/// then the server rules the assignments and seats rest on.
+/// </summary>
+public class SaasConsoleCollaboratorsTests(WebApplicationFactory<Program> factory) : IClassFixture<WebApplicationFactory<Program>>
+{
+    private const string Administrator = "thomas.girard@cabinet-leroy.test";
+    private const string Collaborator = "sophie.bernard@cabinet-leroy.test";
+    private const string Rvd = "julien.petit@informatique-petit.test";
+
+    private DataStore Store => factory.Services.GetRequiredService<DataStore>();
+
+    [Fact]
+    public async Task The_administrator_gives_a_collaborator_a_folder_by_moving_it_and_the_folder_lists_show_it()
+    {
+        using var ctx = new PortalTestContext(factory);
+        await ctx.SignInAsync(Administrator);
+        await ctx.WaitTiersLoadedAsync();
+
+        var page = ctx.Render(b =>
+        {
+            b.OpenComponent<CascadingValue<string>>(0);
+            b.AddAttribute(1, "Name", "Email");
+            b.AddAttribute(2, "Value", Collaborator);
+            b.AddAttribute(3, "ChildContent", (RenderFragment)(c =>
+            {
+                c.OpenComponent<CollabFolderAssign>(0);
+                c.AddAttribute(1, "IsOwnCollabs", true);
+                c.CloseComponent();
+            }));
+            b.CloseComponent();
+        });
+        page.WaitForAssertion(() => Assert.Contains(page.FindAll("#CompanyLicenses option"), o => o.GetAttribute("value") == "500301"), TimeSpan.FromSeconds(10));
+        await page.InvokeAsync(() => page.Find("#CompanyLicenses").Change("500301"));
+        page.WaitForAssertion(() => Assert.Contains("Paie cabinet", page.FindAll(".DnDropList")[0].TextContent), TimeSpan.FromSeconds(10));
+
+        await page.InvokeAsync(() => page.FindAll(".DnDropList")[0].QuerySelectorAll("li").First(li => li.TextContent.Contains("Paie cabinet")).Click());
+        page.WaitForAssertion(() => Assert.Contains("Paie cabinet", page.FindAll(".DnDropList")[1].TextContent));
+        await page.InvokeAsync(() => page.FindAll("button").First(b => b.TextContent == "SaveButton").Click());
+
+        page.WaitForAssertion(() =>
+        {
+            lock (Store.Sync)
+            {
+                Assert.Contains(Collaborator, Store.SaasFolders.Single(f => f.Id == 7002).ContactEmails);
+            }
+        }, TimeSpan.FromSeconds(10));
+        var folders = await ctx.Services.GetRequiredService<Discovery.BusinessLogic.Services.Saas.ISaasFolderService>()
+            .GetFoldersByContact(Collaborator, true, new PaginateQuery(0, 10, new List<SortParameter>(), new List<Field>()));
+        Assert.Equal(["Compta 2025", "Paie cabinet"], folders.Datas!.Select(f => f.FolderName).Order());
+    }
+
+    [Fact]
+    public async Task The_reseller_ends_a_client_collaborators_session_from_the_folder_details()
+    {
+        using var ctx = new PortalTestContext(factory);
+        ctx.AddPolicies("CheckTiersCanAccesSaasMyCollabTab", "CheckRdvCollabClientManagement", "CheckRdvCollabExpertManagement",
+            "CheckTiersIsSaasExpert", "CheckTiersIsSaasAdministratedOrMixteClient", "CheckTiersIsSaasExpertOrSaasRvd");
+        await ctx.SignInAsync(Rvd);
+        await ctx.WaitTiersLoadedAsync();
+        ctx.Services.GetRequiredService<NavigationManager>().NavigateTo("/administration-logiciels/dossiers-clients/detail-client/SAU001/dossier/7004");
+        ctx.Services.GetRequiredService<INavigationService>().Breadcrumb.Add(new BreadcrumbNode("Console", "/administration-logiciels/dossiers-clients/detail-client/SAU001"));
+
+        var page = ctx.Render(b =>
+        {
+            b.OpenComponent<ModalList>(0);
+            b.CloseComponent();
+            b.OpenComponent<FolderDetails>(1);
+            b.AddAttribute(2, "FolderId", "7004");
+            b.AddAttribute(3, "PcfCodeClient", "SAU001");
+            b.AddAttribute(4, "IsClientFolder", true);
+            b.AddAttribute(5, "SetParam", (Action<bool>)(_ => { }));
+            b.AddAttribute(6, "KillCitrixSessionTemplate", (RenderFragment<IModalOptions>)(_ => m => m.AddContent(0, "KillCitrixSession")));
+            b.CloseComponent();
+        });
+        page.WaitForAssertion(() =>
+        {
+            Assert.Contains("Fleurs gestion", page.Markup);
+            Assert.Contains("emma.moreau@fleurs-moreau.test", page.Find("table").TextContent);
+        }, TimeSpan.FromSeconds(20));
+
+        await page.InvokeAsync(() => page.Find("tbody [aria-label=Logout]").ParentElement!.Click());
+        page.WaitForAssertion(() => Assert.Contains(page.FindAll(".modal-bg.visible button"), b => b.TextContent == "Validate"), TimeSpan.FromSeconds(10));
+        await page.InvokeAsync(() => page.FindAll(".modal-bg.visible button").First(b => b.TextContent == "Validate").Click());
+
+        page.WaitForAssertion(() =>
+        {
+            lock (Store.Sync)
+            {
+                Assert.Contains(Store.Data.CitrixKills, k => k.Email == "emma.moreau@fleurs-moreau.test" && k.By == Rvd);
+            }
+        }, TimeSpan.FromSeconds(10));
+    }
+
+    [Fact]
+    public async Task Assignments_and_seats_change_only_what_the_caller_manages_all_or_nothing()
+    {
+        var (expertToken, _) = await ServerSignIn.SignInAsync(factory, Administrator);
+        var (rvdToken, _) = await ServerSignIn.SignInAsync(factory, Rvd);
+        using var expert = ServerSignIn.ApiClient(factory, expertToken);
+        using var rvd = ServerSignIn.ApiClient(factory, rvdToken);
+        Task<HttpResponseMessage> Assign(HttpClient client, DiscoveryAssociateDissociateDto dto) => client.PutAsJsonAsync("api/v1/contacts/collabs/folders/assignments/False", dto);
+
+        // The expert gives its client's folder to one of its collaborators and takes another off; a user of
+        // an unrelated tier, or a folder the reseller does not manage, change nothing.
+        Assert.Equal(HttpStatusCode.OK, (await Assign(expert, new() { RattachFolderToContactsList = { [7006] = [Administrator] }, DetachFolderFromContactsList = { [7006] = [Collaborator] } })).StatusCode);
+        Assert.Equal(HttpStatusCode.BadRequest, (await Assign(expert, new() { RattachContactToFoldersList = { [Rvd] = [7005] }, DetachContactFromFoldersList = { [Administrator] = [7006] } })).StatusCode);
+        Assert.Equal(HttpStatusCode.Forbidden, (await Assign(rvd, new() { DetachFolderFromContactsList = { [7006] = [Administrator] } })).StatusCode);
+        Assert.Equal(HttpStatusCode.NotFound, (await Assign(expert, new() { DetachFolderFromContactsList = { [9999] = [Administrator] } })).StatusCode);
+        lock (Store.Sync)
+        {
+            Assert.Equal(["thomas.girard@cabinet-leroy.test"], Store.SaasFolders.Single(f => f.Id == 7006).ContactEmails);
+            Assert.DoesNotContain(Rvd, Store.SaasFolders.Single(f => f.Id == 7005).ContactEmails);
+        }
+
+        // The folder's client collaborators and the reseller's seat holders; another tier's list is refused.
+        var attached = await rvd.GetFromJsonAsync<PaginatedResponse<DiscoveryFilteredSaasCollaboratorDto>>("api/v1/saas/ContactAttachedFolder/7004/True/x?skip=0&take=10");
+        Assert.Equal(["emma.moreau@fleurs-moreau.test"], attached!.Datas!.Select(c => c.Email));
+        Assert.Equal(HttpStatusCode.Forbidden, (await rvd.GetAsync("api/v2/saas/paginatedusers/EXP001")).StatusCode);
+        Assert.Equal(HttpStatusCode.Forbidden, (await rvd.GetAsync("api/v1/saas/ContactAttachedFolder/7001/True/x")).StatusCode);
+
+        // Seats: the expert's two are taken, so a third is refused until one is given back.
+        DiscoverySaasCreateContactDto Contact(string email) => new() { CctEmail = email, PcfCode = "EXP001" };
+        var refused = await expert.PostAsJsonAsync("api/v1/saas/collabs/assign", new DiscoveryAddRemoveSaasCollabContactsDto { ContactsToAdd = [Contact(Collaborator)] });
+        Assert.False(await refused.Content.ReadFromJsonAsync<bool>());
+        var swapped = await expert.PostAsJsonAsync("api/v1/saas/collabs/assign", new DiscoveryAddRemoveSaasCollabContactsDto
+            { ContactsToAdd = [Contact(Collaborator)], ContactsToRemove = [Contact("marc.leroy@cabinet-leroy.test")] });
+        Assert.True(await swapped.Content.ReadFromJsonAsync<bool>());
+        Assert.True(await expert.GetFromJsonAsync<bool>($"api/v1/contacts/tiers/{Collaborator}/collaborateur/saas"));
+        Assert.False(await expert.GetFromJsonAsync<bool>("api/v1/contacts/tiers/marc.leroy@cabinet-leroy.test/collaborateur/saas"));
+        Assert.Equal(HttpStatusCode.NotFound, (await rvd.PostAsJsonAsync("api/v1/saas/citrix/session/nobody@x.test/kill", new DiscoverySaasUserDto())).StatusCode);
+    }
+}
