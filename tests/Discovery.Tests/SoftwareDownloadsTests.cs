@@ -45,20 +45,20 @@ public class SoftwareDownloadsTests(WebApplicationFactory<Program> factory) : IC
         page.WaitForAssertion(() => Assert.Equal(["Paie", "Déclarations sociales", "Comptabilité"],
             page.FindAll(".latest-releases .title").Select(t => t.TextContent)));
 
-        page.FindAll(".datagrid-pagination *").Last(e => e.TextContent == "2").Click();
+        await page.InvokeAsync(() => page.FindAll(".datagrid-pagination *").Last(e => e.TextContent == "2").Click());
         page.WaitForAssertion(() => Assert.Equal(["Notes de frais"], rows()));
 
         // A version that no software has: nothing, and the page says so; the designation then finds one.
         var filters = () => page.FindAll("tr.datagrid-filter-row th");
         filters()[3].QuerySelector("input")!.Input("2099");
         page.WaitForAssertion(() => Assert.Contains("NoResult", page.Find(".no-result").TextContent), TimeSpan.FromSeconds(5));
-        filters()[5].QuerySelector(".icon")!.Click();
+        await page.InvokeAsync(() => filters()[5].QuerySelector(".icon")!.Click());
         page.WaitForAssertion(() => Assert.Equal(10, rows().Count), TimeSpan.FromSeconds(5));
         filters()[0].QuerySelector("input")!.Input("compta");
         page.WaitForAssertion(() => Assert.Equal(["Comptabilité"], rows()), TimeSpan.FromSeconds(5));
 
         // The row's latest installer: the page goes to the link the server hands out, which serves the file.
-        page.Find("tr.datagrid-row td:nth-child(4) .version-row-icons .icon").Click();
+        await page.InvokeAsync(() => page.Find("tr.datagrid-row td:nth-child(4) .version-row-icons .icon").Click());
         var navigation = ctx.Services.GetRequiredService<NavigationManager>();
         page.WaitForAssertion(() => Assert.Contains("/files/", navigation.Uri), TimeSpan.FromSeconds(5));
         using var files = factory.CreateClient();
