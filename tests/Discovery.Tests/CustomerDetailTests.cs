@@ -134,7 +134,8 @@ public class CustomerDetailTests(WebApplicationFactory<Program> factory) : IClas
         await page.InvokeAsync(() => inputs()[1].Change("jeanne.lenoir@"));
         await page.InvokeAsync(() => page.Find(".modal-bg.visible #Radio_Saas").Change("True"));
         await page.InvokeAsync(() => page.Find(".modal-bg.visible .autocomplete input").Input("paie"));
-        await page.InvokeAsync(() => page.WaitForElement(".modal-bg.visible .autocomplete .option").MouseDown());
+        page.WaitForElement(".modal-bg.visible .autocomplete .option", TimeSpan.FromSeconds(10));
+        await page.InvokeAsync(() => page.Find(".modal-bg.visible .autocomplete .option").MouseDown());
         await Confirm(page, "ModalConfirm");
         page.WaitForAssertion(() => Assert.Contains("FieldEmailInvalid", page.Find(".modal-bg.visible").TextContent));
         await page.InvokeAsync(() => inputs()[1].Change("jeanne.lenoir@boutique-lenoir.test"));

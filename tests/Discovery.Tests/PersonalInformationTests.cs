@@ -1,6 +1,7 @@
 using System.Net;
 using System.Net.Http.Json;
 using Bunit;
+using Discovery.Client.Components.Modals;
 using Discovery.Client.Pages;
 using DiscoveryServer.Store;
 using Microsoft.AspNetCore.Mvc.Testing;
@@ -51,6 +52,47 @@ public class PersonalInformationTests(WebApplicationFactory<Program> factory) : 
                 Assert.Equal("30 Rue de la République", Store.FindAddress("CLI001", "2")!.AdrRue);
             }
         }, TimeSpan.FromSeconds(20));
+    }
+
+    [Fact]
+    public async Task The_company_name_change_needs_its_documents_then_sends_them_with_a_ticket_and_the_request()
+    {
+        using var ctx = new PortalTestContext(factory).AddPolicies("PersonalInformationsPolicy");
+        await ctx.SignInAsync(Admin);
+        await ctx.WaitTiersLoadedAsync();
+        var page = ctx.Render(b =>
+        {
+            b.OpenComponent<ModalList>(0);
+            b.CloseComponent();
+            b.OpenComponent<UserInformations>(1);
+            b.AddAttribute(2, nameof(UserInformations.Page), "infos");
+            b.AddAttribute(3, nameof(UserInformations.ContactId), 101);
+            b.CloseComponent();
+        });
+        page.WaitForAssertion(() => page.Find("[data-tutorial=updateCompanyNameBtn]"), TimeSpan.FromSeconds(10));
+        await page.InvokeAsync(() => page.Find("[data-tutorial=updateCompanyNameBtn]").Click());
+        page.WaitForAssertion(() => page.Find(".modal-bg.visible #CompanyType_Enterprise"));
+        await page.InvokeAsync(() => page.Find("#CompanyType_Enterprise").Change("Enterprise"));
+        var valid = () => page.FindAll(".modal-bg.visible button").First(b => b.TextContent.Contains("ValidButtonText")).Click();
+
+        // No document: both are required of an enterprise, nothing is sent.
+        await page.InvokeAsync(valid);
+        page.WaitForAssertion(() => Assert.Equal(2, page.FindAll(".modal-bg.visible .validation-message").Count(m => m.TextContent == "MandatoryField")));
+        lock (Store.Sync) Assert.DoesNotContain(Store.Data.CompanyNameRequests, r => r.PcfCode == "CLI001");
+
+        var inputs = page.FindComponents<Microsoft.AspNetCore.Components.Forms.InputFile>();
+        inputs[0].UploadFiles(InputFileContent.CreateFromText("%PDF-1.4", "kbis-ancien.pdf", contentType: "application/pdf"));
+        inputs[1].UploadFiles(InputFileContent.CreateFromText("%PDF-1.4", "kbis-nouveau.pdf", contentType: "application/pdf"));
+        page.WaitForAssertion(() => Assert.Contains("kbis-nouveau.pdf", page.Markup));
+        await page.InvokeAsync(valid);
+
+        page.WaitForAssertion(() => Assert.Contains("CompanyNameSavedPopupText", page.Markup), TimeSpan.FromSeconds(10));
+        lock (Store.Sync)
+        {
+            Assert.Contains(Store.Data.CompanyNameRequests, r => r.PcfCode == "CLI001" && r.Request.Email == Admin);
+            var ticket = Store.Data.Tickets.Last(t => t.Field("From") == "UpdateCompanyName");
+            Assert.Equal(["kbis-ancien.pdf", "kbis-nouveau.pdf"], Store.Data.Files.Where(f => f.GroupKey == ticket.Field("GroupKey")).Select(f => f.FileName).Order());
+        }
     }
 
     [Fact]

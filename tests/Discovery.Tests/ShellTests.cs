@@ -2,7 +2,10 @@ using Bunit;
 using Discovery.Client.Shared;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
+using ZalnoMex.Blazor.MVVM;
+using ZalnoMex.Blazor.MVVM.Services;
 
 namespace Discovery.Tests;
 
@@ -14,6 +17,7 @@ public class ShellTests(WebApplicationFactory<Program> factory) : IClassFixture<
 {
     private const string Client = "claire.martin@boulangerie-martin.test";
     private const string Prospect = "lucie.durand@atelier-durand.test";
+    private const string Expert = "marc.leroy@cabinet-leroy.test";
 
     [Theory]
     [InlineData(Client, true)]
@@ -51,6 +55,31 @@ public class ShellTests(WebApplicationFactory<Program> factory) : IClassFixture<
             Assert.Single(layout.FindAll(isClient ? "#Shared_NavMenu_Ressources_ClientNews" : "#Shared_NavMenu_Ressources_HelpCenter"));
             Assert.Empty(layout.FindAll(isClient ? "#Shared_NavMenu_Ressources_HelpCenter" : "#Shared_NavMenu_Ressources_ClientNews"));
             Assert.Equal(isClient, layout.FindAll("#Shared_NavMenu_Bills").Count == 1);
+        }, TimeSpan.FromSeconds(10));
+    }
+
+    [Fact]
+    public async Task The_menu_created_again_after_a_mobile_width_keeps_its_open_group_and_its_collapse()
+    {
+        using var ctx = new PortalTestContext(factory).AddPolicies(PortalTestContext.ShellPolicies);
+        await ctx.SignInAsync(Expert);
+        var layout = ctx.Render<MainLayout>(p => p.Add(l => l.Body, (RenderFragment)(b => { })));
+        await ctx.WaitTiersLoadedAsync();
+        var customers = () => layout.FindAll("span.material-icons").Single(s => s.TextContent == "assignment_ind").ParentElement!;
+        layout.WaitForAssertion(() => Assert.Equal("closed", customers().QuerySelector(".btn-round > div")!.ClassName), TimeSpan.FromSeconds(10));
+        var menu = layout.FindComponent<NavMenu>().Instance;
+
+        customers().Click();
+        layout.Find(".open-btn-ctn .nav-item-top").Click();
+        var media = (MediaQueriesService)ctx.Services.GetRequiredService<IMediaQueriesService>();
+        await layout.InvokeAsync(() => media.OnWidthChanged(400));
+        await layout.InvokeAsync(() => media.OnWidthChanged(1366));
+
+        layout.WaitForAssertion(() =>
+        {
+            Assert.NotSame(menu, layout.FindComponent<NavMenu>().Instance);
+            Assert.Equal("opened", customers().QuerySelector(".btn-round > div")!.ClassName);
+            Assert.Contains(NavMenu.ConstMenuCollapsedClass, layout.Find(".left-menu-ctn").ClassList);
         }, TimeSpan.FromSeconds(10));
     }
 }

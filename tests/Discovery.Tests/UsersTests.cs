@@ -85,6 +85,49 @@ public class UsersTests(WebApplicationFactory<Program> factory) : IClassFixture<
     }
 
     [Fact]
+    public async Task With_the_alternative_batch_off_the_plain_form_adds_a_user_who_can_sign_in()
+    {
+        using var ctx = new PortalTestContext(factory);
+        // Every batch but ProfileNextGen (CreateUserAlternative): Users shows the plain CreateUser.
+        ctx.Configuration["Delivery"] = "Development_576460750155939839";
+        await ctx.SignInAsync(Admin);
+        await ctx.WaitTiersLoadedAsync();
+        var page = ctx.Render(b =>
+        {
+            b.OpenComponent<ModalList>(0);
+            b.CloseComponent();
+            b.OpenComponent<Users>(1);
+            b.CloseComponent();
+        });
+        page.WaitForAssertion(() => Assert.Contains("theo.bonnet@boulangerie-martin.test", page.Markup), TimeSpan.FromSeconds(10));
+
+        await page.InvokeAsync(() => page.Find("button[data-tutorial]").Click());
+        page.WaitForAssertion(() => page.Find(".modal-bg.visible .create-user-header"));
+        await page.InvokeAsync(() => page.Find("#LastName").Change("Girard"));
+        await page.InvokeAsync(() => page.Find("#FirstName").Change("Hugo"));
+        await page.InvokeAsync(() => page.Find("#Email").Change(Colleague));
+        await page.InvokeAsync(() => page.Find("#AcceptLegalTerms").Change(true));
+        var next = () => page.FindAll("button").First(b => b.TextContent.Contains("Continue")).Click();
+        await page.InvokeAsync(next);
+        page.WaitForAssertion(() => Assert.Contains("EmailAlreadyInUseMessage", page.Markup), TimeSpan.FromSeconds(10));
+        await page.InvokeAsync(() => page.Find("#Email").Change("hugo.girard@boulangerie-martin.test"));
+        await page.InvokeAsync(next);
+        page.WaitForAssertion(() => Assert.Contains("create-user-page-1", page.Find(".create-user-modal").ClassName), TimeSpan.FromSeconds(10));
+        await page.InvokeAsync(() => page.Find("#Discovery_Sales_False").Change("Discovery_Sales"));
+        await page.InvokeAsync(() => page.FindAll("button").First(b => b.TextContent.Trim() == "Validate").Click());
+
+        page.WaitForAssertion(() => Assert.Contains("hugo.girard@boulangerie-martin.test", page.Find("table").TextContent), TimeSpan.FromSeconds(10));
+        string password;
+        lock (Store.Sync)
+        {
+            var created = Store.FindUserByEmail("hugo.girard@boulangerie-martin.test")!;
+            Assert.Equal(["Discovery_Sales"], created.User.Roles);
+            password = created.Password;
+        }
+        Assert.NotEmpty((await ServerSignIn.SignInAsync(factory, "hugo.girard@boulangerie-martin.test", password)).AccessToken);
+    }
+
+    [Fact]
     public async Task The_administrator_sees_a_colleagues_profile_and_gives_him_another()
     {
         using var ctx = new PortalTestContext(factory).AddPolicies("PersonalInformationsPolicy");

@@ -111,7 +111,7 @@ namespace Discovery.Client.Shared
         private IHeaderNavigationLinkService HeaderNavigationLinkService { get; set; }
         /// <summary>
         /// Bound together with CollapsedChanged and CollapsedExpression; SetMenuCollapsed pushes
-        /// the new class through CollapsedChanged.
+        /// the new class through CollapsedChanged, and a menu created again starts from it.
         /// </summary>
         [Parameter]
         public string Collapsed { get; set; }
@@ -1083,6 +1083,7 @@ namespace Discovery.Client.Shared
             // not lost.
             MediaQueriesService.MediaQueriesChanged += MediaQueriesService_MediaQueriesChanged;
             MediaQueries = MediaQueriesService.GetMediaQueries();
+            _menuCollapsed = Collapsed == ConstMenuCollapsedClass;
         }
 
         /// <summary>

@@ -164,7 +164,8 @@ public partial class CustomerManagementFilters : ComponentBase
 
     /// <summary>
     /// Needs the two autocomplete references, which are only set once the component has rendered.
-    /// Unlike Clear, it leaves the _has flags alone and does not re-render.
+    /// Unlike Clear, it leaves the _has flags alone. It re-renders, so that a reset from the page
+    /// (the mobile clear button) empties the fields shown.
     /// </summary>
     public void ResetFields()
     {
@@ -175,6 +176,7 @@ public partial class CustomerManagementFilters : ComponentBase
         SelectedContractTypes.Clear();
         _inputProduct.Reset();
         SelectedFunctionalLevels.Clear();
+        StateHasChanged();
     }
 
     /// <summary>

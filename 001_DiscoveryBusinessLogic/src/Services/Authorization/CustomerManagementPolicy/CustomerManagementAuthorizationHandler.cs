@@ -25,26 +25,26 @@ namespace Discovery.BusinessLogic.Services.Authorization.CustomerManagementPolic
 
         #region Methode
         [ExcludeFromCodeCoverage]
-        protected override Task HandleRequirementAsync(AuthorizationHandlerContext context, CustomerManagementAuthorizationRequirement requirement)
+        protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context, CustomerManagementAuthorizationRequirement requirement)
         {
             try
             {
+                // The account kind is read once the user is loaded (a direct visit decides before that).
+                await _userService.WaitTiersLoadedTask;
                 // Integrators are refused here, unlike the reseller-or-expert rule. The account
                 // kind comes from the user service and is not null-checked.
                 if (_userService.TierType.IsExpert() || _userService.TierType.IsRevendeur())
                 {
                     context.Succeed(requirement);
-                    return Task.CompletedTask;
+                    return;
                 }
 
                 // Every other account kind is refused.
                 context.Fail();
-                return Task.CompletedTask;
             }
             catch (Exception)
             {
                 context.Fail();
-                return Task.CompletedTask;
             }
         }
         #endregion

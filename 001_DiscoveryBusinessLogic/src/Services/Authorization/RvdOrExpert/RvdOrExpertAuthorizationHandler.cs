@@ -10,20 +10,21 @@ namespace Discovery.BusinessLogic.Services.Authorization.RvdOrExpert
     public class RvdOrExpertAuthorizationHandler : AuthorizationHandler<RvdOrExpertAuthorizationRequirement>
     {
         private readonly ITierService _tierService;
+        private readonly IUserService _userService;
 
-        public RvdOrExpertAuthorizationHandler(ITierService tierService)
+        public RvdOrExpertAuthorizationHandler(ITierService tierService, IUserService userService)
         {
             _tierService = tierService;
+            _userService = userService;
         }
 
-        /// <summary>
-        /// Declared async with no await, so it completes at once.
-        /// </summary>
         protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context,
         RvdOrExpertAuthorizationRequirement requirement)
         {
             try
             {
+                // The account kind is read once the user is loaded (a direct visit decides before that).
+                await _userService.WaitTiersLoadedTask;
                 // Integrators are admitted here even though the rule name lists only resellers and
                 // experts.
                 if (_tierService.TierType.IsRevendeur() || _tierService.TierType.IsIntegrateur() || _tierService.TierType.IsExpert())
