@@ -4,6 +4,7 @@ using Bunit;
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Services;
 using Discovery.Client.Components.ConsoleSaas.CollabFolderAssign;
+using Discovery.Client.Components.ConsoleSaas.FolderCollabAssign;
 using Discovery.Client.Components.ConsoleSaas.FolderDetails;
 using Discovery.Client.Components.Modals;
 using Discovery.Dto.Saas;
@@ -67,6 +68,30 @@ public class SaasConsoleCollaboratorsTests(WebApplicationFactory<Program> factor
         var folders = await ctx.Services.GetRequiredService<Discovery.BusinessLogic.Services.Saas.ISaasFolderService>()
             .GetFoldersByContact(Collaborator, true, new PaginateQuery(0, 10, new List<SortParameter>(), new List<Field>()));
         Assert.Equal(["Compta 2025", "Paie cabinet"], folders.Datas!.Select(f => f.FolderName).Order());
+    }
+
+    [Fact]
+    public async Task The_expert_gives_a_collaborator_his_own_folder_from_its_attribution_page()
+    {
+        using var ctx = new PortalTestContext(factory);
+        ctx.AddPolicies("CheckTiersIsSaasExpertOrSaasRvd");
+        await ctx.SignInAsync("marc.leroy@cabinet-leroy.test");
+        await ctx.WaitTiersLoadedAsync();
+
+        var page = ctx.Render<FolderCollabAssign>(p => p.Add(c => c.FolderId, "7002").Add(c => c.IsClientFolder, false).Add(c => c.IsOwnCollabs, true));
+        page.WaitForAssertion(() => Assert.Contains("thomas.girard@cabinet-leroy.test", page.FindAll(".DnDropList")[1].TextContent), TimeSpan.FromSeconds(10));
+
+        await page.InvokeAsync(() => page.FindAll(".DnDropList")[1].QuerySelectorAll("li").First(li => li.TextContent.Contains("thomas.girard")).Click());
+        page.WaitForAssertion(() => Assert.Contains("thomas.girard@cabinet-leroy.test", page.FindAll(".DnDropList")[2].TextContent));
+        await page.InvokeAsync(() => page.FindAll("button").First(b => b.TextContent == "SaveButton").Click());
+
+        page.WaitForAssertion(() =>
+        {
+            lock (Store.Sync)
+            {
+                Assert.Contains("thomas.girard@cabinet-leroy.test", Store.SaasFolders.Single(f => f.Id == 7002).ContactEmails);
+            }
+        }, TimeSpan.FromSeconds(10));
     }
 
     [Fact]

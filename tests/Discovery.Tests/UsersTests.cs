@@ -107,11 +107,10 @@ public class UsersTests(WebApplicationFactory<Program> factory) : IClassFixture<
         await page.InvokeAsync(() => page.Find("#FirstName").Change("Hugo"));
         await page.InvokeAsync(() => page.Find("#Email").Change(Colleague));
         await page.InvokeAsync(() => page.Find("#AcceptLegalTerms").Change(true));
-        var next = () => page.FindAll("button").First(b => b.TextContent.Contains("Continue")).Click();
-        await page.InvokeAsync(next);
         page.WaitForAssertion(() => Assert.Contains("EmailAlreadyInUseMessage", page.Markup), TimeSpan.FromSeconds(10));
         await page.InvokeAsync(() => page.Find("#Email").Change("hugo.girard@boulangerie-martin.test"));
-        await page.InvokeAsync(next);
+        page.WaitForAssertion(() => Assert.DoesNotContain("EmailAlreadyInUseMessage", page.Markup), TimeSpan.FromSeconds(10));
+        await page.InvokeAsync(() => page.FindAll("button").First(b => b.TextContent.Contains("Continue")).Click());
         page.WaitForAssertion(() => Assert.Contains("create-user-page-1", page.Find(".create-user-modal").ClassName), TimeSpan.FromSeconds(10));
         await page.InvokeAsync(() => page.Find("#Discovery_Sales_False").Change("Discovery_Sales"));
         await page.InvokeAsync(() => page.FindAll("button").First(b => b.TextContent.Trim() == "Validate").Click());

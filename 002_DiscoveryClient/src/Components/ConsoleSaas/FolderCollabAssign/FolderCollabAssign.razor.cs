@@ -330,8 +330,10 @@ namespace Discovery.Client.Components.ConsoleSaas.FolderCollabAssign
         {
 
             // Runs after every render because drop is assigned by the reference capture during
-            // rendering. The count text must also follow the value recomputed in OnParametersSet.
-            ResfreshText(_secondListId, NumberLicensePlaces);
+            // rendering (not yet while the loader shows). The count text must also follow the
+            // value recomputed in OnParametersSet.
+            if (drop is not null)
+                ResfreshText(_secondListId, NumberLicensePlaces);
 
             return base.OnAfterRenderAsync(firstRender);
         }

@@ -73,6 +73,21 @@ namespace Discovery.Client.Components.UserInformations.PersonalInformations
 
         #region Methods
 
+        protected override void OnInitialized()
+        {
+            base.OnInitialized();
+            LoadingButtonManager.SetupComponent(this);
+            ViewModel.SaveStart += ViewModel_SaveStart;
+            ViewModel.SaveEnd += ViewModel_SaveEnd;
+        }
+
+        protected override void DisposeManagedResources()
+        {
+            LoadingButtonManager.DisposeComponent(this);
+            ViewModel.SaveStart -= ViewModel_SaveStart;
+            ViewModel.SaveEnd -= ViewModel_SaveEnd;
+        }
+
         private void ViewModel_SaveStart()
         {
             SaveStart?.Invoke();
