@@ -259,10 +259,12 @@ namespace Discovery.Client.Components.ConsoleSaas.FolderDetails
                 ViewModel.FolderId = id;
             }
             IsSaasRvd();
-            await base.OnInitializedAsync();
             // The breadcrumb is read before this page adds itself, so its last entry is the page
             // we came from; IsSelectedCollabTabFunc compares it with the attribution URLs.
             _lastBreadcrumbUrl = NavigationService.Breadcrumb.Last().Url;
+            // The grid can render and load during the view model's load, before OnParametersSet.
+            IsSelectedCollabTab = IsSelectedCollabTabFunc();
+            await base.OnInitializedAsync();
             await ((IWithBreadcrumbPage)this).SetupBreadcrumb();
         }
         protected override void OnParametersSet()
