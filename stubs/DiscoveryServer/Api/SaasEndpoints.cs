@@ -8,9 +8,6 @@ namespace DiscoveryServer.Api;
 
 public static class SaasEndpoints
 {
-    /// <summary>The longest folder name the creation form lets through.</summary>
-    private const int FolderNameMaxLength = 60;
-
     public static void MapSaas(this RouteGroupBuilder api)
     {
         var saas = api.MapGroup("/saas");
@@ -127,7 +124,7 @@ public static class SaasEndpoints
                     return Results.StatusCode(StatusCodes.Status403Forbidden);
                 }
 
-                if (string.IsNullOrWhiteSpace(request.Label) || request.Label.Trim().Length > FolderNameMaxLength
+                if (string.IsNullOrWhiteSpace(request.Label) || request.Label.Trim().Length > TrialVersionsEndpoints.FolderNameMaxLength
                     || store.FindLicence(request.LicenceNumero) is not { } found || !DataStore.SameTier(found.Tier.Tier.PcfCode, request.PcfCode))
                 {
                     return Results.BadRequest();

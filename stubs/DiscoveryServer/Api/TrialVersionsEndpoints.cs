@@ -11,7 +11,7 @@ namespace DiscoveryServer.Api;
 public static class TrialVersionsEndpoints
 {
     /// <summary>The longest folder name the creation form lets through.</summary>
-    private const int FolderNameMaxLength = 60;
+    internal const int FolderNameMaxLength = 60;
 
     public static void MapTrialVersions(this RouteGroupBuilder api)
     {
