@@ -14,6 +14,7 @@ public abstract class ViewBase<TViewModel, TModel> : ComponentBase, IDisposable
 {
     private bool _attached;
     private bool _disposed;
+    private bool _initializing;
     private IViewModel<object>? _appliedParent;
     private object? _appliedKey;
 
@@ -52,7 +53,7 @@ public abstract class ViewBase<TViewModel, TModel> : ComponentBase, IDisposable
         if (!_attached)
         {
             _attached = true;
-            ViewModel.StateHasChanged = () => _ = InvokeAsync(StateHasChanged);
+            ViewModel.StateHasChanged = () => { if (!_initializing) _ = InvokeAsync(StateHasChanged); };
             MediaQueries = MediaQueriesService.GetMediaQueries();
             MediaQueriesService.MediaQueriesChanged += MediaQueriesService_MediaQueriesChanged;
             RegisterToEvents();
@@ -64,7 +65,16 @@ public abstract class ViewBase<TViewModel, TModel> : ComponentBase, IDisposable
     protected override async Task OnInitializedAsync()
     {
         await base.OnInitializedAsync();
-        await ViewModel.InitializeAsync();
+        // The loaded view is drawn after OnParametersSet, as ComponentBase does, not from inside the load.
+        _initializing = true;
+        try
+        {
+            await ViewModel.InitializeAsync();
+        }
+        finally
+        {
+            _initializing = false;
+        }
     }
 
     /// <summary>Called when the layout breakpoints change; <see cref="MediaQueries"/> is already updated.</summary>

@@ -165,12 +165,12 @@ public class SaasConsoleCollaboratorsTests(WebApplicationFactory<Program> factor
 
         // Seats: the expert's two are taken, so a third is refused until one is given back.
         DiscoverySaasCreateContactDto Contact(string email) => new() { CctEmail = email, PcfCode = "EXP001" };
-        var refused = await expert.PostAsJsonAsync("api/v1/saas/collabs/assign", new DiscoveryAddRemoveSaasCollabContactsDto { ContactsToAdd = [Contact(Collaborator)] });
+        var refused = await expert.PostAsJsonAsync("api/v1/saas/collabs/assign", new DiscoveryAddRemoveSaasCollabContactsDto { ContactsToAdd = [Contact(Administrator)] });
         Assert.False(await refused.Content.ReadFromJsonAsync<bool>());
         var swapped = await expert.PostAsJsonAsync("api/v1/saas/collabs/assign", new DiscoveryAddRemoveSaasCollabContactsDto
-            { ContactsToAdd = [Contact(Collaborator)], ContactsToRemove = [Contact("marc.leroy@cabinet-leroy.test")] });
+            { ContactsToAdd = [Contact(Administrator)], ContactsToRemove = [Contact("marc.leroy@cabinet-leroy.test")] });
         Assert.True(await swapped.Content.ReadFromJsonAsync<bool>());
-        Assert.True(await expert.GetFromJsonAsync<bool>($"api/v1/contacts/tiers/{Collaborator}/collaborateur/saas"));
+        Assert.True(await expert.GetFromJsonAsync<bool>($"api/v1/contacts/tiers/{Administrator}/collaborateur/saas"));
         Assert.False(await expert.GetFromJsonAsync<bool>("api/v1/contacts/tiers/marc.leroy@cabinet-leroy.test/collaborateur/saas"));
         Assert.Equal(HttpStatusCode.NotFound, (await rvd.PostAsJsonAsync("api/v1/saas/citrix/session/nobody@x.test/kill", new DiscoverySaasUserDto())).StatusCode);
     }

@@ -11,7 +11,7 @@ public class DiscoveryCollabFolderAccessDto
     public bool HasLicenceAccess { get; set; }
 
     /// <summary>
-    /// True when the collaborator reaches the folder without holding a seat on its licence.
+    /// True when this folder is the only one that gives the collaborator a seat on its licence.
     /// </summary>
     public bool HasOnlyFolderAccess { get; set; }
     public bool HasValidAccount { get; set; }

@@ -34,14 +34,23 @@ public partial class DataStore
         AssignedFolderCount = SaasFoldersOf(user.User.Email ?? "").Count(),
     };
 
-    /// <summary>A user as seen from one folder: has it, has a folder of its licence (a seat on the licence).</summary>
-    public DiscoveryCollabFolderAccessDto ToFolderAccessDto(StoredUser user, StoredSaasFolder folder) => new()
+    /// <summary>
+    /// A user as seen from one folder: has it, has a folder of its licence (a seat on the licence), and whether
+    /// this folder is the only one giving that seat (taking it away frees the seat).
+    /// </summary>
+    public DiscoveryCollabFolderAccessDto ToFolderAccessDto(StoredUser user, StoredSaasFolder folder)
     {
-        ContactEmail = user.User.Email,
-        HasFolderAccess = folder.ContactEmails.Contains(user.User.Email ?? "", StringComparer.OrdinalIgnoreCase),
-        HasLicenceAccess = SaasFoldersOf(user.User.Email ?? "").Any(f => f.LicenceNumber == folder.LicenceNumber),
-        HasValidAccount = user.User.PasswordSet,
-    };
+        var hasFolder = folder.ContactEmails.Contains(user.User.Email ?? "", StringComparer.OrdinalIgnoreCase);
+        var licenceFolders = SaasFoldersOf(user.User.Email ?? "").Count(f => f.LicenceNumber == folder.LicenceNumber);
+        return new()
+        {
+            ContactEmail = user.User.Email,
+            HasFolderAccess = hasFolder,
+            HasLicenceAccess = licenceFolders > 0,
+            HasOnlyFolderAccess = hasFolder && licenceFolders == 1,
+            HasValidAccount = user.User.PasswordSet,
+        };
+    }
 
     /// <summary>
     /// Gives folders to users and takes them back, all or nothing. Each folder must be one the caller may manage,
