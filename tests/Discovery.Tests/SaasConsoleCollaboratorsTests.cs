@@ -6,6 +6,8 @@ using Discovery.BusinessLogic.Services;
 using Discovery.Client.Components.ConsoleSaas.CollabFolderAssign;
 using Discovery.Client.Components.ConsoleSaas.FolderCollabAssign;
 using Discovery.Client.Components.ConsoleSaas.FolderDetails;
+using Discovery.Client.Components.ConsoleSaas.SaasCollaborator;
+using Discovery.Client.Components.ConsoleSaas.SaasCollaboratorAssign;
 using Discovery.Client.Components.Modals;
 using Discovery.Dto.Saas;
 using DiscoveryServer.Store;
@@ -91,6 +93,123 @@ public class SaasConsoleCollaboratorsTests(WebApplicationFactory<Program> factor
             {
                 Assert.Contains("thomas.girard@cabinet-leroy.test", Store.SaasFolders.Single(f => f.Id == 7002).ContactEmails);
             }
+        }, TimeSpan.FromSeconds(10));
+    }
+
+    [Fact]
+    public async Task The_expert_opens_a_client_folders_access_page_and_takes_a_collaborator_whose_seat_comes_from_the_folder_alone_back_to_the_no_licence_list()
+    {
+        using var ctx = new PortalTestContext(factory);
+        ctx.AddPolicies("CheckTiersCanAccesSaasMyCollabTab", "CheckRdvCollabClientManagement", "CheckRdvCollabExpertManagement",
+            "CheckTiersIsSaasExpert", "CheckTiersIsSaasAdministratedOrMixteClient", "CheckTiersIsSaasExpertOrSaasRvd");
+        await ctx.SignInAsync("marc.leroy@cabinet-leroy.test");
+        await ctx.WaitTiersLoadedAsync();
+        lock (Store.Sync)
+        {
+            Store.SaasFolders.Single(f => f.Id == 7006).ContactEmails = [Collaborator];
+        }
+        var nav = ctx.Services.GetRequiredService<NavigationManager>();
+        nav.NavigateTo("/administration-logiciels/dossiers-clients/detail-client/SAD001/dossier/7006");
+        ctx.Services.GetRequiredService<INavigationService>().Breadcrumb.Add(new BreadcrumbNode("Console", "/administration-logiciels/dossiers-clients/detail-client/SAD001"));
+
+        // The expert-managed folder opens on the expert's own collaborators, with the access page's button.
+        var details = ctx.Render<FolderDetails>(p => p.Add(c => c.FolderId, "7006").Add(c => c.PcfCodeClient, "SAD001").Add(c => c.IsClientFolder, true).Add(c => c.SetParam, (Action<bool>)(_ => { })));
+        details.WaitForAssertion(() => Assert.Contains(Collaborator, details.Find("table").TextContent), TimeSpan.FromSeconds(20));
+        await details.InvokeAsync(() => details.FindAll("button").First(b => b.TextContent.Contains("FolderAccess")).Click());
+        Assert.EndsWith("/detail-client/SAD001/dossier/7006/attribution", nav.Uri);
+
+        var page = ctx.Render<FolderCollabAssign>(p => p.Add(c => c.FolderId, "7006").Add(c => c.IsClientFolder, true).Add(c => c.ClientPcfCode, "SAD001"));
+        page.WaitForAssertion(() => Assert.Contains(Collaborator, page.FindAll(".DnDropList")[2].TextContent), TimeSpan.FromSeconds(10));
+
+        await page.InvokeAsync(() => page.FindAll(".DnDropList")[2].QuerySelectorAll("li").First(li => li.TextContent.Contains(Collaborator)).Click());
+        page.WaitForAssertion(() => Assert.Contains(Collaborator, page.FindAll(".DnDropList")[1].TextContent));
+        await page.InvokeAsync(() => page.FindAll("button").First(b => b.TextContent == "SaveButton").Click());
+
+        page.WaitForAssertion(() =>
+        {
+            lock (Store.Sync)
+            {
+                Assert.Empty(Store.SaasFolders.Single(f => f.Id == 7006).ContactEmails);
+            }
+        }, TimeSpan.FromSeconds(10));
+    }
+
+    [Fact]
+    public async Task An_expert_with_no_seat_holder_gives_a_seat_from_an_empty_client_folder_and_the_folder_offers_its_access_page()
+    {
+        // Its own server: every seat of the expert is taken back first.
+        using var server = new WebApplicationFactory<Program>();
+        var store = server.Services.GetRequiredService<DataStore>();
+        lock (store.Sync)
+        {
+            store.SeatsOf("EXP001").Emails.Clear();
+            store.SaasFolders.Single(f => f.Id == 7006).ContactEmails.Clear();
+        }
+        using var ctx = new PortalTestContext(server);
+        ctx.AddPolicies("CheckTiersCanAccesSaasMyCollabTab", "CheckRdvCollabClientManagement", "CheckRdvCollabExpertManagement",
+            "CheckTiersIsSaasExpert", "CheckTiersIsSaasAdministratedOrMixteClient", "CheckTiersIsSaasExpertOrSaasRvd");
+        await ctx.SignInAsync("marc.leroy@cabinet-leroy.test");
+        await ctx.WaitTiersLoadedAsync();
+        ctx.Services.GetRequiredService<NavigationManager>().NavigateTo("/administration-logiciels/dossiers-clients/detail-client/SAD001/dossier/7006");
+        ctx.Services.GetRequiredService<INavigationService>().Breadcrumb.Add(new BreadcrumbNode("Console", "/administration-logiciels/dossiers-clients/detail-client/SAD001"));
+
+        FolderDetails? details = null;
+        var page = ctx.Render(b =>
+        {
+            b.OpenComponent<ModalList>(0);
+            b.CloseComponent();
+            b.OpenComponent<FolderDetails>(1);
+            b.AddAttribute(2, "FolderId", "7006");
+            b.AddAttribute(3, "PcfCodeClient", "SAD001");
+            b.AddAttribute(4, "IsClientFolder", true);
+            b.AddAttribute(5, "SetParam", (Action<bool>)(_ => { }));
+            b.AddAttribute(6, "ManagedUserTemplate", (RenderFragment<IModalOptions>)(_ => m =>
+            {
+                m.OpenComponent<SaasCollaboratorAssign>(0);
+                m.AddAttribute(1, "UserManaged", EventCallback.Factory.Create(this, () => details!.CloseManageCollaborators()));
+                m.CloseComponent();
+            }));
+            b.AddComponentReferenceCapture(7, c => details = (FolderDetails)c);
+            b.CloseComponent();
+        });
+        // With no seat holder the grid keeps asking again (and redraws its empty state) until one is given.
+        for (var tries = 0; !page.FindAll(".modal-bg.visible").Any(); tries++)
+        {
+            page.WaitForAssertion(() => Assert.Contains(page.FindAll("button"), b => b.TextContent.Contains("NoSaasCollabButton")), TimeSpan.FromSeconds(20));
+            await page.InvokeAsync(() => page.FindAll("button").FirstOrDefault(b => b.TextContent.Contains("NoSaasCollabButton"))?.Click());
+            Assert.True(tries < 5);
+        }
+        page.WaitForAssertion(() => Assert.Contains("marc.leroy@cabinet-leroy.test", page.FindAll(".modal-bg.visible .DnDropList")[0].TextContent), TimeSpan.FromSeconds(10));
+        await page.InvokeAsync(() => page.FindAll(".modal-bg.visible .DnDropList")[0].QuerySelectorAll("li").First(li => li.TextContent.Contains("marc.leroy")).Click());
+        page.WaitForAssertion(() => Assert.Contains(page.FindAll(".modal-bg.visible button"), b => b.TextContent == "Validate"));
+        await page.InvokeAsync(() => page.FindAll(".modal-bg.visible button").First(b => b.TextContent == "Validate").Click());
+
+        page.WaitForAssertion(() =>
+        {
+            lock (store.Sync)
+            {
+                Assert.Equal(["marc.leroy@cabinet-leroy.test"], store.SeatsOf("EXP001").Emails);
+            }
+            Assert.Contains(page.FindAll("button"), b => b.TextContent.Contains("FolderAccess"));
+        }, TimeSpan.FromSeconds(20));
+    }
+
+    [Fact]
+    public async Task The_collaborator_list_finds_a_collaborator_by_the_start_of_his_last_name()
+    {
+        using var ctx = new PortalTestContext(factory);
+        ctx.AddPolicies("CheckTiersIsSaasExpert", "CheckTiersIsSaasExpertOrSaasRvd");
+        await ctx.SignInAsync("marc.leroy@cabinet-leroy.test");
+        await ctx.WaitTiersLoadedAsync();
+
+        var page = ctx.Render<SaasCollaboratorList>();
+        page.WaitForAssertion(() => Assert.Contains(Collaborator, page.Find("table").TextContent), TimeSpan.FromSeconds(10));
+        await page.InvokeAsync(() => page.Find("input[placeholder=LastName_Search]").Input("ler"));
+
+        page.WaitForAssertion(() =>
+        {
+            Assert.Contains("marc.leroy@cabinet-leroy.test", page.Find("table").TextContent);
+            Assert.DoesNotContain(Collaborator, page.Find("table").TextContent);
         }, TimeSpan.FromSeconds(10));
     }
 
