@@ -57,6 +57,7 @@ public sealed class PortalTestContext : BunitContext
         ["CheckRdvCollabClientManagement"] = () => new RvdCollabClientManagementAuthorizationRequirement(),
         ["CheckRdvCollabExpertManagement"] = () => new RvdCollabsExpertManagementAutorizationRequirement(),
         ["CheckTiersIsSaasAdministratedOrMixteClient"] = () => new AdministratedOrMixteSaasClientAuthorizationRequirement(),
+        ["CheckTiersIsAutonomousOrRvdSaasClient"] = () => new AutonomousOrRvdClientAuthorizationRequirement(),
         ["CheckTiersIsAutonomousSaasClient"] = () => new AutonomousSaasClientAuthorizationRequirement(),
         ["CheckUserIsNotAdministratedSaasClient"] = () => new NotAdministratedSaasClientAuthorizationRequirement(),
         ["CheckTiersIsSaasMixteClient"] = () => new MixteSaasClientAuthorizationRequirement(),

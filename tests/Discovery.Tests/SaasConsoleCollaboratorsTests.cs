@@ -8,6 +8,7 @@ using Discovery.Client.Components.ConsoleSaas.FolderCollabAssign;
 using Discovery.Client.Components.ConsoleSaas.FolderDetails;
 using Discovery.Client.Components.ConsoleSaas.SaasCollaborator;
 using Discovery.Client.Components.ConsoleSaas.SaasCollaboratorAssign;
+using Discovery.Client.Components.ConsoleSaas.SaasCollaboratorDetails;
 using Discovery.Client.Components.Modals;
 using Discovery.Dto.Saas;
 using DiscoveryServer.Store;
@@ -211,6 +212,43 @@ public class SaasConsoleCollaboratorsTests(WebApplicationFactory<Program> factor
             Assert.Contains("marc.leroy@cabinet-leroy.test", page.Find("table").TextContent);
             Assert.DoesNotContain(Collaborator, page.Find("table").TextContent);
         }, TimeSpan.FromSeconds(10));
+    }
+
+    [Fact]
+    public async Task A_collaborators_details_list_his_own_then_his_client_folders_and_lead_to_their_assignment()
+    {
+        using var ctx = new PortalTestContext(factory);
+        ctx.AddPolicies("CheckTiersIsSaasExpert", "CheckTiersIsAutonomousOrRvdSaasClient", "CheckTiersIsSaasAdministratedOrMixteClient", "CheckTiersIsSaasExpertOrSaasRvd",
+            "CheckUserIsNotAdministratedSaasClient");
+        await ctx.SignInAsync(Administrator);
+        await ctx.WaitTiersLoadedAsync();
+        var nav = ctx.Services.GetRequiredService<NavigationManager>();
+        ctx.Services.GetRequiredService<INavigationService>().Breadcrumb.Add(new BreadcrumbNode("Console", "/administration-logiciels/mes-collaborateurs"));
+
+        var page = ctx.Render(b =>
+        {
+            b.OpenComponent<CascadingValue<string>>(0);
+            b.AddAttribute(1, "Name", "Email");
+            b.AddAttribute(2, "Value", Collaborator);
+            b.AddAttribute(3, "ChildContent", (RenderFragment)(c =>
+            {
+                c.OpenComponent<SaasCollaboratorDetails>(0);
+                c.AddAttribute(1, "SetParam", (Action<bool>)(_ => { }));
+                c.CloseComponent();
+            }));
+            b.CloseComponent();
+        });
+        page.WaitForAssertion(() => Assert.Contains("Compta 2025", page.Find("table").TextContent), TimeSpan.FromSeconds(10));
+        Assert.DoesNotContain("Pharmacie stocks", page.Find("table").TextContent);
+
+        await page.InvokeAsync(() => page.FindAll(".tabs button").First(b => b.TextContent.Contains("clientFolders")).Click());
+        page.WaitForAssertion(() =>
+        {
+            Assert.Contains("Pharmacie stocks", page.Find("table").TextContent);
+            Assert.DoesNotContain("Compta 2025", page.Find("table").TextContent);
+        }, TimeSpan.FromSeconds(10));
+        await page.InvokeAsync(() => page.FindAll("button").First(b => b.TextContent.Contains("FolderAccess")).Click());
+        Assert.EndsWith($"/detail-collaborateur/{Collaborator}/attribution", nav.Uri);
     }
 
     [Fact]
