@@ -33,6 +33,22 @@ public class SaasConsoleCollaboratorsTests(WebApplicationFactory<Program> factor
 
     private DataStore Store => factory.Services.GetRequiredService<DataStore>();
 
+    /// <summary>
+    /// Signs the user in with the folder details' policies and stands on a client's folder as the console's client
+    /// page leads there (its URL, the client page as the breadcrumb's last entry).
+    /// </summary>
+    private static async Task<NavigationManager> OpenClientFolderAsync(PortalTestContext ctx, string email, string client, int folderId)
+    {
+        ctx.AddPolicies("CheckTiersCanAccesSaasMyCollabTab", "CheckRdvCollabClientManagement", "CheckRdvCollabExpertManagement",
+            "CheckTiersIsSaasExpert", "CheckTiersIsSaasAdministratedOrMixteClient", "CheckTiersIsSaasExpertOrSaasRvd");
+        await ctx.SignInAsync(email);
+        await ctx.WaitTiersLoadedAsync();
+        var nav = ctx.Services.GetRequiredService<NavigationManager>();
+        nav.NavigateTo($"/administration-logiciels/dossiers-clients/detail-client/{client}/dossier/{folderId}");
+        ctx.Services.GetRequiredService<INavigationService>().Breadcrumb.Add(new BreadcrumbNode("Console", $"/administration-logiciels/dossiers-clients/detail-client/{client}"));
+        return nav;
+    }
+
     [Fact]
     public async Task The_administrator_gives_a_collaborator_a_folder_by_moving_it_and_the_folder_lists_show_it()
     {
@@ -101,17 +117,11 @@ public class SaasConsoleCollaboratorsTests(WebApplicationFactory<Program> factor
     public async Task The_expert_opens_a_client_folders_access_page_and_takes_a_collaborator_whose_seat_comes_from_the_folder_alone_back_to_the_no_licence_list()
     {
         using var ctx = new PortalTestContext(factory);
-        ctx.AddPolicies("CheckTiersCanAccesSaasMyCollabTab", "CheckRdvCollabClientManagement", "CheckRdvCollabExpertManagement",
-            "CheckTiersIsSaasExpert", "CheckTiersIsSaasAdministratedOrMixteClient", "CheckTiersIsSaasExpertOrSaasRvd");
-        await ctx.SignInAsync("marc.leroy@cabinet-leroy.test");
-        await ctx.WaitTiersLoadedAsync();
         lock (Store.Sync)
         {
             Store.SaasFolders.Single(f => f.Id == 7006).ContactEmails = [Collaborator];
         }
-        var nav = ctx.Services.GetRequiredService<NavigationManager>();
-        nav.NavigateTo("/administration-logiciels/dossiers-clients/detail-client/SAD001/dossier/7006");
-        ctx.Services.GetRequiredService<INavigationService>().Breadcrumb.Add(new BreadcrumbNode("Console", "/administration-logiciels/dossiers-clients/detail-client/SAD001"));
+        var nav = await OpenClientFolderAsync(ctx, "marc.leroy@cabinet-leroy.test", "SAD001", 7006);
 
         // The expert-managed folder opens on the expert's own collaborators, with the access page's button.
         var details = ctx.Render<FolderDetails>(p => p.Add(c => c.FolderId, "7006").Add(c => c.PcfCodeClient, "SAD001").Add(c => c.IsClientFolder, true).Add(c => c.SetParam, (Action<bool>)(_ => { })));
@@ -147,12 +157,7 @@ public class SaasConsoleCollaboratorsTests(WebApplicationFactory<Program> factor
             store.SaasFolders.Single(f => f.Id == 7006).ContactEmails.Clear();
         }
         using var ctx = new PortalTestContext(server);
-        ctx.AddPolicies("CheckTiersCanAccesSaasMyCollabTab", "CheckRdvCollabClientManagement", "CheckRdvCollabExpertManagement",
-            "CheckTiersIsSaasExpert", "CheckTiersIsSaasAdministratedOrMixteClient", "CheckTiersIsSaasExpertOrSaasRvd");
-        await ctx.SignInAsync("marc.leroy@cabinet-leroy.test");
-        await ctx.WaitTiersLoadedAsync();
-        ctx.Services.GetRequiredService<NavigationManager>().NavigateTo("/administration-logiciels/dossiers-clients/detail-client/SAD001/dossier/7006");
-        ctx.Services.GetRequiredService<INavigationService>().Breadcrumb.Add(new BreadcrumbNode("Console", "/administration-logiciels/dossiers-clients/detail-client/SAD001"));
+        await OpenClientFolderAsync(ctx, "marc.leroy@cabinet-leroy.test", "SAD001", 7006);
 
         FolderDetails? details = null;
         var page = ctx.Render(b =>
@@ -255,12 +260,7 @@ public class SaasConsoleCollaboratorsTests(WebApplicationFactory<Program> factor
     public async Task The_reseller_ends_a_client_collaborators_session_from_the_folder_details()
     {
         using var ctx = new PortalTestContext(factory);
-        ctx.AddPolicies("CheckTiersCanAccesSaasMyCollabTab", "CheckRdvCollabClientManagement", "CheckRdvCollabExpertManagement",
-            "CheckTiersIsSaasExpert", "CheckTiersIsSaasAdministratedOrMixteClient", "CheckTiersIsSaasExpertOrSaasRvd");
-        await ctx.SignInAsync(Rvd);
-        await ctx.WaitTiersLoadedAsync();
-        ctx.Services.GetRequiredService<NavigationManager>().NavigateTo("/administration-logiciels/dossiers-clients/detail-client/SAU001/dossier/7004");
-        ctx.Services.GetRequiredService<INavigationService>().Breadcrumb.Add(new BreadcrumbNode("Console", "/administration-logiciels/dossiers-clients/detail-client/SAU001"));
+        await OpenClientFolderAsync(ctx, Rvd, "SAU001", 7004);
 
         var page = ctx.Render(b =>
         {
