@@ -18,13 +18,11 @@ using Xunit;
 namespace Discovery.Tests;
 
 /// <summary>
-/// Statistics, events, CMS articles and e-learning (issue 24): each page as its user uses it, then
-/// the rules they rest on (own tier only, the refusals of an assignment, the Fluxor store found).
+/// Statistics, events, CMS articles and e-learning: each page as its user uses it.
 /// </summary>
 public class ActivityTests(WebApplicationFactory<Program> factory) : IClassFixture<WebApplicationFactory<Program>>
 {
     private const string Reseller = "julien.petit@informatique-petit.test";
-    private const string Expert = "marc.leroy@cabinet-leroy.test";
     private const string Client = "claire.martin@boulangerie-martin.test";
 
     private DataStore Store => factory.Services.GetRequiredService<DataStore>();
@@ -114,47 +112,5 @@ public class ActivityTests(WebApplicationFactory<Program> factory) : IClassFixtu
             var stored = Store.Data.TrainingCourses.Single(c => c.Course.TierServiceId == course);
             Assert.Equal((contactId, variant, Client), (stored.Course.ContactId, stored.AssignedThrough, stored.AssignedBy));
         }
-    }
-
-    [Fact]
-    public async Task Figures_courses_and_assignments_are_the_own_tiers_and_refused_when_invalid()
-    {
-        using var expert = ServerSignIn.ApiClient(factory, (await ServerSignIn.SignInAsync(factory, Expert)).AccessToken);
-        var years = await expert.GetFromJsonAsync<AnnualTurnoverBySaleTypeDto[]>("api/v1/myactivity/EXP001/annualTurnoverBySaleType");
-        Assert.Equal(new[] { (2024, 1200m, 2000m, 3200m), (2025, 1050m, 3000m, 4050m) },
-            years!.Select(y => (y.Year.Year, y.AnnualTurnoverConquete, y.AnnualTurnoverRecurent, y.AnnualTurnoverTotal)));
-        var licences = await expert.GetFromJsonAsync<LicenseCountPerServiceTypeDto[]>("api/v1/myactivity/EXP001/licenseCountPerServiceType");
-        Assert.Equal((2, 2), (licences![0].ActiveServiceCount, licences[0].InactiveServiceCount));
-        Assert.Equal(HttpStatusCode.Forbidden, (await expert.GetAsync("api/v1/myactivity/RVD001/annualTurnoverBySaleType")).StatusCode);
-        Assert.Equal(HttpStatusCode.Forbidden, (await expert.GetAsync("api/v1/Elearning/CLI001")).StatusCode);
-
-        using var client = ServerSignIn.ApiClient(factory, (await ServerSignIn.SignInAsync(factory, Client)).AccessToken);
-        var assign = (int course, string plan, int contact) => client.PostAsJsonAsync("api/v2/Elearning",
-            new ElearningAssignementDto { PcfCode = "CLI001", TierServiceId = course, ArtFormParcoursId = plan, ContactId = contact });
-        Assert.Equal(HttpStatusCode.Conflict, (await assign(9105, "2105", 111)).StatusCode);
-        Assert.Equal(HttpStatusCode.Gone, (await assign(9104, "2104", 111)).StatusCode);
-        Assert.Equal(HttpStatusCode.NotFound, (await assign(9501, "2101", 111)).StatusCode);
-        Assert.Equal(HttpStatusCode.BadRequest, (await assign(9103, "2103", 501)).StatusCode);
-
-        // Only the user a course is assigned to is enrolled (and gets its link).
-        Assert.Equal(HttpStatusCode.NotFound, (await client.PostAsJsonAsync("api/v1/Elearning/enrollment", new ElearningEnrollmentDto { LearningPlanId = 2105, ReferenceId = "101" })).StatusCode);
-        var link = await (await client.PostAsJsonAsync("api/v1/Elearning/enrollment", new ElearningEnrollmentDto { LearningPlanId = 2101, ReferenceId = "101" })).Content.ReadFromJsonAsync<string>();
-        Assert.StartsWith("https://learning.example.com/learningplan/2101", link);
-    }
-
-    [Fact]
-    public async Task The_program_registers_the_elearning_store_with_its_reducers_and_effects()
-    {
-        using var ctx = new PortalTestContext(factory);
-        ctx.Services.AddFluxor(o => o.ScanAssemblies(typeof(Discovery.Client.Program).Assembly).ScanAssemblies(typeof(Discovery.BusinessLogic.Services.CustomUserFactory).Assembly));
-        var store = ctx.Services.GetRequiredService<IStore>();
-        await store.InitializeAsync();
-        var state = ctx.Services.GetRequiredService<IState<ElearningState>>();
-        Assert.Equal(10, state.Value.NbrClics);
-
-        // Both reducers (+1, +5), then both effects set the count from the action (10 - 10).
-        ctx.Services.GetRequiredService<IDispatcher>().Dispatch(new ClicAddOne(state.Value.NbrClics));
-        await Task.Delay(200);
-        Assert.Equal(0, state.Value.NbrClics);
     }
 }

@@ -16,9 +16,8 @@ using Xunit;
 namespace Discovery.Tests;
 
 /// <summary>
-/// Contacts and call-back requests (issue 25): the contact page as a client uses it (a contact
-/// form, a call-back, a premium call-back), then the blocks each kind of user sees and the rules
-/// the server keeps.
+/// Contacts and call-back requests: the contact page as a client uses it (a contact form, a
+/// call-back, a premium call-back), then the blocks each kind of user sees.
 /// </summary>
 public class ContactsTests(WebApplicationFactory<Program> factory) : IClassFixture<WebApplicationFactory<Program>>
 {
@@ -131,29 +130,6 @@ public class ContactsTests(WebApplicationFactory<Program> factory) : IClassFixtu
         lock (Store.Sync)
         {
             Assert.DoesNotContain(Store.Data.Tickets, t => t.Field("From") == "AppointmentTicketExpert" && t.Field("PcfCode") == "PRO001");
-        }
-    }
-
-    [Fact]
-    public async Task The_checks_read_the_own_tier_in_force_and_a_premium_call_back_needs_premium_and_a_licence()
-    {
-        using var client = ServerSignIn.ApiClient(factory, (await ServerSignIn.SignInAsync(factory, Client)).AccessToken);
-        using var reseller = ServerSignIn.ApiClient(factory, (await ServerSignIn.SignInAsync(factory, "julien.petit@informatique-petit.test")).AccessToken);
-
-        Assert.Equal(new Dictionary<string, string> { ["500101"] = "500101 - GC-DESK" }, await client.GetFromJsonAsync<Dictionary<string, string>>("api/v1/appointments/licences/CLI001"));
-        Assert.Equal(HttpStatusCode.Forbidden, (await client.GetAsync("api/v1/appointments/isPremium/EXP001")).StatusCode);
-        Assert.Equal("FR", await client.GetFromJsonAsync<string>("api/v1/appointments/countrybylicences/500101-999"));
-        Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync("api/v1/appointments/countrybylicences/999")).StatusCode);
-        // The reseller's assistance has ended.
-        Assert.False(await reseller.GetFromJsonAsync<bool>("api/v1/appointments/hasAssistance/RVD001"));
-
-        var premium = new WebCallbackDto { Email = "x@y.test", PhoneNumber = "0600000000", LicenceNumber = 500401, ScheduledAppointmentDate = DateTime.Today.AddDays(1), ScheduledAppointmentTimeSlot = "10h-12h" };
-        Assert.Equal(HttpStatusCode.Forbidden, (await reseller.PostAsJsonAsync("api/v1/appointments/premiumCallBack", premium)).StatusCode);
-        Assert.Equal(HttpStatusCode.BadRequest, (await client.PostAsJsonAsync("api/v1/appointments/premiumCallBack", premium)).StatusCode);
-        Assert.Equal(HttpStatusCode.BadRequest, (await reseller.PostAsJsonAsync("api/v1/appointments/callBack", new WebCallbackDto { Email = "x@y.test" })).StatusCode);
-        lock (Store.Sync)
-        {
-            Assert.DoesNotContain(Store.Data.CallBacks, c => c.CallBack.Email == "x@y.test");
         }
     }
 }

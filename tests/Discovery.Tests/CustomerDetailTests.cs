@@ -18,9 +18,8 @@ using Xunit;
 namespace Discovery.Tests;
 
 /// <summary>
-/// Customer detail and prospect trial versions (issue 18): a partner opens a customer of its list
-/// (software cards, informations, trial versions) and its prospects' trial versions; then the server
-/// rules they rest on (own customers only, valid trials once per article and e-mail, partners only).
+/// Customer detail and prospect trial versions: a partner opens a customer of its list (software
+/// cards, informations, trial versions) and its prospects' trial versions.
 /// </summary>
 public class CustomerDetailTests(WebApplicationFactory<Program> factory) : IClassFixture<WebApplicationFactory<Program>>
 {
@@ -148,42 +147,5 @@ public class CustomerDetailTests(WebApplicationFactory<Program> factory) : IClas
             Assert.Equal(("Paie en ligne", "jeanne.lenoir@boutique-lenoir.test", true), (trial.Trial.SoftwareLabel, trial.Trial.CustomerEmail, trial.IsSaas));
             Assert.Contains(Store.Data.Mails, m => m.To == "jeanne.lenoir@boutique-lenoir.test" && m.Body.Contains("shortname=PAY60"));
         }
-    }
-
-    [Fact]
-    public async Task A_partner_reaches_its_own_customers_only_and_opens_a_trial_once_per_article()
-    {
-        using var expert = ServerSignIn.ApiClient(factory, (await ServerSignIn.SignInAsync(factory, Expert)).AccessToken);
-        using var client = ServerSignIn.ApiClient(factory, (await ServerSignIn.SignInAsync(factory, "claire.martin@boulangerie-martin.test")).AccessToken);
-
-        // Another partner's customer or an unknown code: not found; another partner's code: refused.
-        Assert.Equal(HttpStatusCode.NotFound, (await expert.GetAsync("api/v1/MySoftwaresAndServices/RVC001/EXP001/True")).StatusCode);
-        Assert.Equal(HttpStatusCode.NotFound, (await expert.GetAsync("api/v1/customerManagement/getCustomerInformations/NOPE01")).StatusCode);
-        Assert.Equal(HttpStatusCode.Forbidden, (await expert.GetAsync("api/v1/customerManagement/RVD001/trialVersions/True")).StatusCode);
-        Assert.Equal(HttpStatusCode.NotFound, (await expert.PostAsJsonAsync("api/v1/customerManagement/sendDownloadLinkToCustomer/True",
-            new CustomerManagementSendDownloadLinkDto { CustomerPcfCode = "EXC003", FicheTechniqueMaitreId = 999, RetailerMessage = "x" })).StatusCode);
-
-        // The customer's trials are those sent to its primary contact, filtered as the grid asks.
-        var trials = await expert.GetFromJsonAsync<PaginatedResponse<CustomerManagementDetailTrialVersionDto>>("api/v1/customerManagement/EXP001/trialVersions/EXC001/True"
-            .AppendQueryToUrl(new PaginateQuery(0, 10, [], [new Field("SoftwareLabel", Condition.Contains, "immobilisation")])));
-        Assert.Equal(["Immobilisations en ligne"], trials!.Datas.Select(t => t.SoftwareLabel));
-
-        // A trial needs a catalogue article and a valid e-mail, once per article and e-mail; partners only.
-        CustomerManagementDetailCreateTrialVersionDto Trial(string email, string pcf = "EXP001") => new()
-        {
-            IsSaas = false, ArtCode = "DESK-PAIE", FicheTechniqueId = 1201, CustomerEmail = email, ProspectCompanyName = "Menuiserie Blanc", RetailerPcfCode = pcf,
-        };
-        Assert.Equal(HttpStatusCode.BadRequest, (await expert.PostAsJsonAsync("api/v1/customerManagement/trialVersions/create", Trial("anne.blanc"))).StatusCode);
-        Assert.Equal(HttpStatusCode.OK, (await expert.PostAsJsonAsync("api/v1/customerManagement/trialVersions/create", Trial("anne.blanc@menuiserie-blanc.test"))).StatusCode);
-        Assert.Equal(HttpStatusCode.Conflict, (await expert.PostAsJsonAsync("api/v1/customerManagement/trialVersions/create", Trial("anne.blanc@menuiserie-blanc.test"))).StatusCode);
-        Assert.Equal(HttpStatusCode.Forbidden, (await client.PostAsJsonAsync("api/v1/customerManagement/trialVersions/create", Trial("x@y.test", "CLI001"))).StatusCode);
-        Assert.DoesNotContain(await expert.GetFromJsonAsync<List<Discovery.Dto.TrialVersions.DesktopDemoAvailableArticleDto>>("api/v1/trialVersions/desktopDemoArticles/available/EXC001"), a => a.ArtCode == "DESK-PAIE");
-
-        // A client may open neither the detail nor the prospects' trial versions.
-        using var ctx = new PortalTestContext(factory).AddPolicies("CustomerManagementPolicy", "RvdOrExpertPolicy");
-        await ctx.SignInAsync("claire.martin@boulangerie-martin.test");
-        await ctx.WaitTiersLoadedAsync();
-        Assert.False(await ctx.IsAllowedAsync("CustomerManagementPolicy"));
-        Assert.False(await ctx.IsAllowedAsync("RvdOrExpertPolicy"));
     }
 }

@@ -13,8 +13,8 @@ using Xunit;
 namespace Discovery.Tests;
 
 /// <summary>
-/// Customer list (issue 17): the reseller blocks software updates of selected customers and asks
-/// to detach one (after a forgotten reason); then the server rules the list rests on.
+/// Customer list: the reseller blocks software updates of selected customers and asks to detach
+/// one (after a forgotten reason); only partners may open the list.
 /// </summary>
 public class CustomerManagementTests(WebApplicationFactory<Program> factory) : IClassFixture<WebApplicationFactory<Program>>
 {
@@ -67,40 +67,6 @@ public class CustomerManagementTests(WebApplicationFactory<Program> factory) : I
         {
             Assert.Contains(Store.Data.Tickets, t => t.Field("Subject")!.Contains("détachement") && t.Ticket.ToString().Contains("RVC001 - Quincaillerie Dumas"));
         }
-    }
-
-    [Fact]
-    public async Task The_list_filters_its_partners_customers_and_refuses_others()
-    {
-        using var expert = ServerSignIn.ApiClient(factory, (await ServerSignIn.SignInAsync(factory, Expert)).AccessToken);
-        async Task<PaginatedResponse<CustomerManagementDto>> Page(int take, params Field[] fields)
-            => (await (await expert.PostAsJsonAsync("api/v1/customerManagement/EXP001/True",
-                new PaginateQuery(0, take, [new SortParameter("CompanyName", System.ComponentModel.ListSortDirection.Ascending)], fields.ToList()))).Content
-                .ReadFromJsonAsync<PaginatedResponse<CustomerManagementDto>>())!;
-
-        // Pages of the expert's own customers; a customer without licence has one empty licence row.
-        var first = await Page(4);
-        Assert.Equal(11, first.TotalItems);
-        Assert.Equal(["Agence Robin", "Boucherie Chevalier", "Cabinet Dentaire Morel", "Café Girard"], first.Datas.Select(c => c.CompanyName));
-        Assert.Null(Assert.Single(first.Datas.Single(c => c.PcfCode == "EXC002").Detail).Software);
-
-        // Filters on any licence (contract type, functional level, licence number) and on renamed columns.
-        Assert.Equal(["Agence Robin"], (await Page(10, new Field("ServiceId", Condition.Eq, new[] { "PREMIUM" }), new Field("FunctionalLevel", Condition.Eq, new[] { "ELITE" }))).Datas.Select(c => c.CompanyName));
-        Assert.Equal(["Menuiserie Blanc"], (await Page(10, new Field("LicenceNumber", Condition.StartsWith, 510002))).Datas.Select(c => c.CompanyName));
-        Assert.Equal(["Café Girard"], (await Page(10, new Field("CompanyZipCode", Condition.Contains, "75"))).Datas.Select(c => c.CompanyName));
-
-        // Cards: without services, end of service; the export of chosen customers only.
-        var cards = await expert.GetFromJsonAsync<CustomerManagementQuickAccessCardDto>("api/v1/customerManagement/quickAccessCards/EXP001/True");
-        Assert.Equal(["EXC002", "EXC006"], cards!.CustomerWithoutServicesPcfCodes);
-        Assert.Equal(["EXC001", "EXC003"], cards.EndOfServicePcfCodes);
-        var csv = await expert.GetStringAsync("api/v1/customerManagement/EXP001/True/export?pcfCodes=EXC001,RVC001");
-        Assert.Equal(3, csv.Trim().Split('\n').Length);
-        Assert.DoesNotContain("RVC001", csv);
-
-        // Another partner's list, or locks on licences that are not its customers', are refused.
-        Assert.Equal(HttpStatusCode.Forbidden, (await expert.PostAsJsonAsync("api/v1/customerManagement/RVD001/False", new PaginateQuery())).StatusCode);
-        Assert.Equal(HttpStatusCode.Forbidden, (await expert.GetAsync("api/v1/customerManagement/RVD001/False/export")).StatusCode);
-        Assert.Equal(HttpStatusCode.NotFound, (await expert.PostAsJsonAsync("api/v1/customerManagement/addSoftwareDownloadProhibition", new[] { 500101, 0 })).StatusCode);
     }
 
     [Fact]

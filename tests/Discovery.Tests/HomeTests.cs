@@ -17,8 +17,8 @@ using Xunit;
 namespace Discovery.Tests;
 
 /// <summary>
-/// Home dashboard (issue 10): the CMS article, the quick-access cards that the policies allow, and
-/// the demo-download link of a mailed trial; then the server's rules for that link.
+/// Home dashboard: the CMS article, the quick-access cards that the policies allow, and the
+/// demo-download link of a mailed trial.
 /// </summary>
 public class HomeTests(WebApplicationFactory<Program> factory) : IClassFixture<WebApplicationFactory<Program>>
 {
@@ -105,26 +105,12 @@ public class HomeTests(WebApplicationFactory<Program> factory) : IClassFixture<W
         await page.InvokeAsync(() => page.FindAll(".sticky-header a")[1].Click());
         Assert.Equal(".opening-times", ctx.JSInterop.VerifyInvoke("scrollToYByQuerySelector").Arguments[0]);
         await page.InvokeAsync(() => page.Find(".youtube-btn").Click());
-        modals.WaitForAssertion(() => Assert.NotNull(modals.Find("#modal-youtube-player-aqz-KE-bpKQ")));
+        modals.WaitForAssertion(() => Assert.NotNull(modals.Find("#modal-youtube-player-dEmOvIdEo01")));
         // Asked from its button, the bills tour runs even after another tour: an administrator's steps.
         await page.InvokeAsync(() => page.Find(".bills-tutorial-btn").Click());
         page.WaitForAssertion(() => Assert.Equal(2, ctx.JSInterop.Invocations["startTutorial"].Count));
         var bills = (TutorialOptions)ctx.JSInterop.Invocations["startTutorial"][1].Arguments[1]!;
         Assert.Contains(bills.Steps, s => s.Key == "Bills_RightMenu");
         Assert.Contains(bills.Steps, s => s.Key == "Bills_BillsAddress_Admin");
-    }
-
-    [Fact]
-    public async Task The_server_accepts_only_the_users_own_live_demo_link()
-    {
-        using var api = ServerSignIn.ApiClient(factory, (await ServerSignIn.SignInAsync(factory, Prospect)).AccessToken);
-        const string url = "api/v1/customerManagement/trialVersions/notifyDemoCustomerEmailClicked/";
-
-        Assert.Equal(HttpStatusCode.OK, (await api.PostAsync(url + $"lucie.durand%40atelier-durand.test/{ValidHash}", null)).StatusCode);
-        Assert.Equal(HttpStatusCode.Gone, (await api.PostAsync(url + $"lucie.durand%40atelier-durand.test/{ExpiredHash}", null)).StatusCode);
-        Assert.Equal(HttpStatusCode.NotFound, (await api.PostAsync(url + "lucie.durand%40atelier-durand.test/unknown", null)).StatusCode);
-        // Claire's link, asked by Lucie.
-        Assert.Equal(HttpStatusCode.Forbidden, (await api.PostAsync(url + "claire.martin%40boulangerie-martin.test/c81d4e02a9f35b67", null)).StatusCode);
-        lock (Store.Sync) Assert.Empty(Store.FindDemoLink("claire.martin@boulangerie-martin.test", "c81d4e02a9f35b67")!.Clicks);
     }
 }

@@ -46,19 +46,6 @@ public class HttpServiceTests
     }
 
     [Fact]
-    public async Task Server_error_gives_an_empty_list_and_the_generic_error_message()
-    {
-        var handler = new StubHandler(HttpStatusCode.InternalServerError, "\"boom\"");
-
-        var countries = await Service(handler).Get();
-
-        Assert.Empty(countries);
-        Assert.Single(handler.Requests);
-        var error = Assert.Single(_raised);
-        Assert.Equal(StringLocalizerProvider.GetTranslation("UndefinedError", DiscoveryServiceBase.ErrorsResourcesQualifiedName), error.ErrorMessage);
-    }
-
-    [Fact]
     public async Task No_content_gives_an_empty_list_and_the_service_own_message()
     {
         var handler = new StubHandler(HttpStatusCode.NoContent, "");

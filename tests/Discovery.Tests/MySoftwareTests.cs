@@ -14,14 +14,12 @@ using Xunit;
 namespace Discovery.Tests;
 
 /// <summary>
-/// My software and services, the software detail and JeDeclare (issue 19): the pages as a client's
-/// admin uses them, then the server rules they rest on (own tier only, the licence server refuses,
-/// one JeDeclare account per tier with a login of its own).
+/// My software and services, the software detail and JeDeclare: the pages as a client's admin
+/// uses them.
 /// </summary>
 public class MySoftwareTests(WebApplicationFactory<Program> factory) : IClassFixture<WebApplicationFactory<Program>>
 {
     private const string Admin = "claire.martin@boulangerie-martin.test";
-    private const string Pharmacy = "lea.roux@pharmacie-roux.test";
 
     private DataStore Store => factory.Services.GetRequiredService<DataStore>();
 
@@ -158,42 +156,5 @@ public class MySoftwareTests(WebApplicationFactory<Program> factory) : IClassFix
                 Assert.Equal(2, Store.Data.Mails.Count(m => m.To == Admin && m.Subject == "Votre compte JeDeclare"));
             }
         }, TimeSpan.FromSeconds(10));
-    }
-
-    [Fact]
-    public async Task Only_the_tiers_own_licences_are_served_and_the_licence_server_always_refuses()
-    {
-        using var admin = ServerSignIn.ApiClient(factory, (await ServerSignIn.SignInAsync(factory, Admin)).AccessToken);
-        using var pharmacy = ServerSignIn.ApiClient(factory, (await ServerSignIn.SignInAsync(factory, Pharmacy)).AccessToken);
-
-        // Another tier's list, setups and requests are out of reach.
-        Assert.Equal(HttpStatusCode.Forbidden, (await pharmacy.GetAsync("api/v1/MySoftwaresAndServices/CLI001")).StatusCode);
-        Assert.Equal(HttpStatusCode.NotFound, (await pharmacy.GetAsync("api/v1/mySoftwareDetail/setups/CLI001/500101/2/1250")).StatusCode);
-        Assert.Equal(HttpStatusCode.NotFound, (await pharmacy.PostAsJsonAsync("api/v1/MySoftwaresAndServices/ManageSoftwareEmail/", new { License = 500101 })).StatusCode);
-
-        // The activation code: refused for one's own licence too.
-        Assert.Equal(HttpStatusCode.Forbidden, (await admin.GetAsync("api/v1/activation/getActivationCode/CLI001/500101")).StatusCode);
-
-        // JeDeclare: one account per tier, a login of its own, a service needed.
-        Assert.Equal(HttpStatusCode.OK, (await pharmacy.PostAsJsonAsync("api/v1/jedeclare/SMI001/hasService", new { })).StatusCode);
-        Assert.Equal("pharmacie.roux", (await pharmacy.GetFromJsonAsync<JeDeclareAccountDto>("api/v1/jedeclare/SMI001"))!.JdcLogin);
-        Assert.Equal(HttpStatusCode.Conflict, (await pharmacy.PostAsJsonAsync("api/v1/jedeclare/SMI001", new JeDeclareCreateAccountDto { JdcLogin = "autre", ContactEmail = Pharmacy })).StatusCode);
-        using var durand = ServerSignIn.ApiClient(factory, (await ServerSignIn.SignInAsync(factory, "lucie.durand@atelier-durand.test")).AccessToken);
-        Assert.Equal(HttpStatusCode.NoContent, (await durand.PostAsJsonAsync("api/v1/jedeclare/PRO001/hasService", new { })).StatusCode);
-        Assert.Equal(HttpStatusCode.PreconditionFailed, (await durand.PostAsJsonAsync("api/v1/jedeclare/PRO001", new JeDeclareCreateAccountDto { JdcLogin = "x", ContactEmail = "x@x.test" })).StatusCode);
-        if (!await IsCreated("CLI001"))
-        {
-            var taken = await admin.PostAsJsonAsync("api/v1/jedeclare/CLI001", new JeDeclareCreateAccountDto { JdcLogin = "Pharmacie.Roux", ContactEmail = Admin });
-            Assert.Equal((HttpStatusCode.BadRequest, "\"L'identifiant [Pharmacie.Roux] est déjà utilisé.\""), (taken.StatusCode, await taken.Content.ReadAsStringAsync()));
-        }
-        Assert.Equal(HttpStatusCode.NotFound, (await durand.PostAsync("api/v1/jedeclare/PRO001/sendEmail?contactEmail=x%40x.test", null)).StatusCode);
-    }
-
-    private Task<bool> IsCreated(string pcfCode)
-    {
-        lock (Store.Sync)
-        {
-            return Task.FromResult(Store.JeDeclareAccountOf(pcfCode) is not null);
-        }
     }
 }

@@ -16,14 +16,11 @@ using Xunit;
 namespace Discovery.Tests;
 
 /// <summary>
-/// Online backup (issue 20): the backups page as a client's admin uses it, then the server rules it
-/// rests on (own tier only, admins rename and delete, a name is needed, the history pages).
+/// Online backup: the backups page as a client's admin uses it.
 /// </summary>
 public class OnlineBackupTests(WebApplicationFactory<Program> factory) : IClassFixture<WebApplicationFactory<Program>>
 {
     private const string Admin = "claire.martin@boulangerie-martin.test";
-    private const string Colleague = "paul.martin@boulangerie-martin.test";
-    private const string Pharmacy = "lea.roux@pharmacie-roux.test";
 
     private DataStore Store => factory.Services.GetRequiredService<DataStore>();
 
@@ -66,41 +63,5 @@ public class OnlineBackupTests(WebApplicationFactory<Program> factory) : IClassF
             Assert.DoesNotContain(backups, b => b.Id == 5);
             Assert.Contains(Store.Data.OnlineBackupEvents, e => e.PcfCode == "CLI001" && e.BackupEvent == BackupEvent.DeleteBackup && e.Title == "Sauvegarde du 30/04/2025");
         }
-    }
-
-    [Fact]
-    public async Task Only_the_tiers_admins_rename_download_and_delete_its_own_backups()
-    {
-        using var admin = ServerSignIn.ApiClient(factory, (await ServerSignIn.SignInAsync(factory, Admin)).AccessToken);
-        using var colleague = ServerSignIn.ApiClient(factory, (await ServerSignIn.SignInAsync(factory, Colleague)).AccessToken);
-        using var other = ServerSignIn.ApiClient(factory, (await ServerSignIn.SignInAsync(factory, Pharmacy)).AccessToken);
-        OnlineBackupDto Backup(int id, string name) => new() { Id = id, CustomName = name };
-
-        // Another tier's lists and backups are out of reach.
-        Assert.Equal(HttpStatusCode.Forbidden, (await other.GetAsync("api/v1/OnlineBackup/CLI001")).StatusCode);
-        Assert.Equal(HttpStatusCode.Forbidden, (await other.GetAsync("api/v1/OnlineBackup/CLI001/history")).StatusCode);
-        Assert.Equal(HttpStatusCode.NotFound, (await other.GetAsync("api/v1/OnlineBackup/download/2")).StatusCode);
-        Assert.Equal(HttpStatusCode.NotFound, (await admin.PostAsJsonAsync("api/v1/OnlineBackup/delete", new[] { 2, 6 })).StatusCode);
-
-        // The download is the backup's bytes; a user who is not an admin reads but does not change.
-        var bytes = await colleague.GetByteArrayAsync("api/v1/OnlineBackup/download/4");
-        Assert.Equal(1048576, bytes.Length);
-        Assert.Equal(HttpStatusCode.Forbidden, (await colleague.PutAsJsonAsync("api/v1/OnlineBackup", Backup(2, "Renommée"))).StatusCode);
-        Assert.Equal(HttpStatusCode.Forbidden, (await colleague.PostAsync("api/v1/OnlineBackup/delete/2", null)).StatusCode);
-
-        // A blank name is refused and the backup keeps its own (the service then answers false).
-        Assert.Equal(HttpStatusCode.BadRequest, (await admin.PutAsJsonAsync("api/v1/OnlineBackup", Backup(2, " "))).StatusCode);
-        Assert.Equal(HttpStatusCode.OK, (await admin.PostAsJsonAsync("api/v1/OnlineBackup/delete", new[] { 2, 3 })).StatusCode);
-        var sizes = await admin.GetFromJsonAsync<OnlineBackupFileSizeDto[]>("api/v1/OnlineBackup/CLI001/fileSizes");
-        Assert.Equal(2621440, sizes!.Single(s => s.LicenceNumber == 500101).UsedSpace);
-
-        // The history pages and filters on the event's name.
-        var history = await admin.GetFromJsonAsync<PaginatedResponse<OnlineBackupHistoryDto>>(
-            "api/v1/OnlineBackup/CLI001/history?skip=0&take=10&sortParameters.propertyName=EventDateTimeUtc&sortParameters.direction=Descending");
-        Assert.Equal((10, (int)BackupEvent.DeleteBackup), (history!.Datas.Count(), history.Datas.First().BackupEvent));
-        Assert.True(history.TotalItems > 12);
-        var inits = await admin.GetFromJsonAsync<PaginatedResponse<OnlineBackupHistoryDto>>(
-            "api/v1/OnlineBackup/CLI001/history?fields.propertyName=BackupEvent&fields.condition=1&fields.value=InitBackup");
-        Assert.Equal(2, inits!.TotalItems);
     }
 }

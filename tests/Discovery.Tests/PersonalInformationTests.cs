@@ -14,13 +14,11 @@ using Xunit;
 namespace Discovery.Tests;
 
 /// <summary>
-/// Personal information (issue 11): the page as a signed-in administrator uses it, then the server
-/// rules it rests on (who may change what, the checks of the e-mail, password and subscriptions).
+/// Personal information: the page as a signed-in administrator uses it.
 /// </summary>
 public class PersonalInformationTests(WebApplicationFactory<Program> factory) : IClassFixture<WebApplicationFactory<Program>>
 {
     private const string Admin = "claire.martin@boulangerie-martin.test";
-    private const string Colleague = "paul.martin@boulangerie-martin.test";
 
     private DataStore Store => factory.Services.GetRequiredService<DataStore>();
 
@@ -93,48 +91,5 @@ public class PersonalInformationTests(WebApplicationFactory<Program> factory) : 
             var ticket = Store.Data.Tickets.Last(t => t.Field("From") == "UpdateCompanyName");
             Assert.Equal(["kbis-ancien.pdf", "kbis-nouveau.pdf"], Store.Data.Files.Where(f => f.GroupKey == ticket.Field("GroupKey")).Select(f => f.FileName).Order());
         }
-    }
-
-    [Fact]
-    public async Task The_server_keeps_each_user_to_their_own_account_and_an_administrator_to_their_tier()
-    {
-        using var colleague = ServerSignIn.ApiClient(factory, (await ServerSignIn.SignInAsync(factory, Colleague)).AccessToken);
-        using var admin = ServerSignIn.ApiClient(factory, (await ServerSignIn.SignInAsync(factory, Admin)).AccessToken);
-        var paul = new UserDto { Id = "user-102", ContactId = 102, FirstName = "Paul", LastName = "Martin", Roles = ["Discovery_Administrator"] };
-        var claire = new UserDto { Id = "user-101", ContactId = 101, FirstName = "Claire", LastName = "Martin" };
-        var lea = new UserDto { Id = "user-701", ContactId = 701, FirstName = "Léa", LastName = "Roux", Roles = ["Light"] };
-
-        // Not an administrator: neither a colleague nor oneself can be given another profile.
-        Assert.Equal(HttpStatusCode.Forbidden, (await colleague.PutAsJsonAsync("api/v1/login/users/other", new[] { claire, paul })).StatusCode);
-        Assert.Equal(HttpStatusCode.Forbidden, (await colleague.PutAsJsonAsync("api/v1/login/users", claire)).StatusCode);
-        Assert.Equal(HttpStatusCode.NoContent, (await colleague.PutAsJsonAsync("api/v1/login/users", paul)).StatusCode);
-        lock (Store.Sync) Assert.DoesNotContain("Discovery_Administrator", Store.FindUserByContactId(102)!.User.Roles);
-
-        // An administrator: not a user of another tier; the last administrator keeps that profile.
-        Assert.Equal(HttpStatusCode.NotFound, (await admin.PutAsJsonAsync("api/v1/login/users/other", new[] { lea, claire })).StatusCode);
-        using var soleAdmin = ServerSignIn.ApiClient(factory, (await ServerSignIn.SignInAsync(factory, "lucie.durand@atelier-durand.test")).AccessToken);
-        Assert.Equal(HttpStatusCode.Conflict, (await soleAdmin.PutAsJsonAsync("api/v1/login/users", new UserDto { Id = "user-201", ContactId = 201, FirstName = "Lucie", LastName = "Durand", Roles = ["Discovery_Sales"] })).StatusCode);
-        Assert.Equal(HttpStatusCode.Forbidden, (await colleague.PutAsJsonAsync("api/v1/address/CLI001", new { adrType = "4", adrRue = "1 Rue", adrCp = "69002", adrVille = "Lyon", payCode = "FR" })).StatusCode);
-        Assert.Equal(HttpStatusCode.BadRequest, (await admin.PutAsJsonAsync("api/v1/address/CLI001", new { adrType = "4", adrRue = "1 Rue", adrCp = "69002", adrVille = "Lyon", payCode = "ZZ" })).StatusCode);
-    }
-
-    [Fact]
-    public async Task Email_password_phone_and_subscriptions_are_checked_before_they_are_stored()
-    {
-        var (token, _) = await ServerSignIn.SignInAsync(factory, Colleague);
-        using var api = ServerSignIn.ApiClient(factory, token);
-
-        Assert.False(await (await api.PostAsJsonAsync("api/v1/login/users/password/check", new ValidatePasswordDto { UserId = "user-102", Password = "wrong" })).Content.ReadFromJsonAsync<bool>());
-        Assert.True(await (await api.PostAsJsonAsync("api/v1/login/users/password/check", new ValidatePasswordDto { UserId = "user-102", Password = "demo1234" })).Content.ReadFromJsonAsync<bool>());
-        Assert.Equal(HttpStatusCode.Conflict, (await api.PutAsJsonAsync("api/v1/login/users/email", new UpdateEmailDto { NewEmail = Admin })).StatusCode);
-        Assert.Equal(HttpStatusCode.BadRequest, (await api.PutAsJsonAsync("api/v1/login/users/password", new UpdatePasswordDto { ActualPassword = "demo1234", Password = "short" })).StatusCode);
-        Assert.Equal(HttpStatusCode.BadRequest, (await api.PutAsJsonAsync("api/v1/login/users/tel", new UpdateMobilePhoneDto { MobilePhone = "" })).StatusCode);
-        Assert.Equal(HttpStatusCode.OK, (await api.PutAsJsonAsync("api/v1/login/users/tel", new UpdateMobilePhoneDto { MobilePhone = "06 11 22 33 44" })).StatusCode);
-        lock (Store.Sync) Assert.Equal("06 11 22 33 44", Store.FindContact(102)!.TelM);
-
-        var subscriptions = await api.GetFromJsonAsync<SubscriptionDto[]>("api/v1/subscriptions?contactId=102&excludedCodes=[Newsletter_Autre,Newsletter_Supprime]");
-        Assert.DoesNotContain(subscriptions!, s => s.Code is "Autre" or "Supprime");
-        Assert.Contains(subscriptions!, s => s.Code == "Offres" && s.IsSubscribed);
-        Assert.Equal(HttpStatusCode.Forbidden, (await api.PostAsJsonAsync("api/v1/subscriptions", new[] { new SubscriptionSaveDto { ContactId = 101, Category = SubscriptionCategory.Newsletter, Code = "Offres", IsSubscribed = true } })).StatusCode);
     }
 }

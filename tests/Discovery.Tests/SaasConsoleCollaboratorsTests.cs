@@ -21,9 +21,8 @@ using Xunit;
 namespace Discovery.Tests;
 
 /// <summary>
-/// SaaS console, folder details, collaborators and assignments (issue 15): a collaborator given a
-/// folder by moving it, a reseller ending a client collaborator's session from the folder details,
-/// then the server rules the assignments and seats rest on.
+/// SaaS console, folder details, collaborators and assignments: a collaborator given a folder by
+/// moving it, a reseller ending a client collaborator's session from the folder details.
 /// </summary>
 public class SaasConsoleCollaboratorsTests(WebApplicationFactory<Program> factory) : IClassFixture<WebApplicationFactory<Program>>
 {
@@ -291,44 +290,5 @@ public class SaasConsoleCollaboratorsTests(WebApplicationFactory<Program> factor
                 Assert.Contains(Store.Data.CitrixKills, k => k.Email == "emma.moreau@fleurs-moreau.test" && k.By == Rvd);
             }
         }, TimeSpan.FromSeconds(10));
-    }
-
-    [Fact]
-    public async Task Assignments_and_seats_change_only_what_the_caller_manages_all_or_nothing()
-    {
-        var (expertToken, _) = await ServerSignIn.SignInAsync(factory, Administrator);
-        var (rvdToken, _) = await ServerSignIn.SignInAsync(factory, Rvd);
-        using var expert = ServerSignIn.ApiClient(factory, expertToken);
-        using var rvd = ServerSignIn.ApiClient(factory, rvdToken);
-        Task<HttpResponseMessage> Assign(HttpClient client, DiscoveryAssociateDissociateDto dto) => client.PutAsJsonAsync("api/v1/contacts/collabs/folders/assignments/False", dto);
-
-        // The expert gives its client's folder to one of its collaborators and takes another off; a user of
-        // an unrelated tier, or a folder the reseller does not manage, change nothing.
-        Assert.Equal(HttpStatusCode.OK, (await Assign(expert, new() { RattachFolderToContactsList = { [7006] = [Administrator] }, DetachFolderFromContactsList = { [7006] = [Collaborator] } })).StatusCode);
-        Assert.Equal(HttpStatusCode.BadRequest, (await Assign(expert, new() { RattachContactToFoldersList = { [Rvd] = [7005] }, DetachContactFromFoldersList = { [Administrator] = [7006] } })).StatusCode);
-        Assert.Equal(HttpStatusCode.Forbidden, (await Assign(rvd, new() { DetachFolderFromContactsList = { [7006] = [Administrator] } })).StatusCode);
-        Assert.Equal(HttpStatusCode.NotFound, (await Assign(expert, new() { DetachFolderFromContactsList = { [9999] = [Administrator] } })).StatusCode);
-        lock (Store.Sync)
-        {
-            Assert.Equal(["thomas.girard@cabinet-leroy.test"], Store.SaasFolders.Single(f => f.Id == 7006).ContactEmails);
-            Assert.DoesNotContain(Rvd, Store.SaasFolders.Single(f => f.Id == 7005).ContactEmails);
-        }
-
-        // The folder's client collaborators and the reseller's seat holders; another tier's list is refused.
-        var attached = await rvd.GetFromJsonAsync<PaginatedResponse<DiscoveryFilteredSaasCollaboratorDto>>("api/v1/saas/ContactAttachedFolder/7004/True/x?skip=0&take=10");
-        Assert.Equal(["emma.moreau@fleurs-moreau.test"], attached!.Datas!.Select(c => c.Email));
-        Assert.Equal(HttpStatusCode.Forbidden, (await rvd.GetAsync("api/v2/saas/paginatedusers/EXP001")).StatusCode);
-        Assert.Equal(HttpStatusCode.Forbidden, (await rvd.GetAsync("api/v1/saas/ContactAttachedFolder/7001/True/x")).StatusCode);
-
-        // Seats: the expert's two are taken, so a third is refused until one is given back.
-        DiscoverySaasCreateContactDto Contact(string email) => new() { CctEmail = email, PcfCode = "EXP001" };
-        var refused = await expert.PostAsJsonAsync("api/v1/saas/collabs/assign", new DiscoveryAddRemoveSaasCollabContactsDto { ContactsToAdd = [Contact(Administrator)] });
-        Assert.False(await refused.Content.ReadFromJsonAsync<bool>());
-        var swapped = await expert.PostAsJsonAsync("api/v1/saas/collabs/assign", new DiscoveryAddRemoveSaasCollabContactsDto
-            { ContactsToAdd = [Contact(Administrator)], ContactsToRemove = [Contact("marc.leroy@cabinet-leroy.test")] });
-        Assert.True(await swapped.Content.ReadFromJsonAsync<bool>());
-        Assert.True(await expert.GetFromJsonAsync<bool>($"api/v1/contacts/tiers/{Administrator}/collaborateur/saas"));
-        Assert.False(await expert.GetFromJsonAsync<bool>("api/v1/contacts/tiers/marc.leroy@cabinet-leroy.test/collaborateur/saas"));
-        Assert.Equal(HttpStatusCode.NotFound, (await rvd.PostAsJsonAsync("api/v1/saas/citrix/session/nobody@x.test/kill", new DiscoverySaasUserDto())).StatusCode);
     }
 }

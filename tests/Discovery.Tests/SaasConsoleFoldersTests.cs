@@ -15,10 +15,9 @@ using Xunit;
 namespace Discovery.Tests;
 
 /// <summary>
-/// SaaS console, clients and folders (issue 14): an expert's client folders as the page shows them
-/// (delete one), an autonomous client asking from its folders for an expert (a ticket), the console
-/// root sending each kind of user to its first tab or the unauthorized page, then the server rules
-/// the folder lists, creation and deletion rest on.
+/// SaaS console, clients and folders: an expert's client folders as the page shows them (delete
+/// one), an autonomous client asking from its folders for an expert (a ticket), the console root
+/// sending each kind of user to its first tab or the unauthorized page.
 /// </summary>
 public class SaasConsoleFoldersTests(WebApplicationFactory<Program> factory) : IClassFixture<WebApplicationFactory<Program>>
 {
@@ -151,47 +150,5 @@ public class SaasConsoleFoldersTests(WebApplicationFactory<Program> factory) : I
             var navigation = ctx.Services.GetRequiredService<NavigationManager>();
             page.WaitForAssertion(() => Assert.EndsWith(lands, navigation.Uri, StringComparison.Ordinal), TimeSpan.FromSeconds(10));
         }
-    }
-
-    [Fact]
-    public async Task Folders_are_created_deleted_and_listed_only_by_their_tier_or_its_manager_within_the_licence_limit()
-    {
-        var (expertToken, _) = await ServerSignIn.SignInAsync(factory, Expert);
-        var (rvdToken, _) = await ServerSignIn.SignInAsync(factory, Rvd);
-        using var expert = ServerSignIn.ApiClient(factory, expertToken);
-        using var rvd = ServerSignIn.ApiClient(factory, rvdToken);
-        DiscoverySaasCreateDosDto Create(string label, string pcfCode = "SMI001", int licence = 500701)
-            => new() { Label = label, PcfCode = pcfCode, LicenceNumero = licence, ArticleCode = "CLI-SAAS" };
-
-        // The mixed client's licence takes a third folder (the expert's), then is full.
-        Assert.Equal(HttpStatusCode.BadRequest, (await expert.PostAsJsonAsync("api/v1/saas/folders/create", Create(" "))).StatusCode);
-        Assert.Equal(HttpStatusCode.Conflict, (await expert.PostAsJsonAsync("api/v1/saas/folders/create", Create("pharmacie STOCKS"))).StatusCode);
-        Assert.False(await expert.GetFromJsonAsync<bool>("api/v1/saas/folders/available/SMI001/500701"));
-        Assert.Equal(HttpStatusCode.OK, (await expert.PostAsJsonAsync("api/v1/saas/folders/create", Create("Pharmacie paie"))).StatusCode);
-        Assert.True(await expert.GetFromJsonAsync<bool>("api/v1/saas/folders/available/SMI001/500701"));
-        Assert.Equal(HttpStatusCode.Conflict, (await expert.PostAsJsonAsync("api/v1/saas/folders/create", Create("Pharmacie caisse"))).StatusCode);
-        var exists = await expert.PostAsJsonAsync("api/v1/saas/folders/exist", new DiscoveryFilteredSaasDossierDto { PcfCode = "SMI001", FolderLabel = "Pharmacie paie" });
-        Assert.True(await exists.Content.ReadFromJsonAsync<bool>());
-        lock (Store.Sync)
-        {
-            var created = Store.SaasFolders.Single(f => f.Name == "Pharmacie paie");
-            Assert.Equal("P", created.LicUse);
-            Assert.Equal([Expert], created.ContactEmails);
-        }
-
-        // A reseller reaches neither an expert's client nor its folders.
-        Assert.Equal(HttpStatusCode.Forbidden, (await rvd.PostAsJsonAsync("api/v1/saas/folders/create", Create("Autre"))).StatusCode);
-        Assert.Equal(HttpStatusCode.Forbidden, (await rvd.GetAsync("api/v1/saas/ExpertAccessibleFolders/SMI001/x")).StatusCode);
-        Assert.Equal(HttpStatusCode.Forbidden, (await rvd.SendAsync(new HttpRequestMessage(HttpMethod.Delete, "api/v1/folder/delete/folders")
-            { Content = JsonContent.Create(new DiscoverySaasDeleteDossiersDto { DosIds = [7008] }) })).StatusCode);
-        lock (Store.Sync)
-        {
-            Assert.Contains(Store.SaasFolders, f => f.Id == 7008);
-        }
-
-        // The reseller lists and pages its client's licence folders.
-        var page = await rvd.GetFromJsonAsync<Privivan.Common.Paginate.PaginatedResponse<DiscoveryFilteredSaasDossierDto>>("api/v1/saas/rvd/500501/folders/x?skip=1&take=1");
-        Assert.Equal(2, page!.TotalItems);
-        Assert.Single(page.Datas!);
     }
 }

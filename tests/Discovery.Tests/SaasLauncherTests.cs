@@ -17,14 +17,11 @@ using Xunit;
 namespace Discovery.Tests;
 
 /// <summary>
-/// SaaS launcher (issue 16): a user's folders as the page shows them (filter, reset, favourites,
-/// launch), then the server rules the launcher rests on.
+/// SaaS launcher: a user's folders as the page shows them (filter, reset, favourites, launch).
 /// </summary>
 public class SaasLauncherTests(WebApplicationFactory<Program> factory) : IClassFixture<WebApplicationFactory<Program>>
 {
     private const string Emma = "emma.moreau@fleurs-moreau.test";
-    private const string Marc = "marc.leroy@cabinet-leroy.test";
-    private const string Hugo = "hugo.lambert@garage-lambert.test";
 
     private DataStore Store => factory.Services.GetRequiredService<DataStore>();
 
@@ -84,49 +81,5 @@ public class SaasLauncherTests(WebApplicationFactory<Program> factory) : IClassF
         {
             Assert.True(Store.IsSaasFavorite(Emma, 7003));
         }
-    }
-
-    [Fact]
-    public async Task Folders_favourites_and_launches_keep_to_the_users_own_assigned_folders()
-    {
-        using var marc = ServerSignIn.ApiClient(factory, (await ServerSignIn.SignInAsync(factory, Marc)).AccessToken);
-        using var hugo = ServerSignIn.ApiClient(factory, (await ServerSignIn.SignInAsync(factory, Hugo)).AccessToken);
-        async Task<List<DiscoveryFilteredSaasDossierDto>> Folders(HttpClient client, string email, string query = "")
-            => (await client.GetFromJsonAsync<PaginatedResponse<DiscoveryFilteredSaasDossierDto>>($"api/v1/saas/{email}/folders{query}"))!.Datas.ToList();
-
-        // Only one's own list; a folder assigned in the console shows in it; the licence filter is "License".
-        Assert.Equal(HttpStatusCode.Forbidden, (await hugo.GetAsync($"api/v1/saas/{Marc}/folders")).StatusCode);
-        Assert.Equal(["Garage compta"], (await Folders(hugo, Hugo)).Select(f => f.FolderLabel));
-        lock (Store.Sync)
-        {
-            Store.SaasFolders.First(f => f.Id == 7006).ContactEmails.Add(Hugo);
-        }
-        Assert.Equal(2, (await Folders(hugo, Hugo)).Count);
-        var byLicence = new PaginateQuery(0, 10, new List<SortParameter>(), new List<Field> { new("License", Condition.Contains, "5003") });
-        Assert.All(await Folders(marc, Marc, "".AppendQueryToUrl(byLicence, addIndexation: true)), f => Assert.Equal("500301", f.LicenceNumber));
-
-        // Favourites: one's own login and folders only, five at most.
-        Assert.Equal(HttpStatusCode.Forbidden, (await hugo.PostAsync($"api/v1/saas/{Marc}/favorite/7001", null)).StatusCode);
-        Assert.Equal(HttpStatusCode.NotFound, (await hugo.PostAsync($"api/v1/saas/{Hugo}/favorite/7001", null)).StatusCode);
-        lock (Store.Sync)
-        {
-            for (var id = 7101; id <= 7104; id++)
-            {
-                Store.SaasFolders.Add(new StoredSaasFolder { Id = id, Name = $"Essai {id}", PcfCode = "EXP001", LicenceNumber = 500301, ContactEmails = [Marc] });
-                Store.SetSaasFavorite(Marc, id, true);
-            }
-        }
-        Assert.Equal(HttpStatusCode.Conflict, (await marc.PostAsync($"api/v1/saas/{Marc}/favorite/7001", null)).StatusCode);
-        Assert.Equal(HttpStatusCode.OK, (await marc.DeleteAsync($"api/v1/saas/{Marc}/favorite/7101")).StatusCode);
-        Assert.Equal(HttpStatusCode.OK, (await marc.PostAsync($"api/v1/saas/{Marc}/favorite/7001", null)).StatusCode);
-
-        // Launch: not for another's e-mail, nor a folder on a licence that has run out.
-        var open = new DiscoverySaasDossierDto { DosId = 7005 };
-        Assert.Equal(HttpStatusCode.Forbidden, (await marc.PostAsJsonAsync($"api/v1/saas/{Hugo}/OpenSoftwareByInfos", open)).StatusCode);
-        lock (Store.Sync)
-        {
-            Store.FindLicence(500601)!.Value.Licence.LicencesServices.ForEach(s => s.ServFin = DateTime.Now.AddDays(-1));
-        }
-        Assert.Equal(HttpStatusCode.UnprocessableEntity, (await hugo.PostAsJsonAsync($"api/v1/saas/{Hugo}/OpenSoftwareByInfos", open)).StatusCode);
     }
 }

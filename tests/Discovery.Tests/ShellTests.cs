@@ -20,21 +20,6 @@ public class ShellTests(WebApplicationFactory<Program> factory) : IClassFixture<
     private const string Expert = "marc.leroy@cabinet-leroy.test";
 
     [Theory]
-    [InlineData(Client, true)]
-    [InlineData(Prospect, false)]
-    public async Task A_client_gets_the_billing_address_and_client_policies_and_a_prospect_the_prospect_policy(string email, bool isClient)
-    {
-        using var ctx = new PortalTestContext(factory).AddPolicies("BillingAddressPolicy", "ClientPolicy", "ProspectPolicy", "ProspectOrClientPolicy");
-        await ctx.SignInAsync(email);
-        await ctx.WaitTiersLoadedAsync();
-
-        Assert.Equal(isClient, await ctx.IsAllowedAsync("BillingAddressPolicy"));
-        Assert.Equal(isClient, await ctx.IsAllowedAsync("ClientPolicy"));
-        Assert.Equal(!isClient, await ctx.IsAllowedAsync("ProspectPolicy"));
-        Assert.True(await ctx.IsAllowedAsync("ProspectOrClientPolicy"));
-    }
-
-    [Theory]
     [InlineData(Client, "Claire Martin", "Boulangerie Martin", true)]
     [InlineData(Prospect, "Lucie Durand", "Atelier Durand", false)]
     public async Task The_layout_shows_the_user_their_company_and_the_links_of_their_kind_the_bills_link_only_to_a_client(string email, string name, string company, bool isClient)

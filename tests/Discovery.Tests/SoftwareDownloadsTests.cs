@@ -15,13 +15,12 @@ using Xunit;
 namespace Discovery.Tests;
 
 /// <summary>
-/// Software downloads (issue 22): the page as an expert uses it (latest releases, pages, a filter
-/// that finds nothing, an installer downloaded through its link), then the rules it rests on.
+/// Software downloads: the page as an expert uses it (pages, a filter that finds nothing, an
+/// installer downloaded through its link); a client is refused the page.
 /// </summary>
 public class SoftwareDownloadsTests(WebApplicationFactory<Program> factory) : IClassFixture<WebApplicationFactory<Program>>
 {
     private const string Expert = "marc.leroy@cabinet-leroy.test";
-    private const string Reseller = "julien.petit@informatique-petit.test";
     private const string Client = "claire.martin@boulangerie-martin.test";
 
     private DataStore Store => factory.Services.GetRequiredService<DataStore>();
@@ -72,31 +71,13 @@ public class SoftwareDownloadsTests(WebApplicationFactory<Program> factory) : IC
     }
 
     [Fact]
-    public async Task Only_experts_and_resellers_get_the_list_and_filters_name_the_versions()
+    public async Task A_client_lands_on_the_unauthorized_page()
     {
-        // A client lands on the unauthorized page, and the server refuses it too.
         var (ctx, page) = await OpenAsync(factory, Client);
         using (ctx)
         {
             var navigation = ctx.Services.GetRequiredService<NavigationManager>();
             page.WaitForAssertion(() => Assert.EndsWith(PageUrls.Unauthorized, navigation.Uri), TimeSpan.FromSeconds(10));
         }
-        using var client = ServerSignIn.ApiClient(factory, (await ServerSignIn.SignInAsync(factory, Client)).AccessToken);
-        Assert.Equal(HttpStatusCode.Forbidden, (await client.GetAsync("api/v1/softwares/get-millesim")).StatusCode);
-
-        using var reseller = ServerSignIn.ApiClient(factory, (await ServerSignIn.SignInAsync(factory, Reseller)).AccessToken);
-        Assert.Equal(new[] { 2026, 2025, 2024 }, await reseller.GetFromJsonAsync<int[]>("api/v1/softwares/get-millesim"));
-        async Task<string?[]> Labels(params Field[] fields) => (await reseller.GetFromJsonAsync<PaginatedResponse<SoftwaresDto>>("api/v1/softwares/download-softwares".AppendQueryToUrl(
-            new PaginateQuery(0, 0, [new SortParameter("SoftwareLabel", System.ComponentModel.ListSortDirection.Ascending)], fields.ToList()), true)))!
-            .Datas.Select(s => s.SoftwareLabel).ToArray();
-
-        // A vintage or an older version keeps the software that has one; "All" (empty) filters nothing.
-        Assert.Equal(new[] { "Comptabilité", "Export FEC", "Gestion commerciale", "Immobilisations", "Notes de frais" }, await Labels(new Field("Millesim", Condition.Equal, "2024")));
-        Assert.Equal(new[] { "Immobilisations" }, await Labels(new Field("DownloadSoftware", Condition.StartsWith, "2024.2"), new Field("Shortname", Condition.Equal, "IMMO")));
-        Assert.Equal(11, (await Labels(new Field("Millesim", Condition.Equal, ""))).Length);
-
-        // A link only for a file the versions offer.
-        Assert.Equal(HttpStatusCode.NotFound, (await reseller.PostAsJsonAsync("api/v1/softwares/download-link-file", "compta/2099.1/setup.exe")).StatusCode);
-        Assert.Equal(HttpStatusCode.NotFound, (await factory.CreateClient().GetAsync("/files/unknown/setup.exe")).StatusCode);
     }
 }

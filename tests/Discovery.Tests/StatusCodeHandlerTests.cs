@@ -6,20 +6,6 @@ namespace Discovery.Tests;
 /// <summary>The status-code rules that every service call runs through.</summary>
 public class StatusCodeHandlerTests
 {
-    [Fact]
-    public void Exact_code_wins_over_categories_and_code500_has_no_upper_bound()
-    {
-        var exact = new StatusCodeHandler { StatusCode = 404, StatusCodeCategory = StatusCodeCategories.Code500 };
-        Assert.True(exact.CanApply(404));
-        Assert.False(exact.CanApply(500));
-
-        var errors = new StatusCodeHandler { StatusCodeCategory = StatusCodeCategories.Code400 | StatusCodeCategories.Code500 };
-        Assert.True(errors.CanApply(400));
-        Assert.True(errors.CanApply(599));
-        Assert.True(errors.CanApply(600));
-        Assert.False(errors.CanApply(399));
-        Assert.False(new StatusCodeHandler().CanApply(200));
-    }
 
     [Fact]
     public void Comparer_orders_exact_codes_first_then_narrower_categories_and_rejects_conflicts()

@@ -15,7 +15,7 @@ using Xunit;
 namespace Discovery.Tests;
 
 /// <summary>
-/// Technical support (issue 23): the code of the day through its page and the activation wizard's calls
+/// Technical support: the code of the day through its page and the activation wizard's calls
 /// through the program's services, as a reseller makes them; the licence server's steps are always refused.
 /// </summary>
 public class TechnicalSupportTests(WebApplicationFactory<Program> factory) : IClassFixture<WebApplicationFactory<Program>>

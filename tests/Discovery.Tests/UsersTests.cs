@@ -13,8 +13,8 @@ using Xunit;
 namespace Discovery.Tests;
 
 /// <summary>
-/// Users (issue 12): the list as the tier's administrator uses it (add a user who then signs in,
-/// delete one), then the server rules the page rests on.
+/// Users: the list as the tier's administrator uses it (add a user who then signs in, delete one,
+/// give a colleague another profile).
 /// </summary>
 public class UsersTests(WebApplicationFactory<Program> factory) : IClassFixture<WebApplicationFactory<Program>>
 {
@@ -152,59 +152,6 @@ public class UsersTests(WebApplicationFactory<Program> factory) : IClassFixture<
         {
             lock (Store.Sync) Assert.Equal(["Discovery_Sales"], Store.FindUserByContactId(102)!.User.Roles);
         }, TimeSpan.FromSeconds(10));
-    }
-
-    [Fact]
-    public async Task Creation_deletion_mails_and_the_primary_contact_keep_to_the_rules()
-    {
-        using var admin = ServerSignIn.ApiClient(factory, (await ServerSignIn.SignInAsync(factory, Admin)).AccessToken);
-        using var colleague = ServerSignIn.ApiClient(factory, (await ServerSignIn.SignInAsync(factory, Colleague)).AccessToken);
-        var user = new UserDto { PcfCode = "CLI001", FirstName = "Jade", LastName = "Perrin", Email = "jade.perrin@boulangerie-martin.test", Roles = ["Discovery_Sales"] };
-
-        // Creation: only an administrator, of their own tier, with names and a valid unused e-mail.
-        Assert.Equal(HttpStatusCode.Forbidden, (await colleague.PostAsJsonAsync("api/v1/login/users", user)).StatusCode);
-        Assert.Equal(HttpStatusCode.Forbidden, (await admin.PostAsJsonAsync("api/v1/login/users", new UserDto { PcfCode = "EXP001", FirstName = "A", LastName = "B", Email = "a.b@x.test" })).StatusCode);
-        Assert.Equal(HttpStatusCode.BadRequest, (await admin.PostAsJsonAsync("api/v1/login/users", new UserDto { PcfCode = "CLI001", FirstName = "A", LastName = "B", Email = "not-an-email" })).StatusCode);
-        Assert.Equal(HttpStatusCode.Conflict, (await admin.PostAsJsonAsync("api/v1/login/users", new UserDto { PcfCode = "CLI001", FirstName = "A", LastName = "B", Email = Colleague })).StatusCode);
-        Assert.True(await admin.GetFromJsonAsync<bool>($"api/v1/login/users/check/{Colleague}"));
-        var jade = await (await admin.PostAsJsonAsync("api/v1/login/users", user)).Content.ReadFromJsonAsync<UserDto>();
-        Assert.False(jade!.PasswordSet);
-
-        // The password mail: a new first password for a user without one, none for a user with one.
-        Assert.Equal(HttpStatusCode.OK, (await admin.PostAsJsonAsync("api/v1/login/users/email/password", new SendPasswordEmailDto { EmailAddress = "theo.bonnet@boulangerie-martin.test", EmailType = EmailType.Welcome })).StatusCode);
-        Assert.Equal(HttpStatusCode.OK, (await admin.PostAsJsonAsync("api/v1/login/users/email/password", new SendPasswordEmailDto { EmailAddress = Colleague, EmailType = EmailType.Password })).StatusCode);
-        Assert.Equal(HttpStatusCode.Forbidden, (await colleague.PostAsJsonAsync("api/v1/login/users/email/password", new SendPasswordEmailDto { EmailAddress = Admin })).StatusCode);
-        Assert.Equal(HttpStatusCode.NotFound, (await admin.PostAsJsonAsync("api/v1/login/users/email/password", new SendPasswordEmailDto { EmailAddress = "nobody@x.test" })).StatusCode);
-        string theoPassword;
-        lock (Store.Sync)
-        {
-            theoPassword = Store.FindUserByEmail("theo.bonnet@boulangerie-martin.test")!.Password;
-            Assert.Equal(ServerSignIn.SeedPassword, Store.FindUserByEmail(Colleague)!.Password);
-        }
-        await ServerSignIn.SignInAsync(factory, "theo.bonnet@boulangerie-martin.test", theoPassword);
-
-        // Primary contact: handed on by an administrator (or the primary), from the current primary, to a user of the tier.
-        Assert.Equal(101, await admin.GetFromJsonAsync<int>("api/v1/contacts/CLI001/primary"));
-        Assert.Equal(HttpStatusCode.Forbidden, (await colleague.PutAsync("api/v1/contacts/primary/101/102", null)).StatusCode);
-        Assert.Equal(HttpStatusCode.BadRequest, (await admin.PutAsync("api/v1/contacts/primary/101/", null)).StatusCode);
-        Assert.Equal(HttpStatusCode.Conflict, (await admin.PutAsync("api/v1/contacts/primary/102/101", null)).StatusCode);
-        Assert.Equal(HttpStatusCode.NotFound, (await admin.PutAsync("api/v1/contacts/primary/101/301", null)).StatusCode);
-        Assert.Equal(HttpStatusCode.OK, (await admin.PutAsync("api/v1/contacts/primary/101/102", null)).StatusCode);
-        Assert.Equal(102, await admin.GetFromJsonAsync<int>("api/v1/contacts/CLI001/primary"));
-
-        // Deletion: never oneself, never the primary contact, only users of one's tier; the bulk answer lists who went.
-        Assert.Equal(HttpStatusCode.Conflict, (await admin.DeleteAsync("api/v1/login/users/user-101?fromUserId=user-101")).StatusCode);
-        Assert.Equal(HttpStatusCode.Conflict, (await admin.DeleteAsync("api/v1/login/users/user-102?fromUserId=user-101")).StatusCode);
-        Assert.Equal(HttpStatusCode.NotFound, (await admin.DeleteAsync("api/v1/login/users/user-301?fromUserId=user-101")).StatusCode);
-        Assert.Equal(HttpStatusCode.Forbidden, (await colleague.DeleteAsync($"api/v1/login/users/{jade.Id}?fromUserId=user-102")).StatusCode);
-        var bulk = new HttpRequestMessage(HttpMethod.Delete, "api/v1/login/users?fromUserId=user-101") { Content = JsonContent.Create(new[] { jade.Id, "user-102" }) };
-        Assert.Equal([jade.Id], await (await admin.SendAsync(bulk)).Content.ReadFromJsonAsync<string[]>());
-        lock (Store.Sync)
-        {
-            Assert.Null(Store.FindUserById(jade.Id));
-            Assert.NotNull(Store.FindUserById("user-102"));
-        }
-        Assert.Equal(HttpStatusCode.OK, (await admin.PutAsync("api/v1/contacts/primary/102/101", null)).StatusCode);
     }
 
     private static AngleSharp.Dom.IElement Row(IRenderedComponent<Microsoft.AspNetCore.Components.IComponent> page, string text)

@@ -7,7 +7,10 @@ public enum AddressTypes
 {
     Error,
     Bill,
+    Billing = Bill,
     Delivery = 2,
     Company = 4,
-    HeadQuarter = Company, PrincipalAddress = Company, Billing = Bill, PrivateAddress = 8
+    HeadQuarter = Company,
+    PrincipalAddress = Company,
+    PrivateAddress = 8
 }

@@ -6,10 +6,14 @@ namespace Discovery.BusinessLogic.Enumerations
     public enum ContactModalEnum
     {
         ModalPremium,
+        Prem = ModalPremium,
         ModalExpert,
+        Expert = ModalExpert,
         ModalRevendeur,
+        Rdv = ModalRevendeur,
         ModalCommercial,
+        Conceilor = ModalCommercial,
         ModalRappel,
-        Prem = ModalPremium, Expert = ModalExpert, Rdv = ModalRevendeur, Conceilor = ModalCommercial, CallBack = ModalRappel
+        CallBack = ModalRappel
     }
 }

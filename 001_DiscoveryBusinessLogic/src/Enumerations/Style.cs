@@ -5,5 +5,6 @@ namespace Discovery.BusinessLogic.Enumerations;
 /// </summary>
 public enum Style
 {
-    Success, Error, Info, Warning, Primary,
+    Success, Error, Info, Warning,
+    Primary,
 }

@@ -5,5 +5,9 @@ namespace Discovery.BusinessLogic.Enumerations;
 /// </summary>
 public enum TerminateContractStatus
 {
-    Ok, Cancelled, Error, Validate = Ok, Saved = Ok, Cancel = Cancelled, SaveError = Error
+    Ok, Cancelled, Error,
+    Validate = Ok,
+    Saved = Ok,
+    Cancel = Cancelled,
+    SaveError = Error
 }

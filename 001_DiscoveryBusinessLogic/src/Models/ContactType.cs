@@ -6,7 +6,9 @@ namespace Discovery.BusinessLogic.Models;
 public enum ContactType
 {
     RvdContact = 0,
+    Rvd = RvdContact,
     ExpertContact,
+    Expert = ExpertContact,
     PrivivanContact,
-    Rvd = RvdContact, Expert = ExpertContact, Commercial = PrivivanContact
+    Commercial = PrivivanContact
 }

@@ -7,6 +7,7 @@ namespace Discovery.BusinessLogic.Models
     {
         None,
         Active,
-        Expired, Terminated
+        Expired,
+        Terminated
     }
 }

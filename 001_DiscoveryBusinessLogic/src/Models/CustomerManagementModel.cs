@@ -12,11 +12,6 @@ public class CustomerManagementModel
     public string? CityName { get; set; }
     public string? CityZipCode { get; set; }
 
-    /// <summary>
-    /// The zip code without its spaces, e.g. "75 001" gives "75001".
-    /// </summary>
-    public string? StrippedCityZipCode => CityZipCode?.Replace(" ", string.Empty);
-
     public string? SirenNo { get; set; }
     public DateTime? ContractStarAt { get; set; }
     public DateTime? ContractEndAt { get; set; }

@@ -65,11 +65,8 @@ public class UserModel
 
     public string? UserType { get; set; }
     public int BackupSubscriptionCount { get; set; }
-    public bool IsValidateMachawan { get; set; }
 
     public string CompleteName => $"{FirstName} {LastName}".Trim();
-
-    public bool IsMan => Civility?.Trim().TrimEnd('.').ToUpperInvariant() is "M" or "MR" or "MONSIEUR";
 
     /// <summary>
     /// The first role of AllProfiles that names a known profile, or "Unknown" when there is none.

@@ -23,6 +23,5 @@ internal static class UserModelCopy
         Selected = user.Selected,
         UserType = user.UserType,
         BackupSubscriptionCount = user.BackupSubscriptionCount,
-        IsValidateMachawan = user.IsValidateMachawan,
     };
 }

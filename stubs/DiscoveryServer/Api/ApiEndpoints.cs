@@ -5,8 +5,8 @@ using Privivan.Common.Paginate;
 namespace DiscoveryServer.Api;
 
 /// <summary>
-/// Every API route takes the sign-in stand-in's access token as bearer. A job issue adds its area
-/// as Api/AreaEndpoints.cs with a Map method and one line here.
+/// Every API route takes the sign-in stand-in's access token as bearer. Each area's routes stand
+/// in Api/AreaEndpoints.cs with a Map method, mapped here.
 /// </summary>
 public static class ApiEndpoints
 {

@@ -7,8 +7,8 @@ using Privivan.Authentification.Dtos.Users;
 namespace DiscoveryServer.Store;
 
 /// <summary>
-/// Everything the server knows at start. A job issue that needs more data adds its lists in a
-/// partial file of its own (SeedData.Area.cs) and their arrays in Data/seed.area.json.
+/// Everything the server knows at start. Each area's lists stand in a partial file of its own
+/// (SeedData.Area.cs) and their arrays in Data/seed.area.json.
 /// </summary>
 public partial class SeedData
 {

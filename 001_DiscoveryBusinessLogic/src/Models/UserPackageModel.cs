@@ -1,8 +1,0 @@
-namespace Discovery.BusinessLogic.Models;
-
-/// <summary>
-/// A package of a user in the SaaS console. No caller reads its fields yet, so it carries none.
-/// </summary>
-public class UserPackageModel
-{
-}
