@@ -85,6 +85,36 @@ public class UsersTests(WebApplicationFactory<Program> factory) : IClassFixture<
     }
 
     [Fact]
+    public async Task Closing_a_typed_new_user_asks_first_and_deleting_oneself_among_others_stops_before_the_primary_handover()
+    {
+        using var ctx = new PortalTestContext(factory);
+        await ctx.SignInAsync(Admin);
+        await ctx.WaitTiersLoadedAsync();
+        var page = ctx.Render(b =>
+        {
+            b.OpenComponent<ModalList>(0);
+            b.CloseComponent();
+            b.OpenComponent<Users>(1);
+            b.CloseComponent();
+        });
+        page.WaitForAssertion(() => Assert.Contains("theo.bonnet@boulangerie-martin.test", page.Markup), TimeSpan.FromSeconds(10));
+
+        await page.InvokeAsync(() => page.Find("button[data-tutorial]").Click());
+        page.WaitForAssertion(() => page.Find("#LastName"));
+        await page.InvokeAsync(() => page.Find("#LastName").Change("Lefebvre"));
+        await page.InvokeAsync(() => page.Find(".modal-bg.visible .close").Click());
+        page.WaitForAssertion(() => Assert.Contains("UnsaveTitle", page.Markup));
+        await page.InvokeAsync(() => page.FindAll(".modal-bg.visible button").First(b => b.TextContent == "UnsaveExitButtonText").Click());
+
+        // Herself, the primary contact, with Paul: refused before a new primary contact is asked for.
+        await page.InvokeAsync(() => Row(page, Admin).QuerySelector("td.datagrid-select input")!.Change(true));
+        await page.InvokeAsync(() => Row(page, Colleague).QuerySelector("td.datagrid-select input")!.Change(true));
+        await page.InvokeAsync(() => page.FindAll("button").First(b => b.TextContent.Trim() == "Delete").Click());
+        page.WaitForAssertion(() => Assert.Contains("CantDeleteCurrentUserTitle", page.Markup), TimeSpan.FromSeconds(10));
+        Assert.DoesNotContain(page.FindAll(".modal-bg.visible"), m => m.TextContent.Contains("EditPrimaryUserModalTitle"));
+    }
+
+    [Fact]
     public async Task With_the_alternative_batch_off_the_plain_form_adds_a_user_who_can_sign_in()
     {
         using var ctx = new PortalTestContext(factory);

@@ -109,6 +109,12 @@ public partial class CreateUser : ViewBase<ICreateUserViewModel, UserModel>
         ViewModel.SaveEnd += ViewModel_SaveEnd;
         ViewModel.UserCreated += OnUserCreated;
         ViewModel.EmailAlreadyInUse += OnEmailAlreadyInUse;
+
+        // Puts the view model where the add-user modal's close button reads it.
+        if (ModalOptions is not null)
+        {
+            ModalOptions.Properties["ViewModel"] = ViewModel;
+        }
     }
 
     protected override void OnAfterRender(bool firstRender)

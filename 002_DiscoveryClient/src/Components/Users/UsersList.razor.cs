@@ -656,6 +656,9 @@ public partial class UsersList : ViewBase<IUsersListViewModel, UserModel>, IWith
     /// </summary>
     private async Task OnDeleteMultipleUsers()
     {
+        if (!await CheckSelfUserSelected())
+            return;
+
         if (ViewModel
                 .Where(x => x.Selected)
                 .Any(x => x.IsPrimaryContact)
