@@ -1,8 +1,10 @@
 // Stand-in for the web API: the signed-in user's own account (api/v1/login/users updates), addresses, countries, subscriptions and company name.
 using System.Net.Mail;
 using Microsoft.AspNetCore.Authentication.JwtBearer;
+using Discovery.BusinessLogic.Enumerations;
 using Discovery.BusinessLogic.Helper;
 using Discovery.BusinessLogic.Models;
+using Discovery.BusinessLogic.Services;
 using Discovery.Dto;
 using DiscoveryServer.Store;
 using Privivan.Authentification.Dtos;
@@ -218,7 +220,7 @@ public static class AccountEndpoints
         return Results.NoContent();
     }
 
-    /// <summary>AddressService: a tier's addresses, read by its users (or the expert managing it), changed by its administrators (or the managing tier's).</summary>
+    /// <summary>AddressService: a tier's addresses, read by its users (or the expert managing it), changed by its administrators (or the managing tier's); the billing address also by its accounting users.</summary>
     private static void MapAddresses(RouteGroupBuilder api)
     {
         var addresses = api.MapGroup("/address");
@@ -258,7 +260,8 @@ public static class AccountEndpoints
             lock (store.Sync)
             {
                 var caller = store.CurrentUser(context);
-                if (caller is null || !DataStore.IsAdmin(caller) || !store.Manages(caller, pcfCode))
+                var billing = address.AdrType == AddressService.AddressTypeToString(AddressTypes.Billing);
+                if (caller is null || !(DataStore.IsAdmin(caller) || (billing && DataStore.IsAccounting(caller))) || !store.Manages(caller, pcfCode))
                 {
                     return Results.Forbid();
                 }

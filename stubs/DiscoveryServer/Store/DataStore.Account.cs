@@ -10,6 +10,8 @@ public partial class DataStore
 {
     public static bool IsAdmin(StoredUser user) => new UserModel { AllProfiles = user.User.Roles.ToList() }.IsAdmin;
 
+    public static bool IsAccounting(StoredUser user) => new UserModel { AllProfiles = user.User.Roles.ToList() }.IsAccounting;
+
     public static bool SameTier(string? a, string? b) => string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
 
     /// <summary>Copies the user's identity and phones to the tier's contact, so that both tell the same.</summary>
