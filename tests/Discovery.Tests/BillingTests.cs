@@ -54,6 +54,10 @@ public class BillingTests(WebApplicationFactory<Program> factory) : IClassFixtur
             new[] { "F2026-0012", "F2025-0720", "F2025-0588", "F2025-0412", "F2025-0230", "F2025-0101" },
             bills.FindAll("tr.datagrid-row td:first-child").Select(td => td.TextContent.Trim().TrimEnd('▾')).Where(t => t.StartsWith('F'))), TimeSpan.FromSeconds(10));
 
+        bills.Find("input[placeholder=AmountAllTaxesPlaceholder]").Input("348");
+        bills.WaitForAssertion(() => Assert.Equal(new[] { "F2026-0012", "F2025-0101" },
+            bills.FindAll("tr.datagrid-row td:first-child").Select(td => td.TextContent.Trim())), TimeSpan.FromSeconds(10));
+
         var tab = RenderTab(ctx, "mode-paiement", PageUrls.PaymentMode);
         tab.WaitForAssertion(() => Assert.Contains("FR76  3000  6000  0112  3456  7890  189", tab.Markup), TimeSpan.FromSeconds(10));
         var modal = () => tab.FindAll(".modal-bg").First(m => m.TextContent.Contains("ShowCurrentRib"));

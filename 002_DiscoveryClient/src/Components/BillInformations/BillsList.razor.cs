@@ -817,14 +817,13 @@ namespace Discovery.Client.Components.BillInformations
                     }
                     else if (f.Key == "AmountAllTaxes")
                     {
-                        // The amount filter always sends the combined Equal, LessThan and
-                        // GreaterThan flags, whatever condition the column holds. The unboxing
-                        // cast requires the filter value to be a decimal.
-                        field = new Field(MapPropertyNameTo(f.Key), (Condition)(Condition.Equal | Condition.LessThan | Condition.GreaterThan), (decimal)f.Value.Value);
+                        // The amount filter always sends Equals, whatever condition the column
+                        // holds. The unboxing cast requires the filter value to be a decimal.
+                        field = new Field(MapPropertyNameTo(f.Key), Condition.Equals, (decimal)f.Value.Value);
                     }
                     else if (f.Key == "StringAmountAllTaxes")
                     {
-                        field = new Field(MapPropertyNameTo(f.Key), (Condition)(Condition.Equal | Condition.LessThan | Condition.GreaterThan), f.Value.Value as string);
+                        field = new Field(MapPropertyNameTo(f.Key), Condition.Equals, f.Value.Value as string);
                     }
                     else if (f.Key == "DateLocal")
                     {
