@@ -8,6 +8,7 @@ namespace Privivan.Blazor.Components.Icon;
 /// <summary>
 /// A div "icon icon-{size} icon-{style}" holding the icon's svg. A disabled icon ignores clicks.
 /// DisabledHoverStyle and DisabledAtiveStyle add the classes that turn off the hover and active looks.
+/// A clickable icon keeps its click: it does not reach the element around it (a grid row is not selected by it).
 /// </summary>
 public class IconComponent : ComponentBase
 {
@@ -30,9 +31,10 @@ public class IconComponent : ComponentBase
         if (OnClick.HasDelegate)
         {
             builder.AddAttribute(3, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ClickAsync));
+            builder.AddEventStopPropagationAttribute(4, "onclick", true);
         }
 
-        builder.AddContent(4, IconsManager.GetSvg(Icon));
+        builder.AddContent(5, IconsManager.GetSvg(Icon));
         builder.CloseElement();
     }
 
