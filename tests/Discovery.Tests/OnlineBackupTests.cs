@@ -53,6 +53,15 @@ public class OnlineBackupTests(WebApplicationFactory<Program> factory) : IClassF
         page.Find(".modal-content input").Change("Clôture janvier 2025");
         page.FindAll(".modal-footer button").First(b => b.TextContent.Contains("Confirm")).Click();
         page.WaitForAssertion(() => Assert.Contains("Clôture janvier 2025", rows()[0].TextContent), TimeSpan.FromSeconds(10));
+        // A blank name is refused: the dialog opened again shows the name kept.
+        rows()[0].QuerySelectorAll(".grid-btns .icon.clickable")[0].Click();
+        page.Find(".modal-content input").Input("");
+        page.Find(".modal-content input").Change("");
+        page.FindAll(".modal-footer button").First(b => b.TextContent.Contains("Confirm")).Click();
+        page.WaitForAssertion(() => Assert.Empty(page.FindAll(".modal-bg.visible")), TimeSpan.FromSeconds(10));
+        rows()[0].QuerySelectorAll(".grid-btns .icon.clickable")[0].Click();
+        Assert.Equal("Clôture janvier 2025", page.Find(".modal-content input").GetAttribute("value"));
+        page.FindAll(".modal-footer button").First(b => b.TextContent.Contains("Cancel")).Click();
 
         rows()[4].QuerySelectorAll(".grid-btns .icon.clickable")[1].Click();
         page.WaitForAssertion(() => page.FindAll(".modal-bg.visible .modal-footer button").Last(b => b.TextContent == "Confirm").Click(), TimeSpan.FromSeconds(5));

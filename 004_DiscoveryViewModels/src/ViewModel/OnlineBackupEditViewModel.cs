@@ -36,7 +36,7 @@ public class OnlineBackupEditViewModel : ViewModelBase<OnlineBackupModel>, IOnli
 
     public string? CustomName { get; set; }
 
-    /// <summary>A refused save leaves the backup with its former name.</summary>
+    /// <summary>A refused save leaves the backup, and the name edited, with its former name.</summary>
     protected override async Task<bool> SaveCoreAsync()
     {
         var savedName = Model.CustomName;
@@ -46,7 +46,7 @@ public class OnlineBackupEditViewModel : ViewModelBase<OnlineBackupModel>, IOnli
             return true;
         }
 
-        Model.CustomName = savedName;
+        Model.CustomName = CustomName = savedName;
         return false;
     }
 }
