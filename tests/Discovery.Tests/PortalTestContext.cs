@@ -61,6 +61,7 @@ public sealed class PortalTestContext : BunitContext
         ["CheckTiersIsAutonomousSaasClient"] = () => new AutonomousSaasClientAuthorizationRequirement(),
         ["CheckUserIsNotAdministratedSaasClient"] = () => new NotAdministratedSaasClientAuthorizationRequirement(),
         ["CheckTiersIsSaasMixteClient"] = () => new MixteSaasClientAuthorizationRequirement(),
+        ["ContactCheck"] = () => new ContactCheckAuthorizationRequirement(),
         ["CreditInformationPolicy"] = () => new CreditInformationAuthorizationRequirement(),
         ["CustomerManagementPolicy"] = () => new Discovery.BusinessLogic.Services.Authorization.CustomerManagementPolicy.CustomerManagementAuthorizationRequirement(),
         ["FolderExpertListPolicy"] = () => new Discovery.BusinessLogic.Services.Authorization.FolderExpertListPolicy.FolderExpertListAuthorizationRequirement(),

@@ -34,6 +34,19 @@ public class ShellTests(WebApplicationFactory<Program> factory) : IClassFixture<
         Assert.True(await ctx.IsAllowedAsync("ProspectOrClientPolicy"));
     }
 
+    [Fact]
+    public async Task A_direct_visit_is_decided_once_the_user_and_the_tier_are_loaded()
+    {
+        using var ctx = new PortalTestContext(factory).AddPolicies("TrialVersionsPolicy", "BillingAddressPolicy", "OnlineBackupPolicy", "ContactCheck");
+        await ctx.SignInAsync(Client);
+
+        // Nothing has loaded the user or the tier yet, as when the address is typed or the page reloaded.
+        Assert.True(await ctx.IsAllowedAsync("TrialVersionsPolicy"));
+        Assert.True(await ctx.IsAllowedAsync("BillingAddressPolicy"));
+        Assert.True(await ctx.IsAllowedAsync("OnlineBackupPolicy"));
+        Assert.True(await ctx.IsAllowedAsync("ContactCheck"));
+    }
+
     [Theory]
     [InlineData(Client, "Claire Martin", "Boulangerie Martin", true)]
     [InlineData(Prospect, "Lucie Durand", "Atelier Durand", false)]

@@ -11,37 +11,38 @@ public class
     AutonomousSaasClientAuthorizationHandler : AuthorizationHandler<AutonomousSaasClientAuthorizationRequirement>
 {
     private readonly ITierService _tierService;
+    private readonly IUserService _userService;
 
-    public AutonomousSaasClientAuthorizationHandler(ITierService tierService)
+    public AutonomousSaasClientAuthorizationHandler(ITierService tierService, IUserService userService)
     {
         _tierService = tierService;
+        _userService = userService;
     }
 
-    protected override Task HandleRequirementAsync(AuthorizationHandlerContext context,
+    protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context,
         AutonomousSaasClientAuthorizationRequirement requirement)
     {
         try
         {
+            await _userService.WaitTiersLoadedTask;
             // With no tier loaded, the tier type is not checked at all.
             if (_tierService.Tier is null)
             {
                 context.Fail();
-                return Task.CompletedTask;
+                return;
             }
 
             if (_tierService.SaasTierType.IsAutonomousSaasClient())
             {
                 context.Succeed(requirement);
-                return Task.CompletedTask;
+                return;
             }
 
             context.Fail();
-            return Task.CompletedTask;
         }
         catch
         {
             context.Fail();
-            return Task.CompletedTask;
         }
     }
 }

@@ -34,6 +34,7 @@ public class ContactCheckAuthorizationHandler : AuthorizationHandler<ContactChec
         {
             // The authenticated user is read below, so the token info must be ready first.
             await _authenticationService.WaitUserTokenInfo;
+            await _userService.WaitTiersLoadedTask;
             // The last path segment is the contact id, so ".../contacts/42" gives 42.
             var workingUriStr = _navigationManager.Uri.Split('/').LastOrDefault();
             if (string.IsNullOrWhiteSpace(workingUriStr) || !int.TryParse(workingUriStr, out int contactId) ||

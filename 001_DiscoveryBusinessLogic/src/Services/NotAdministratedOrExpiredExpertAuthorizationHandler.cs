@@ -5,37 +5,38 @@ namespace Discovery.BusinessLogic.Services
     public class NotAdministratedOrExpiredExpertAuthorizationHandler : AuthorizationHandler<NotAdministratedOrExpiredExpertAuthorizationRequirement>
     {
         private readonly ITierService _tierService;
+        private readonly IUserService _userService;
 
-        public NotAdministratedOrExpiredExpertAuthorizationHandler(ITierService tierService)
+        public NotAdministratedOrExpiredExpertAuthorizationHandler(ITierService tierService, IUserService userService)
         {
             _tierService = tierService;
+            _userService = userService;
         }
-        protected override Task HandleRequirementAsync(AuthorizationHandlerContext context, NotAdministratedOrExpiredExpertAuthorizationRequirement requirement)
+        protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context, NotAdministratedOrExpiredExpertAuthorizationRequirement requirement)
         {
             try
             {
+                await _userService.WaitTiersLoadedTask;
                 // With no tier loaded the type checks below cannot be trusted, so access is
                 // refused first.
                 if (_tierService.Tier == null)
                 {
                     context.Fail();
-                    return Task.CompletedTask;
+                    return;
                 }
                 // Either an expired expert tier or an administrated client tier blocks access; all
                 // other tier types pass.
                 if (_tierService.SaasTierType.IsExpiredExpertSaas() || _tierService.SaasTierType.IsAdministratedSaasClient())
                 {
                     context.Fail();
-                    return Task.CompletedTask;
+                    return;
                 }
 
                 context.Succeed(requirement);
-                return Task.CompletedTask;
             }
             catch
             {
                 context.Fail();
-                return Task.CompletedTask;
             }
         }
 

@@ -13,22 +13,23 @@ namespace Discovery.BusinessLogic.Services
             _userService = userService;
             _tierService = tierService;
         }
-        protected override Task HandleRequirementAsync(AuthorizationHandlerContext context, NotAdministratedSaasClientAuthorizationRequirement requirement)
+        protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context, NotAdministratedSaasClientAuthorizationRequirement requirement)
         {
             try
             {
+                await _userService.WaitTiersLoadedTask;
                 // Fails before any tier lookup when no current user is loaded.
                 if (_userService.CurrentUser == null)
                 {
                     context.Fail();
-                    return Task.CompletedTask;
+                    return;
                 }
 
                 // A missing tier also denies access, so the type check only runs on a loaded tier.
                 if (_tierService.Tier == null)
                 {
                     context.Fail();
-                    return Task.CompletedTask;
+                    return;
                 }
 
                 // Only the administrated client tier type is blocked here; expired expert tiers
@@ -36,16 +37,14 @@ namespace Discovery.BusinessLogic.Services
                 if (_tierService.SaasTierType.IsAdministratedSaasClient())
                 {
                     context.Fail();
-                    return Task.CompletedTask;
+                    return;
                 }
 
                 context.Succeed(requirement);
-                return Task.CompletedTask;
             }
             catch
             {
                 context.Fail();
-                return Task.CompletedTask;
             }
         }
 

@@ -8,39 +8,40 @@ namespace Discovery.BusinessLogic.Services
         private readonly NavigationManager _navigationManager;
 
         private readonly ITierService _tierService;
+        private readonly IUserService _userService;
 
         public RvdCollabClientManagementAuthorizationHandler(ITierService tierService,
-            NavigationManager navigationManager)
+            NavigationManager navigationManager, IUserService userService)
         {
             this._tierService = tierService;
+            this._userService = userService;
             this._navigationManager = navigationManager;
         }
 
-        protected override Task HandleRequirementAsync(AuthorizationHandlerContext context, RvdCollabClientManagementAuthorizationRequirement requirement)
+        protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context, RvdCollabClientManagementAuthorizationRequirement requirement)
         {
             try
             {
+                await _userService.WaitTiersLoadedTask;
                 // Substring match on the whole URI, so "clients" anywhere, including the query
                 // string, counts.
                 var clientlist = _navigationManager.Uri.Contains("clients");
                 if (_tierService.Tier == null)
                 {
                     context.Fail();
-                    return Task.CompletedTask;
+                    return;
                 }
                 // Both an Rvd tier and a clients URL are needed; either alone fails.
                 if (_tierService.SaasTierType.IsRvdSaas() && clientlist)
                 {
                     context.Succeed(requirement);
-                    return Task.CompletedTask;
+                    return;
                 }
                 context.Fail();
-                return Task.CompletedTask;
             }
             catch
             {
                 context.Fail();
-                return Task.CompletedTask;
             }
         }
 

@@ -9,11 +9,13 @@ namespace Discovery.BusinessLogic.Services
         private readonly NavigationManager _navigationManager;
 
         private readonly ITierService _tierService;
+        private readonly IUserService _userService;
 
         public RvdCollabsExpertManagementAutorizationHandler(ITierService tierService,
-            NavigationManager navigationManager)
+            NavigationManager navigationManager, IUserService userService)
         {
             this._tierService = tierService;
+            this._userService = userService;
             this._navigationManager = navigationManager;
         }
 
@@ -21,6 +23,7 @@ namespace Discovery.BusinessLogic.Services
         {
             try
             {
+                await _userService.WaitTiersLoadedTask;
                 var clientlist = _navigationManager.Uri.Contains("clients");
                 string pcfCode = string.Empty;
                 // Split of an absolute URI gives "scheme:", "", host, then path parts, so index 6

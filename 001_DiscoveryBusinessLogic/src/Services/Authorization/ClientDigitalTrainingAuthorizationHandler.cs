@@ -13,23 +13,22 @@ public class ClientDigitalTrainingAuthorizationHandler : AuthorizationHandler<Cl
     }
 
     [ExcludeFromCodeCoverage]
-    protected override Task HandleRequirementAsync(AuthorizationHandlerContext context, ClientDigitalTrainingAuthorizationRequirement requirement)
+    protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context, ClientDigitalTrainingAuthorizationRequirement requirement)
     {
         try
         {
+            await _userService.WaitTiersLoadedTask;
             if (_userService.TierType.IsClient() || _userService.TierType.IsGrandCompte())
             {
                 context.Succeed(requirement);
-                return Task.CompletedTask;
+                return;
             }
 
             context.Fail();
-            return Task.CompletedTask;
         }
         catch
         {
             context.Fail();
-            return Task.CompletedTask;
         }
     }
 }

@@ -6,43 +6,44 @@ namespace Discovery.BusinessLogic.Services.Authorization;
 public class MixteSaasClientAuthorizationHandler : AuthorizationHandler<MixteSaasClientAuthorizationRequirement>
 {
     private readonly ITierService _tierService;
+    private readonly IUserService _userService;
 
-    public MixteSaasClientAuthorizationHandler(ITierService tierService)
+    public MixteSaasClientAuthorizationHandler(ITierService tierService, IUserService userService)
     {
         _tierService = tierService;
+        _userService = userService;
     }
 
-    protected override Task HandleRequirementAsync(AuthorizationHandlerContext context, MixteSaasClientAuthorizationRequirement requirement)
+    protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context, MixteSaasClientAuthorizationRequirement requirement)
     {
         try
         {
+            await _userService.WaitTiersLoadedTask;
             // If user isn't a SaaS client (isn't a client or account is deleted) he shouldn't access the "CGUD-IpConnect" page
             if (_tierService.Tier == null)
             {
                 context.Fail();
-                return Task.CompletedTask;
+                return;
             }
             
             if (_tierService.SaasTierType.IsAdministratedSaasClient())
             {
                 context.Fail();
-                return Task.CompletedTask;
+                return;
             }
 
             // Mixed SaaS Editors clients belong to SI division, so only they should have the ability to access "CGUD-IpConnect" page
             if (_tierService.SaasTierType.IsMixedSaasClient())
             {
                 context.Succeed(requirement);
-                return Task.CompletedTask;
+                return;
             }
 
             context.Fail();
-            return Task.CompletedTask;
         }
         catch
         {
             context.Fail();
-            return Task.CompletedTask;
         }
     }
 }

@@ -13,23 +13,22 @@ public class ProspectAuthorizationHandler : AuthorizationHandler<ProspectAuthori
     }
 
     [ExcludeFromCodeCoverage]
-    protected override Task HandleRequirementAsync(AuthorizationHandlerContext context, ProspectAuthorizationRequirement requirement)
+    protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context, ProspectAuthorizationRequirement requirement)
     {
         try
         {
+            await _userService.WaitTiersLoadedTask;
             if (_userService.TierType.IsProspect())
             {
                 context.Succeed(requirement);
-                return Task.CompletedTask;
+                return;
             }
 
             context.Fail();
-            return Task.CompletedTask;
         }
         catch
         {
             context.Fail();
-            return Task.CompletedTask;
         }
     }
 }

@@ -13,23 +13,22 @@ public class ProspectOrClientAuthorizationHandler : AuthorizationHandler<Prospec
     }
 
     [ExcludeFromCodeCoverage]
-    protected override Task HandleRequirementAsync(AuthorizationHandlerContext context, ProspectOrClientAuthorizationRequirement requirement)
+    protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context, ProspectOrClientAuthorizationRequirement requirement)
     {
         try
         {
+            await _userService.WaitTiersLoadedTask;
             if (_userService.TierType.IsProspect() || _userService.TierType.IsClient())
             {
                 context.Succeed(requirement);
-                return Task.CompletedTask;
+                return;
             }
 
             context.Fail();
-            return Task.CompletedTask;
         }
         catch
         {
             context.Fail();
-            return Task.CompletedTask;
         }
     }
 }

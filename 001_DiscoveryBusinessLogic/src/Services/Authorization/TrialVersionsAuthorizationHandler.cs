@@ -14,8 +14,9 @@ public class TrialVersionsAuthorizationHandler : AuthorizationHandler<TrialVersi
     }
 
     [ExcludeFromCodeCoverage]
-    protected override Task HandleRequirementAsync(AuthorizationHandlerContext context, TrialVersionsAuthorizationRequirement requirement)
+    protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context, TrialVersionsAuthorizationRequirement requirement)
     {
+        await _userService.WaitTiersLoadedTask;
 
         if (_userService.TierType.IsClient() || 
             _userService.TierType.IsProspect() || 
@@ -26,11 +27,10 @@ public class TrialVersionsAuthorizationHandler : AuthorizationHandler<TrialVersi
             _userService.TierType.IsExpert(true))
         {
             context.Succeed(requirement);
-            return Task.CompletedTask;
+            return;
         }
 
         context.Fail();
-        return Task.CompletedTask;
     }
 }
 

@@ -18,25 +18,24 @@ public class AmplifyAuthorizationHandler : AuthorizationHandler<AmplifyAuthoriza
     }
 
     [ExcludeFromCodeCoverage]
-    protected override Task HandleRequirementAsync(AuthorizationHandlerContext context,
+    protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context,
         AmplifyAuthorizationRequirement requirement)
     {
         try
         {
+            await _userService.WaitTiersLoadedTask;
             if (_userService.TierType.IsClient())
             {
                 context.Succeed(requirement);
-                return Task.CompletedTask;
+                return;
             }
             // Other account kinds return without calling Fail, so another handler for this
             // requirement could still satisfy it.
-            return Task.CompletedTask;
         }
         catch
         {
             // If reading the account kind throws, the requirement fails outright.
             context.Fail();
-            return Task.CompletedTask;
         }
     }
 }

@@ -13,12 +13,14 @@ namespace Discovery.BusinessLogic.Services.Authorization.BillInformationPolicy;
 public class BillInformationAuthorizationHandler : AuthorizationHandler<BillInformationAuthorizationRequirement>
 {
     private readonly ITierService _tierService;
+    private readonly IUserService _userService;
     private readonly AuthenticationStateProvider _authenticationStateProvider;
 
     public BillInformationAuthorizationHandler(
-        ITierService tierService, AuthenticationStateProvider authenticationStateProvider)
+        ITierService tierService, AuthenticationStateProvider authenticationStateProvider, IUserService userService)
     {
         _tierService = tierService;
+        _userService = userService;
         _authenticationStateProvider = authenticationStateProvider;
     }
 
@@ -28,6 +30,7 @@ public class BillInformationAuthorizationHandler : AuthorizationHandler<BillInfo
     {
         try
         {
+            await _userService.WaitTiersLoadedTask;
             // The role check runs first, so a user in the Client role is refused whatever the
             // account kind.
             if ((await _authenticationStateProvider.GetAuthenticationStateAsync()).User.IsInRole(Profile.Client.ToString()))

@@ -14,12 +14,14 @@ namespace Discovery.BusinessLogic.Services.Authorization.BillPaymentModePolicy;
 public class BillPaymentModeAuthorizationHandler : AuthorizationHandler<BillPaymentModeAuthorizationRequirement>
 {
     private readonly ITierService _tierService;
+    private readonly IUserService _userService;
     private readonly AuthenticationStateProvider _authenticationStateProvider;
 
     public BillPaymentModeAuthorizationHandler(
-        ITierService tierService, AuthenticationStateProvider authenticationStateProvider)
+        ITierService tierService, AuthenticationStateProvider authenticationStateProvider, IUserService userService)
     {
         _tierService = tierService;
+        _userService = userService;
         _authenticationStateProvider = authenticationStateProvider;
     }
 
@@ -29,6 +31,7 @@ public class BillPaymentModeAuthorizationHandler : AuthorizationHandler<BillPaym
     {
         try
         {
+            await _userService.WaitTiersLoadedTask;
             var authState = await _authenticationStateProvider.GetAuthenticationStateAsync();
             // A user needs one of the two roles, not both. The role check runs before the account
             // checks.

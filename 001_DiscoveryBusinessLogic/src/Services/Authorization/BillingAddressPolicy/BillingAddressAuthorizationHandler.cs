@@ -12,12 +12,14 @@ namespace Discovery.BusinessLogic.Services.Authorization.BillingAddressPolicy;
 public class BillingAddressAuthorizationHandler : AuthorizationHandler<BillingAddressAuthorizationRequirement>
 {
     private readonly ITierService _tierService;
+    private readonly IUserService _userService;
     private readonly AuthenticationStateProvider _authenticationStateProvider;
 
     public BillingAddressAuthorizationHandler(
-        ITierService tierService, AuthenticationStateProvider authenticationStateProvider)
+        ITierService tierService, AuthenticationStateProvider authenticationStateProvider, IUserService userService)
     {
         _tierService = tierService;
+        _userService = userService;
         _authenticationStateProvider = authenticationStateProvider;
     }
 
@@ -27,6 +29,7 @@ public class BillingAddressAuthorizationHandler : AuthorizationHandler<BillingAd
     {
         try
         {
+            await _userService.WaitTiersLoadedTask;
             var authState = await _authenticationStateProvider.GetAuthenticationStateAsync();
 
             // With no account loaded there is no account kind to test, so access is refused.

@@ -9,35 +9,36 @@ namespace Discovery.BusinessLogic.Services.Authorization.ClientPolicy;
 public class AutonomousOrRvdClientAuthorizationHandler : AuthorizationHandler<AutonomousOrRvdClientAuthorizationRequirement>
 {
     private readonly ITierService _tierService;
+    private readonly IUserService _userService;
 
-    public AutonomousOrRvdClientAuthorizationHandler(ITierService tierService)
+    public AutonomousOrRvdClientAuthorizationHandler(ITierService tierService, IUserService userService)
     {
         _tierService = tierService;
+        _userService = userService;
     }
 
-    protected override Task HandleRequirementAsync(AuthorizationHandlerContext context, AutonomousOrRvdClientAuthorizationRequirement requirement)
+    protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context, AutonomousOrRvdClientAuthorizationRequirement requirement)
     {
         try
         {
+            await _userService.WaitTiersLoadedTask;
             if (_tierService.Tier is null)
             {
                 context.Fail();
-                return Task.CompletedTask;
+                return;
             }
 
             if (_tierService.SaasTierType.IsAutonomousSaasClient() || _tierService.SaasTierType.IsRvdSaas())
             {
                 context.Succeed(requirement);
-                return Task.CompletedTask;
+                return;
             }
 
             context.Fail();
-            return Task.CompletedTask;
         }
         catch
         {
             context.Fail();
-            return Task.CompletedTask;
         }
     }
 }

@@ -18,25 +18,24 @@ public class ClientAuthorizationHandler : AuthorizationHandler<ClientAuthorizati
     }
 
     [ExcludeFromCodeCoverage]
-    protected override Task HandleRequirementAsync(AuthorizationHandlerContext context,
+    protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context,
         ClientAuthorizationRequirement requirement)
     {
         try
         {
+            await _userService.WaitTiersLoadedTask;
             if (_userService.TierType.IsClient())
             {
                 context.Succeed(requirement);
-                return Task.CompletedTask;
+                return;
             }
 
             context.Fail();
-            return Task.CompletedTask;
         }
         catch
         {
             // If reading the account kind throws, the requirement fails.
             context.Fail();
-            return Task.CompletedTask;
         }
     }
 }

@@ -18,11 +18,12 @@ public class AssistanceBlocAccessAuthorizationHandler :
         _userService = userService;
     }
 
-    protected override Task HandleRequirementAsync(AuthorizationHandlerContext context,
+    protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context,
         AssistanceBlocAccessAuthorizationRequirement requirement)
     {
         try
         {
+            await _userService.WaitTiersLoadedTask;
             // This uses IsRevendeur, not the IsRevendeurOrIsIntegrateur check used by the billing
             // handlers.
             if (_userService.TierType.IsExpert()
@@ -30,17 +31,15 @@ public class AssistanceBlocAccessAuthorizationHandler :
                 || _userService.TierType.IsClient())
             {
                 context.Succeed(requirement);
-                return Task.CompletedTask;
+                return;
             }
 
             context.Fail();
-            return Task.CompletedTask;
         }
         catch
         {
             // If reading the account kind throws, the section is hidden.
             context.Fail();
-            return Task.CompletedTask;
         }
     }
 }

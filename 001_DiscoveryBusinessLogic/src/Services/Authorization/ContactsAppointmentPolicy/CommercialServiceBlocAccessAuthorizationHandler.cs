@@ -18,11 +18,12 @@ public class CommercialServiceBlocAccessAuthorizationHandler :
         _userService = userService;
     }
 
-    protected override Task HandleRequirementAsync(AuthorizationHandlerContext context,
+    protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context,
         CommercialServiceBlocAccessAuthorizationRequirement requirement)
     {
         try
         {
+            await _userService.WaitTiersLoadedTask;
             // Every other account kind is refused below.
             if (_userService.TierType.IsExpert()
                 || _userService.TierType.IsRevendeur()
@@ -30,17 +31,15 @@ public class CommercialServiceBlocAccessAuthorizationHandler :
                 || _userService.TierType.IsClient())
             {
                 context.Succeed(requirement);
-                return Task.CompletedTask;
+                return;
             }
 
             context.Fail();
-            return Task.CompletedTask;
         }
         catch
         {
             // If reading the account kind throws, the section is hidden.
             context.Fail();
-            return Task.CompletedTask;
         }
     }
 }

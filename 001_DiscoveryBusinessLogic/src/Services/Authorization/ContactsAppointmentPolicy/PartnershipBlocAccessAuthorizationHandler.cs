@@ -17,27 +17,26 @@ public class PartnershipBlocAccessAuthorizationHandler :
         _userService = userService;
     }
 
-    protected override Task HandleRequirementAsync(AuthorizationHandlerContext context,
+    protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context,
         PartnershipBlocAccessAuthorizationRequirement requirement)
     {
         try
         {
+            await _userService.WaitTiersLoadedTask;
             // Expert and reseller accounts are refused here, although they do see the other
             // contact sections.
             if (_userService.TierType.IsProspect() || _userService.TierType.IsClient())
             {
                 context.Succeed(requirement);
-                return Task.CompletedTask;
+                return;
             }
 
             context.Fail();
-            return Task.CompletedTask;
         }
         catch
         {
             // If reading the account kind throws, the section is hidden.
             context.Fail();
-            return Task.CompletedTask;
         }
     }
 }

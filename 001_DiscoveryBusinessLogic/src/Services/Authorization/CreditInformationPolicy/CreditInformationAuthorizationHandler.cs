@@ -14,15 +14,17 @@ namespace Discovery.BusinessLogic.Services.Authorization.CreditInformationPolicy
 public class CreditInformationAuthorizationHandler : AuthorizationHandler<CreditInformationAuthorizationRequirement>
 {
     private readonly ITierService _tierService;
+    private readonly IUserService _userService;
     private readonly IConfiguration _configuration;
     private readonly AuthenticationStateProvider _authenticationStateProvider;
 
     public CreditInformationAuthorizationHandler(
         ITierService tierService,
         AuthenticationStateProvider authenticationStateProvider,
-        IConfiguration configuration)
+        IConfiguration configuration, IUserService userService)
     {
         _tierService = tierService;
+        _userService = userService;
         _authenticationStateProvider = authenticationStateProvider;
         _configuration = configuration;
     }
@@ -33,6 +35,7 @@ public class CreditInformationAuthorizationHandler : AuthorizationHandler<Credit
     {
         try
         {
+            await _userService.WaitTiersLoadedTask;
             // The role check runs first, so a user in the Client role is refused whatever the
             // account kind.
             if ((await _authenticationStateProvider.GetAuthenticationStateAsync()).User.IsInRole(Profile.Client.ToString()))

@@ -11,27 +11,30 @@ namespace Discovery.BusinessLogic.Services.Authorization.FolderExpertListPolicy
     {
         #region Atribute
         private readonly ITierService _tierService;
+        private readonly IUserService _userService;
         #endregion
 
         #region Constructor
 
-        public FolderExpertListAuthorizationHandler(ITierService tierService)
+        public FolderExpertListAuthorizationHandler(ITierService tierService, IUserService userService)
         {
             _tierService = tierService;
+            _userService = userService;
         }
         #endregion
 
         #region Methode
         [ExcludeFromCodeCoverage]
-        protected override Task HandleRequirementAsync(AuthorizationHandlerContext context, FolderExpertListAuthorizationRequirement requirement)
+        protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context, FolderExpertListAuthorizationRequirement requirement)
         {
             try
             {
+                await _userService.WaitTiersLoadedTask;
                 // A missing tier refuses access before the tier type is read.
                 if (_tierService.Tier is null)
                 {
                     context.Fail();
-                    return Task.CompletedTask;
+                    return;
                 }
 
                 // Experts, resellers and autonomous clients are not admitted here, which reverses
@@ -39,23 +42,21 @@ namespace Discovery.BusinessLogic.Services.Authorization.FolderExpertListPolicy
                 if (_tierService.SaasTierType.IsAdministratedSaasClient())
                 {
                     context.Succeed(requirement);
-                    return Task.CompletedTask;
+                    return;
                 }
 
                 if (_tierService.SaasTierType.IsMixedSaasClient())
                 {
                     context.Succeed(requirement);
-                    return Task.CompletedTask;
+                    return;
                 }
 
                 // Every tier type other than administered or mixed client is refused.
                 context.Fail();
-                return Task.CompletedTask;
             }
             catch
             {
                 context.Fail();
-                return Task.CompletedTask;
             }
         }
         #endregion

@@ -25,26 +25,25 @@ namespace Discovery.BusinessLogic.Services.Authorization.FormationPolicy
 
         #region Methode
         [ExcludeFromCodeCoverage]
-        protected override Task HandleRequirementAsync(AuthorizationHandlerContext context, FormationAuthorazitionRequirement requirement)
+        protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context, FormationAuthorazitionRequirement requirement)
         {
             try
             {
+                await _userService.WaitTiersLoadedTask;
                 // The account kind comes from the user service rather than the tier service, and
                 // it is not null-checked. Any exception is caught below.
                 if (_userService.TierType.IsProspect() || _userService.TierType.IsClient() || _userService.TierType.IsGrandCompte())
                 {
                     context.Succeed(requirement);
-                    return Task.CompletedTask;
+                    return;
                 }
 
                 // Experts, resellers, integrators and any other account kind are refused.
                 context.Fail();
-                return Task.CompletedTask;
             }
             catch (Exception)
             {
                 context.Fail();
-                return Task.CompletedTask;
             }
         }
         #endregion

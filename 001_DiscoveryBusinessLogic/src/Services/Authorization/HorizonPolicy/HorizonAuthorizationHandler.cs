@@ -24,32 +24,31 @@ namespace Discovery.BusinessLogic.Services.Authorization.HorizonPolicy
 
         #region Methode
         [ExcludeFromCodeCoverage]
-        protected override Task HandleRequirementAsync(AuthorizationHandlerContext context, HorizonAuthorizationRequirement requirement)
+        protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context, HorizonAuthorizationRequirement requirement)
         {
             try
             {
+                await _userService.WaitTiersLoadedTask;
                 // Checking for a user first means the access flag is only read when someone is
                 // signed in.
                 if (_userService.CurrentUser is null)
                 {
                     context.Fail();
-                    return Task.CompletedTask;
+                    return;
                 }
 
                 // A signed-in user without the Horizon flag is refused.
                 if (!_userService.HasHorizonAccess)
                 {
                     context.Fail();
-                    return Task.CompletedTask;
+                    return;
                 }
 
                 context.Succeed(requirement);
-                return Task.CompletedTask;
             }
             catch
             {
                 context.Fail();
-                return Task.CompletedTask;
             }
 
         }

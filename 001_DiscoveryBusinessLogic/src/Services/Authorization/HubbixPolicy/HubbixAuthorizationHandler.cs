@@ -23,31 +23,30 @@ namespace Discovery.BusinessLogic.Services.Authorization.HubbixPolicy
 
         #region Methode
         [ExcludeFromCodeCoverage]
-        protected override Task HandleRequirementAsync(AuthorizationHandlerContext context, HubbixAuthorizationRequirement requirement)
+        protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context, HubbixAuthorizationRequirement requirement)
         {
             try
             {
+                await _userService.WaitTiersLoadedTask;
                 // Checking for a user first means the access flag is only read when someone is
                 // signed in.
                 if (_userService.CurrentUser is null)
                 {
                     context.Fail();
-                    return Task.CompletedTask;
+                    return;
                 }
 
                 if (!_userService.HasHubbixAccess)
                 {
                     context.Fail();
-                    return Task.CompletedTask;
+                    return;
                 }
 
                 context.Succeed(requirement);
-                return Task.CompletedTask;
             }
             catch
             {
                 context.Fail();
-                return Task.CompletedTask;
             }
         }
         #endregion

@@ -11,27 +11,30 @@ namespace Discovery.BusinessLogic.Services.Authorization.MyfoldersPolicy
     {
         #region Atribute
         private readonly ITierService _tierService;
+        private readonly IUserService _userService;
         #endregion
 
         #region Constructor
 
-        public MyfoldersAuthorizationHandler(ITierService tierService)
+        public MyfoldersAuthorizationHandler(ITierService tierService, IUserService userService)
         {
             _tierService = tierService;
+            _userService = userService;
         }
         #endregion
 
         #region Methode
         [ExcludeFromCodeCoverage]
-        protected override Task HandleRequirementAsync(AuthorizationHandlerContext context, MyfoldersAuthorizationRequirement requirement)
+        protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context, MyfoldersAuthorizationRequirement requirement)
         {
             try
             {
+                await _userService.WaitTiersLoadedTask;
                 // A missing tier refuses access before any tier type is read.
                 if (_tierService.Tier is null)
                 {
                     context.Fail();
-                    return Task.CompletedTask;
+                    return;
                 }
 
                 // Each accepted type grants on the first match. The order does not change the
@@ -39,14 +42,14 @@ namespace Discovery.BusinessLogic.Services.Authorization.MyfoldersPolicy
                 if (_tierService.SaasTierType.IsExpertSaas())
                 {
                     context.Succeed(requirement);
-                    return Task.CompletedTask;
+                    return;
                 }
 
                 // An expired expert subscription keeps folder access.
                 if (_tierService.SaasTierType.IsExpiredExpertSaas())
                 {
                     context.Succeed(requirement);
-                    return Task.CompletedTask;
+                    return;
                 }
 
                 // Autonomous and mixed clients are admitted, but administered clients fall through
@@ -54,28 +57,26 @@ namespace Discovery.BusinessLogic.Services.Authorization.MyfoldersPolicy
                 if (_tierService.SaasTierType.IsAutonomousSaasClient())
                 {
                     context.Succeed(requirement);
-                    return Task.CompletedTask;
+                    return;
                 }
 
                 if (_tierService.SaasTierType.IsMixedSaasClient())
                 {
                     context.Succeed(requirement);
-                    return Task.CompletedTask;
+                    return;
                 }
 
                 if (_tierService.SaasTierType.IsRvdSaas())
                 {
                     context.Succeed(requirement);
-                    return Task.CompletedTask;
+                    return;
                 }
                 // Any tier type not listed above is refused.
                 context.Fail();
-                return Task.CompletedTask;
             }
             catch
             {
                 context.Fail();
-                return Task.CompletedTask;
             }
         }
         #endregion

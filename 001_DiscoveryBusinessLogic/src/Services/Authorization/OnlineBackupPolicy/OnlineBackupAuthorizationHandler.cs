@@ -23,18 +23,18 @@ namespace Discovery.BusinessLogic.Services.Authorization.OnlineBackupPolicy
 
         #region Methode
         [ExcludeFromCodeCoverage]
-        protected override Task HandleRequirementAsync(AuthorizationHandlerContext context, OnlineBackupAuthorizationRequirement requirement)
+        protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context, OnlineBackupAuthorizationRequirement requirement)
         {
+            await _userService.WaitTiersLoadedTask;
             // The null test comes first, so the backup flag is never read when there is no current
             // user. There is no try/catch, so an exception propagates instead of refusing access.
             if (_userService.CurrentUser is null || !_userService.HasBackupService)
             {
                 context.Fail();
-                return Task.CompletedTask;
+                return;
             }
 
             context.Succeed(requirement);
-            return Task.CompletedTask;
         } 
         #endregion
 

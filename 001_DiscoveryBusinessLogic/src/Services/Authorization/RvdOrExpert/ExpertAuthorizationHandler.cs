@@ -10,20 +10,20 @@ namespace Discovery.BusinessLogic.Services.Authorization.RvdOrExpert
     public class ExpertAuthorizationHandler : AuthorizationHandler<ExpertAuthorizationRequirement>
     {
         private readonly ITierService _tierService;
+        private readonly IUserService _userService;
 
-        public ExpertAuthorizationHandler(ITierService tierService)
+        public ExpertAuthorizationHandler(ITierService tierService, IUserService userService)
         {
             _tierService = tierService;
+            _userService = userService;
         }
 
-        /// <summary>
-        /// Declared async with no await, so it completes at once.
-        /// </summary>
         protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context,
             ExpertAuthorizationRequirement requirement)
         {
             try
             {
+                await _userService.WaitTiersLoadedTask;
                 // Unlike the subscription rules, there is no null check on the tier. A failure
                 // while reading it is caught and refuses access.
                 if (_tierService.TierType.IsExpert())

@@ -10,20 +10,20 @@ namespace Discovery.BusinessLogic.Services.Authorization.RvdOrExpert
     public class RvdAuthorizationHandler : AuthorizationHandler<RvdAuthorizationRequirement>
     {
         private readonly ITierService _tierService;
+        private readonly IUserService _userService;
 
-        public RvdAuthorizationHandler(ITierService tierService)
+        public RvdAuthorizationHandler(ITierService tierService, IUserService userService)
         {
             _tierService = tierService;
+            _userService = userService;
         }
 
-        /// <summary>
-        /// Declared async with no await, so it completes at once.
-        /// </summary>
         protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context,
             RvdAuthorizationRequirement requirement)
         {
             try
             {
+                await _userService.WaitTiersLoadedTask;
                 // There is no null check on the tier. Any exception while reading it is caught and
                 // refuses access.
                 if (_tierService.TierType.IsRevendeur())

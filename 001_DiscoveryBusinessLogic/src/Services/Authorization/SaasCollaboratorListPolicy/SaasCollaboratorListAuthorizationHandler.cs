@@ -11,27 +11,30 @@ namespace Discovery.BusinessLogic.Services.Authorization.SaasCollaboratorListPol
     {
         #region Atribute
         private readonly ITierService _tierService;
+        private readonly IUserService _userService;
         #endregion
 
         #region Constructor
 
-        public SaasCollaboratorListAuthorizationHandler(ITierService tierService)
+        public SaasCollaboratorListAuthorizationHandler(ITierService tierService, IUserService userService)
         {
             _tierService = tierService;
+            _userService = userService;
         }
         #endregion
 
         #region Methode
         [ExcludeFromCodeCoverage]
-        protected override Task HandleRequirementAsync(AuthorizationHandlerContext context, SaasCollaboratorListAuthorizationRequirement requirement)
+        protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context, SaasCollaboratorListAuthorizationRequirement requirement)
         {
             try
             {
+                await _userService.WaitTiersLoadedTask;
                 // A missing tier refuses access before any tier type is read.
                 if (_tierService.Tier is null)
                 {
                     context.Fail();
-                    return Task.CompletedTask;
+                    return;
                 }
 
                 // Each accepted type is tested in turn and grants on the first match. The order
@@ -39,14 +42,14 @@ namespace Discovery.BusinessLogic.Services.Authorization.SaasCollaboratorListPol
                 if (_tierService.SaasTierType.IsExpertSaas())
                 {
                     context.Succeed(requirement);
-                    return Task.CompletedTask;
+                    return;
                 }
 
                 // An expired expert subscription keeps access to the list.
                 if (_tierService.SaasTierType.IsExpiredExpertSaas())
                 {
                     context.Succeed(requirement);
-                    return Task.CompletedTask;
+                    return;
                 }
 
                 // Autonomous, administered and mixed clients are all admitted here, unlike the
@@ -54,36 +57,34 @@ namespace Discovery.BusinessLogic.Services.Authorization.SaasCollaboratorListPol
                 if (_tierService.SaasTierType.IsAutonomousSaasClient())
                 {
                     context.Succeed(requirement);
-                    return Task.CompletedTask;
+                    return;
                 }
 
 
                 if (_tierService.SaasTierType.IsAdministratedSaasClient())
                 {
                     context.Succeed(requirement);
-                    return Task.CompletedTask;
+                    return;
                 }
 
                 if (_tierService.SaasTierType.IsMixedSaasClient())
                 {
                     context.Succeed(requirement);
-                    return Task.CompletedTask;
+                    return;
                 }
 
                 if (_tierService.SaasTierType.IsRvdSaas())
                 {
                     context.Succeed(requirement);
-                    return Task.CompletedTask;
+                    return;
                 }
 
                 // Any tier type not listed above is refused.
                 context.Fail();
-                return Task.CompletedTask;
             }
             catch
             {
                 context.Fail();
-                return Task.CompletedTask;
             }
         }
         #endregion

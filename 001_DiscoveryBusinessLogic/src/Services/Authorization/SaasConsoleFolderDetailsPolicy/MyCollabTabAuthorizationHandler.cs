@@ -14,22 +14,25 @@ namespace Discovery.BusinessLogic.Services.Authorization.SaasConsoleFolderDetail
         #region Atribute
         private readonly NavigationManager _navigationManager;
         private readonly ITierService _tierService;
+        private readonly IUserService _userService;
         #endregion
 
         #region Constructor
 
-        public MyCollabTabAuthorizationHandler(ITierService tierService, NavigationManager navigationManager)
+        public MyCollabTabAuthorizationHandler(ITierService tierService, NavigationManager navigationManager, IUserService userService)
         {
             _tierService = tierService;
+            _userService = userService;
             _navigationManager = navigationManager;
         }
         #endregion
 
         #region Methode
-        protected override Task HandleRequirementAsync(AuthorizationHandlerContext context, MyCollabTabAuthorizationRequirement requirement)
+        protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context, MyCollabTabAuthorizationRequirement requirement)
         {
             try
             {
+                await _userService.WaitTiersLoadedTask;
                 // A plain substring test on the whole address, so "clients" anywhere in it,
                 // including the query string, counts as inside a client folder.
                 var rvdInsideClientFolder = _navigationManager.Uri.Contains("clients");
@@ -37,7 +40,7 @@ namespace Discovery.BusinessLogic.Services.Authorization.SaasConsoleFolderDetail
                 if (_tierService.Tier is null)
                 {
                     context.Fail();
-                    return Task.CompletedTask;
+                    return;
                 }
 
                 // Only the reseller inside a client folder is refused; every other account with a
@@ -45,18 +48,16 @@ namespace Discovery.BusinessLogic.Services.Authorization.SaasConsoleFolderDetail
                 if (_tierService.SaasTierType.IsRvdSaas() && rvdInsideClientFolder)
                 {
                     context.Fail();
-                    return Task.CompletedTask;
+                    return;
                 }
 
                 context.Succeed(requirement);
-                return Task.CompletedTask;
 
 
             }
             catch (Exception)
             {
                 context.Fail();
-                return Task.CompletedTask;
             }
 
         }

@@ -10,13 +10,15 @@ namespace Discovery.BusinessLogic.Services.Authorization.SaasConsolePolicy
     {
         #region Atribute
         private readonly ITierService _tierService;
+        private readonly IUserService _userService;
         #endregion
 
         #region Constructor
 
-        public SaasConsoleAuthorizationHandler(ITierService tierService)
+        public SaasConsoleAuthorizationHandler(ITierService tierService, IUserService userService)
         {
             _tierService = tierService;
+            _userService = userService;
         }
         #endregion
 
@@ -26,25 +28,26 @@ namespace Discovery.BusinessLogic.Services.Authorization.SaasConsolePolicy
         /// This method has no try/catch, so an exception from the tier service propagates instead
         /// of refusing access.
         /// </summary>
-        protected override Task HandleRequirementAsync(AuthorizationHandlerContext context, SaasConsoleAuthorizationRequirement requirement)
+        protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context, SaasConsoleAuthorizationRequirement requirement)
         {
+            await _userService.WaitTiersLoadedTask;
             //Cleint Saas ou revendeur
             if (_tierService.Tier == null)
             {
                 context.Fail();
-                return Task.CompletedTask;
+                return;
             }
 
             // Either condition is enough to grant access.
             if (_tierService.SaasTierType.IsSaasUserConsole() || _tierService.SaasTierType.IsRvdSaas())
             {
                 context.Succeed(requirement);
-                return Task.CompletedTask;
+                return;
             }
             else
             {
                 context.Fail();
-                return Task.CompletedTask;
+                return;
             }
         }
         #endregion

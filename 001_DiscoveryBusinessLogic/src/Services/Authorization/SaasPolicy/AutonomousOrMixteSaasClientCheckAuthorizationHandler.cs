@@ -9,35 +9,36 @@ namespace Discovery.BusinessLogic.Services.Authorization.SaasPolicy;
 public class AutonomousOrMixteSaasClientCheckAuthorizationHandler : AuthorizationHandler<AutonomousOrMixteSaasClientCheckAuthorizationRequirement>
 {
     private readonly ITierService _tierService;
+    private readonly IUserService _userService;
 
-    public AutonomousOrMixteSaasClientCheckAuthorizationHandler(ITierService tierService)
+    public AutonomousOrMixteSaasClientCheckAuthorizationHandler(ITierService tierService, IUserService userService)
     {
         _tierService = tierService;
+        _userService = userService;
     }
 
-    protected override Task HandleRequirementAsync(AuthorizationHandlerContext context, AutonomousOrMixteSaasClientCheckAuthorizationRequirement requirement)
+    protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context, AutonomousOrMixteSaasClientCheckAuthorizationRequirement requirement)
     {
         try
         {
+            await _userService.WaitTiersLoadedTask;
             if (_tierService.Tier is null)
             {
                 context.Fail();
-                return Task.CompletedTask;
+                return;
             }
 
             if (_tierService.SaasTierType.IsAutonomousSaasClient() || _tierService.SaasTierType.IsMixedSaasClient())
             {
                 context.Succeed(requirement);
-                return Task.CompletedTask;
+                return;
             }
 
             context.Fail();
-            return Task.CompletedTask;
         }
         catch
         {
             context.Fail();
-            return Task.CompletedTask;
         }
     }
 }

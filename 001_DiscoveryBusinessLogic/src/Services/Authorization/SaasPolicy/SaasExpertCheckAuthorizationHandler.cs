@@ -11,45 +11,47 @@ namespace Discovery.BusinessLogic.Services.Authorization.SaasPolicy
     {
         #region Atribute
         private readonly ITierService _tierService;
+        private readonly IUserService _userService;
         #endregion
 
         #region Constructor
 
-        public SaasExpertCheckAuthorizationHandler(ITierService tierService)
+        public SaasExpertCheckAuthorizationHandler(ITierService tierService, IUserService userService)
         {
             _tierService = tierService;
+            _userService = userService;
         }
         #endregion
 
         #region Methode
         [ExcludeFromCodeCoverage]
-        protected override Task HandleRequirementAsync(AuthorizationHandlerContext context, SaasExpertCheckAuthorizationRequirement requirement)
+        protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context, SaasExpertCheckAuthorizationRequirement requirement)
         {
             try
             {
+                await _userService.WaitTiersLoadedTask;
                 // A missing tier refuses access before the tier type is read.
                 if (_tierService.Tier is null)
                 {
                     context.Fail();
-                    return Task.CompletedTask;
+                    return;
                 }
 
                 // An expired expert subscription is let in as well as an active one.
                 if (_tierService.SaasTierType.IsExpertSaas() || _tierService.SaasTierType.IsExpiredExpertSaas())
                 {
                     context.Succeed(requirement);
-                    return Task.CompletedTask;
+                    return;
                 }
                 else
                 {
                     context.Fail();
-                    return Task.CompletedTask;
+                    return;
                 }
             }
             catch
             {
                 context.Fail();
-                return Task.CompletedTask;
             }
         }
         #endregion

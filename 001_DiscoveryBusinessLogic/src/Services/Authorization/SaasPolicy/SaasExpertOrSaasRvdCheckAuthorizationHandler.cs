@@ -12,32 +12,35 @@ namespace Discovery.BusinessLogic.Services.Authorization.SaasPolicy
     {
         #region Atribute
         private readonly ITierService _tierService;
+        private readonly IUserService _userService;
         #endregion
 
         #region Constructor
 
-        public SaasExpertOrSaasRvdCheckAuthorizationHandler(ITierService tierService)
+        public SaasExpertOrSaasRvdCheckAuthorizationHandler(ITierService tierService, IUserService userService)
         {
             _tierService = tierService;
+            _userService = userService;
         }
         #endregion
 
         #region Methode
-        protected override Task HandleRequirementAsync(AuthorizationHandlerContext context, SaasExpertOrSaasRvdCheckAuthorizationRequirement requirement)
+        protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context, SaasExpertOrSaasRvdCheckAuthorizationRequirement requirement)
         {
             try
             {
+                await _userService.WaitTiersLoadedTask;
                 // A missing tier refuses access before any tier type is checked.
                 if (_tierService.Tier is null)
                 {
                     context.Fail();
-                    return Task.CompletedTask;
+                    return;
                 }
 
                 if (_tierService.SaasTierType.IsExpertSaas() || _tierService.SaasTierType.IsExpiredExpertSaas())
                 {
                     context.Succeed(requirement);
-                    return Task.CompletedTask;
+                    return;
                 }
 
                 // Checked only after the expert test fails; both branches grant the same way, so
@@ -45,15 +48,13 @@ namespace Discovery.BusinessLogic.Services.Authorization.SaasPolicy
                 if (_tierService.SaasTierType.IsRvdSaas())
                 {
                     context.Succeed(requirement);
-                    return Task.CompletedTask;
+                    return;
                 }
                 context.Fail();
-                return Task.CompletedTask;
             }
             catch
             {
                 context.Fail();
-                return Task.CompletedTask;
             }
         }
         #endregion

@@ -11,41 +11,42 @@ namespace Discovery.BusinessLogic.Services.Authorization.SaasPolicy
     {
         #region Atribute
         private readonly ITierService _tierService;
+        private readonly IUserService _userService;
         #endregion
 
         #region Constructor
 
-        public SaasRvdCheckAuthorizationHandler(ITierService tierService)
+        public SaasRvdCheckAuthorizationHandler(ITierService tierService, IUserService userService)
         {
             _tierService = tierService;
+            _userService = userService;
         }
         #endregion
 
         #region Methode
-        protected override Task HandleRequirementAsync(AuthorizationHandlerContext context, SaasRvdCheckAuthorizationRequirement requirement)
+        protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context, SaasRvdCheckAuthorizationRequirement requirement)
         {
             try
             {
+                await _userService.WaitTiersLoadedTask;
                 // A missing tier refuses access before the tier type is read.
                 if (_tierService.Tier is null)
                 {
                     context.Fail();
-                    return Task.CompletedTask;
+                    return;
                 }
                 // Every tier type other than reseller is refused.
                 if (!_tierService.SaasTierType.IsRvdSaas())
                 {
                     context.Fail();
-                    return Task.CompletedTask;
+                    return;
                 }
 
                 context.Succeed(requirement);
-                return Task.CompletedTask;
             }
             catch
             {
                 context.Fail();
-                return Task.CompletedTask;
             }
         }
         #endregion

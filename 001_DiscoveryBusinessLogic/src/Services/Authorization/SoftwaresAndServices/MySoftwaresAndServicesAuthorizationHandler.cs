@@ -17,24 +17,23 @@ namespace Discovery.BusinessLogic.Services.Authorization.SoftwaresAndServices
         }
 
         [ExcludeFromCodeCoverage]
-        protected override Task HandleRequirementAsync(AuthorizationHandlerContext context, MySoftwaresAndServicesAuthorizationRequirement requirement)
+        protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context, MySoftwaresAndServicesAuthorizationRequirement requirement)
         {
             try
             {
+                await _userService.WaitTiersLoadedTask;
                 // Tier Type is Prospect or Premium or Gold => Can't access page
                 if (_userService.TierType == TierType.Prospect || _userService.TierType == TierType.PREMIUM || _userService.TierType == TierType.GOLD)
                 {
                     context.Fail();
-                    return Task.CompletedTask;
+                    return;
                 };
 
                 context.Succeed(requirement);
-                return Task.CompletedTask;
             }
             catch
             {
                 context.Fail();
-                return Task.CompletedTask;
             }
         }
     }

@@ -13,21 +13,20 @@ namespace Discovery.BusinessLogic.Services.Authorization.SponsorshipProgramPolic
         }
 
         [ExcludeFromCodeCoverage]
-        protected override Task HandleRequirementAsync(AuthorizationHandlerContext context, SponsorshipProgramAuthorizationRequirement requirement)
+        protected override async Task HandleRequirementAsync(AuthorizationHandlerContext context, SponsorshipProgramAuthorizationRequirement requirement)
         {
             try
             {
+                await _userService.WaitTiersLoadedTask;
                 if (_userService.TierType.IsRevendeur())
                 {
                     context.Succeed(requirement);
-                    return Task.CompletedTask;
+                    return;
                 }
-                return Task.CompletedTask;
             }
             catch
             {
                 context.Fail();
-                return Task.CompletedTask;
             }
         }
     }

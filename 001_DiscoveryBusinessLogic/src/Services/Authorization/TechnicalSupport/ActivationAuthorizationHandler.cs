@@ -7,11 +7,13 @@ namespace Discovery.BusinessLogic.Services.Authorization.TechnicalSupport
     public class ActivationAuthorizationHandler : AuthorizationHandler<ActivationAuthorizationRequirement>
     {
         private readonly ITierService _tierService;
+        private readonly IUserService _userService;
         private readonly AuthenticationStateProvider _authenticationStateProvider;
 
-        public ActivationAuthorizationHandler(ITierService tierService, AuthenticationStateProvider authenticationStateProvider)
+        public ActivationAuthorizationHandler(ITierService tierService, AuthenticationStateProvider authenticationStateProvider, IUserService userService)
         {
             _tierService = tierService;
+            _userService = userService;
             _authenticationStateProvider = authenticationStateProvider;
         }
 
@@ -20,6 +22,7 @@ namespace Discovery.BusinessLogic.Services.Authorization.TechnicalSupport
         {
             try
             {
+                await _userService.WaitTiersLoadedTask;
                 var authstate = await _authenticationStateProvider.GetAuthenticationStateAsync();
                 var loggedInUser = authstate.User;
 
