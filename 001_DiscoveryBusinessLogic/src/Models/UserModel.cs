@@ -67,6 +67,11 @@ public class UserModel
     public int BackupSubscriptionCount { get; set; }
     public bool IsValidateMachawan { get; set; }
 
+    /// <summary>
+    /// The companies of the account (the sign-in and the web API give none: the list stays empty).
+    /// </summary>
+    public List<UserCompanyModel> Companies { get; set; } = new();
+
     public string CompleteName => $"{FirstName} {LastName}".Trim();
 
     public bool IsMan => Civility?.Trim().TrimEnd('.').ToUpperInvariant() is "M" or "MR" or "MONSIEUR";

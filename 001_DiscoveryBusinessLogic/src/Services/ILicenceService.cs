@@ -1,4 +1,6 @@
+using Discovery.BusinessLogic.Models.Activation;
 using Discovery.BusinessLogic.Models.TechnicalSupport;
+using Discovery.Dto.Activation;
 using Discovery.Dto.Applications;
 using Discovery.Dto.Licences;
 using Discovery.Dto.Saas;
@@ -49,5 +51,22 @@ namespace Discovery.BusinessLogic.Services
         /// <param name="take"></param>
         /// <returns></returns>
         Task<PaginatedResponse<CompletionLicenceModel>> GetLicencesAsync(string search, int skip, int take);
+
+        /// <summary>
+        /// Names of the products of the licences that GetLicencesAsync returned last.
+        /// </summary>
+        string ProductsName { get; }
+
+        /// <summary>
+        /// Activates the light environment of the licence on the licence server; false when it refuses.
+        /// </summary>
+        Task<bool> ActivatePhoenixLightEnvironnement(int licenceNumber);
+
+        /// <summary>
+        /// Activates the software on the computer keys on the licence server, for the company and its
+        /// contact details: the status code, and on 200 what to install the software with.
+        /// </summary>
+        Task<(int, ActivationSoftwareReturnDto)> ActivateSoftwareAsync(ActivationWizardComputerKeyModel[] computerKeys, string? companyNumber,
+            string? webKey, string? companyName, string? address, string? phone, string? email);
     }
 }

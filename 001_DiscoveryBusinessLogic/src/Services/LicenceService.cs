@@ -7,7 +7,9 @@ using Discovery.Dto.Licences;
 using Discovery.Dto.Saas;
 using Privivan.Authentification.Dtos;
 using System.Net;
+using Discovery.BusinessLogic.Models.Activation;
 using Discovery.BusinessLogic.Models.TechnicalSupport;
+using Discovery.Dto.Activation;
 using Discovery.BusinessLogic.Extensions.MapperExtensions;
 using Privivan.Common.Paginate;
 using Privivan.Common.Paginate.Extensions;
@@ -193,10 +195,36 @@ namespace Discovery.BusinessLogic.Services
                 return default;
             }
 
+            ProductsName = string.Join(", ", response.Content!.Datas.Select(l => l.ApplicationName).Distinct());
+
             // TotalItems is the server's full match count, not the size of this page, so the UI
             // can compute the number of pages.
             return new PaginatedResponse<CompletionLicenceModel>(response.Content!.Datas.ToModels(),
                 response.Content.TotalItems);
+        }
+
+        public string ProductsName { get; private set; } = string.Empty;
+
+        /// <summary>
+        /// The two licence-server calls go without RunAsync, as ActivationService.Activate does: the
+        /// wizard shows its own message for each refusal.
+        /// </summary>
+        public async Task<bool> ActivatePhoenixLightEnvironnement(int licenceNumber)
+        {
+            var response = await _httpService.PostJsonAsync($"api/v1/activation/phoenixLightEnvironment/{licenceNumber}");
+            return response.IsSuccess;
+        }
+
+        public async Task<(int, ActivationSoftwareReturnDto)> ActivateSoftwareAsync(ActivationWizardComputerKeyModel[] computerKeys, string? companyNumber,
+            string? webKey, string? companyName, string? address, string? phone, string? email)
+        {
+            var dto = new ActivationSoftwareDto
+            {
+                Computers = computerKeys.Select(k => new ActivationSoftwareComputerDto { ComputerKey = k.ComputerKey, LockCode = k.LockCode }).ToList(),
+                CompanyNumber = companyNumber, CleWeb = webKey, CompanyName = companyName, Address = address, Phone = phone, Email = email
+            };
+            var response = await _httpService.PostJsonAsync<ActivationSoftwareReturnDto>("api/v1/activation/software", dto);
+            return ((int)response.StatusCode, response.Content);
         }
 
         public async Task<(int, DiscoveryLicencesDto)> GetLicence(int numero, string cleWeb)

@@ -17,6 +17,7 @@ using Privivan.Blazor.Components;
 using Discovery.ViewModels;
 using Microsoft.AspNetCore.Components.Routing;
 using Microsoft.Extensions.Localization;
+using Privivan.Blazor.Components.Popup;
 using Privivan.WebApi.Si.Dto;
 using Microsoft.AspNetCore.Components.Web;
 using Discovery.Client.Components.Clients;

@@ -12,8 +12,8 @@ using Discovery.Client.Helpers;
 using Discovery.Client.Services;
 using Discovery.Client.Services.Abstractions;
 
-using Privivan.Blazor.Components;
-using Privivan.Common.Paginate;
+using Ebp.Blazor.Components;
+using Ebp.Common.Paginate;
 
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;

@@ -1,5 +1,5 @@
 using System.Threading.Tasks;
-using Privivan.Blazor.Components;
+using Ebp.Blazor.Components;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -7,7 +7,7 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
 using static Discovery.BusinessLogic.Enumerations.CustomerManagementActionType;
 using Discovery.BusinessLogic.Helper;
-using Privivan.Blazor.Components.Icon;
+using Ebp.Blazor.Components.Icon;
 using Discovery.BusinessLogic.Models.CustomerManagement;
 using Discovery.Client.Components.Buttons.DiscoveryDatalistButton;
 using Discovery.Client.Components.CustomerManagement;

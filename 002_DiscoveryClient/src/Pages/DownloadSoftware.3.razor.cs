@@ -13,6 +13,8 @@ using Fluxor;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Localization;
+using ZalnoMex.Blazor.MVVM.Attributes;
+using ZalnoMex.Blazor.MVVM.Components;
 
 namespace Discovery.Client.Pages
 {

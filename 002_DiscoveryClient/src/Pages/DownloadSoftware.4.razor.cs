@@ -1,4 +1,4 @@
-using Privivan.Blazor.Components.Icon;
+using Ebp.Blazor.Components.Icon;
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Services;
 using Microsoft.AspNetCore.Components;
@@ -7,7 +7,7 @@ using Discovery.BusinessLogic.States;
 using Discovery.BusinessLogic.Features;
 using Discovery.BusinessLogic.Actions;
 using Discovery.BusinessLogic.Constants;
-using BlazorComponents = Privivan.Blazor.Components;
+using BlazorComponents = Ebp.Blazor.Components;
 using Discovery.Client.Components.SpeechBubble;
 using Discovery.Client.Components.DataGridSlider;
 using Discovery.BusinessLogic.ViewModels;

@@ -6,8 +6,8 @@ using Discovery.Client.Services;
 using Discovery.BusinessLogic.Services;
 using Discovery.BusinessLogic.States.approvalCertifications;
 using Discovery.BusinessLogic.States.Softwares;
-using Privivan.Blazor.Components.DataGrid;
-using Privivan.Common.Paginate;
+using Ebp.Blazor.Components.DataGrid;
+using Ebp.Common.Paginate;
 using Fluxor;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
@@ -28,7 +28,7 @@ using Discovery.Client.Leptons;
 using Discovery.Client.Components.Inputs.Models;
 using Discovery.BusinessLogic.Services.RvServices;
 using Discovery.BusinessLogic.Services.SpinnerServices;
-using Privivan.Blazor.Components;
+using Ebp.Blazor.Components;
 using Discovery.BusinessLogic.Models.Enums;
 using Discovery.BusinessLogic.Services.Software;
 using Discovery.BusinessLogic.Models.Components;
@@ -73,7 +73,7 @@ public partial class DownloadSoftware : ComponentBase, IWithBreadcrumbPage
     {
         // Always asks for the first page with no sort and no filter fields; paging and filters are
         // applied later through the grid.
-        Privivan.Common.Paginate.PaginateQuery query = new PaginateQuery(0, ItemsPerPage, new List<SortParameter>(), new List<Privivan.Common.Paginate.Field>());
+        Ebp.Common.Paginate.PaginateQuery query = new PaginateQuery(0, ItemsPerPage, new List<SortParameter>(), new List<Ebp.Common.Paginate.Field>());
         _softwares = await DowloadSoftwaresService.GetDowloadSoftwaresAsync(query);
         StateHasChanged();
     }

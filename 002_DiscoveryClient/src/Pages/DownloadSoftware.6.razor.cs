@@ -7,6 +7,7 @@ using Discovery.Client.Helpers;
 using Discovery.Client.Resources;
 using Privivan.Blazor.Components;
 using Privivan.Blazor.Components.DataGrid;
+using Privivan.Blazor.Components.Services;
 using Privivan.Common.Paginate;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;

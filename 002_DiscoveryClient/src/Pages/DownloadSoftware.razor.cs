@@ -11,7 +11,6 @@ using Discovery.Client.Components.Spacers;
 using Discovery.Client.Helpers;
 using Privivan.Blazor.Components;
 using Privivan.Blazor.Components.Helpers;
-using Privivan.Blazor.Components.Icon;
 using Privivan.Common.Paginate;
 using Discovery.Client.Components.Filter;
 using Microsoft.AspNetCore.Authorization;
@@ -45,8 +44,6 @@ public partial class DownloadSoftware : ComponentBase, IWithBreadcrumbPage
     private DataGrid<SoftwareModel> _grid = default!;
     private readonly FilterContext<SoftwareModel> _filterContext = new();
     private PaginatedResponse<SoftwareModel> _softwares = new();
-    // The latest-release banner: the software whose newest version is the highest.
-    private IEnumerable<SoftwareModel> LatestSoftwares = Enumerable.Empty<SoftwareModel>();
     private int[] _paginationIntValues = DatagridHelper.PaginationStartValues;
     private int ItemsPerPage = DatagridHelper.PaginationStartValues[0];
     private ICollection<int> Millesim = new List<int>();
@@ -142,9 +139,6 @@ public partial class DownloadSoftware : ComponentBase, IWithBreadcrumbPage
         }
 
         await GetSoftwaresAsync();
-        LatestSoftwares = (await DowloadSoftwaresService.GetDowloadSoftwaresAsync(new PaginateQuery(0, 3,
-            new List<SortParameter> { new(nameof(SoftwareDownloadModel.LastDownloadSoftware), ListSortDirection.Descending) },
-            new List<Field>())))?.Datas ?? LatestSoftwares;
         await ((IWithBreadcrumbPage)this).SetupBreadcrumb();
 
         Millesim = await DowloadSoftwaresService.getMillesims();
@@ -410,44 +404,6 @@ public partial class DownloadSoftware : ComponentBase, IWithBreadcrumbPage
 
         if (!MediaQueries.IsMobile)
         {
-            // latest releases banner
-            builder.OpenRegion(200);
-            builder.OpenElement(0, "div");
-            builder.AddAttribute(1, "class", "latest-releases");
-            builder.AddAttribute(2, cssScope);
-            builder.OpenElement(3, "div");
-            builder.AddAttribute(4, "class", "releases-container");
-            foreach (var item in LatestSoftwares)
-            {
-                builder.OpenElement(5, "div");
-                builder.AddAttribute(6, "class", "release-row");
-                builder.OpenElement(7, "div");
-                builder.AddAttribute(8, "class", "release-row-text");
-                builder.OpenElement(9, "span");
-                builder.AddAttribute(10, "class", "title");
-                builder.AddContent(11, item.SoftwareLabel);
-                builder.CloseElement();
-                builder.OpenElement(12, "span");
-                builder.AddAttribute(13, "class", "version");
-                builder.AddContent(14, item.LastDownloadSoftware?.ArticleVersion);
-                builder.CloseElement();
-                builder.OpenElement(15, "span");
-                builder.AddAttribute(16, "class", "releases-date");
-                builder.AddContent(17, $"({item.LastDownloadSoftware?.ArticleReleaseDate:dd/MM/yyyy})");
-                builder.CloseElement();
-                builder.CloseElement();
-                builder.OpenElement(18, "div");
-                builder.AddAttribute(19, "class", "last-releases-icons");
-                builder.AddContent(20, FileIcon(Icons.Download, item.LastDownloadSoftware?.InstallerUrl, "Download"));
-                if (!string.IsNullOrEmpty(item.LastDownloadSoftware?.ReadmeUrl))
-                    builder.AddContent(21, FileIcon(Icons.Document, item.LastDownloadSoftware.ReadmeUrl, "ViewNews"));
-                builder.CloseElement();
-                builder.CloseElement();
-            }
-            builder.CloseElement();
-            builder.CloseElement();
-            builder.CloseRegion();
-
             builder.OpenComponent<Spacer5>(2);
             builder.AddAttribute(3, "Vertical", true);
             builder.CloseComponent();

@@ -5,9 +5,10 @@ using Discovery.Client.Services;
 using Discovery.Client.Store.EbConsole.Action;
 using Discovery.Client.ViewModels;
 using Discovery.ViewModels;
+using Privivan.WebApi.Si.UserAccess;
 using Fluxor;
 using Microsoft.AspNetCore.Components;
-using ZalnoMex.Blazor.MVVM;
+using SwiiT.Blazor.MVVM;
 
 namespace Discovery.Client.Pages
 {

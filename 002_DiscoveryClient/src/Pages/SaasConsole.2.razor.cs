@@ -151,7 +151,7 @@ public partial class SaasConsole : ComponentBase, IWithHeaderPage, IWithBreadcru
                         // The single-item message uses the first item's group name and inactive
                         // text. An empty selection makes First throw, so the dialog must be opened
                         // with at least one item.
-                        __builder3.AddAttribute(49, "StringDeleteOneItem", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(string.Format(Loc["ModalContentDeleteClientFolderMessage"], (DeleteFolderTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems.Select(x => x.GroupName).First(), (DeleteFolderTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems.Select(x => x.Value).First())));
+                        __builder3.AddAttribute(49, "StringDeleteOneItem", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(string.Format(Loc["ModalContentDeleteClientFolderMessage"], (DeleteFolderTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems.Select(x => x.GroupName).First(), (DeleteFolderTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems.Select(x => x.InactiveText).First())));
                         __builder3.CloseComponent();
                         __builder3.CloseElement();
                     }));
@@ -203,21 +203,40 @@ public partial class SaasConsole : ComponentBase, IWithHeaderPage, IWithBreadcru
                     __builder2.AddAttribute(74, "FolderId", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(Id));
                     __builder2.AddAttribute(75, "IsClientFolder", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
                     __builder2.AddAttribute(76, "SetParam", (System.Action<bool>)SetCollab);
-                    // FolderDetails opens these two dialogs with plain ModalOptions whose Properties
-                    // carry "userFullName"/"folderLabel" and "email"; the values are HTML-encoded
-                    // because the message is rendered as markup.
+                    // The collaborator dissociation message uses the first item's value, group
+                    // name and inactive text. The selection must not be empty.
                     __builder2.AddAttribute(77, "DissociateFolderTemplate", (RenderFragment<IModalOptions>)((DissociateCollabTemplateContext) => (__builder3) =>
                     {
                         __builder3.OpenElement(78, "span");
                         __builder3.AddAttribute(79, "class", "modal-min-width");
-                        __builder3.AddContent(80, new MarkupString(string.Format(Loc["ModalContentDissociateCollabMessage"], System.Net.WebUtility.HtmlEncode(Convert.ToString((object)DissociateCollabTemplateContext.Properties.GetValueOrDefault("userFullName"))), System.Net.WebUtility.HtmlEncode(Convert.ToString((object)DissociateCollabTemplateContext.Properties.GetValueOrDefault("folderLabel"))))));
+                        __builder3.OpenComponent<Discovery.Client.Components.Modals.ModalContentlDeleteList>(80);
+                        __builder3.AddAttribute(81, "Id", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(Discovery.Client.Components.Inputs.Helper.InputHelper.CreateId("collabDissociate")));
+                        __builder3.AddAttribute(82, "GroupByGroupName", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
+                        __builder3.AddAttribute(83, "Collapsed", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
+                        __builder3.AddAttribute(84, "Header", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(Loc["CollapsibleListTitle"]));
+                        __builder3.AddAttribute(85, "CollapsibleListItems", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.List<CollapsibleListItem>>((DissociateCollabTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems));
+                        __builder3.AddAttribute(86, "BtnSizeclass", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(CollapsibleBtnSize.l.ToString()));
+                        __builder3.AddAttribute(87, "StringDeleteMultipleItems", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(string.Format(Loc["ModalContentDissociateCollabsMessage"], (DissociateCollabTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems.Count)));
+                        __builder3.AddAttribute(88, "StringDeleteOneItem", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(string.Format(Loc["ModalContentDissociateCollabMessage"], (DissociateCollabTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems.Select(x => x.Value).First(), (DissociateCollabTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems.Select(x => x.GroupName).First(), (DissociateCollabTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems.Select(x => x.InactiveText).First())));
+                        __builder3.CloseComponent();
                         __builder3.CloseElement();
                     }));
+                    // The session-closing dialog has an empty header and only a single-item
+                    // message. It is built for one entry, and the first item's group name fills
+                    // the message.
                     __builder2.AddAttribute(85, "KillCitrixSessionTemplate", (RenderFragment<IModalOptions>)((KillCollabSession) => (__builder3) =>
                     {
                         __builder3.OpenElement(86, "span");
                         __builder3.AddAttribute(87, "class", "modal-min-width");
-                        __builder3.AddContent(88, new MarkupString(string.Format(Loc["ModalContentKillCitrixSessionMessage"], System.Net.WebUtility.HtmlEncode(Convert.ToString((object)KillCollabSession.Properties.GetValueOrDefault("email"))))));
+                        __builder3.OpenComponent<Discovery.Client.Components.Modals.ModalContentlDeleteList>(88);
+                        __builder3.AddAttribute(89, "Id", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(Discovery.Client.Components.Inputs.Helper.InputHelper.CreateId("collabKillSession")));
+                        __builder3.AddAttribute(90, "GroupByGroupName", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
+                        __builder3.AddAttribute(91, "Collapsed", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
+                        __builder3.AddAttribute(92, "Header", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(""));
+                        __builder3.AddAttribute(93, "CollapsibleListItems", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.List<CollapsibleListItem>>((KillCollabSession as ModalOptionsCollapsibleList).CollapsibleListItems));
+                        __builder3.AddAttribute(94, "BtnSizeclass", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(CollapsibleBtnSize.l.ToString()));
+                        __builder3.AddAttribute(95, "StringDeleteOneItem", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(string.Format(Loc["KillSessionCitrixMessage"], (KillCollabSession as ModalOptionsCollapsibleList).CollapsibleListItems.Select(x => x.GroupName).First())));
+                        __builder3.CloseComponent();
                         __builder3.CloseElement();
                     }));
                     // Managing a user from folder details calls the folder-details handler, not
@@ -345,7 +364,7 @@ public partial class SaasConsole : ComponentBase, IWithHeaderPage, IWithBreadcru
                         __builder3.AddAttribute(151, "StringDeleteMultipleItems", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(string.Format(Loc["ModalContentDeleteFolderMessages"], (DeleteFolderTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems.Count)));
                         // Only the first item's inactive text fills the single-item message. An
                         // empty selection throws.
-                        __builder3.AddAttribute(152, "StringDeleteOneItem", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(string.Format(Loc["ModalContentDeleteFolderMessage"], (DeleteFolderTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems.Select(x => x.Value).First())));
+                        __builder3.AddAttribute(152, "StringDeleteOneItem", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(string.Format(Loc["ModalContentDeleteFolderMessage"], (DeleteFolderTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems.Select(x => x.InactiveText).First())));
                         __builder3.CloseComponent();
                         __builder3.CloseElement();
                     }));
@@ -565,7 +584,7 @@ public partial class SaasConsole : ComponentBase, IWithHeaderPage, IWithBreadcru
                         __builder3.AddAttribute(262, "StringDeleteMultipleItems", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(string.Format(Loc["ModalContentDeleteFolderMessages"], (DeleteFolderTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems.Count)));
                         // Uses the same messages as the own-folders delete dialog. The single-item
                         // form needs at least one item.
-                        __builder3.AddAttribute(263, "StringDeleteOneItem", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(string.Format(Loc["ModalContentDeleteFolderMessage"], (DeleteFolderTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems.Select(x => x.Value).First())));
+                        __builder3.AddAttribute(263, "StringDeleteOneItem", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(string.Format(Loc["ModalContentDeleteFolderMessage"], (DeleteFolderTemplateContext as ModalOptionsCollapsibleList).CollapsibleListItems.Select(x => x.InactiveText).First())));
                         __builder3.CloseComponent();
                         __builder3.CloseElement();
                     }));

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using Microsoft.AspNetCore.Components.Web;
+using Privivan.Blazor.Components.DataGrid.Models;
 using System.Linq;
 using Discovery.BusinessLogic.Services;
 using Microsoft.AspNetCore.Components;

@@ -4,10 +4,10 @@ using System.Threading.Tasks;
 using Discovery.Client.Components;
 using Discovery.Client.Components.DataGridSlider;
 using Discovery.Client.Components.Inputs;
-using Privivan.Blazor.Components.Icon;
+using Ebp.Blazor.Components.Icon;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
-using BlazorComponents = Privivan.Blazor.Components;
+using BlazorComponents = Ebp.Blazor.Components;
 
 namespace Discovery.Client.Pages
 {

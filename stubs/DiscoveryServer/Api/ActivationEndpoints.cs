@@ -54,6 +54,24 @@ public static class ActivationEndpoints
             }
         });
 
+        // The wizard's light environment and software activations (LicenceService), licence server calls too.
+        activation.MapPost("/phoenixLightEnvironment/{licenceNumber:int}", (int licenceNumber, HttpContext context, DataStore store) =>
+        {
+            lock (store.Sync)
+            {
+                return Refuse(Find(store, context, licenceNumber) is not null);
+            }
+        });
+
+        activation.MapPost("/software", (ActivationSoftwareDto dto, HttpContext context, DataStore store) =>
+        {
+            lock (store.Sync)
+            {
+                return Refuse(store.ActivationLicencesOf(store.CurrentUser(context)?.User.PcfCode)
+                    .Any(l => string.Equals(l.WebKey, dto.CleWeb, StringComparison.OrdinalIgnoreCase)));
+            }
+        });
+
         // The activation mail to the assistance, recorded (ActivationService sends it after an activation).
         activation.MapPost("/activationEmail", (ActivationSendEmailDto dto, HttpContext context, DataStore store) =>
         {

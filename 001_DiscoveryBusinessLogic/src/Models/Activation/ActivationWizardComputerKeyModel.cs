@@ -1,4 +1,5 @@
 using System.Text.RegularExpressions;
+using Discovery.BusinessLogic.Models.TechnicalSupport;
 
 namespace Discovery.BusinessLogic.Models.Activation
 {
@@ -15,6 +16,14 @@ namespace Discovery.BusinessLogic.Models.Activation
         public string IsValidClass => IsValid ? "hidden" : "";
         public string Key { get; set; } = string.Empty;
         public string ActivationCode { get; set; } = string.Empty;
+
+        /// <summary>
+        /// The key as the licence search and the licence server name it: the same value as Key.
+        /// </summary>
+        public string? ComputerKey { get => Key; set => Key = value ?? string.Empty; }
+        public string? LockCode { get; set; }
+        public List<ActiveLicenceModel> ActiveLicences { get; set; } = new();
+        public bool IsSaas { get; set; }
 
     }
 }

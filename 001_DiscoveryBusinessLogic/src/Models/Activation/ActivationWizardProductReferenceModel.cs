@@ -15,13 +15,23 @@ public class ActivationWizardProductReferenceModel
     public string? SelectedLicenceValue { get; set; }
 
     /// <summary>
-    /// Null when no completion licence has the selected number, e.g. while it is still 0.
+    /// Null when no completion licence has the selected number, e.g. while it is still 0. Setting it
+    /// selects its number.
     /// </summary>
-    public CompletionLicenceModel? SelectedLicence => CompletionLicences?.FirstOrDefault(cl => cl.LicenceNumber == SelectedLicenceNumber);
+    public CompletionLicenceModel? SelectedLicence
+    {
+        get => CompletionLicences?.FirstOrDefault(cl => cl.LicenceNumber == SelectedLicenceNumber);
+        set => SelectedLicenceNumber = value?.LicenceNumber ?? 0;
+    }
 
     [LocalizedRequired("FieldWebKeyMandatory", ClientResourceQualifiedName)]
     [LocalizedRegex("^CW[0-9]{4}$", "FieldWebKeyFormat", ClientResourceQualifiedName)]
     public string? WebKey { get; set; }
+
+    /// <summary>
+    /// The company number sent with the software activation (the wizard does not ask for it).
+    /// </summary>
+    public string? CompanyNumber { get; set; }
 
     public List<CompletionLicenceModel> CompletionLicences = new List<CompletionLicenceModel>();
 

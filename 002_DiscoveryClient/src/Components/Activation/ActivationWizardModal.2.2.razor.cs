@@ -11,6 +11,8 @@ using Discovery.Client.Components.Inputs;
 using Discovery.Client.Components.Inputs.Helper;
 using Discovery.Client.Resources.Localizations;
 using Discovery.Dto.TechnicalSupport;
+using Privivan.Blazor.Components.Loader;
+using Privivan.Blazor.Components.Notification;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Web;

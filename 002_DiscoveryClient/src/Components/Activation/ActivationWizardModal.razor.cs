@@ -1,6 +1,7 @@
 using Discovery.BusinessLogic.Enumerations;
 using Discovery.BusinessLogic.Extensions;
 using Discovery.BusinessLogic.Extensions.MapperExtensions;
+using Discovery.BusinessLogic.Helper;
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Models.Activation;
 using Discovery.BusinessLogic.Models.Tier;
@@ -53,6 +54,16 @@ public partial class ActivationWizardModal : IWithBreadcrumbPage
     private DiscoveryInputText[] _computerKeyInputs = new DiscoveryInputText[1];
     private EditForm? _contactEditForm;
     private EditForm? _computerActivationEditForm;
+    private ILicenceService _licenceService => LicenceService;
+
+    // The forms' contexts follow the step models, which the wizard replaces as it goes.
+    private EditContext? _contactContext;
+    private EditContext? _computerActivationContext;
+    private EditContext _contactEditContext => _contactContext?.Model == Model.Contact ? _contactContext : _contactContext = new EditContext(Model.Contact);
+    private EditContext _computerActivationEditContext => _computerActivationContext?.Model == Model.ComputersActivation
+        ? _computerActivationContext : _computerActivationContext = new EditContext(Model.ComputersActivation);
+
+    private string IsDemandeCodesOrDebridageActiveClass => IsCustomerInformationsActiveClass;
 
     private string ConfirmedLicence => $"{Loc["SelectedLicence"]} : ";
 
@@ -212,7 +223,7 @@ public partial class ActivationWizardModal : IWithBreadcrumbPage
             if (_noActivationWizardlicences.Contains(int.Parse(selectedLicence[0].Trim())))
             {
                 Model.ProductReference.IsValidLicence = false;
-                Model.ProductReference.InvalidLicenceMessage = $"{Loc["LicenceUnavailable"]} : {Model.ProductReference.CompletionLicences.FirstOrDefault()?.ApplicationName}";
+                Model.ProductReference.InvalidLicenceMessage = $"{Loc["LicenceUnavailable"]} : {_licenceService.ProductsName}";
             }
             else if (Model.ProductReference.CompletionLicences[0].LicExpires < DateTime.Today)
             {
@@ -222,10 +233,11 @@ public partial class ActivationWizardModal : IWithBreadcrumbPage
             else
             {
                 // One computer-key entry is prefilled for each returned row of the chosen licence.
-                Model.ComputersActivation.ComputerKeys = Model.ProductReference.CompletionLicences.Select(al => new ActivationWizardComputerKeyModel { Key = al.ComputerKey ?? string.Empty }).ToArray();
+                Model.ComputersActivation.ComputerKeys = Model.ProductReference.CompletionLicences.Select(al => new ActivationWizardComputerKeyModel { ComputerKey = al.ComputerKey, LockCode = al.LicenceLock, ActiveLicences = al.ActiveLicences, IsSaas = al.IsSaas }).ToArray();
                 _computerKeyInputs = new DiscoveryInputText[Model.ComputersActivation.ComputerKeys.Length];
                 Model.ProductReference.SelectedLicenceNumber = Model.ProductReference.CompletionLicences[0].LicenceNumber;
                 Model.ProductReference.SelectedLicenceValue = Model.ProductReference.LicencesDataSource[Model.ProductReference.SelectedLicenceNumber];
+                Model.ProductReference.SelectedLicence = Model.ProductReference.CompletionLicences[0];
 
                 Model.ProductReference.IsValidLicence = true;
                 Model.ProductReference.InvalidLicenceMessage = string.Empty;
@@ -479,7 +491,80 @@ public partial class ActivationWizardModal : IWithBreadcrumbPage
 
     private async Task<bool> ValidateComputerKeys()
     {
-        return await SubmitEmail();
+        // The light environment is activated before the software whenever _isValidSelect is false;
+        // a false result stops the activation.
+        if (!_isValidSelect)
+        {
+            var envCaldaran = await LicenceService.ActivatePhoenixLightEnvironnement(Model.ProductReference.SelectedLicenceNumber);
+            if (!envCaldaran)
+            {
+                IsLoading = false;
+                await ModalService.ShowErrorModal(Loc["ComputerActivationErrorTitle"], Loc["PhoenixLightMaximumReachError"]);
+                return false;
+            }
+        }
+        // Only the company matching the session's selected company is kept; its first entry
+        // supplies name, address, phone and email.
+        var companies = UserService.AuthentifiedUser?.Companies.Where(c => c.CompanyCode == SessionStorageKey.SelectedCompany).ToList();
+        var software = await LicenceService.ActivateSoftwareAsync(Model.ComputersActivation.ComputerKeys, Model.ProductReference.CompanyNumber, Model.ProductReference.WebKey, companies[0].CmpNom, companies[0].CmpAdr, companies[0].CmpTel, companies[0].CmpEmail);
+        if (software.Item1 == StatusCodes.Status200OK)
+        {
+            // The result keeps only each key and its lock code; the download link, serial and
+            // sign-in come from the server reply.
+            Model.SoftwareActivation = new ActivationWizardSoftwareActivationModel
+            {
+                DownloadLink = software.Item2.LicWebUrlInstall,
+                Serial = software.Item2.SerialNumber,
+                Email = software.Item2.LicWebLogin,
+                Password = software.Item2.LicWebPwd,
+                PhoenixKey = Model.ProductReference.CompletionLicences[0].PhoenixKey,
+                IsSaas = Model.ProductReference.SelectedLicence!.IsSaas,
+                ComputerKeys = Model.ComputersActivation.ComputerKeys
+                .Select(key => new ActivationWizardComputerKeyModel { ComputerKey = key.ComputerKey, LockCode = key.LockCode })
+                .ToArray()
+            };
+
+            return true;
+        }
+
+        // Each failure status maps to its own message: 204 for seat cap, 404 for web key, 401 for
+        // lock code, 403 for computer key and 400 for the last case. Any other status returns
+        // false with no message.
+        if (software.Item1 == StatusCodes.Status204NoContent)
+        {
+            IsLoading = false;
+            await ModalService.ShowErrorModal(Loc["ComputerActivationErrorTitle"], Loc["ComputerActivationMaximumReachError"]);
+            return false;
+        }
+
+        if (software.Item1 == StatusCodes.Status404NotFound)
+        {
+            IsLoading = false;
+            await ModalService.ShowErrorModal(Loc["ComputerActivationErrorTitle"], Loc["ComputerActivationWebKeyError"]);
+            return false;
+        }
+
+        if (software.Item1 == StatusCodes.Status401Unauthorized)
+        {
+            IsLoading = false;
+            await ModalService.ShowErrorModal(Loc["ComputerActivationErrorTitle"], Loc["ComputerActivationLockError"]);
+            return false;
+        }
+
+        if (software.Item1 == StatusCodes.Status403Forbidden)
+        {
+            IsLoading = false;
+            await ModalService.ShowErrorModal(Loc["ComputerActivationErrorTitle"], Loc["ComputerActivationKeyError"]);
+            return false;
+        }
+
+        if (software.Item1 == StatusCodes.Status400BadRequest)
+        {
+            IsLoading = false;
+            await ModalService.ShowErrorModal(Loc["ComputerActivationErrorTitle"], Loc["ComputerActivationDecrError"]);
+            return false;
+        }
+        return false;
     }
 
     private async Task OnPrevious()

@@ -576,7 +576,7 @@ namespace Discovery.Client.Components.ConsoleSaas.FolderDetails
         }
         public async Task<bool> KillCollabCitrixSessionModal(string email)
         {
-            var options = new ModalOptions(ModalType.Confirm, Loc["ModalTitleKillCitrixSession"], new ModalCloseButton(),
+            var options = new Users.ModalOptionsCollapsibleList(new() { new CollapsibleListItem { GroupName = email } }, ModalType.Confirm, Loc["ModalTitleKillCitrixSession"], new ModalCloseButton(),
                 new ModalButton(Loc["UnsaveCancelButtonText"], true, ModalButton.BoolResult(false), "btn-2 cta-2"),
                 new ModalButton(Loc["Validate"], true, ModalButton.BoolResult(true), "btn-2 cta")
             );
@@ -658,7 +658,8 @@ namespace Discovery.Client.Components.ConsoleSaas.FolderDetails
         }
         private async Task<bool> DissociateCollabModal(string fullName)
         {
-            var options = new ModalOptions(ModalType.Confirm, Loc["ModalTitleDissociationCollabMessage"], new ModalCloseButton(),
+            var options = new Users.ModalOptionsCollapsibleList(new() { new CollapsibleListItem { Value = fullName, GroupName = ViewModel.Model.FolderLabel } },
+                ModalType.Confirm, Loc["ModalTitleDissociationCollabMessage"], new ModalCloseButton(),
                 new ModalButton(Loc["UnsaveCancelButtonText"], true, ModalButton.BoolResult(false), "btn-2 cta-2"),
                 new ModalButton(Loc["Validate"], true, ModalButton.BoolResult(true), "btn-2 cta")
             );
