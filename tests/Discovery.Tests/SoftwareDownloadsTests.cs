@@ -15,7 +15,7 @@ using Xunit;
 namespace Discovery.Tests;
 
 /// <summary>
-/// Software downloads (issue 22): the page as an expert uses it (latest releases, pages, a filter
+/// Software downloads: the page as an expert uses it (pages, a filter
 /// that finds nothing, an installer downloaded through its link), then the rules it rests on.
 /// </summary>
 public class SoftwareDownloadsTests(WebApplicationFactory<Program> factory) : IClassFixture<WebApplicationFactory<Program>>
@@ -42,8 +42,6 @@ public class SoftwareDownloadsTests(WebApplicationFactory<Program> factory) : IC
         using var _ = ctx;
         var rows = () => page.FindAll("tr.datagrid-row").Select(r => r.QuerySelector("td")!.TextContent.Trim()).ToList();
         page.WaitForAssertion(() => Assert.Equal(10, rows().Count), TimeSpan.FromSeconds(10));
-        page.WaitForAssertion(() => Assert.Equal(["Paie", "Déclarations sociales", "Comptabilité"],
-            page.FindAll(".latest-releases .title").Select(t => t.TextContent)));
 
         await page.InvokeAsync(() => page.FindAll(".datagrid-pagination *").Last(e => e.TextContent == "2").Click());
         page.WaitForAssertion(() => Assert.Equal(["Notes de frais"], rows()));

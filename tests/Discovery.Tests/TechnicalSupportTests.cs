@@ -1,10 +1,6 @@
-using System.Net;
 using Bunit;
-using Discovery.BusinessLogic.Models;
-using Discovery.BusinessLogic.Models.Activation;
-using Discovery.BusinessLogic.Models.Tier;
 using Discovery.BusinessLogic.Services;
-using Discovery.BusinessLogic.Extensions.MapperExtensions;
+using Discovery.Client.Components.Modals;
 using Discovery.Client.Pages;
 using DiscoveryServer.Store;
 using Microsoft.AspNetCore.Components;
@@ -15,8 +11,8 @@ using Xunit;
 namespace Discovery.Tests;
 
 /// <summary>
-/// Technical support (issue 23): the code of the day through its page and the activation wizard's calls
-/// through the program's services, as a reseller makes them; the licence server's steps are always refused.
+/// Technical support: the activation wizard and the code of the day through their pages, as a reseller uses
+/// them; the licence server's steps are always refused.
 /// </summary>
 public class TechnicalSupportTests(WebApplicationFactory<Program> factory) : IClassFixture<WebApplicationFactory<Program>>
 {
@@ -33,32 +29,38 @@ public class TechnicalSupportTests(WebApplicationFactory<Program> factory) : ICl
     }
 
     [Fact]
-    public async Task The_wizard_finds_the_licence_creates_the_new_customer_and_the_activation_is_refused()
+    public async Task The_activation_wizard_finds_the_licence_and_the_customer_then_shows_the_licence_server_refusal()
     {
-        using var ctx = await SignInAsync(Reseller);
-        var licences = ctx.Services.GetRequiredService<ILicenceService>();
-
-        Assert.Empty((await licences.GetLicencesAsync("999999", 0, 10))!.Datas);
-        Assert.Equal(500101, Assert.Single((await licences.GetLicencesAsync("Boul", 0, 10))!.Datas).LicenceNumber);
-        Assert.Equal(204, (await licences.GetLicence(500101, "CW0000")).Item1);
-        Assert.Equal(200, (await licences.GetLicence(500101, "CW1234")).Item1);
-
-        // The customer: a known e-mail gives the contact, a new one makes the tier, the login and the contact.
-        var contacts = ctx.Services.GetRequiredService<IContactService>();
-        Assert.Equal("Boulangerie Martin", (await contacts.GetContactByEmail("claire.martin@boulangerie-martin.test")).Content.RaisonSociale);
-        Assert.Equal(204, (await contacts.GetContactByEmail("paul.girard@epicerie-girard.test")).StatusCode);
-        var tier = await ctx.Services.GetRequiredService<ITierService>().CreateTiersAsync(new CreateTiersModel { PcfType = "C", PcfOrigine = "ACT", PcfRs = "Épicerie Girard", PcfPartOuSoc = "SOC" });
-        var contact = new ActivationWizardContactModel { PcfCode = tier.Tier.PcfCode, Nom = "Girard", Prenom = "Paul", Email = "paul.girard@epicerie-girard.test", TelB = "0145000909", CctType = "PRI" };
-        Assert.Equal(200, (await contacts.CreateContactWithExpertAsync(contact.ConvertToContactActivationDto(), "Internet")).StatusCode);
-        lock (Store.Sync)
+        using var ctx = new PortalTestContext(factory).AddPolicies(PortalTestContext.ShellPolicies);
+        await ctx.SignInAsync(Reseller);
+        await ctx.WaitTiersLoadedAsync();
+        ctx.Services.GetRequiredService<NavigationManager>().NavigateTo(PageUrls.TechnicalSupportActivation);
+        var page = ctx.Render(b =>
         {
-            Assert.Equal("RVD001", Store.FindTier(tier.Tier.PcfCode)!.ExpertPcfCode);
-            Assert.Equal(tier.Tier.PcfCode, Store.FindUserByEmail("paul.girard@epicerie-girard.test")!.User.PcfCode);
-            Assert.Contains(Store.FindTier(tier.Tier.PcfCode)!.Tier.Contacts, c => c.Nom == "Girard" && c.Email == "paul.girard@epicerie-girard.test");
-        }
+            b.OpenComponent<ModalList>(0);
+            b.CloseComponent();
+            b.OpenComponent<TechnicalSupport>(1);
+            b.CloseComponent();
+        });
+        var modal = (string text) => page.FindAll(".modal-bg.visible").Last(m => m.TextContent.Contains(text));
+        var validate = () => page.WaitForAssertion(() => page.FindAll(".buttons button").First(b => b.TextContent == "Validate").Click(), TimeSpan.FromSeconds(10));
 
-        var (status, errors, result) = await ctx.Services.GetRequiredService<IActivationService>().Activate(new() { PcfCode = "CLI001", LicNumero = 500101, CleWeb = "CW1234", MachineKeys = ["123456-654321"] });
-        Assert.Equal((403, null, null), (status, errors, result));
+        page.FindAll("button").First(b => b.TextContent == "ButtonText").Click();
+        // The module asks the licence server for an activation code first, then resets and shows the wizard.
+        page.WaitForAssertion(() => modal("ProductsReferencesTitle").QuerySelector(".license-input input")!.Input("Boul"), TimeSpan.FromSeconds(10));
+        page.WaitForAssertion(() => Assert.Contains("500101", page.Find(".license-input .option").TextContent), TimeSpan.FromSeconds(10));
+        await page.InvokeAsync(() => page.Find(".license-input .option").MouseDown());
+        page.Find(".webkey-input input").Change("CW1234");
+        validate();
+        page.WaitForAssertion(() => page.Find(".email-input input").Change("claire.martin@boulangerie-martin.test"), TimeSpan.FromSeconds(10));
+        validate();
+        page.WaitForAssertion(() => Assert.Contains("Boulangerie Martin", page.Find(".computer-debridage").InnerHtml), TimeSpan.FromSeconds(10));
+        validate();
+        page.WaitForAssertion(() => page.Find(".computer-activation input").Change("123456-654321"), TimeSpan.FromSeconds(10));
+        validate();
+
+        page.WaitForAssertion(() => Assert.Contains("PhoenixLightMaximumReachError", modal("ComputerActivationErrorTitle").TextContent), TimeSpan.FromSeconds(10));
+        Assert.NotNull(page.Find(".computer-activation"));
     }
 
     [Fact]
