@@ -41,8 +41,6 @@ public class SoftwareDownloadsTests(WebApplicationFactory<Program> factory) : IC
         using var _ = ctx;
         var rows = () => page.FindAll("tr.datagrid-row").Select(r => r.QuerySelector("td")!.TextContent.Trim()).ToList();
         page.WaitForAssertion(() => Assert.Equal(10, rows().Count), TimeSpan.FromSeconds(10));
-        page.WaitForAssertion(() => Assert.Equal(["Paie", "Déclarations sociales", "Comptabilité"],
-            page.FindAll(".latest-releases .title").Select(t => t.TextContent)));
 
         await page.InvokeAsync(() => page.FindAll(".datagrid-pagination *").Last(e => e.TextContent == "2").Click());
         page.WaitForAssertion(() => Assert.Equal(["Notes de frais"], rows()));

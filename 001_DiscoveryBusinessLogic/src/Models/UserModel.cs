@@ -66,6 +66,11 @@ public class UserModel
     public string? UserType { get; set; }
     public int BackupSubscriptionCount { get; set; }
 
+    /// <summary>
+    /// The companies of the account (the sign-in and the web API give none: the list stays empty).
+    /// </summary>
+    public List<UserCompanyModel> Companies { get; set; } = new();
+
     public string CompleteName => $"{FirstName} {LastName}".Trim();
 
     /// <summary>
