@@ -78,7 +78,7 @@ public class CustomerDetailTests(WebApplicationFactory<Program> factory) : IClas
         lock (Store.Sync)
         {
             var mail = Store.Data.Mails.Last();
-            Assert.Equal("yves.dumas@quincaillerie-dumas.test", mail.To);
+            Assert.Equal(("yves.dumas@quincaillerie-dumas.test", "Téléchargement de Gestion commerciale"), (mail.To, mail.Subject));
             Assert.Contains("Voici la version 12.", mail.Body);
             Assert.Contains("/12.0/setup.exe", mail.Body);
         }

@@ -59,9 +59,16 @@ public class MySoftwareTests(WebApplicationFactory<Program> factory) : IClassFix
         page.WaitForAssertion(() => Assert.Single(cards()));
         Assert.Contains("500101", cards()[0].TextContent);
 
-        await page.InvokeAsync(() => page.Find("#licensesServices_softwareAndServices_manageMyOffer").Click());
+        var manageMyOffer = () => page.InvokeAsync(() => page.Find("#licensesServices_softwareAndServices_manageMyOffer").ClickAsync(new()));
+        var button = (string text) => page.InvokeAsync(() => page.FindAll(".modal-bg.visible .modal-footer button").First(b => b.TextContent == text).Click());
+        // Cancel closes the form quietly.
+        var cancelled = manageMyOffer();
         page.WaitForElement(".modal-bg.visible .manage-software-modal");
-        var confirm = () => page.InvokeAsync(() => page.FindAll(".modal-bg.visible .modal-footer button").First(b => b.TextContent == "Confirm").Click());
+        await button("Cancel");
+        await cancelled;
+        _ = manageMyOffer();
+        page.WaitForElement(".modal-bg.visible .manage-software-modal");
+        var confirm = () => button("Confirm");
         // No reason and a number too short: the form stays open and says both.
         await page.InvokeAsync(() => page.Find(".modal-bg.visible #PhoneNumber").Change("12"));
         await confirm();
@@ -87,12 +94,22 @@ public class MySoftwareTests(WebApplicationFactory<Program> factory) : IClassFix
         var page = RenderWithModals<MySoftwareDetail>(ctx, (nameof(MySoftwareDetail.Licence), 500101));
         page.WaitForAssertion(() => Assert.Contains("Module de synchronisation", page.Find(".software-component").TextContent), TimeSpan.FromSeconds(10));
         page.WaitForAssertion(() => Assert.Contains("12.40.1.3", page.Find(".software-installed").TextContent));
+        var confirm = () => page.InvokeAsync(() => page.FindAll(".modal-bg.visible .modal-footer button").First(b => b.TextContent == "Confirm").Click());
+
+        // The computers block asks for more computers: its request carries that reason.
+        await page.InvokeAsync(() => page.Find("#softwareDetail_softwareSetup_EditComputerNumber").Click());
+        await confirm();
+        page.WaitForAssertion(() => Assert.Contains("ManageSoftwareValidatedTitle", page.Find(".modal-bg.visible").TextContent), TimeSpan.FromSeconds(10));
+        lock (Store.Sync)
+        {
+            Assert.Equal("Modifier le nombre de postes", Store.Data.SoftwareRequests.Last(r => r.Kind == "ManageSoftware").Request.MotifZendesk);
+        }
+        await page.InvokeAsync(() => page.FindAll(".modal-bg.visible button, .modal-bg.visible div").Last(b => b.TextContent == "close").Click());
 
         await page.InvokeAsync(() => page.FindAll(".software-addons .discovery-tab-header .tab a")[1].Click());
         page.WaitForAssertion(() => Assert.Contains("Sauvegarde en ligne", page.Find(".software-addons").TextContent));
         await page.InvokeAsync(() => page.FindAll("#softwareAddonsDetail_AddonsService_TerminateLicense")[0].Click());
         page.WaitForElement(".modal-bg.visible .manage-softwareLicense-modal");
-        var confirm = () => page.InvokeAsync(() => page.FindAll(".modal-bg.visible .modal-footer button").First(b => b.TextContent == "Confirm").Click());
         // Without a reason the form stays open and says so.
         await confirm();
         page.WaitForAssertion(() => Assert.Contains("FieldTerminateContractReasonMandatory", page.Find(".modal-bg.visible").TextContent));

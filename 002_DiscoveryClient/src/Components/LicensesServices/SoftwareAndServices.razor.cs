@@ -286,9 +286,9 @@ public class SoftwareAndServices : ComponentBase
 
     /// <summary>
     /// The next steps run in order. The bound model is set, the modal waits until it is closed, and
-    /// the form is reset for the next use. The result is then cast to ModalDataResult, so any other
-    /// result type, such as the cancel button's bool result, throws here. A failure whose status
-    /// code is not listed shows nothing.
+    /// the form is reset for the next use. Any result other than a ModalDataResult, such as the
+    /// cancel button's bool result, shows nothing. A failure whose status code is not listed shows
+    /// nothing.
     /// </summary>
     private async Task OnManageSoftwareAsync(SoftwaresAndServicesModel model)
     {
@@ -296,7 +296,12 @@ public class SoftwareAndServices : ComponentBase
 
         var modalResult = await _manageSoftwareModal.Show();
         _manageSoftwareModalContent.Reset();
-        var result = ((ModalDataResult)modalResult).TypedState;
+        if (modalResult is not ModalDataResult dataResult)
+        {
+            return;
+        }
+
+        var result = dataResult.TypedState;
 
         switch (result.IsSuccess)
         {

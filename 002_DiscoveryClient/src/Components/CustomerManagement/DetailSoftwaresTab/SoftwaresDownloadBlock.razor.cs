@@ -72,10 +72,9 @@ public partial class SoftwaresDownloadBlock : ComponentBase
         {
             CssClass = "modal-max-width"
         };
-        // The send data object comes from the page cache, so the article label and retailer phone
-        // written here change the shared cached instance.
+        // The send data object comes from the page cache, so the retailer phone written here changes
+        // the shared cached instance; the article label is written when this card's send is asked.
         SendDownloadLinkData = CustomerManagementDetailPageCache.SendDownloadLinkData;
-        SendDownloadLinkData.ArticleLabel = MySoftwareAndServicesModel.ArticleLabel;
         SendDownloadLinkData.RetailerPhoneNumber = UserService.AuthentifiedUser.ProfessionalPhoneNumber;
         _softwareDownloadModel = MySoftwareAndServicesModel.SoftwareDownload;
     }
@@ -127,6 +126,7 @@ public partial class SoftwaresDownloadBlock : ComponentBase
     /// </summary>
     private async Task OnSendDownloadLinkRequest()
     {
+        SendDownloadLinkData.ArticleLabel = MySoftwareAndServicesModel.ArticleLabel;
         var modalResult = await _sendDownloadLinkModal.Show();
         _sendDownloadLinkModalContent.Reset();
         // A result that is not a ModalBoolResult makes the cast throw rather than count as false.
