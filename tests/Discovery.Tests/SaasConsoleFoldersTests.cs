@@ -115,9 +115,18 @@ public class SaasConsoleFoldersTests(WebApplicationFactory<Program> factory) : I
         page.WaitForAssertion(() => Assert.Contains("Pharmacie Roux", page.Find("table").TextContent), TimeSpan.FromSeconds(10));
         await page.InvokeAsync(() => page.FindAll("button").First(b => b.TextContent.Contains("AssociatePrivivanClient")).Click());
         modal.WaitForAssertion(() => Assert.Equal(6, modal.FindAll(".create-user-modal input").Count), TimeSpan.FromSeconds(5));
+        var validate = () => modal.FindAll(".create-user-footer button").Last(b => b.TextContent.Contains("Validate")).Click();
         await modal.InvokeAsync(() => modal.FindAll(".create-user-modal input")[0].Change("Menuiserie Blanc"));
-        await modal.InvokeAsync(() => modal.FindAll(".create-user-footer button").Last(b => b.TextContent.Contains("Validate")).Click());
+        await modal.InvokeAsync(validate);
+        modal.WaitForAssertion(() => Assert.Contains("FieldFirstNameMandatory", modal.Markup));
+        Assert.DoesNotContain("FieldCompanyNameMandatory", modal.Markup);
 
+        string[] values = ["Anne", "Blanc", "anne.blanc@menuiserie-blanc.test"];
+        for (var i = 0; i < values.Length; i++)
+        {
+            await modal.InvokeAsync(() => modal.FindAll(".create-user-modal input")[i + 1].Change(values[i]));
+        }
+        await modal.InvokeAsync(validate);
         modal.WaitForAssertion(() => Assert.Contains("AssociationCreatedTitle", modal.Markup), TimeSpan.FromSeconds(10));
         lock (Store.Sync)
         {
@@ -125,6 +134,19 @@ public class SaasConsoleFoldersTests(WebApplicationFactory<Program> factory) : I
             Assert.Equal("Un expert souhaite associer un client à son compte PRIVIVAN", ticket.Field("Subject"));
             Assert.Contains("Raison Sociale : Menuiserie Blanc", ticket.Field("Comment"));
         }
+    }
+
+    [Fact]
+    public async Task The_reseller_filters_its_clients_on_the_licence_number_as_typed()
+    {
+        using var ctx = new PortalTestContext(factory).AddPolicies(PortalTestContext.ShellPolicies);
+        await ctx.SignInAsync(Rvd);
+        await ctx.WaitTiersLoadedAsync();
+        var page = RenderConsole(ctx, "/administration-logiciels");
+        page.WaitForAssertion(() => Assert.Equal(2, page.FindAll("tr.datagrid-row").Count), TimeSpan.FromSeconds(10));
+
+        await page.InvokeAsync(() => page.Find("tr.datagrid-filter-row input").Input("500501"));
+        page.WaitForAssertion(() => Assert.Contains("500501", Assert.Single(page.FindAll("tr.datagrid-row")).TextContent), TimeSpan.FromSeconds(10));
     }
 
     [Fact]

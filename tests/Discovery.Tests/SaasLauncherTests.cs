@@ -3,11 +3,13 @@ using System.Net.Http.Json;
 using System.Text.Json;
 using Bunit;
 using Discovery.BusinessLogic.Models;
+using Discovery.BusinessLogic.Services;
 using Discovery.Client.Components.Modals;
 using Discovery.Client.Components.Saas;
 using Discovery.Client.Pages;
 using Discovery.Dto.Saas;
 using DiscoveryServer.Store;
+using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
 using Privivan.Common.Paginate;
@@ -43,13 +45,13 @@ public class SaasLauncherTests(WebApplicationFactory<Program> factory) : IClassF
             b.CloseComponent();
         });
         IReadOnlyList<string> Rows() => page.FindAll("tr.datagrid-row").Select(r => r.TextContent).ToList();
-        page.WaitForAssertion(() => Assert.Equal(2, Rows().Count(r => r.Contains("Fleurs"))), TimeSpan.FromSeconds(10));
+        page.WaitForAssertion(() => Assert.Equal(3, Rows().Count(r => r.Contains("Fleurs"))), TimeSpan.FromSeconds(10));
 
         // Filter on the folder name, then reset.
         await page.InvokeAsync(() => page.Find("tr.datagrid-filter-row input").Change("compta"));
         page.WaitForAssertion(() => Assert.Contains("Fleurs compta", Assert.Single(Rows())), TimeSpan.FromSeconds(10));
         await page.InvokeAsync(() => page.Find("button.cancel-filter").Click());
-        page.WaitForAssertion(() => Assert.Equal(2, Rows().Count), TimeSpan.FromSeconds(10));
+        page.WaitForAssertion(() => Assert.Equal(3, Rows().Count), TimeSpan.FromSeconds(10));
 
         // Launch: the row's onclick hands this model to JS, which asks CanLaunchFolderAsync before opening the window.
         var launcher = page.FindComponent<MyFoldersLauncher>().Instance;
@@ -84,6 +86,10 @@ public class SaasLauncherTests(WebApplicationFactory<Program> factory) : IClassF
         {
             Assert.True(Store.IsSaasFavorite(Emma, 7003));
         }
+
+        // A new folder is made on the console's folder page.
+        await page.InvokeAsync(() => page.Find("#Saas_MyFoldersLauncher_CreateFolder").Click());
+        Assert.EndsWith(PageUrls.Myfolders, ctx.Services.GetRequiredService<NavigationManager>().Uri);
     }
 
     [Fact]

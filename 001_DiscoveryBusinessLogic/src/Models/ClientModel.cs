@@ -16,7 +16,8 @@ public class ClientModel
     public string? ExpertCompanyName { get; set; }
     public string? ExpertPcfCode { get; set; }
     public int LicenceNumber { get; set; }
-    public string LicenceNumberString => LicenceNumber.ToString();
+    /// <summary>The licence number as text; the reseller's client list filter writes what is typed here.</summary>
+    public string LicenceNumberString { get => LicenceNumber.ToString(); set => LicenceNumber = int.TryParse(value, out var number) ? number : 0; }
 
     /// <summary>The licence number typed in the reseller's client list filter.</summary>
     public string? FilterLicenceNumber { get; set; }

@@ -1,3 +1,4 @@
+using Discovery.BusinessLogic.Attributes;
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Services;
 using Discovery.ViewModels.Forms;
@@ -7,7 +8,7 @@ namespace Discovery.ViewModels.ViewModel;
 
 /// <summary>
 /// The form in which an expert or a reseller asks to associate a client with its account (a ticket
-/// is opened for the request).
+/// is opened for the request). The company name, contact and e-mail are required.
 /// </summary>
 public interface IExpertClientAssociationViewModel : IViewModel<ClientModel>, IWithFormViewModel
 {
@@ -35,6 +36,8 @@ public interface IExpertClientAssociationViewModel : IViewModel<ClientModel>, IW
 
 public class ExpertClientAssociationViewModel : RequestFormViewModelBase<ClientModel>, IExpertClientAssociationViewModel
 {
+    private const string ClientResourceQualifiedName = "Components.ConsoleSaas.ExpertClientAssociation.ExpertClientAssociation";
+
     private readonly IConsoleSaasService _consoleSaasService;
 
     public ExpertClientAssociationViewModel(IConsoleSaasService consoleSaasService)
@@ -44,12 +47,17 @@ public class ExpertClientAssociationViewModel : RequestFormViewModelBase<ClientM
 
     public event Func<ClientModel, Task>? ClientAssociationSent;
 
+    [LocalizedRequired("FieldCompanyNameMandatory", ClientResourceQualifiedName)]
     public string? CompanyName { get => Model.CompanyName; set => Model.CompanyName = value; }
 
+    [LocalizedRequired("FieldFirstNameMandatory", ClientResourceQualifiedName)]
     public string? FirstName { get => Model.FirstName; set => Model.FirstName = value; }
 
+    [LocalizedRequired("FieldLastNameMandatory", ClientResourceQualifiedName)]
     public string? LastName { get => Model.LastName; set => Model.LastName = value; }
 
+    [LocalizedRequired("FieldEmailMandatory", ClientResourceQualifiedName)]
+    [LocalizedEmail("FieldEmailInvalid", ClientResourceQualifiedName)]
     public string? Email { get => Model.Email; set => Model.Email = value; }
 
     public string? Software { get => Model.Software; set => Model.Software = value; }

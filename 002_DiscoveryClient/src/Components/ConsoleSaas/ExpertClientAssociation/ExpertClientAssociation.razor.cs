@@ -160,23 +160,27 @@ public partial class ExpertClientAssociation : ViewBase<IExpertClientAssociation
         builder.OpenComponent<Spacer3>(5);
         builder.AddAttribute(6, "Vertical", true);
         builder.CloseComponent();
-        RenderField(builder, 10, "CompanyName", () => ViewModel.CompanyName, v => ViewModel.CompanyName = v);
-        RenderField(builder, 20, "FirstName", () => ViewModel.FirstName, v => ViewModel.FirstName = v);
-        RenderField(builder, 30, "LastName", () => ViewModel.LastName, v => ViewModel.LastName = v);
-        RenderField(builder, 40, "Email", () => ViewModel.Email, v => ViewModel.Email = v);
+        RenderField(builder, 10, "CompanyName", () => ViewModel.CompanyName, v => ViewModel.CompanyName = v, true);
+        RenderField(builder, 20, "FirstName", () => ViewModel.FirstName, v => ViewModel.FirstName = v, true);
+        RenderField(builder, 30, "LastName", () => ViewModel.LastName, v => ViewModel.LastName = v, true);
+        RenderField(builder, 40, "Email", () => ViewModel.Email, v => ViewModel.Email = v, true);
         RenderField(builder, 50, "Software", () => ViewModel.Software, v => ViewModel.Software = v);
         RenderField(builder, 60, "ClientLicenceNumber", () => ViewModel.ClientLicenceNumber, v => ViewModel.ClientLicenceNumber = v);
+        builder.OpenElement(70, "div");
+        builder.AddAttribute(71, "class", "mandatory-field align-mandatory");
+        builder.AddContent(72, Loc["MandatoryFields"].Value);
+        builder.CloseElement();
         builder.CloseElement();
     }
 
-    private void RenderField(RenderTreeBuilder builder, int sequence, string name, System.Linq.Expressions.Expression<Func<string>> field, Action<string?> setValue)
+    private void RenderField(RenderTreeBuilder builder, int sequence, string name, System.Linq.Expressions.Expression<Func<string>> field, Action<string?> setValue, bool required = false)
     {
         builder.OpenRegion(sequence);
         builder.OpenElement(0, "div");
         builder.AddAttribute(1, "class", "text");
         builder.OpenComponent<DiscoveryInputText>(2);
         builder.AddAttribute(3, "Id", InputHelper.CreateId(name, null));
-        builder.AddAttribute(4, "Label", Loc[name].Value);
+        builder.AddAttribute(4, "Label", required ? $"{Loc[name]} *" : Loc[name].Value);
         builder.AddAttribute(5, "Value", field.Compile()());
         builder.AddAttribute(6, "ValueChanged", EventCallback.Factory.Create<string?>(this, setValue));
         builder.AddAttribute(7, "ValueExpression", field);
