@@ -140,7 +140,7 @@ public class ContactsTests(WebApplicationFactory<Program> factory) : IClassFixtu
         using var client = ServerSignIn.ApiClient(factory, (await ServerSignIn.SignInAsync(factory, Client)).AccessToken);
         using var reseller = ServerSignIn.ApiClient(factory, (await ServerSignIn.SignInAsync(factory, "julien.petit@informatique-petit.test")).AccessToken);
 
-        Assert.Equal(new Dictionary<string, string> { ["500101"] = "500101 - GC-DESK" }, await client.GetFromJsonAsync<Dictionary<string, string>>("api/v1/appointments/licences/CLI001"));
+        Assert.Equal(new Dictionary<string, string> { ["500101"] = "500101 - GC-DESK", ["500102"] = "500102 - CPTA-DESK" }, await client.GetFromJsonAsync<Dictionary<string, string>>("api/v1/appointments/licences/CLI001"));
         Assert.Equal(HttpStatusCode.Forbidden, (await client.GetAsync("api/v1/appointments/isPremium/EXP001")).StatusCode);
         Assert.Equal("FR", await client.GetFromJsonAsync<string>("api/v1/appointments/countrybylicences/500101-999"));
         Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync("api/v1/appointments/countrybylicences/999")).StatusCode);

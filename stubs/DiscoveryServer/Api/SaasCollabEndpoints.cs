@@ -46,10 +46,10 @@ public static class SaasCollabEndpoints
                 ? Results.Ok(store.UsersOfTier(pcfCode).Select(u => store.ToFolderAccessDto(u, folder)).ToList())
                 : Results.BadRequest()));
 
-        // The seat holders of the signed-in expert or reseller, each with whether they have the client's folder.
+        // The seat holders of the folder tier's expert or reseller (asked by that expert or by the tier itself), each with whether they have the folder.
         saas.MapGet("/folders/{folderId:int}/collabs/expert/{pcfCode}/{clientPcfCode?}", (int folderId, string pcfCode, HttpContext context, DataStore store) =>
             OnFolder(store, context, folderId, folder => DataStore.SameTier(store.CurrentUser(context)?.User.PcfCode, pcfCode)
-                ? Results.Ok(store.UsersOfTier(pcfCode).Where(u => store.HoldsSaasSeat(u.User.Email)).Select(u => store.ToFolderAccessDto(u, folder)).ToList())
+                ? Results.Ok(store.UsersOfTier(store.FindTier(folder.PcfCode)?.ExpertPcfCode ?? pcfCode).Where(u => store.HoldsSaasSeat(u.User.Email)).Select(u => store.ToFolderAccessDto(u, folder)).ToList())
                 : Results.StatusCode(StatusCodes.Status403Forbidden)));
 
         // The folders of one licence, each with whether the collaborator has it.
