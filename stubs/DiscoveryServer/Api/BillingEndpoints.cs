@@ -64,12 +64,12 @@ public static class BillingEndpoints
                 ? Results.File(Pdf(Lines(new[] { credit })), "application/pdf", $"{number}.pdf")
                 : Results.NotFound()));
 
-        // 204 when the tier has no card or no bank details.
+        // 204 when the tier has no card; empty bank details when it has none (IbanModule reads them at once).
         api.MapGet("/creditcard/{pcfCode}", (string pcfCode, HttpRequest request, DataStore store) =>
             Own(store, request, pcfCode, () => store.PaymentDetailsOf(pcfCode)?.CreditCard is { } card ? Results.Ok(card) : Results.NoContent()));
 
         api.MapGet("/iban/{pcfCode}", (string pcfCode, HttpRequest request, DataStore store) =>
-            Own(store, request, pcfCode, () => store.PaymentDetailsOf(pcfCode)?.Iban is { } iban ? Results.Ok(iban) : Results.NoContent()));
+            Own(store, request, pcfCode, () => Results.Ok(store.PaymentDetailsOf(pcfCode)?.Iban ?? new IbanDto())));
 
         api.MapPut("/iban", (IbanUpdateDto dto, HttpRequest request, DataStore store) =>
             Own(store, request, dto.PcfCode, () =>
