@@ -2,6 +2,7 @@ using Discovery.BusinessLogic.Extensions;
 using Discovery.BusinessLogic.Attributes;
 using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Services;
+using Discovery.BusinessLogic.Services.PhoneService;
 using Discovery.ViewModels.Forms;
 using ZalnoMex.Blazor.MVVM;
 
@@ -39,12 +40,14 @@ public class ContactInformationsViewModel : FormViewModelBase<UserModel>, IConta
 
     private readonly IUserService _userService;
     private readonly ILoginService _loginService;
+    private readonly IPhoneService _phoneService;
     private UserModel _saved = new();
 
-    public ContactInformationsViewModel(IUserService userService, ILoginService loginService)
+    public ContactInformationsViewModel(IUserService userService, ILoginService loginService, IPhoneService phoneService)
     {
         _userService = userService;
         _loginService = loginService;
+        _phoneService = phoneService;
         Model = new UserModel();
     }
 
@@ -128,9 +131,10 @@ public class ContactInformationsViewModel : FormViewModelBase<UserModel>, IConta
         this.RefreshWithParents();
     }
 
-    private static bool SameContact(UserModel a, UserModel b)
+    // The phone input hands back E.164 ("+33140000301") where the contact may hold another form.
+    private bool SameContact(UserModel a, UserModel b)
         => Same(a.Civility, b.Civility) && Same(a.LastName, b.LastName) && Same(a.FirstName, b.FirstName)
-           && Same(a.ProfessionalPhoneNumber, b.ProfessionalPhoneNumber);
+           && _phoneService.IsSame(a.ProfessionalPhoneNumber!, b.ProfessionalPhoneNumber!);
 
     private static bool Same(string? a, string? b) => (a ?? string.Empty).Trim() == (b ?? string.Empty).Trim();
 }
