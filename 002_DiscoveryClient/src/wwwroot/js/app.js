@@ -598,6 +598,8 @@
     window.startTutorial = function (managerRef, options, navigationInfos, startStep) {
         const steps = (options && (options.steps || options.Steps)) || [];
         if (!steps.length) {
+            // Nothing to show for this profile: the manager still hears that the tour is over.
+            callRef(managerRef, 'OnIntroJsExit', 0, '', false);
             return;
         }
         endTutorial(false);
