@@ -203,19 +203,19 @@
         });
     };
 
-    // Full-page components (Unauthorized, Page404) learn when their background and size change.
+    // Full-page components (Unauthorized, Page404) learn when their background (their <img>) has loaded
+    // (never, when it is missing) and when their size changes.
     window.registerFullPageComponent = function (dotNetRef, container) {
         if (!container) {
             return;
         }
-        const image = getComputedStyle(container).backgroundImage;
-        const match = /url\(["']?([^"')]+)["']?\)/.exec(image || '');
-        if (match) {
+        const background = container.querySelector('img.full-bg-img');
+        const match = /url\(["']?([^"')]+)["']?\)/.exec(getComputedStyle(container).backgroundImage || '');
+        const src = background ? background.getAttribute('src') : match && match[1];
+        if (src) {
             const img = new Image();
             img.onload = () => callRef(dotNetRef, 'OnBackgroudImageLoaded');
-            img.src = match[1];
-        } else {
-            callRef(dotNetRef, 'OnBackgroudImageLoaded');
+            img.src = src;
         }
         if (window.ResizeObserver) {
             new ResizeObserver(() => callRef(dotNetRef, 'OnContainerResized')).observe(container);
