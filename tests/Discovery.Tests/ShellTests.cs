@@ -52,8 +52,8 @@ public class ShellTests(WebApplicationFactory<Program> factory) : IClassFixture<
             Assert.NotNull(layout.Find("#page-body"));
             Assert.NotNull(layout.Find("#Shared_NavMenu_PersonalInformations"));
             // Once the menu's policies are decided: the client's links for a client, the prospect's for a prospect.
-            Assert.Single(layout.FindAll(isClient ? "#Shared_NavMenu_Ressources_ClientNews" : "#Shared_NavMenu_Ressources_HelpCenter"));
-            Assert.Empty(layout.FindAll(isClient ? "#Shared_NavMenu_Ressources_HelpCenter" : "#Shared_NavMenu_Ressources_ClientNews"));
+            Assert.Single(layout.FindAll(isClient ? "#Shared_NavMenu_Assistance_HelpCenter" : "#Shared_NavMenu_Ressources_HelpCenter"));
+            Assert.Empty(layout.FindAll(isClient ? "#Shared_NavMenu_Ressources_HelpCenter" : "#Shared_NavMenu_Assistance_HelpCenter"));
             Assert.Equal(isClient, layout.FindAll("#Shared_NavMenu_Bills").Count == 1);
         }, TimeSpan.FromSeconds(10));
     }
