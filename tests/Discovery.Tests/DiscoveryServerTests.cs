@@ -30,7 +30,7 @@ public class DiscoveryServerTests(WebApplicationFactory<Program> factory) : ICla
         Assert.Equal("user-301", claims.GetProperty("sub").GetString());
         Assert.Equal("marc.leroy@cabinet-leroy.test", claims.GetProperty("email").GetString());
         Assert.Equal("Marc", claims.GetProperty("given_name").GetString());
-        Assert.Equal(new[] { "Admin", "Expert" }, claims.GetProperty("role").EnumerateArray().Select(r => r.GetString()));
+        Assert.Equal(new[] { "Discovery_Administrator", "Admin", "Expert" }, claims.GetProperty("role").EnumerateArray().Select(r => r.GetString()));
         Assert.Equal("EXP001", claims.GetProperty("pcfCode").GetString());
         Assert.Equal("301", claims.GetProperty("contactId").GetString());
         Assert.Equal("Expert", claims.GetProperty("tierType").GetString());
