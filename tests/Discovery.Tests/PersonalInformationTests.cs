@@ -1,6 +1,8 @@
 using System.Net;
 using System.Net.Http.Json;
 using Bunit;
+using Discovery.BusinessLogic.Models;
+using Discovery.BusinessLogic.Services;
 using Discovery.Client.Components.Modals;
 using Discovery.Client.Pages;
 using DiscoveryServer.Store;
@@ -37,6 +39,8 @@ public class PersonalInformationTests(WebApplicationFactory<Program> factory) : 
             Assert.Equal("Martin", page.Find("#LastName").GetAttribute("value"));
             Assert.Equal("5 Rue Mercière", page.Find("#AdrRue_2").GetAttribute("value"));
         }, TimeSpan.FromSeconds(10));
+        // Nothing typed yet: the phone input's E.164 form of the stored "+33 1 40 00 01 01" is no change.
+        Assert.True(page.FindAll("button").First(b => b.TextContent.Contains("SaveButtonText")).HasAttribute("disabled"));
 
         page.Find("#FirstName").Change("Claire-Anne");
         page.Find("#AdrRue_2").Change("30 Rue de la République");
@@ -52,6 +56,30 @@ public class PersonalInformationTests(WebApplicationFactory<Program> factory) : 
                 Assert.Equal("30 Rue de la République", Store.FindAddress("CLI001", "2")!.AdrRue);
             }
         }, TimeSpan.FromSeconds(20));
+    }
+
+    [Fact]
+    public async Task A_colleagues_page_shows_and_saves_the_contact_of_its_url_even_one_added_since_the_tier_loaded()
+    {
+        using var ctx = new PortalTestContext(factory).AddPolicies("PersonalInformationsPolicy");
+        await ctx.SignInAsync(Admin);
+        await ctx.WaitTiersLoadedAsync();
+        var added = await ctx.Services.GetRequiredService<ILoginService>().CreateUser(new UserModel
+        {
+            Civility = "MME", FirstName = "Alice", LastName = "Petitjean", Email = "alice.petitjean@boulangerie-martin.test", AllProfiles = ["Discovery_Sales"],
+        });
+
+        var page = ctx.Render<UserInformations>(p => p.Add(x => x.Page, "infos").Add(x => x.ContactId, added!.ContactId));
+        page.WaitForAssertion(() => Assert.Equal("Petitjean", page.Find("#LastName").GetAttribute("value")), TimeSpan.FromSeconds(10));
+        page.Find("#FirstName").Change("Alicia");
+        page.Find("#ProfessionalPhoneNumber").Change("0140000199");
+        await page.InvokeAsync(() => page.FindAll("button").First(b => b.TextContent.Contains("SaveButtonText")).Click());
+
+        page.WaitForAssertion(() =>
+        {
+            lock (Store.Sync) Assert.Equal("Alicia", Store.FindUserByContactId(added.ContactId)!.User.FirstName);
+        }, TimeSpan.FromSeconds(20));
+        lock (Store.Sync) Assert.StartsWith("Claire", Store.FindUserByContactId(101)!.User.FirstName);
     }
 
     [Fact]

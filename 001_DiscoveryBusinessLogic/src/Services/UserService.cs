@@ -108,7 +108,9 @@ public class UserService : IUserService
 
     /// <summary>
     /// 0 or the signed-in user's own contact selects the signed-in user; another id selects that
-    /// contact of the tier when the tier lists it. Returns the selected contact id.
+    /// contact of the tier. A contact that the loaded tier doesn't list (not loaded yet, or added
+    /// since) is known by its id alone until the web API gives it, which then raises the change.
+    /// Returns the selected contact id.
     /// </summary>
     public int SelectedContactId(int contactID)
     {
@@ -122,6 +124,11 @@ public class UserService : IUserService
         if (contact is not null)
         {
             CurrentUser = contact;
+        }
+        else if (_currentUser?.ContactId != contactID)
+        {
+            _currentUser = new UserModel { ContactId = contactID };
+            _ = LoadCurrentUserAsync();
         }
 
         return contactID;
@@ -181,6 +188,12 @@ public class UserService : IUserService
                 _loadingTask = null;
             }
         }
+    }
+
+    private async Task LoadCurrentUserAsync()
+    {
+        await using var scope = _scopeFactory.CreateAsyncScope();
+        await scope.ServiceProvider.GetRequiredService<ILoginService>().LoadCurrentUser();
     }
 
     private bool Set<T>(ref T field, T value, [CallerMemberName] string propertyName = "")
