@@ -83,6 +83,37 @@ public class PersonalInformationTests(WebApplicationFactory<Program> factory) : 
     }
 
     [Fact]
+    public async Task On_a_colleagues_page_the_mobile_phone_form_checks_and_changes_the_colleagues_own()
+    {
+        using var ctx = new PortalTestContext(factory).AddPolicies("PersonalInformationsPolicy");
+        await ctx.SignInAsync(Admin);
+        await ctx.WaitTiersLoadedAsync();
+        var page = ctx.Render(b =>
+        {
+            b.OpenComponent<ModalList>(0);
+            b.CloseComponent();
+            b.OpenComponent<UserInformations>(1);
+            b.AddAttribute(2, nameof(UserInformations.Page), "infos");
+            b.AddAttribute(3, nameof(UserInformations.ContactId), 103);
+            b.CloseComponent();
+        });
+        page.WaitForAssertion(() => Assert.Equal("Colin", page.Find("#LastName").GetAttribute("value")), TimeSpan.FromSeconds(10));
+
+        await page.InvokeAsync(() => page.Find("#CellPhoneNumber").Closest(".inputWithButton")!.QuerySelector("button")!.Click());
+        page.WaitForAssertion(() => page.Find(".modal-bg.visible #NewMobilePhone"));
+        page.Find(".modal-bg.visible #NewMobilePhone").Change("0611223344");
+        page.Find(".modal-bg.visible #ConfirmMobilePhone").Change("0611223344");
+        page.Find(".modal-bg.visible #MobileActualPassword").Change("demo1234");
+        await page.InvokeAsync(() => page.FindAll(".modal-bg.visible button").First(b => b.TextContent.Contains("Validate")).Click());
+
+        page.WaitForAssertion(() =>
+        {
+            lock (Store.Sync) Assert.Equal("+33611223344", Store.FindContact(103)!.TelM);
+        }, TimeSpan.FromSeconds(20));
+        lock (Store.Sync) Assert.Equal("+33 6 10 00 01 01", Store.FindContact(101)!.TelM);
+    }
+
+    [Fact]
     public async Task The_company_name_change_needs_its_documents_then_sends_them_with_a_ticket_and_the_request()
     {
         using var ctx = new PortalTestContext(factory).AddPolicies("PersonalInformationsPolicy");

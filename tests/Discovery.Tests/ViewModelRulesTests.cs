@@ -48,7 +48,7 @@ public class ViewModelRulesTests
         var provider = new ServiceCollection().BuildServiceProvider();
         var userService = new UserService(provider.GetRequiredService<IServiceScopeFactory>())
         {
-            AuthentifiedUser = new UserModel { Email = "old@example.test" }
+            CurrentUser = new UserModel { Email = "old@example.test" }
         };
         var loginService = new LoginService(new HttpService(new HttpClient(handler) { BaseAddress = new Uri("http://api.test/") }),
             userService, new LoggerService(NullLoggerFactory.Instance), new ErrorsService(), new Navigation(), new DesktopMediaQueries());

@@ -62,13 +62,14 @@ public static class AccountEndpoints
             }
         });
 
-        // The login e-mail; the confirmation goes to the new address.
+        // The login e-mail of the user whose password the form has just checked (the caller's own by
+        // default); the confirmation goes to the new address.
         users.MapPut("/email", (UpdateEmailDto dto, string? returnUrl, HttpContext context, DataStore store) =>
         {
             lock (store.Sync)
             {
-                var caller = store.CurrentUser(context);
-                if (caller is null)
+                var user = store.CurrentUser(context) is { } signedIn ? store.ProvenUserOf(signedIn) : null;
+                if (user is null)
                 {
                     return Results.Forbid();
                 }
@@ -79,14 +80,14 @@ public static class AccountEndpoints
                     return Results.BadRequest("Invalid e-mail.");
                 }
 
-                if (store.FindUserByEmail(email) is { } other && other != caller)
+                if (store.FindUserByEmail(email) is { } other && other != user)
                 {
                     return Results.Conflict();
                 }
 
-                var old = caller.User.Email ?? "";
-                caller.User.Email = email;
-                store.SyncContact(caller);
+                var old = user.User.Email ?? "";
+                user.User.Email = email;
+                store.SyncContact(user);
                 store.RecordMail(email, "Confirmation de votre nouvelle adresse e-mail", $"Votre identifiant de connexion est désormais {email}. Retour : {returnUrl}");
                 store.RecordMail(old, "Changement d'adresse e-mail", $"Votre identifiant de connexion a été remplacé par {email}.");
                 return Results.Ok();
@@ -123,12 +124,13 @@ public static class AccountEndpoints
             }
         });
 
+        // The mobile phone of the user whose password the form has just checked (the caller's own by default).
         users.MapPut("/tel", (UpdateMobilePhoneDto dto, HttpContext context, DataStore store) =>
         {
             lock (store.Sync)
             {
-                var caller = store.CurrentUser(context);
-                if (caller is null)
+                var user = store.CurrentUser(context) is { } signedIn ? store.ProvenUserOf(signedIn) : null;
+                if (user is null)
                 {
                     return Results.Forbid();
                 }
@@ -138,21 +140,30 @@ public static class AccountEndpoints
                     return Results.BadRequest("Invalid phone number.");
                 }
 
-                caller.User.CellPhoneNumber = dto.MobilePhone.Trim();
-                store.SyncContact(caller);
+                user.User.CellPhoneNumber = dto.MobilePhone.Trim();
+                store.SyncContact(user);
                 return Results.Ok();
             }
         });
 
-        // Only the signed-in user's own password can be checked.
+        // The signed-in user's own password, or an administrator's colleague's (the colleague's page).
         users.MapPost("/password/check", (ValidatePasswordDto dto, HttpContext context, DataStore store) =>
         {
             lock (store.Sync)
             {
                 var caller = store.CurrentUser(context);
-                return caller is null || caller.User.Id != dto.UserId
-                    ? Results.Forbid()
-                    : Results.Ok(caller.Password == dto.Password);
+                var user = store.FindUserById(dto.UserId);
+                if (caller is null || user is null || (user != caller && !(DataStore.IsAdmin(caller) && DataStore.SameTier(caller.User.PcfCode, user.User.PcfCode))))
+                {
+                    return Results.Forbid();
+                }
+
+                if (user.Password == dto.Password)
+                {
+                    store.ProvePassword(caller, user);
+                }
+
+                return Results.Ok(user.Password == dto.Password);
             }
         });
 

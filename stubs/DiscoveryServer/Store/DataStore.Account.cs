@@ -12,6 +12,17 @@ public partial class DataStore
 
     public static bool SameTier(string? a, string? b) => string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
 
+    /// <summary>
+    /// Per caller, the user whose current password the caller last proved (the security forms check
+    /// it before they save): the e-mail and mobile phone changes act on that user, once.
+    /// </summary>
+    private readonly Dictionary<string, string> _provenPasswords = new();
+
+    public void ProvePassword(StoredUser caller, StoredUser user) => _provenPasswords[caller.User.Id!] = user.User.Id!;
+
+    public StoredUser ProvenUserOf(StoredUser caller)
+        => _provenPasswords.Remove(caller.User.Id!, out var id) && FindUserById(id) is { } user ? user : caller;
+
     /// <summary>Copies the user's identity and phones to the tier's contact, so that both tell the same.</summary>
     public void SyncContact(StoredUser user)
     {

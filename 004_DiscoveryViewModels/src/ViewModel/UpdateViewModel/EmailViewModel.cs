@@ -7,7 +7,7 @@ using ZalnoMex.Blazor.MVVM;
 namespace Discovery.ViewModels.ViewModel.UpdateViewModel;
 
 /// <summary>
-/// Change of the signed-in user's login e-mail: the new address typed twice and the current
+/// Change of the page's contact's login e-mail (the user service's current user): the new address typed twice and the current
 /// password. The service mails a confirmation link; the address changes once it is followed.
 /// </summary>
 public interface IEmailViewModel : IViewModel<EmailModel>, IUpdateViewModel, IWithFormViewModel
@@ -37,7 +37,7 @@ public class EmailViewModel : FormViewModelBase<EmailModel>, IEmailViewModel
     {
         _userService = userService;
         _loginService = loginService;
-        Model = new EmailModel { ActualEmail = userService.AuthentifiedUser?.Email ?? string.Empty };
+        Model = new EmailModel { ActualEmail = userService.CurrentUser?.Email ?? string.Empty };
     }
 
     public string ActualEmail { get => Model.ActualEmail; set => Model.ActualEmail = value ?? string.Empty; }
@@ -53,7 +53,7 @@ public class EmailViewModel : FormViewModelBase<EmailModel>, IEmailViewModel
 
     public void Reset()
     {
-        Model = new EmailModel { ActualEmail = _userService.AuthentifiedUser?.Email ?? ActualEmail };
+        Model = new EmailModel { ActualEmail = _userService.CurrentUser?.Email ?? ActualEmail };
         EditContext?.ResetValidation();
         StateHasChanged();
     }
@@ -61,7 +61,7 @@ public class EmailViewModel : FormViewModelBase<EmailModel>, IEmailViewModel
     protected override async Task InitializeCoreAsync()
     {
         await _userService.WaitTiersLoadedTask;
-        ActualEmail = _userService.AuthentifiedUser?.Email ?? ActualEmail;
+        ActualEmail = _userService.CurrentUser?.Email ?? ActualEmail;
     }
 
     protected override async Task<bool> SaveCoreAsync()

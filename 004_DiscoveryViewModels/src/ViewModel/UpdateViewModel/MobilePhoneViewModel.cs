@@ -7,7 +7,7 @@ using ZalnoMex.Blazor.MVVM;
 namespace Discovery.ViewModels.ViewModel.UpdateViewModel;
 
 /// <summary>
-/// Change of the signed-in user's mobile phone: the new number typed twice and the current password.
+/// Change of the page's contact's mobile phone (the user service's current user): the new number typed twice and the current password.
 /// Once saved, the new number is the current one and the user service's users are read again.
 /// </summary>
 public interface IMobilePhoneViewModel : IViewModel<MobilePhoneModel>, IUpdateViewModel, IWithFormViewModel
@@ -37,7 +37,7 @@ public class MobilePhoneViewModel : FormViewModelBase<MobilePhoneModel>, IMobile
     {
         _userService = userService;
         _loginService = loginService;
-        Model = new MobilePhoneModel { ActualMobilePhone = userService.AuthentifiedUser?.CellPhoneNumber };
+        Model = new MobilePhoneModel { ActualMobilePhone = userService.CurrentUser?.CellPhoneNumber };
     }
 
     public string? ActualMobilePhone { get => Model.ActualMobilePhone; set => Model.ActualMobilePhone = value; }
@@ -62,7 +62,7 @@ public class MobilePhoneViewModel : FormViewModelBase<MobilePhoneModel>, IMobile
     protected override async Task InitializeCoreAsync()
     {
         await _userService.WaitTiersLoadedTask;
-        ActualMobilePhone = _userService.AuthentifiedUser?.CellPhoneNumber ?? ActualMobilePhone;
+        ActualMobilePhone = _userService.CurrentUser?.CellPhoneNumber ?? ActualMobilePhone;
     }
 
     protected override async Task<bool> SaveCoreAsync()
