@@ -78,6 +78,16 @@ public class ContactInformations
     private string InputTextDimensionClass => !MediaQueries.IsMobile ? "inline-block" : string.Empty;
     private string ReadonlyAlignmentDirectionClass=> !MediaQueries.IsMobile ? "flex-row" : "flex-col";
 
+    protected override void OnInitialized()
+    {
+        base.OnInitialized();
+        // Only the mobile layout renders the LoadingButton, as DisposeManagedResources expects.
+        if (MediaQueries.IsMobile)
+            LoadingButtonManager.SetupComponent(this);
+        ViewModel.SaveStart += ViewModel_SaveStart;
+        ViewModel.SaveEnd += ViewModel_SaveEnd;
+    }
+
     protected override void OnAfterRender(bool firstRender)
     {
         base.OnAfterRender(firstRender);

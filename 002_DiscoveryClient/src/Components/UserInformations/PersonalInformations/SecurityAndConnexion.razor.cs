@@ -29,7 +29,7 @@ namespace Discovery.Client.Components.UserInformations.PersonalInformations
         /// Id given to the mobile footer's LoadingButton; it must stay unique on the page because
         /// the save button is looked up by this value.
         /// </summary>
-        public const string SaveLoadingButtonId = "ED40GDE6-17C76-4FDD-94ED-E904E44452E1";
+        public const string SaveLoadingButtonId = "ED40GDE6-17C76-4FDD-94ED-E904E44452E2";
 
         #region Variables Blazor
 

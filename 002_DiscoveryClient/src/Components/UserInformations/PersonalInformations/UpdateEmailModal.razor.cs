@@ -25,6 +25,21 @@ public partial class UpdateEmailModal : ViewBase<IEmailViewModel, Discovery.Busi
     [CascadingParameter] private NavMenuMobileHandle NavMenuMobileHandle { get; set; }
     [CascadingParameter] private ErrorScrollerHandle ErrorScrollerHandle { get; set; }
 
+    protected override void OnInitialized()
+    {
+        base.OnInitialized();
+        LoadingButtonManager.SetupComponent(this);
+        ViewModel.SaveStart += ViewModel_SaveStart;
+        ViewModel.SaveEnd += ViewModel_SaveEnd;
+    }
+
+    protected override void DisposeManagedResources()
+    {
+        LoadingButtonManager.DisposeComponent(this);
+        ViewModel.SaveStart -= ViewModel_SaveStart;
+        ViewModel.SaveEnd -= ViewModel_SaveEnd;
+    }
+
     private void ViewModel_SaveStart()
     {
         SaveStart?.Invoke();
