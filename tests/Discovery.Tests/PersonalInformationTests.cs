@@ -86,15 +86,7 @@ public class PersonalInformationTests(WebApplicationFactory<Program> factory) : 
         using var ctx = new PortalTestContext(factory).AddPolicies("PersonalInformationsPolicy");
         await ctx.SignInAsync(Admin);
         await ctx.WaitTiersLoadedAsync();
-        var page = ctx.Render(b =>
-        {
-            b.OpenComponent<ModalList>(0);
-            b.CloseComponent();
-            b.OpenComponent<UserInformations>(1);
-            b.AddAttribute(2, nameof(UserInformations.Page), "infos");
-            b.AddAttribute(3, nameof(UserInformations.ContactId), 103);
-            b.CloseComponent();
-        });
+        var page = RenderInfos(ctx, 103);
         page.WaitForAssertion(() => Assert.Equal("Colin", page.Find("#LastName").GetAttribute("value")), TimeSpan.FromSeconds(10));
 
         await page.InvokeAsync(() => page.Find("#CellPhoneNumber").Closest(".inputWithButton")!.QuerySelector("button")!.Click());
@@ -117,15 +109,7 @@ public class PersonalInformationTests(WebApplicationFactory<Program> factory) : 
         using var ctx = new PortalTestContext(factory).AddPolicies("PersonalInformationsPolicy");
         await ctx.SignInAsync(Admin);
         await ctx.WaitTiersLoadedAsync();
-        var page = ctx.Render(b =>
-        {
-            b.OpenComponent<ModalList>(0);
-            b.CloseComponent();
-            b.OpenComponent<UserInformations>(1);
-            b.AddAttribute(2, nameof(UserInformations.Page), "infos");
-            b.AddAttribute(3, nameof(UserInformations.ContactId), 101);
-            b.CloseComponent();
-        });
+        var page = RenderInfos(ctx, 101);
         page.WaitForAssertion(() => page.Find("[data-tutorial=updateCompanyNameBtn]"), TimeSpan.FromSeconds(10));
         await page.InvokeAsync(() => page.Find("[data-tutorial=updateCompanyNameBtn]").Click());
         page.WaitForAssertion(() => page.Find(".modal-bg.visible #CompanyType_Enterprise"));
@@ -151,4 +135,14 @@ public class PersonalInformationTests(WebApplicationFactory<Program> factory) : 
             Assert.Equal(["kbis-ancien.pdf", "kbis-nouveau.pdf"], Store.Data.Files.Where(f => f.GroupKey == ticket.Field("GroupKey")).Select(f => f.FileName).Order());
         }
     }
+
+    private static IRenderedComponent<Microsoft.AspNetCore.Components.IComponent> RenderInfos(PortalTestContext ctx, int contactId) => ctx.Render(b =>
+    {
+        b.OpenComponent<ModalList>(0);
+        b.CloseComponent();
+        b.OpenComponent<UserInformations>(1);
+        b.AddAttribute(2, nameof(UserInformations.Page), "infos");
+        b.AddAttribute(3, nameof(UserInformations.ContactId), contactId);
+        b.CloseComponent();
+    });
 }

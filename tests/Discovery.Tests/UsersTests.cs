@@ -30,13 +30,7 @@ public class UsersTests(WebApplicationFactory<Program> factory) : IClassFixture<
         await ctx.SignInAsync(Admin);
         await ctx.WaitTiersLoadedAsync();
 
-        var page = ctx.Render(b =>
-        {
-            b.OpenComponent<ModalList>(0);
-            b.CloseComponent();
-            b.OpenComponent<Users>(1);
-            b.CloseComponent();
-        });
+        var page = RenderUsers(ctx);
         page.WaitForAssertion(() =>
         {
             Assert.Contains("theo.bonnet@boulangerie-martin.test", page.Markup);
@@ -90,13 +84,7 @@ public class UsersTests(WebApplicationFactory<Program> factory) : IClassFixture<
         using var ctx = new PortalTestContext(factory);
         await ctx.SignInAsync(Admin);
         await ctx.WaitTiersLoadedAsync();
-        var page = ctx.Render(b =>
-        {
-            b.OpenComponent<ModalList>(0);
-            b.CloseComponent();
-            b.OpenComponent<Users>(1);
-            b.CloseComponent();
-        });
+        var page = RenderUsers(ctx);
         page.WaitForAssertion(() => Assert.Contains("theo.bonnet@boulangerie-martin.test", page.Markup), TimeSpan.FromSeconds(10));
 
         await page.InvokeAsync(() => page.Find("button[data-tutorial]").Click());
@@ -122,13 +110,7 @@ public class UsersTests(WebApplicationFactory<Program> factory) : IClassFixture<
         ctx.Configuration["Delivery"] = "Development_576460750155939839";
         await ctx.SignInAsync(Admin);
         await ctx.WaitTiersLoadedAsync();
-        var page = ctx.Render(b =>
-        {
-            b.OpenComponent<ModalList>(0);
-            b.CloseComponent();
-            b.OpenComponent<Users>(1);
-            b.CloseComponent();
-        });
+        var page = RenderUsers(ctx);
         page.WaitForAssertion(() => Assert.Contains("theo.bonnet@boulangerie-martin.test", page.Markup), TimeSpan.FromSeconds(10));
 
         await page.InvokeAsync(() => page.Find("button[data-tutorial]").Click());
@@ -183,6 +165,14 @@ public class UsersTests(WebApplicationFactory<Program> factory) : IClassFixture<
             lock (Store.Sync) Assert.Equal(["Discovery_Sales"], Store.FindUserByContactId(102)!.User.Roles);
         }, TimeSpan.FromSeconds(10));
     }
+
+    private static IRenderedComponent<Microsoft.AspNetCore.Components.IComponent> RenderUsers(PortalTestContext ctx) => ctx.Render(b =>
+    {
+        b.OpenComponent<ModalList>(0);
+        b.CloseComponent();
+        b.OpenComponent<Users>(1);
+        b.CloseComponent();
+    });
 
     private static AngleSharp.Dom.IElement Row(IRenderedComponent<Microsoft.AspNetCore.Components.IComponent> page, string text)
         => page.FindAll("tr.datagrid-row").First(r => r.InnerHtml.Contains(text));
