@@ -100,13 +100,14 @@ public class ActivityTests(WebApplicationFactory<Program> factory) : IClassFixtu
 
         await page.InvokeAsync(() => row().QuerySelector("button, a")!.Click());
         var modal = () => page.FindAll(".modal-bg").First(m => m.TextContent.Contains("AssignementModalTitle"));
+        page.WaitForAssertion(() => modal());
         await page.InvokeAsync(() => modal().QuerySelectorAll("button").First(b => b.TextContent == "Confirm").Click());
         page.WaitForAssertion(() => Assert.Contains("FieldContactMandatory", modal().TextContent));
         await page.InvokeAsync(() => modal().QuerySelectorAll(".datalist .option").First(o => o.TextContent == user).MouseDown());
         await page.InvokeAsync(() => modal().QuerySelectorAll("button").First(b => b.TextContent == "Confirm").Click());
 
         page.WaitForAssertion(() => Assert.Contains(user, row().TextContent), TimeSpan.FromSeconds(10));
-        Assert.Contains("AssignementValidatedTitle", page.Markup);
+        page.WaitForAssertion(() => Assert.Contains("AssignementValidatedTitle", page.Markup));
         lock (Store.Sync)
         {
             var stored = Store.Data.TrainingCourses.Single(c => c.Course.TierServiceId == course);

@@ -48,8 +48,15 @@ public class ContactsTests(WebApplicationFactory<Program> factory) : IClassFixtu
 
     private static IElement Modal(IRenderedComponent<IComponent> page) => page.Find(".modal-bg.visible");
 
+    /// <summary>Clicks a button of the page, which opens its form, or of the form given.</summary>
     private static async Task ClickAsync(IRenderedComponent<IComponent> page, string text, IElement? within = null)
-        => await page.InvokeAsync(() => (within?.QuerySelectorAll("button") ?? page.FindAll("button")).First(b => b.TextContent.Trim() == text).Click());
+    {
+        await page.InvokeAsync(() => (within?.QuerySelectorAll("button") ?? page.FindAll("button")).First(b => b.TextContent.Trim() == text).Click());
+        if (within is null)
+        {
+            page.WaitForElement(".modal-bg.visible");
+        }
+    }
 
     private static async Task ConfirmAsync(IRenderedComponent<IComponent> page, string expected)
     {

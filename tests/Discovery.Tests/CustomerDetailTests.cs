@@ -61,14 +61,18 @@ public class CustomerDetailTests(WebApplicationFactory<Program> factory) : IClas
         page.WaitForAssertion(() => Assert.Contains("v12.0.0", Card().QuerySelector(".last-version")!.TextContent), TimeSpan.FromSeconds(10));
 
         await page.InvokeAsync(() => Card().QuerySelector(".toggle-switch input")!.Change(true));
-        lock (Store.Sync)
+        page.WaitForAssertion(() =>
         {
-            Assert.True(Store.PartnerCustomer("RVD001", "RVC001")!.Licences.Single(l => l.LicenceNumber == 520001).HasNewVersionDownloadLock);
-            Assert.Equal(1, Store.QuickAccessCards("RVD001").CustomerAlert);
-        }
+            lock (Store.Sync)
+            {
+                Assert.True(Store.PartnerCustomer("RVD001", "RVC001")!.Licences.Single(l => l.LicenceNumber == 520001).HasNewVersionDownloadLock);
+                Assert.Equal(1, Store.QuickAccessCards("RVD001").CustomerAlert);
+            }
+        });
 
         // The link of the latest version: without a message the form stays open.
         await page.InvokeAsync(() => Card().QuerySelectorAll("button").First(b => b.TextContent.Contains("SendDownloadLink")).Click());
+        page.WaitForElement(".modal-bg.visible .modal-footer button");
         await Confirm(page, "SendDownloadLinkModalConfirm");
         page.WaitForAssertion(() => Assert.Contains("SendDownloadLinkModalMessageMandatory", page.Find(".modal-bg.visible").TextContent));
         await page.InvokeAsync(() => page.Find(".modal-bg.visible textarea").Change("Voici la version 12."));
@@ -83,6 +87,7 @@ public class CustomerDetailTests(WebApplicationFactory<Program> factory) : IClas
         }
 
         await page.InvokeAsync(() => Card().QuerySelector("#licensesServices_softwareAndServices_customerManageOffer")!.Click());
+        page.WaitForElement(".modal-bg.visible .option");
         await page.InvokeAsync(() => page.FindAll(".modal-bg.visible .option").First(o => o.TextContent == "ManageSoftwareChoiceEnum_ChangeOffer").MouseDown());
         await Confirm(page, "Confirm");
         page.WaitForAssertion(() => Assert.Contains("CustomerManageSoftwareValidatedText", page.Markup), TimeSpan.FromSeconds(10));
@@ -101,6 +106,7 @@ public class CustomerDetailTests(WebApplicationFactory<Program> factory) : IClas
         Assert.Contains("anne.blanc@menuiserie-blanc.test", page.Markup);
 
         await page.InvokeAsync(() => page.FindAll("button").First(b => b.TextContent.Contains("ClientUpdateCtaText")).Click());
+        page.WaitForElement(".modal-bg.visible .modal-footer button");
         await Confirm(page, "Confirm");
         page.WaitForAssertion(() => Assert.Contains("FieldContactUpdateMessageMandatory", page.Find(".modal-bg.visible").TextContent));
         await page.InvokeAsync(() => page.Find(".modal-bg.visible textarea").Change("Nouvelle adresse : 4 quai de la Fosse"));
@@ -128,6 +134,7 @@ public class CustomerDetailTests(WebApplicationFactory<Program> factory) : IClas
         page.WaitForAssertion(() => Assert.Equal(2, page.FindAll("tr.datagrid-row").Count(r => r.TextContent.Contains("en ligne"))), TimeSpan.FromSeconds(10));
 
         await page.InvokeAsync(() => page.FindAll("button").First(b => b.TextContent.Contains("CreateTrialVersion")).Click());
+        page.WaitForElement(".modal-bg.visible #Radio_Saas");
         var inputs = () => page.FindAll(".modal-bg.visible .discovery-input > input[type=text]");
         await page.InvokeAsync(() => inputs()[0].Change("Boutique Lenoir"));
         await page.InvokeAsync(() => inputs()[1].Change("jeanne.lenoir@"));

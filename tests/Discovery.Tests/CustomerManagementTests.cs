@@ -55,6 +55,7 @@ public class CustomerManagementTests(WebApplicationFactory<Program> factory) : I
 
         // Detach Quincaillerie Dumas: without a reason the modal stays open, with one a ticket is filed.
         await page.InvokeAsync(() => Row(page, "Boulangerie Martin").QuerySelector("td.datagrid-select input")!.Change(false));
+        page.WaitForElement(".sub-header .datalist .option[value=Unlink]");
         await page.InvokeAsync(() => page.Find(".sub-header .datalist .option[value=Unlink]").Click());
         AngleSharp.Dom.IElement Detach() => page.FindAll(".modal-bg.visible").Single(m => m.QuerySelector(".dcmc-inputs") is not null);
         page.WaitForAssertion(() => Detach());

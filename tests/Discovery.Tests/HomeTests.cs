@@ -62,9 +62,12 @@ public class HomeTests(WebApplicationFactory<Program> factory) : IClassFixture<W
         page.WaitForAssertion(() => Assert.Equal(Link, ctx.JSInterop.VerifyInvoke("basicBrowserDownload").Arguments[0]), TimeSpan.FromSeconds(10));
         Assert.Contains("The new release of your software is available", page.Markup);
         // A prospect: the help centre only.
-        Assert.Equal("QuickAccess", page.Find(".bottom-part h2").TextContent);
-        Assert.Single(page.FindAll(".quick-access a"));
-        lock (Store.Sync) Assert.Equal(clicks + 1, Store.FindDemoLink(Prospect, ValidHash)!.Clicks.Count);
+        page.WaitForAssertion(() =>
+        {
+            Assert.Equal("QuickAccess", page.Find(".bottom-part h2").TextContent);
+            Assert.Single(page.FindAll(".quick-access a"));
+            lock (Store.Sync) Assert.Equal(clicks + 1, Store.FindDemoLink(Prospect, ValidHash)!.Clicks.Count);
+        });
         ctx.JSInterop.VerifyInvoke("startTutorial");
     }
 

@@ -96,6 +96,7 @@ public class MySoftwareTests(WebApplicationFactory<Program> factory) : IClassFix
 
         // The computers block asks for more computers: its request carries that reason.
         await page.InvokeAsync(() => page.Find("#softwareDetail_softwareSetup_EditComputerNumber").Click());
+        page.WaitForElement(".modal-bg.visible .modal-footer button");
         await confirm();
         page.WaitForAssertion(() => Assert.Contains("ManageSoftwareValidatedTitle", page.Find(".modal-bg.visible").TextContent), TimeSpan.FromSeconds(10));
         lock (Store.Sync)

@@ -46,18 +46,18 @@ public class OnlineBackupTests(WebApplicationFactory<Program> factory) : IClassF
         Assert.Equal(new[] { "88", "12" }, page.FindAll("progress").Select(p => p.GetAttribute("value")));
 
         rows()[0].QuerySelectorAll(".grid-btns .icon.clickable")[0].Click();
-        page.Find(".modal-content input").Input("Clôture janvier 2025");
+        page.WaitForElement(".modal-content input", TimeSpan.FromSeconds(5)).Input("Clôture janvier 2025");
         page.Find(".modal-content input").Change("Clôture janvier 2025");
         page.FindAll(".modal-footer button").First(b => b.TextContent.Contains("Confirm")).Click();
         page.WaitForAssertion(() => Assert.Contains("Clôture janvier 2025", rows()[0].TextContent), TimeSpan.FromSeconds(10));
         // A blank name is refused: the dialog opened again shows the name kept.
         rows()[0].QuerySelectorAll(".grid-btns .icon.clickable")[0].Click();
-        page.Find(".modal-content input").Input("");
+        page.WaitForElement(".modal-content input", TimeSpan.FromSeconds(5)).Input("");
         page.Find(".modal-content input").Change("");
         page.FindAll(".modal-footer button").First(b => b.TextContent.Contains("Confirm")).Click();
         page.WaitForAssertion(() => Assert.Empty(page.FindAll(".modal-bg.visible")), TimeSpan.FromSeconds(10));
         rows()[0].QuerySelectorAll(".grid-btns .icon.clickable")[0].Click();
-        Assert.Equal("Clôture janvier 2025", page.Find(".modal-content input").GetAttribute("value"));
+        page.WaitForAssertion(() => Assert.Equal("Clôture janvier 2025", page.Find(".modal-content input").GetAttribute("value")), TimeSpan.FromSeconds(5));
         page.FindAll(".modal-footer button").First(b => b.TextContent.Contains("Cancel")).Click();
 
         rows()[4].QuerySelectorAll(".grid-btns .icon.clickable")[1].Click();

@@ -36,7 +36,7 @@ public class PersonalInformationTests(WebApplicationFactory<Program> factory) : 
         {
             Assert.Equal("Martin", page.Find("#LastName").GetAttribute("value"));
             Assert.Equal("5 Rue Mercière", page.Find("#AdrRue_2").GetAttribute("value"));
-        }, TimeSpan.FromSeconds(10));
+        }, TimeSpan.FromSeconds(20));
         // Nothing typed yet: the phone input's E.164 form of the stored "+33 1 40 00 01 01" is no change.
         Assert.True(page.FindAll("button").First(b => b.TextContent.Contains("SaveButtonText")).HasAttribute("disabled"));
 
@@ -68,7 +68,12 @@ public class PersonalInformationTests(WebApplicationFactory<Program> factory) : 
         });
 
         var page = ctx.Render<UserInformations>(p => p.Add(x => x.Page, "infos").Add(x => x.ContactId, added!.ContactId));
-        page.WaitForAssertion(() => Assert.Equal("Petitjean", page.Find("#LastName").GetAttribute("value")), TimeSpan.FromSeconds(10));
+        // The desktop button saves every section: the addresses are loaded before it is clicked.
+        page.WaitForAssertion(() =>
+        {
+            Assert.Equal("Petitjean", page.Find("#LastName").GetAttribute("value"));
+            Assert.False(string.IsNullOrEmpty(page.Find("#AdrRue_2").GetAttribute("value")));
+        }, TimeSpan.FromSeconds(20));
         page.Find("#FirstName").Change("Alicia");
         page.Find("#ProfessionalPhoneNumber").Change("0140000199");
         await page.InvokeAsync(() => page.FindAll("button").First(b => b.TextContent.Contains("SaveButtonText")).Click());
@@ -88,6 +93,8 @@ public class PersonalInformationTests(WebApplicationFactory<Program> factory) : 
         await ctx.WaitTiersLoadedAsync();
         var page = RenderInfos(ctx, 103);
         page.WaitForAssertion(() => Assert.Equal("Colin", page.Find("#LastName").GetAttribute("value")), TimeSpan.FromSeconds(10));
+        // The dialog gets its options on the render after the first one.
+        page.WaitForAssertion(() => Assert.Contains("MobilePhone_Update_Title", page.Markup));
 
         await page.InvokeAsync(() => page.Find("#CellPhoneNumber").Closest(".inputWithButton")!.QuerySelector("button")!.Click());
         page.WaitForAssertion(() => page.Find(".modal-bg.visible #NewMobilePhone"));

@@ -95,6 +95,9 @@ public sealed class PortalTestContext : BunitContext
 
     private readonly WebApplicationFactory<Program> _factory;
 
+    /// <summary>Waits without their own timeout allow for a slow machine running the server stand-in and the page together.</summary>
+    static PortalTestContext() => DefaultWaitTimeout = TimeSpan.FromSeconds(10);
+
     public PortalTestContext(WebApplicationFactory<Program> factory)
     {
         _factory = factory;

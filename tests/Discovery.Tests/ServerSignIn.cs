@@ -5,6 +5,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.AspNetCore.Mvc.Testing.Handlers;
 using Xunit;
 
 namespace Discovery.Tests;
@@ -67,10 +68,14 @@ public static class ServerSignIn
         return (accessToken, JsonDocument.Parse(await userInfo.Content.ReadAsStringAsync()).RootElement);
     }
 
-    /// <summary>A client of the server that sends the access token as bearer.</summary>
+    /// <summary>
+    /// A client of the server that sends the access token as bearer. As the browser's fetch, it
+    /// reads each whole response before handing it on, so code reading a stream without awaiting
+    /// doesn't wait on the in-memory server from the renderer's thread.
+    /// </summary>
     public static HttpClient ApiClient(WebApplicationFactory<Program> factory, string accessToken)
     {
-        var client = factory.CreateClient();
+        var client = factory.CreateDefaultClient(new RedirectHandler(), new CookieContainerHandler(), new BufferedResponseHandler());
         client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
         return client;
     }
@@ -87,5 +92,15 @@ public static class ServerSignIn
     {
         var part = jwt.Split('.')[1].Replace('-', '+').Replace('_', '/');
         return JsonDocument.Parse(Convert.FromBase64String(part.PadRight(part.Length + (4 - part.Length % 4) % 4, '='))).RootElement;
+    }
+
+    private sealed class BufferedResponseHandler : DelegatingHandler
+    {
+        protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        {
+            var response = await base.SendAsync(request, cancellationToken);
+            await response.Content.LoadIntoBufferAsync(cancellationToken);
+            return response;
+        }
     }
 }

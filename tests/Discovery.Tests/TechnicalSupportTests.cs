@@ -50,7 +50,7 @@ public class TechnicalSupportTests(WebApplicationFactory<Program> factory) : ICl
         page.WaitForAssertion(() => modal("ProductsReferencesTitle").QuerySelector(".license-input input")!.Input("Boul"), TimeSpan.FromSeconds(10));
         page.WaitForAssertion(() => Assert.Contains("500101", page.Find(".license-input .option").TextContent), TimeSpan.FromSeconds(10));
         await page.InvokeAsync(() => page.Find(".license-input .option").MouseDown());
-        page.Find(".webkey-input input").Change("CW1234");
+        page.WaitForAssertion(() => page.Find(".webkey-input input").Change("CW1234"));
         validate();
         page.WaitForAssertion(() => page.Find(".email-input input").Change("claire.martin@boulangerie-martin.test"), TimeSpan.FromSeconds(10));
         validate();
@@ -79,7 +79,7 @@ public class TechnicalSupportTests(WebApplicationFactory<Program> factory) : ICl
         var button = (string text) => page.FindAll(".buttons.active button").First(b => b.TextContent == text);
 
         await page.InvokeAsync(() => button("Validate").Click());
-        Assert.Equal("MandatoryLicenseMessage", page.Find(".invalide-message").TextContent);
+        page.WaitForAssertion(() => Assert.Equal("MandatoryLicenseMessage", page.Find(".invalide-message").TextContent));
         await page.InvokeAsync(() => page.Find(".license-input input").Input("Boul"));
         page.WaitForAssertion(() => Assert.Contains("500101", page.Find(".license-input .option").TextContent), TimeSpan.FromSeconds(10));
         await page.InvokeAsync(() => page.Find(".license-input .option").MouseDown());

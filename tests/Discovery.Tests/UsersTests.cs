@@ -53,7 +53,7 @@ public class UsersTests(WebApplicationFactory<Program> factory) : IClassFixture<
         await page.InvokeAsync(() => page.FindAll("button").First(b => b.TextContent.Trim() == "Validate").Click());
 
         page.WaitForAssertion(() => Assert.Contains("UserCreatedTitle", page.Markup), TimeSpan.FromSeconds(10));
-        Assert.Contains("ines.lefebvre@boulangerie-martin.test", page.Find("table").TextContent);
+        page.WaitForAssertion(() => Assert.Contains("ines.lefebvre@boulangerie-martin.test", page.Find("table").TextContent));
         string password;
         lock (Store.Sync)
         {
