@@ -143,11 +143,12 @@ namespace Discovery.Client.Components.UserInformations.PersonalInformations
                         }
                     };
 
-                    // The ??= builds each set of options once. The Modal receives them on a later
-                    // render, because the first render passed null.
+                    // The ??= builds each set of options once. The Modal receives them on the
+                    // render asked for here, because the first render passed null.
                     _updateEmailModalOptions ??= GetModalOptions(Loc["Email_Update_Title"], GetCloseModalFunction(_updateEmailModalContent!.ViewModel!));
                     _updateMobilePhoneModalOptions ??= GetModalOptions(Loc["MobilePhone_Update_Title"], GetCloseModalFunction(_updateMobilePhoneModalContent!.ViewModel!));
                     _updatePasswordModalOptions ??= GetModalOptions(Loc["Password_Update_Title"], GetCloseModalFunction(_updatePasswordModalContent!.ViewModel!));
+                    StateHasChanged();
                 }
                 else
                 {
