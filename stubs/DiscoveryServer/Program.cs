@@ -1,4 +1,5 @@
 // Stand-in for the sign-in service and the web API; also serves the built client (http://localhost:5000).
+using System.Globalization;
 using DiscoveryServer.Api;
 using DiscoveryServer.SignIn;
 using DiscoveryServer.Store;
@@ -30,6 +31,8 @@ if (app.Environment.IsDevelopment())
 
 app.UseBlazorFrameworkFiles();
 app.UseStaticFiles();
+// Each call runs in the browser's language (Accept-Language), the one the client writes the filters' numbers in.
+app.UseRequestLocalization(o => o.AddSupportedCultures(CultureInfo.GetCultures(CultureTypes.AllCultures).Select(c => c.Name).ToArray()));
 app.UseRouting();
 app.UseAuthentication();
 app.UseAuthorization();

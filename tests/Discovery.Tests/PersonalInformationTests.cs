@@ -111,6 +111,29 @@ public class PersonalInformationTests(WebApplicationFactory<Program> factory) : 
     }
 
     [Fact]
+    public async Task A_head_office_abroad_keeps_its_postcode_and_ones_own_change_is_saved()
+    {
+        using var ctx = new PortalTestContext(factory).AddPolicies("PersonalInformationsPolicy");
+        await ctx.SignInAsync("emma.moreau@fleurs-moreau.test");
+        await ctx.WaitTiersLoadedAsync();
+        var page = RenderInfos(ctx, 501);
+        page.WaitForAssertion(() =>
+        {
+            Assert.Equal("1000", page.Find("#AdrCp_4").GetAttribute("value"));
+            Assert.Equal("1000", page.Find("#AdrCp_2").GetAttribute("value"));
+        }, TimeSpan.FromSeconds(20));
+
+        page.Find("#FirstName").Change("Emmanuelle");
+        await page.InvokeAsync(() => page.FindAll("button").First(b => b.TextContent.Contains("SaveButtonText")).Click());
+
+        page.WaitForAssertion(() =>
+        {
+            lock (Store.Sync) Assert.Equal("Emmanuelle", Store.FindContact(501)!.Prenom);
+        }, TimeSpan.FromSeconds(20));
+        Assert.DoesNotContain("FieldCpInvalid", page.Markup);
+    }
+
+    [Fact]
     public async Task The_company_name_change_needs_its_documents_then_sends_them_with_a_ticket_and_the_request()
     {
         using var ctx = new PortalTestContext(factory).AddPolicies("PersonalInformationsPolicy");

@@ -211,9 +211,10 @@ public partial class SaasConsole : ComponentBase, IWithHeaderPage, IWithBreadcru
         await (this as IWithHeaderPage).SetupNavigationLinks();
         await (this as IWithBreadcrumbPage).SetupBreadcrumb();
 
-        // On first load the page moves to the first navigation link whenever that link differs
-        // from the console root, even when a deeper route was requested.
-        if ((NavigationLinks.FirstOrDefault()?.Href is { } navLinkUrl) && navLinkUrl != PageUrls.SaasConsole)
+        // On a first load of the console root, the page moves to the first navigation link when
+        // that link differs from the root; a deeper route stays where it was asked.
+        if (PageUrls.SaasConsole.Equals(currentRelativePathUrl)
+            && (NavigationLinks.FirstOrDefault()?.Href is { } navLinkUrl) && navLinkUrl != PageUrls.SaasConsole)
         {
             NavigationManager.NavigateTo(navLinkUrl);
         }

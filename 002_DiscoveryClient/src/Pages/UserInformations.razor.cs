@@ -30,6 +30,7 @@ namespace Discovery.Client.Pages
     [Route("/mon-compte/informations-personnelles/{Page}/{ContactId:int}")]
     [Route("/mon-compte/collaborateurs/{Page}/{ContactId:int}")]
     [Route("/mon-compte/informations-personnelles/{Page}")]
+    [Route("/mon-compte/informations-personnelles")]
     public partial class UserInformations : ComponentBase, IWithBreadcrumbPage, IWithHeaderPage
     {
         private int _previousContactId = -1;
@@ -45,6 +46,13 @@ namespace Discovery.Client.Pages
 
         protected override void OnInitialized()
         {
+            // The bare route opens one's own "infos" section, as ".../infos" does below.
+            if (Page is null)
+            {
+                Page = "infos";
+                ContactId = UserService.AuthentifiedUser.ContactId;
+                NavigationManager.NavigateTo(PersonalInformationViewModel.ViewUrl(ContactId));
+            }
             // Only the three known sections are accepted; any other value goes to the not-found
             // page. The early return skips all the event subscriptions below.
             if (Page != "preferences" && Page != "infos" && Page != "profil")

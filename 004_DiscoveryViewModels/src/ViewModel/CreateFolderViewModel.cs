@@ -130,7 +130,8 @@ public class CreateFolderViewModel : RequestFormViewModelBase<CreateFolderModel>
             }
         }
 
-        _licences = LicenceChoices.Distinct(_licences);
+        // Only licences that have not ended take a new folder.
+        _licences = LicenceChoices.Distinct(_licences.Where(l => !(l.ExpireDateLocal < DateTime.Now)));
         licences = LicenceChoices.ToChoices(_licences);
     }
 

@@ -86,10 +86,18 @@ internal static class PaginateValues
             return Enum.TryParse(type, value, true, out var result) ? result : null;
         }
 
+        var converter = TypeDescriptor.GetConverter(type);
+        // Invariant text first ("215.50"), then as the client's culture writes it ("215,50").
+        return converter.CanConvertFrom(typeof(string))
+            ? ConvertFrom(converter, value, CultureInfo.InvariantCulture) ?? ConvertFrom(converter, value, CultureInfo.CurrentCulture)
+            : null;
+    }
+
+    private static object? ConvertFrom(TypeConverter converter, string value, CultureInfo culture)
+    {
         try
         {
-            var converter = TypeDescriptor.GetConverter(type);
-            return converter.CanConvertFrom(typeof(string)) ? converter.ConvertFromInvariantString(value) : null;
+            return converter.ConvertFromString(null, culture, value);
         }
         catch (Exception e) when (e is FormatException or ArgumentException or NotSupportedException || e.InnerException is FormatException)
         {

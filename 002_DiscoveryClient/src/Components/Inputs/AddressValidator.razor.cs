@@ -157,8 +157,10 @@ namespace Discovery.Client.Components.Inputs
                 hasChanges |= RemoveError(payCode, Loc["FieldCountryInvalid"]);
 
             var field = CurrentEditContext.Field(nameof(ViewModel.AdrCp));
-            // The postal code format is checked only when the country field has no error.
-            if (!HasErrors(payCode) && IsInvalidZipCode(GetFieldValue(field.FieldName, out _)))
+            // The postal code format is checked only when the country field has no error, and for
+            // France only, as the field check does.
+            if (!HasErrors(payCode) && AddressService.IsFrenchCountry(ViewModel.PayCode) &&
+                IsInvalidZipCode(GetFieldValue(field.FieldName, out _)))
                 hasChanges |= PushError(field, Loc["FieldCpInvalid"]);
             else
                 hasChanges |= RemoveError(field, Loc["FieldCpInvalid"]);

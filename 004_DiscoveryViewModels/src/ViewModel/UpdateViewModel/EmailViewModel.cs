@@ -8,7 +8,7 @@ namespace Discovery.ViewModels.ViewModel.UpdateViewModel;
 
 /// <summary>
 /// Change of the page's contact's login e-mail (the user service's current user): the new address typed twice and the current
-/// password. The service mails a confirmation link; the address changes once it is followed.
+/// password. Once saved, the user service's users are read again.
 /// </summary>
 public interface IEmailViewModel : IViewModel<EmailModel>, IUpdateViewModel, IWithFormViewModel
 {
@@ -78,6 +78,16 @@ public class EmailViewModel : FormViewModelBase<EmailModel>, IEmailViewModel
             ConfirmEmail = ConfirmEmail,
             ActualPassword = ActualPassword,
         });
-        return status.IsSuccess();
+        if (!status.IsSuccess())
+        {
+            return false;
+        }
+
+        if (_userService.CurrentUser is not null)
+        {
+            // The pages showing the address follow the user service's CurrentUser.
+            await _loginService.LoadCurrentUser();
+        }
+        return true;
     }
 }

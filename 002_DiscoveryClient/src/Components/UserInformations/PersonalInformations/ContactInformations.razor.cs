@@ -13,6 +13,7 @@ using Discovery.BusinessLogic.Models;
 using Discovery.Client.Extensions;
 using Discovery.Client.Components.Errors;
 using Discovery.Client.Components.Buttons;
+using Discovery.Client.Components.Modals;
 using Discovery.Client.Components.Spacers;
 using Discovery.Client.Shared;
 using Discovery.ViewModels.Forms;
@@ -86,6 +87,8 @@ public class ContactInformations
             LoadingButtonManager.SetupComponent(this);
         ViewModel.SaveStart += ViewModel_SaveStart;
         ViewModel.SaveEnd += ViewModel_SaveEnd;
+        SavedModalOptions = new ModalOptions(BusinessLogic.Enumerations.ModalType.Ok, Loc["SaveOkTitle"]
+            , new ModalCloseButton(false));
     }
 
     protected override void OnAfterRender(bool firstRender)
@@ -179,8 +182,8 @@ public class ContactInformations
 
         if (await ViewModel.SaveAsync())
         {
-            // The saved modal only appears when SaveAsync reports success. Its content and options
-            // are assumed to be set whenever a save can succeed.
+            // The saved modal only appears when SaveAsync reports success, with the options set in
+            // OnInitialized and the content the mobile page passes.
             await ModalService.ShowModal(SavedModalContent!, SavedModalOptions!);
         }
     }
