@@ -149,6 +149,42 @@ public class SaasConsoleFoldersTests(WebApplicationFactory<Program> factory) : I
     }
 
     [Fact]
+    public async Task The_autonomous_client_creates_a_folder_on_a_licence_that_has_not_ended()
+    {
+        using var ctx = new PortalTestContext(factory).AddPolicies(PortalTestContext.ShellPolicies);
+        await ctx.SignInAsync(Autonomous);
+        await ctx.WaitTiersLoadedAsync();
+        var modal = ctx.Render<ModalList>();
+        var page = RenderConsole(ctx, "/administration-logiciels/mes-dossiers");
+        page.WaitForAssertion(() => Assert.Contains("Fleurs gestion", page.Find("table").TextContent), TimeSpan.FromSeconds(10));
+
+        await page.InvokeAsync(() => page.FindAll("button").First(b => b.TextContent.Contains("CreateFolder")).Click());
+        modal.WaitForAssertion(() => Assert.Contains("500501", modal.Find(".modal-bg.visible #LicenceNumber").OuterHtml), TimeSpan.FromSeconds(10));
+        // 500502 ended on 2025-12-31: the web API would refuse a folder on it.
+        Assert.DoesNotContain("500502", modal.Find(".modal-bg.visible #LicenceNumber").OuterHtml);
+
+        await modal.InvokeAsync(() => modal.Find(".modal-bg.visible #LicenceNumber").Change("500501"));
+        await modal.InvokeAsync(() => modal.Find(".modal-bg.visible input[id^=FolderName]").Change("Fleurs 2027"));
+        await modal.InvokeAsync(() => modal.FindAll(".modal-bg.visible button").Last(b => b.TextContent.Contains("Validate")).Click());
+        modal.WaitForAssertion(() =>
+        {
+            lock (Store.Sync) Assert.Contains(Store.SaasFolders, f => f.Name == "Fleurs 2027" && f.LicenceNumber == 500501);
+        }, TimeSpan.FromSeconds(10));
+    }
+
+    [Fact]
+    public async Task A_tab_asked_by_its_url_stays_that_tab()
+    {
+        using var ctx = new PortalTestContext(factory).AddPolicies(PortalTestContext.ShellPolicies);
+        await ctx.SignInAsync(Expert);
+        await ctx.WaitTiersLoadedAsync();
+        var page = RenderConsole(ctx, "/administration-logiciels/mes-collaborateurs");
+
+        page.WaitForAssertion(() => Assert.Contains("sophie.bernard@cabinet-leroy.test", page.Find("table").TextContent), TimeSpan.FromSeconds(10));
+        Assert.EndsWith("/administration-logiciels/mes-collaborateurs", ctx.Services.GetRequiredService<NavigationManager>().Uri);
+    }
+
+    [Fact]
     public async Task The_console_sends_each_kind_to_its_first_tab_and_refuses_the_tabs_its_policies_refuse()
     {
         const string Unauthorized = "/mon-compte/acces-non-autorise";
