@@ -40,8 +40,8 @@ public class PersonalInformationTests(WebApplicationFactory<Program> factory) : 
         // Nothing typed yet: the phone input's E.164 form of the stored "+33 1 40 00 01 01" is no change.
         Assert.True(page.FindAll("button").First(b => b.TextContent.Contains("SaveButtonText")).HasAttribute("disabled"));
 
-        page.Find("#FirstName").Change("Claire-Anne");
-        page.Find("#AdrRue_2").Change("30 Rue de la République");
+        await page.InvokeAsync(() => page.Find("#FirstName").Change("Claire-Anne"));
+        await page.InvokeAsync(() => page.Find("#AdrRue_2").Change("30 Rue de la République"));
         var save = page.FindAll("button").First(b => b.TextContent.Contains("SaveButtonText"));
         await page.InvokeAsync(() => save.Click());
 
@@ -74,8 +74,8 @@ public class PersonalInformationTests(WebApplicationFactory<Program> factory) : 
             Assert.Equal("Petitjean", page.Find("#LastName").GetAttribute("value"));
             Assert.False(string.IsNullOrEmpty(page.Find("#AdrRue_2").GetAttribute("value")));
         }, TimeSpan.FromSeconds(20));
-        page.Find("#FirstName").Change("Alicia");
-        page.Find("#ProfessionalPhoneNumber").Change("0140000199");
+        await page.InvokeAsync(() => page.Find("#FirstName").Change("Alicia"));
+        await page.InvokeAsync(() => page.Find("#ProfessionalPhoneNumber").Change("0140000199"));
         await page.InvokeAsync(() => page.FindAll("button").First(b => b.TextContent.Contains("SaveButtonText")).Click());
 
         page.WaitForAssertion(() =>
@@ -98,9 +98,9 @@ public class PersonalInformationTests(WebApplicationFactory<Program> factory) : 
 
         await page.InvokeAsync(() => page.Find("#CellPhoneNumber").Closest(".inputWithButton")!.QuerySelector("button")!.Click());
         page.WaitForAssertion(() => page.Find(".modal-bg.visible #NewMobilePhone"));
-        page.Find(".modal-bg.visible #NewMobilePhone").Change("0611223344");
-        page.Find(".modal-bg.visible #ConfirmMobilePhone").Change("0611223344");
-        page.Find(".modal-bg.visible #MobileActualPassword").Change("demo1234");
+        await page.InvokeAsync(() => page.Find(".modal-bg.visible #NewMobilePhone").Change("0611223344"));
+        await page.InvokeAsync(() => page.Find(".modal-bg.visible #ConfirmMobilePhone").Change("0611223344"));
+        await page.InvokeAsync(() => page.Find(".modal-bg.visible #MobileActualPassword").Change("demo1234"));
         await page.InvokeAsync(() => page.FindAll(".modal-bg.visible button").First(b => b.TextContent.Contains("Validate")).Click());
 
         page.WaitForAssertion(() =>
@@ -123,7 +123,7 @@ public class PersonalInformationTests(WebApplicationFactory<Program> factory) : 
             Assert.Equal("1000", page.Find("#AdrCp_2").GetAttribute("value"));
         }, TimeSpan.FromSeconds(20));
 
-        page.Find("#FirstName").Change("Emmanuelle");
+        await page.InvokeAsync(() => page.Find("#FirstName").Change("Emmanuelle"));
         await page.InvokeAsync(() => page.FindAll("button").First(b => b.TextContent.Contains("SaveButtonText")).Click());
 
         page.WaitForAssertion(() =>

@@ -47,6 +47,7 @@ public class UsersTests(WebApplicationFactory<Program> factory) : IClassFixture<
         await page.InvokeAsync(() => page.FindAll("button").First(b => b.TextContent.Contains("Continue")).Click());
         page.WaitForAssertion(() => Assert.Contains("EmailAlreadyInUseMessage", page.Markup), TimeSpan.FromSeconds(10));
         await page.InvokeAsync(() => page.Find("#Email").Change("ines.lefebvre@boulangerie-martin.test"));
+        page.WaitForAssertion(() => Assert.Contains(page.FindAll("button"), b => b.TextContent.Contains("Continue")));
         await page.InvokeAsync(() => page.FindAll("button").First(b => b.TextContent.Contains("Continue")).Click());
         page.WaitForAssertion(() => page.Find("#Discovery_Accounting"), TimeSpan.FromSeconds(10));
         await page.InvokeAsync(() => page.Find("#Discovery_Accounting").Click());
