@@ -16,7 +16,7 @@ namespace Discovery.BusinessLogic.Helper
         }
 
         /// <summary>
-        /// Matching example: 404 matches an entry of 404, an entry of 4 (404 % 100), or the 999
+        /// Matching example: 404 matches an entry of 404, an entry of 4 (404 / 100), or the 999
         /// entry.
         /// </summary>
         public bool IsStatusCode(int statusCode)
@@ -24,7 +24,7 @@ namespace Discovery.BusinessLogic.Helper
             if (statusCode == StatusCode)
                 return true;
 
-            if (statusCode % 100 == StatusCode)
+            if (statusCode / 100 == StatusCode)
                 return true;
 
             return StatusCode == DefaultErrorStatusCode && statusCode >= 400;
