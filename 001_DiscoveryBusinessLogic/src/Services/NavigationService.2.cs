@@ -85,7 +85,7 @@ public class NavigationService : INavigationService, IDisposable
         // Handlers are keyed by the absolute URL of the page being left. A handler cancels by
         // setting StopPropagation, and then neither beforeNavigates nor the navigation runs.
         if (runValidationHandlers &&
-            _locationChangingHandlers.TryGetValue(Uri, out var onLocationChanging)) {
+            TryGetLocationChangingHandler(Uri, out var onLocationChanging)) {
 
             var args = new LocationChangingEventArgs(url);
 
@@ -111,7 +111,7 @@ public class NavigationService : INavigationService, IDisposable
     }
 
     public async Task<bool> CheckNavigation() {
-        if (_locationChangingHandlers.TryGetValue(Uri, out var onLocationChanging)) {
+        if (TryGetLocationChangingHandler(Uri, out var onLocationChanging)) {
 
             // No target URL is given here. A page without a handler may always be left.
             var args = new LocationChangingEventArgs(null);
@@ -213,6 +213,22 @@ public class NavigationService : INavigationService, IDisposable
         // and only if the page lists it. Otherwise the set is empty and the trail trims back to
         // Home.
         return pageAllowedAncestorUrls.Intersect(Enumerable.Repeat(fromUrl, 1));
+    }
+
+    private bool TryGetLocationChangingHandler(string uri, out Func<LocationChangingEventArgs, Task> handler) {
+        if (_locationChangingHandlers.TryGetValue(uri, out handler)) {
+            return true;
+        }
+
+        foreach (var entry in _locationChangingHandlers) {
+            if (entry.Key.Match == NavLinkMatch.Prefix &&
+                uri.StartsWith(entry.Key.Uri, StringComparison.Ordinal)) {
+                handler = entry.Value;
+                return true;
+            }
+        }
+
+        return false;
     }
 
     void NavigationManager_LocationChanged(object sender, LocationChangedEventArgs e) {
