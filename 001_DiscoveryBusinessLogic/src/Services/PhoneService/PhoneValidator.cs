@@ -92,9 +92,9 @@ namespace Discovery.BusinessLogic.Services.PhoneService
             PhoneNumberUtil phoneUtil = PhoneNumberUtil.GetInstance();
             try
             {
-                // The region is upper-cased for the same reason as in IsValid. A null countryCode
-                // stays null through the null-conditional call.
-                PhoneNumber parsedNumber = phoneUtil.Parse(phoneNumber, countryCode?.ToUpperInvariant());
+                // The region is upper-cased for the same reason as in IsValid. A null or empty
+                // countryCode falls back to France, as in IsValid.
+                PhoneNumber parsedNumber = phoneUtil.Parse(phoneNumber, string.IsNullOrEmpty(countryCode) ? "FR" : countryCode.ToUpperInvariant());
                 // Only the ASCII space is removed. Other separators a format may produce remain,
                 // for example the hyphens in the RFC3966 form "tel:+33-6-12-34-56-78".
                 return RemoveWhiteSpace(phoneUtil.Format(parsedNumber, phoneNumberFormat));
@@ -120,7 +120,7 @@ namespace Discovery.BusinessLogic.Services.PhoneService
             var phoneUtil = PhoneNumberUtil.GetInstance();
             try
             {
-                var numberProto = phoneUtil.Parse(phoneNumber, countryCode?.ToUpperInvariant());
+                var numberProto = phoneUtil.Parse(phoneNumber, string.IsNullOrEmpty(countryCode) ? "FR" : countryCode.ToUpperInvariant());
                 // Only the exact MOBILE type counts. Numbers the metadata reports as
                 // FIXED_LINE_OR_MOBILE, used where the two cannot be told apart, give false, and
                 // so do pager, VoIP and premium numbers.
