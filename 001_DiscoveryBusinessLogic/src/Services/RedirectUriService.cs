@@ -28,9 +28,9 @@ public class RedirectUriService : IRedirectUriService
     
     private static string GetRelativeUri(string uri)
     {
-        // new Uri with no UriKind throws on a relative string; only absolute URIs reach the
-        // relative branch below. Null pageUri or key also throws.
-        var parsedUri = new Uri(uri);
+        // Both absolute and relative strings are accepted; relative URIs take the branch below.
+        // Null pageUri or key throws.
+        var parsedUri = new Uri(uri, UriKind.RelativeOrAbsolute);
         if (parsedUri.IsAbsoluteUri)
         {
             return "/" + parsedUri.PathAndQuery.TrimStart('/');
