@@ -349,7 +349,7 @@ public class SaasUserService : DiscoveryServiceBase, ISaasUserService
         })) return new Models.ConsoleSaas.CollabDetails.CollabDetailsModel();
         var url = $"api/v1/login/users/email/{email}";
         var getResult = await RunAsync(async () => await _httpService.GetAsync<Privivan.Authentification.Dtos.Users.UserDto?>(url));
-        if (!getResult.IsSuccess) return new Models.ConsoleSaas.CollabDetails.CollabDetailsModel();
+        if (!getResult.IsSuccess || getResult.Content is null) return new Models.ConsoleSaas.CollabDetails.CollabDetailsModel();
 
         // Only the first and last names are copied from the user DTO; on failure an empty model is
         // returned.
