@@ -51,6 +51,11 @@ public class StatusCodeHandlerComparer : IComparer<StatusCodeHandler>
             return 0;
         }
 
+        if (x != default && y != default)
+        {
+            return x.CompareTo(y);
+        }
+
         if (x != default)
         {
             return -1;
@@ -80,13 +85,18 @@ public class StatusCodeHandlerComparer : IComparer<StatusCodeHandler>
             return 1;
         }
 
-        // Disjoint sets. None sorts last; otherwise x is placed first.
+        // Disjoint sets. None sorts last; otherwise ordered by value.
         if (x is StatusCodeCategories.None)
         {
             return 1;
         }
 
-        return -1;
+        if (y is StatusCodeCategories.None)
+        {
+            return -1;
+        }
+
+        return ((int)x).CompareTo((int)y);
     }
 
     /// <summary>
