@@ -164,7 +164,7 @@ public partial class ActivationModule : ComponentBase
 
         // The same check also sits in BuildActivationModalContent. When it passes, the wizard
         // branch replaces every retailer, Mac and local choice below.
-        if (DeliveryHelper.CanDisplayCode(BatchSets.WithDBAndTest, Configuration, _authenticationState))
+        if (DeliveryHelper.CanDisplayCode(BatchSets.WithDBAndTest, Configuration, _authenticationState) && FromTechnicalSupport)
         {
             SetIFrameActivationModal();
             if (_activationWizardModal != null)
