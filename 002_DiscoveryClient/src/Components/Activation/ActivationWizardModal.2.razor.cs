@@ -440,6 +440,9 @@ namespace Discovery.Client.Components.Activation
                 {
                     await ModalService.OkResult(Loc["Error"], applyCodesResult.Item2);
 
+                    IsLoading = false;
+                    StateHasChanged();
+
                     FilesInformationModel filesInformations = new FilesInformationModel()
                     {
                         CustomerReference = Model.ProductReference.CustomerReference,
