@@ -82,8 +82,9 @@ public partial class ActivationWizardModal : ComponentBase, IWithBreadcrumbPage
 
     private async Task HandleEmailText(ValueChangedEventArgs args)
     {
-        // Editing the e-mail keeps the contact's copy in step. Clearing it drops the validated
-        // flag, so the next click runs the lookup again.
+        // Editing the e-mail keeps the contact's copy in step. Clearing or changing it drops the
+        // validated flag, so the next click runs the lookup again.
+        var previousEmail = Model.Email;
         Model.Email = args.Value as string;
 
         if (Model.Contact != null)
@@ -91,7 +92,7 @@ public partial class ActivationWizardModal : ComponentBase, IWithBreadcrumbPage
             Model.Contact.Email = Model.Email;
         }
 
-        if (string.IsNullOrEmpty(Model.Email))
+        if (string.IsNullOrEmpty(Model.Email) || Model.Email != previousEmail)
         {
             _emailValidated = false;
         }
@@ -186,10 +187,16 @@ public partial class ActivationWizardModal : ComponentBase, IWithBreadcrumbPage
                         PcfPartOuSoc = "SOC",
                     };
 
-                    var tierCreationResult = await TierService.CreateTiersAsync(newTier);
-                    if (tierCreationResult.Item1.IsSuccess() && tierCreationResult.Item2 != null)
+                    // A company created on an earlier attempt is reused rather than created again.
+                    if (string.IsNullOrEmpty(Model.Contact.PcfCode))
                     {
-                        Model.Contact.PcfCode = tierCreationResult.Item2.PcfCode;
+                        var tierCreationResult = await TierService.CreateTiersAsync(newTier);
+                        if (tierCreationResult.Item1.IsSuccess() && tierCreationResult.Item2 != null)
+                            Model.Contact.PcfCode = tierCreationResult.Item2.PcfCode;
+                    }
+
+                    if (!string.IsNullOrEmpty(Model.Contact.PcfCode))
+                    {
                         Model.Contact.CctType = "PRI";
                         var contactCreationResult =
                             await ContactService.CreateContactWithExpertAsync(
@@ -203,7 +210,7 @@ public partial class ActivationWizardModal : ComponentBase, IWithBreadcrumbPage
 
                             AddressModel address = new AddressModel
                             {
-                                PcfCode = tierCreationResult.Item2.PcfCode,
+                                PcfCode = Model.Contact.PcfCode,
                                 AdrType = "004",
                                 AdrNom = "Société",
                                 AdrBatiment = Model.Contact.Batiment,
@@ -219,7 +226,7 @@ public partial class ActivationWizardModal : ComponentBase, IWithBreadcrumbPage
 
                             // A failed address save shows an error but does not stop the wizard;
                             // the company and contact stay created.
-                            if (!await AddressService.UpdateAddress(tierCreationResult.Item2.PcfCode, address))
+                            if (!await AddressService.UpdateAddress(Model.Contact.PcfCode, address))
                             {
                                 await ModalService.ShowErrorModal(Loc["TitleErrorAdresse"], Loc["TextErrorAdresse"]);
                             }
