@@ -129,8 +129,8 @@ public partial class ActivationWizardModal : ComponentBase, IWithBreadcrumbPage
                 {
                     Contact = UserService.AuthentifiedUser.CompleteName,
                     Email = UserService.AuthentifiedUser.Email,
-                    FirstName = Model.Contact.Nom,
-                    LastName = Model.Contact.Prenom,
+                    FirstName = Model.Contact.Prenom,
+                    LastName = Model.Contact.Nom,
                     EmailActivationHorsZcdeAide = Model.Email,
                     NumeroLicense = Model.ProductReference.SelectedLicenceNumber.ToString(),
                     CleWeb = Model.ProductReference.WebKey,
