@@ -507,24 +507,32 @@ namespace Discovery.Client.Components.BillInformations
         }
 
         /// <summary>
-        /// Reuses the grid's last query, so the export keeps the current filters and sort. Setting
+        /// Copies the grid's last filters and sort from the first row, so the export keeps them. Setting
         /// PageSize to int.MaxValue exports every matching row, not just the current page. When the
         /// grid has not loaded yet, as on mobile where RemoteDataAsync is never called, an empty
         /// query is used.
         /// </summary>
         private async Task LaunchExportBills(Discovery.Dto.Exports.ExportType currentExportType)
         {
-            var query = _currentQuery ?? new PaginateQuery();
-            query.PageSize = int.MaxValue;
-            var data = await ViewModel.ExportBillsAsync(currentExportType, query);
-            // When no file data comes back, nothing is downloaded, but the dropdown still
-            // collapses and the loader still closes.
-            if (data?.Datas != null)
+            try
             {
-                ((IJSInProcessRuntime)JSRuntime).InvokeVoid("downloadFileFast", data.FileName, MimeTypeExtensions.GetMimeTypeFromFileName(data.FileName), data.Datas);
+                var query = _currentQuery == null
+                    ? new PaginateQuery()
+                    : new PaginateQuery(0, int.MaxValue, _currentQuery.SortParameters, _currentQuery.Fields);
+                query.PageSize = int.MaxValue;
+                var data = await ViewModel.ExportBillsAsync(currentExportType, query);
+                // When no file data comes back, nothing is downloaded, but the dropdown still
+                // collapses and the loader still closes.
+                if (data?.Datas != null)
+                {
+                    ((IJSInProcessRuntime)JSRuntime).InvokeVoid("downloadFileFast", data.FileName, MimeTypeExtensions.GetMimeTypeFromFileName(data.FileName), data.Datas);
+                }
             }
-            _displayExportChoice = false;
-            await ModalService.CloseModal(new ModalResult<bool>(), false);
+            finally
+            {
+                _displayExportChoice = false;
+                await ModalService.CloseModal(new ModalResult<bool>(), false);
+            }
         }
 
         /// <summary>
@@ -838,7 +846,7 @@ namespace Discovery.Client.Components.BillInformations
                             field = new Field(
                                 MapPropertyNameTo(f.Key),
                                 condition,
-                                new object[] { startDate, endDateRaw.AddDays(1).AddSeconds(-1) }
+                                new object[] { startDate.ToUniversalTime(), endDateRaw.AddDays(1).AddSeconds(-1).ToUniversalTime() }
                             );
                         }
                     }
