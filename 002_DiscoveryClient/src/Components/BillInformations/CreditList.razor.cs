@@ -220,7 +220,10 @@ public class CreditList : ViewBase<ICreditListViewModel, CreditModel>, IWithBrea
         // then told that the date and typology filters are null, which makes it reload.
         _filterContext.Reset();
         await _grid.HandleFilterRuleValueChangedAsync(_dateLocalColumn, new ChangeEventArgs { Value = null });
-        await _grid.HandleFilterRuleValueChangedAsync(_typologyColumn, new ChangeEventArgs { Value = null });
+        if(_typologyColumn != null)
+        {
+            await _grid.HandleFilterRuleValueChangedAsync(_typologyColumn, new ChangeEventArgs { Value = null });
+        }
     }
 
     private void OnSelectionChange(IEnumerable<CreditModel> selectedItems)
@@ -574,30 +577,37 @@ public class CreditList : ViewBase<ICreditListViewModel, CreditModel>, IWithBrea
 
         ExportType currentExportType = (ExportType)exportType;
 
-        // The loading modal cannot be dismissed by the user. Only the CloseModal call at the end
-        // of LaunchExportBills removes it.
+        // The loading modal cannot be dismissed by the user. Only a CloseModal call removes it, at
+        // the end of LaunchExportBills or when the export fails.
         ModalOptions modalOptions = new(ModalType.Loading, Loc["CreditExportingMessageTitle"], new ModalCloseButton(false));
         modalOptions.ClickBackgroundCloseModal = false;
         modalOptions.AddCloseButton = false;
 
-        // StartNew with an async lambda returns a task that completes once the lambda reaches its
-        // first await. The export therefore keeps running while the loading modal is shown below.
+        // The loading modal is shown first, then the export runs while it is displayed.
         // LaunchExportBills closes that modal when it finishes.
-        await Task.Factory.StartNew(async () =>
+        var showModalTask = ModalService.ShowModal(ModalContent, modalOptions);
+        try
         {
             await LaunchExportBills(currentExportType);
-        });
+        }
+        catch
+        {
+            await ModalService.CloseModal(new ModalResult<bool>(), false);
+            throw;
+        }
 
-        await ModalService.ShowModal(ModalContent, modalOptions);
+        await showModalTask;
     }
 
     private async Task LaunchExportBills(ExportType currentExportType)
     {
-        PaginateQuery query = _currentQuery ?? new PaginateQuery();
+        PaginateQuery query = _currentQuery == null
+            ? new PaginateQuery()
+            : new PaginateQuery(0, int.MaxValue, _currentQuery.SortParameters, _currentQuery.Fields);
 
         // The page size is raised to int.MaxValue so the export covers every row matching the
-        // current filter and sort, not only the visible page. The same query object held in
-        // _currentQuery is changed here.
+        // current filter and sort, not only the visible page. A separate query object is used,
+        // starting from the first row.
         query.PageSize = int.MaxValue;
         ExportDataDto exportedData = await ViewModel.ExportCreditsAsync(currentExportType, query);
         // A file is pushed to the browser only when data came back. The choice list is hidden and
