@@ -58,6 +58,7 @@ public class BackToTopButton : ComponentBase
     public void OnClicked()
     {
         (JSRuntime as IJSInProcessRuntime).InvokeVoid("ScrollToTop");
+        _ = Clicked?.Invoke(this);
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
