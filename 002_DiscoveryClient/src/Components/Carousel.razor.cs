@@ -107,13 +107,13 @@ public class Carousel<TViewModel, TModel> : ViewBase<TViewModel, TModel>
         var offset = TotalItemsWidth() + GetLeftOffset();
         if (offset > CarouselWidth)
         {
-            var lastWidth = ItemDimensions[^1].Width;
+            var lastWidth = ItemDimensions[ItemIndex].Width;
             var remainingOffset = offset - CarouselWidth;
 
-            // If more than the last item's width is hidden, a full one-item step is possible and 0
+            // If more than the current item's width is hidden, a full one-item step is possible and 0
             // is returned; otherwise the exact shortfall is returned so the final slide stops
             // flush with the right edge. Example: widths 100, 120, 80, CarouselWidth 250, index 0:
-            // hidden 50 is at most 80, so remaining is 50.
+            // hidden 50 is at most 100, so remaining is 50.
             if (remainingOffset > lastWidth)
                 remaining = 0;
             else
@@ -169,7 +169,7 @@ public class Carousel<TViewModel, TModel> : ViewBase<TViewModel, TModel>
         __builder.OpenElement(0, "div");
         __builder.AddAttribute(1, "class", "carousel");
         __builder.AddAttribute(2, "id", Id);
-        __builder.AddAttribute(3, "style", Height != null ? $"height: {Height.Value:F2}rem;" : string.Empty);
+        __builder.AddAttribute(3, "style", Height != null ? FormattableString.Invariant($"height: {Height.Value:F2}rem;") : string.Empty);
 
         __builder.OpenElement(4, "div");
         __builder.AddAttribute(5, "class", "carousel-wrapper");
@@ -190,7 +190,7 @@ public class Carousel<TViewModel, TModel> : ViewBase<TViewModel, TModel>
         {
             __builder.OpenElement(10, "div");
             __builder.AddAttribute(11, "class", "carousel-arrow left");
-            __builder.AddAttribute(12, "style", Height != null ? $"top: {(Height.Value / 2 - 2):F2}rem;" : string.Empty);
+            __builder.AddAttribute(12, "style", Height != null ? FormattableString.Invariant($"top: {(Height.Value / 2 - 2):F2}rem;") : string.Empty);
             __builder.AddAttribute(13, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnLeftArrowClicked));
             __builder.AddContent(14, IconsManager.GetSvg(Icons.LeftAngle));
             __builder.CloseElement();
@@ -200,7 +200,7 @@ public class Carousel<TViewModel, TModel> : ViewBase<TViewModel, TModel>
         {
             __builder.OpenElement(15, "div");
             __builder.AddAttribute(16, "class", "carousel-arrow right");
-            __builder.AddAttribute(17, "style", Height != null ? $"top: {(Height.Value / 2 - 2):F2}rem;" : string.Empty);
+            __builder.AddAttribute(17, "style", Height != null ? FormattableString.Invariant($"top: {(Height.Value / 2 - 2):F2}rem;") : string.Empty);
             __builder.AddAttribute(18, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnRightArrowClicked));
             __builder.AddContent(19, IconsManager.GetSvg(Icons.RightAngle));
             __builder.CloseElement();
