@@ -11,7 +11,7 @@ namespace Discovery.Client.Components
     /// Header that shows or hides its content on click, and cascades itself to that content so
     /// children can reach Toggle and RefreshCollapsible.
     /// </summary>
-    public class Collapsible : ComponentBase
+    public class Collapsible : ComponentBase, IDisposable
     {
         private bool _initialized;
         private bool _collapsedDefault;
@@ -187,6 +187,11 @@ namespace Discovery.Client.Components
         public void RefreshCollapsible()
         {
             _collapsed = _collapsedDefault;
+        }
+
+        public void Dispose()
+        {
+            MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
         }
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
