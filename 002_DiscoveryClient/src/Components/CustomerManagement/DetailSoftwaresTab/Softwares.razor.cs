@@ -17,7 +17,7 @@ namespace Discovery.Client.Components.CustomerManagement.DetailSoftwaresTab;
 /// Lists a customer's software and services, loading eagerly on desktop and lazily when the mobile
 /// collapsible is opened.
 /// </summary>
-public class Softwares : ComponentBase
+public class Softwares : ComponentBase, IDisposable
 {
     private List<SoftwaresAndServicesModel> _models;
 
@@ -73,6 +73,11 @@ public class Softwares : ComponentBase
 
     private void MediaQueriesService_MediaQueriesChanged(MediaQueries mediaQueries) => MediaQueries = mediaQueries;
 
+    public void Dispose()
+    {
+        MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
+    }
+
     protected override async Task OnInitializedAsync()
     {
         await base.OnInitializedAsync();
@@ -116,9 +121,9 @@ public class Softwares : ComponentBase
 
     protected override void BuildRenderTree(RenderTreeBuilder __builder)
     {
-        // Layouts other than mobile, including tablet-sized ones, take the desktop branch; mobile
-        // gets the collapsible.
-        if (!MediaQueries.IsMobile)
+        // Only desktop, which loads at initialization, takes this branch; mobile and tablet-sized
+        // layouts get the collapsible, which loads on its toggle.
+        if (MediaQueries.IsDesktop)
         {
             __builder.OpenComponent<Microsoft.AspNetCore.Components.Web.Extensions.Head.Title>(0);
             __builder.AddAttribute(1, "Value", (string)Loc["TitlePage"]);
