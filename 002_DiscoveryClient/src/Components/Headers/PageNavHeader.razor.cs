@@ -43,7 +43,7 @@ namespace Discovery.Client.Components.Headers
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             builder.OpenElement(0, "div");
-            builder.AddAttribute(1, "class", "user-page-header-nav");
+            builder.AddAttribute(1, "class", this.CssClass);
 
             // With no links, only the empty container div is rendered.
             if (this.Links != null)
