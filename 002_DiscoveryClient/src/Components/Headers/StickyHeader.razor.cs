@@ -2,6 +2,7 @@ using Discovery.Client.JsInterop;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.JSInterop;
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 
@@ -12,7 +13,7 @@ namespace Discovery.Client.Components.Headers;
 /// top. While sticky, a placeholder of the same height keeps its place. The header cascades itself
 /// so nodes can register.
 /// </summary>
-public class StickyHeader : ComponentBase
+public class StickyHeader : ComponentBase, IDisposable
 {
     private readonly List<StickyHeaderNode> _nodes = new();
 
@@ -113,6 +114,13 @@ public class StickyHeader : ComponentBase
         base.OnInitialized();
         // The handler runs for every scroll event, so it re-renders only on state changes.
         ScrollHandler.Scroll += ScrollHandler_Scroll;
+    }
+
+    /// <inheritdoc />
+    public void Dispose()
+    {
+        ScrollHandler.Scroll -= ScrollHandler_Scroll;
+        _nodes.Clear();
     }
 
     /// <inheritdoc />
