@@ -13,7 +13,7 @@ using IJSInProcessRuntime = Microsoft.JSInterop.IJSInProcessRuntime;
 
 namespace Discovery.Client.Components.Inputs;
 
-public partial class CalendarPanel : ComponentBase
+public partial class CalendarPanel : ComponentBase, IDisposable
 {
     private const int YearLevel = 0;
     private const int MonthLevel = 1;
@@ -37,8 +37,8 @@ public partial class CalendarPanel : ComponentBase
 
     private int _currentYearPage;
 
-    private int _fromSelectionIndex;
-    private int _toSelectionIndex;
+    private int _fromSelectionIndex = -1;
+    private int _toSelectionIndex = -1;
     private bool _isPendingSelectionChange;
 
     private CalendarInput _input;
@@ -309,6 +309,13 @@ public partial class CalendarPanel : ComponentBase
     {
         MediaQueries = mediaQueries;
         StateHasChanged();
+    }
+
+    public void Dispose()
+    {
+        MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
+        ClickHandler.WindowClick -= ClickHandler_WindowClick;
+        ResizeHandler.Resize -= ResizeHandler_Resize;
     }
 
     private void ResizeHandler_Resize(DomRect _)
