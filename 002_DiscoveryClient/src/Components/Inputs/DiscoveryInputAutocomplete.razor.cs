@@ -691,6 +691,7 @@ public class DiscoveryInputAutocomplete<TKey> : AsyncValidatedInputBase
     {
         if ((inputValue?.Length ?? 0) < MinChar)
         {
+            StopSearchTimer();
             _dataSource = EmptySource;
             return;
         }
@@ -940,6 +941,7 @@ public class DiscoveryInputAutocomplete<TKey> : AsyncValidatedInputBase
             {
                 KeyboardHandler.CtrlPressed -= KeyboardHandler_CtrlPressed;
                 KeyboardHandler.CtrlReleased -= KeyboardHandler_CtrlReleased;
+                MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
 
                 // Stopping the timer also cancels any pending provider call, so no callback
                 // renders a disposed component.
