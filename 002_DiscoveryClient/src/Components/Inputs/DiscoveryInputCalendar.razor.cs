@@ -14,7 +14,7 @@ using System.Threading.Tasks;
 
 namespace Discovery.Client.Components.Inputs;
 
-public class DiscoveryInputCalendar : ComponentBase
+public class DiscoveryInputCalendar : ComponentBase, IDisposable
 {
     private const string BaseCssClass = "discovery-input-calendar";
 
@@ -285,6 +285,12 @@ public class DiscoveryInputCalendar : ComponentBase
             SetupBoundingRect();
             ResizeHandler.Resize += ResizeHandler_Resize;
         }
+    }
+
+    void IDisposable.Dispose()
+    {
+        MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
+        ResizeHandler.Resize -= ResizeHandler_Resize;
     }
 
     internal void Refresh()
