@@ -179,7 +179,7 @@ public partial class DiscoveryInputFile : ComponentBase, IDisposable
     protected override void OnInitialized()
     {
         base.OnInitialized();
-        SelectedFiles = new();
+        SelectedFiles ??= new();
         MediaQueries = MediaQueriesService.GetMediaQueries();
         MediaQueriesService.MediaQueriesChanged += MediaQueriesService_MediaQueriesChanged;
     }
@@ -197,7 +197,19 @@ public partial class DiscoveryInputFile : ComponentBase, IDisposable
         
         // A pick of more than 10 files makes GetMultipleFiles throw. This cap is separate from
         // MaxFileNumber.
-        foreach (var file in eventArgs.GetMultipleFiles(10))
+        IReadOnlyList<IBrowserFile> pickedFiles;
+        try
+        {
+            pickedFiles = eventArgs.GetMultipleFiles(10);
+        }
+        catch (InvalidOperationException)
+        {
+            _validationMessages.Add(FieldIdentifier, String.Format(Loc["MaxFileNumberErrorMessage"], 10));
+            EditContext.NotifyFieldChanged(FieldIdentifier);
+            EditContext.NotifyValidationStateChanged();
+            return;
+        }
+        foreach (var file in pickedFiles)
         {
             if (ValidateFile(file, out var errors))
             {
@@ -321,6 +333,7 @@ public partial class DiscoveryInputFile : ComponentBase, IDisposable
             if (disposing)
             {
                 EditContext.OnValidationRequested -= EditContext_OnValidationRequested;
+                MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
             }
             _disposedValue = true;
         }
