@@ -295,6 +295,16 @@ namespace Discovery.Client.Components.Inputs
 
             StateHasChanged();
         }
+
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+            if (disposing)
+            {
+                _objRef?.Dispose();
+                _objRef = null;
+            }
+        }
         #endregion
 
         /// <summary>
