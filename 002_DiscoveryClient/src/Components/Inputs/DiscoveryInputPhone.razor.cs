@@ -22,7 +22,7 @@ using System.Threading.Tasks;
 
 namespace Discovery.Client.Components.Inputs
 {
-	public class DiscoveryInputPhone : ComponentBase
+	public class DiscoveryInputPhone : ComponentBase, IDisposable
 	{
 		/// <summary>
 		/// Per-instance key used to tie the DOM elements of this field to the focus and blur script
@@ -399,6 +399,11 @@ namespace Discovery.Client.Components.Inputs
 		{
 			MediaQueries = mediaQueries;
 			StateHasChanged();
+		}
+
+		public void Dispose()
+		{
+			MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
 		}
 
 		private async Task ShowMobileInput()
