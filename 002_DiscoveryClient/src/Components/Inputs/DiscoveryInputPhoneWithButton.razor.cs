@@ -11,7 +11,7 @@ using System.Threading.Tasks;
 using Discovery.Client.Shared;
 namespace Discovery.Client.Components.Inputs
 {
-    public class DiscoveryInputPhoneWithButton : ComponentBase
+    public class DiscoveryInputPhoneWithButton : ComponentBase, IDisposable
     {
 
         [Inject]
@@ -101,8 +101,7 @@ namespace Discovery.Client.Components.Inputs
             base.OnInitialized();
 
             _mediaQueries = MediaQueriesService.GetMediaQueries();
-            // The handler stays attached for the life of the service, and the component has no
-            // dispose step to detach it.
+            // The handler is detached when the component is disposed.
             MediaQueriesService.MediaQueriesChanged += MediaQueriesService_MediaQueriesChanged;
         }
 
@@ -114,6 +113,11 @@ namespace Discovery.Client.Components.Inputs
         {
             _mediaQueries = mediaQueries;
             StateHasChanged();
+        }
+
+        public void Dispose()
+        {
+            MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
         }
 
         NavMenuMobile _navMenuMobile;
@@ -136,9 +140,9 @@ namespace Discovery.Client.Components.Inputs
             builder.AddAttribute(6, "disabled", Disabled);
             builder.AddAttribute(7, "autoComplete", Autocomplete);
             builder.AddAttribute(8, "Value", Value);
-            // The typed value is kept only in this component's Value; the ValueChanged parameter
-            // is never invoked, so a bound parent is not notified.
-            builder.AddAttribute(9, "ValueChanged", EventCallback.Factory.Create<string>(this, value => Value = value));
+            // The typed value is kept in this component's Value and passed on through ValueChanged
+            // so a bound parent is notified.
+            builder.AddAttribute(9, "ValueChanged", EventCallback.Factory.Create<string>(this, value => { Value = value; return ValueChanged.InvokeAsync(value); }));
             builder.AddAttribute(10, "ValueExpression", (Expression<Func<string>>)(() => Value));
             builder.AddAttribute(11, "Label", Label);
             builder.AddAttribute(12, "LabelChanged", EventCallback.Factory.Create<string>(this, value => Label = value));
