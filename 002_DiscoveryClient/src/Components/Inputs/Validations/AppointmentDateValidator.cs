@@ -62,11 +62,11 @@ namespace Discovery.Client.Components.Inputs.Validations
             MessageStore.Clear(fieldIdentifier);
             var model = fieldIdentifier.Model;
             // Errors for all fields are cleared before validation, not only the date field's.
-            ClearErrors();
+            var cleared = ClearErrors();
 
             OnValidationStart();
 
-            if (await ValidateField(fieldIdentifier))
+            if (await ValidateField(fieldIdentifier) || cleared)
             {
                 StoreErrors();
                 CurrentEditContext.NotifyValidationStateChanged();
@@ -88,7 +88,7 @@ namespace Discovery.Client.Components.Inputs.Validations
             var fieldValue = GetFieldValue(ref fieldIdentifier);
 
             // An empty date yields no error and does not call RefreshComponent.
-            if (fieldValue == null) return false;
+            if (fieldValue == null) return changed;
 
             //Error si le rdv ou la consultation sont le weekend
             if (fieldValue.Value.DayOfWeek == DayOfWeek.Saturday || fieldValue.Value.DayOfWeek == DayOfWeek.Sunday)
@@ -135,10 +135,10 @@ namespace Discovery.Client.Components.Inputs.Validations
             if (e.FieldIdentifier.FieldName != DateFieldName) return;
 
             MessageStore.Clear(e.FieldIdentifier);
-            ClearErrors();
+            var cleared = ClearErrors();
             OnFieldValidationStart(e.FieldIdentifier);
 
-            if (await ValidateField(e.FieldIdentifier))
+            if (await ValidateField(e.FieldIdentifier) || cleared)
             {
                 StoreErrors();
                 CurrentEditContext.NotifyValidationStateChanged();
