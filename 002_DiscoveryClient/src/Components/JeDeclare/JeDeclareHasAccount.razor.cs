@@ -81,9 +81,9 @@ public partial class JeDeclareHasAccount : ComponentBase
         builder.AddMarkupContent(6, "<img src=\"/images/logo-jedeclare.png\" b-c3p3rdh45d>\n        ");
         builder.OpenElement(7, "p");
         builder.AddAttribute(8, ScopeAttribute);
-        // Text1 is a format string with {0} replaced by JdcLogin, and the result is rendered as
-        // raw HTML, so markup in the resource text or in the login reaches the page unescaped.
-        builder.AddContent(9, new MarkupString(string.Format(Loc["Text1"].Value, JdcLogin)));
+        // Text1 is a format string with {0} replaced by the HTML-encoded JdcLogin, and the result is
+        // rendered as raw HTML, so markup in the resource text reaches the page unescaped.
+        builder.AddContent(9, new MarkupString(string.Format(Loc["Text1"].Value, System.Net.WebUtility.HtmlEncode(JdcLogin))));
         builder.CloseElement();
         builder.CloseElement();
 
