@@ -195,10 +195,11 @@ public static class SoftwaresAndServicesHelper
         // part.
         if (date.Year <= now.Year)
             return date;
-        // For annual subscriptions, the month and day are kept and the year is moved to next year.
+        // For annual subscriptions, the month and day are kept (Feb 29 becomes Feb 28 in a non-leap
+        // year) and the year is moved to next year.
         // For example, an expiry three years ahead becomes the same day next year.
         if (model.Id == "DIGICPTA")
-            date = new(DateTime.Now.Year + 1, date.Month, date.Day);
+            date = date.Date.AddYears(DateTime.Now.Year + 1 - date.Year);
         if (model.Id == "DIGICPTM")
         {
             // For monthly subscriptions, the date becomes one month from today's local date, with
