@@ -7,7 +7,7 @@ namespace Discovery.Client.Components.Navigation;
 /// Shows a back link to the previous step and the trail of steps; nothing is rendered until the
 /// trail has at least two entries.
 /// </summary>
-public class Breadcrumb : ComponentBase
+public class Breadcrumb : ComponentBase, IDisposable
 {
     [Inject]
     private INavigationService NavigationService { get; set; }
@@ -69,6 +69,11 @@ public class Breadcrumb : ComponentBase
     private void NavigationService_BreadcrumbChanged()
     {
         StateHasChanged();
+    }
+
+    public void Dispose()
+    {
+        NavigationService.BreadcrumbChanged -= NavigationService_BreadcrumbChanged;
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
