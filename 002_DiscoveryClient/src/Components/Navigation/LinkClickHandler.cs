@@ -43,11 +43,16 @@ public abstract class LinkClickHandler : ComponentBase
 
         set
         {
+            if (ReferenceEquals(_handle, value))
+            {
+                return;
+            }
+
             _handle = value;
             if (_handle != null)
             {
-                // Each assignment of a non-null handle adds another task, so setting the same
-                // handle again registers the task a second time.
+                // Assigning a different non-null handle adds this component's task; setting the
+                // same handle again adds nothing.
                 _handle.Handlers.Add(CreateTask());
             }
         }
