@@ -53,6 +53,11 @@ namespace Discovery.Client.Components.Navigation
 			NavigationService.RegisterLinkComponent(this);
 		}
 
+		protected override void OnParametersSet()
+		{
+			_href = null;
+		}
+
 		protected override void OnAfterRender(bool firstRender)
 		{
 			// The element reference is only filled after the first render. The cascaded handle
@@ -101,7 +106,7 @@ namespace Discovery.Client.Components.Navigation
 					return _href;
 				}
 
-				// Read once and kept for the component's lifetime; a null or non-string href is
+				// Read once and kept until the parameters are set again; a null or non-string href is
 				// stored as empty.
 				return _href = AdditionalAttributes?.TryGetValue("href", out var obj) == true ? obj as string ?? string.Empty : string.Empty;
 			}
