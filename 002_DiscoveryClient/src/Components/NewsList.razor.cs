@@ -20,7 +20,7 @@ namespace Discovery.Client.Components
             foreach (BusinessLogic.Models.NewsModel model in (IEnumerable<BusinessLogic.Models.NewsModel>)ViewModel)
             {
                 builder.OpenComponent<News>(2);
-                builder.AddAttribute(3, "ViewModel", "new NewsViewModel(model)");
+                builder.AddAttribute(3, "Key", model);
                 builder.CloseComponent();
                 if (column % 3 == 0)
                 {
