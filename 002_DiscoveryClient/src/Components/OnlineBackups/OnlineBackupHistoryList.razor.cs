@@ -226,7 +226,7 @@ public class OnlineBackupHistoryList : ViewBase<IOnlineBackupHistoryViewModel, O
                 // Adds one day less one second to the end so the range covers the whole chosen end
                 // day. With a day of 86,400 seconds, an end at midnight becomes 23:59:59 on that
                 // same day.
-                field = new Field(keyValue.Key, condition, new DateTime[] { startDateTimeLocal, endDateTimeLocal.AddSeconds(ConstantHelper.Time.OneDayInSecond - 1) });
+                field = new Field(keyValue.Key, condition, new DateTime[] { startDateTimeLocal.ToUniversalTime(), endDateTimeLocal.AddSeconds(ConstantHelper.Time.OneDayInSecond - 1).ToUniversalTime() });
             }
             else if (keyValue.Key == nameof(OnlineBackupHistoryModel.ApplicationName))
             {
