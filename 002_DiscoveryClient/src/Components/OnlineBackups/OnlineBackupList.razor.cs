@@ -255,7 +255,7 @@ public class OnlineBackupList
                 field = new Field(
                     item.Key,
                     condition,
-                    new DateTime[] { startDateTimeLocal, startDateTimeUtc.AddSeconds(86399) },
+                    new DateTime[] { startDateTimeLocal.ToUniversalTime(), startDateTimeUtc.AddSeconds(86399).ToUniversalTime() },
                     Privivan.Common.Paginate.Operator.None);
             }
             else if (item.Key == nameof(OnlineBackupModel.ApplicationName))
@@ -585,13 +585,14 @@ public class OnlineBackupList
         // has three entries, for indexes 0 to 2.
         var scaleIndex = -1;
         var previous = 0L;
-        // Divide by 1024 as long as the number is big enough, keeping the last remainder
-        while (bytes > 1_024)
+        // Divide by 1024 at least once, then as long as the number is big enough and a larger unit
+        // exists, keeping the last remainder
+        do
         {
             previous = bytes % 1_024;
             bytes /= 1_024;
             scaleIndex++;
-        }
+        } while (bytes > 1_024 && scaleIndex < BytesOrder.Length - 1);
 
         // From GBytes on, the remainder is kept as decimals
         if (scaleIndex >= 2)
