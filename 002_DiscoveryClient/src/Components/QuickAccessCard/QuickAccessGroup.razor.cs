@@ -4,7 +4,7 @@ using ZalnoMex.Blazor.MVVM;
 
 namespace Discovery.Client.Components.QuickAccessCard
 {
-    public partial class QuickAccessGroup : ComponentBase
+    public partial class QuickAccessGroup : ComponentBase, IDisposable
     {
         [Inject]
         private IMediaQueriesService MediaQueriesService { get; set; }
@@ -30,6 +30,13 @@ namespace Discovery.Client.Components.QuickAccessCard
         private void MediaQueriesService_MediaQueriesChanged(MediaQueries obj)
         {
             MediaQueries = obj;
+
+            InvokeAsync(StateHasChanged);
+        }
+
+        public void Dispose()
+        {
+            MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
         }
 
         /// <summary>
