@@ -760,9 +760,10 @@ public class Contacts : ViewBase<IContactsViewModel, Discovery.BusinessLogic.Mod
         builder.AddAttribute(296, "Options", (IModalOptions)_preOrVipRdvModalOptions);
         builder.AddAttribute(297, "Content", (RenderFragment<IModalOptions>)(modalOptions => content =>
         {
-            // VIP users get only the embedded booking widget here, with no form. Because of the
-            // early return, _callBackCreateModalContent is not captured by this content.
-            if (ViewModel.IsTiersVip())
+            // Expert or RVD users on the VIP tier get only the embedded booking widget here, with
+            // no form. Because of the early return, _callBackCreateModalContent is not captured by
+            // this content.
+            if (ViewModel.IsUserExpertOrRvd() && ViewModel.IsTiersVip())
             {
                 content.AddMarkupContent(298, "<iframe width=\"800\" height=\"800\" frameborder=\"0\" src=\"https://app.agendize.com/web/widget/?c=AGENDIZE_WIDGET_ID&cs=false&lang=fr\"></iframe>");
                 return;
