@@ -264,7 +264,7 @@ public partial class MyFoldersLauncher : ComponentBase, IDisposable
         // Distinct with a comparer on the same field gives each key once, which ToDictionary
         // requires; a repeated key would throw.
         _folderNameDataProviderCache = datagridresult.Distinct(new FolderNameEqualityComparer()).ToDictionary(k => k.FolderName, v => v.FolderName);
-        _softwareDataProviderCache = datagridresult.Distinct(new SoftwareEqualityComparer()).ToDictionary(k => k.ApplicationName, v => v.ApplicationName);
+        _softwareDataProviderCache = datagridresult.Select(o => o.ApplicationName).Distinct().ToDictionary(k => k, v => v);
         _licenceNumberDataProviderCache = datagridresult.Distinct(new LicenceEqualityComparer()).ToDictionary(k => k.LicenceNumber, v => v.LicenceNumber);
         // TrySetResult, because the same source can already be completed: paging or sorting
         // reloads without replacing it. Completing it releases every provider awaiting the caches.
