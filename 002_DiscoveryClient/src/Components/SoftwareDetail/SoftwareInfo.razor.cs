@@ -22,7 +22,7 @@ using System.Threading.Tasks;
 
 namespace Discovery.Client.Components.SoftwareDetail
 {
-    public class SoftwareInfo : ComponentBase
+    public class SoftwareInfo : ComponentBase, IDisposable
     {
         [Parameter]
         public SoftwaresAndServicesModel Model { get; set; }
@@ -147,6 +147,11 @@ namespace Discovery.Client.Components.SoftwareDetail
         {
             MediaQueries = mediaQueries;
             StateHasChanged();
+        }
+
+        public void Dispose()
+        {
+            MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
         }
 
         private void OnSaasSoftwareAccessAsync()
