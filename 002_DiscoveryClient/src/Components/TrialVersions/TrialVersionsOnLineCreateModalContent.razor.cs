@@ -174,11 +174,11 @@ public class TrialVersionsOnLineCreateModalContent : ComponentBase
     }
 
     /// <summary>
-    /// This matches by substring, so it returns the first key that contains "___" plus the short
-    /// name anywhere in it. It returns null if only other-country or excluded articles match.
+    /// This returns the first key that ends with "___" plus the short
+    /// name. It returns null if only other-country or excluded articles match.
     /// </summary>
     public string GetPreselectedKey(string shortName)
-        => ArticlesForSelect().Keys.FirstOrDefault(k => k.Contains("___" + shortName));
+        => ArticlesForSelect().Keys.FirstOrDefault(k => k.EndsWith("___" + shortName, StringComparison.Ordinal));
 
     /// <summary>
     /// Articles with country code "ZW" are listed under the French edition.
