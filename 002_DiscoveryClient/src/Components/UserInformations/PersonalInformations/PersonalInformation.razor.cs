@@ -577,7 +577,7 @@ namespace Discovery.Client.Components.UserInformations.PersonalInformations
                         {
                             new NavigationClick()
                             {
-                                TargetQuerySelector = TutorialManager.GetElementDataAttributeQuerySelector(3)
+                                TargetQuerySelector = TutorialManager.GetElementDataAttributeQuerySelector(4)
                             }
                         }
                     },
