@@ -1,3 +1,4 @@
+using System;
 using Discovery.Client.Components.Spacers;
 using Privivan.Blazor.Components.Icon;
 using Microsoft.AspNetCore.Components;
@@ -11,7 +12,7 @@ namespace Discovery.Client.Components.UserInformations.UserProfiles;
 /// Legend for the icons marking new and upcoming access rights, plus the mandatory-choice notice.
 /// The layout depends on the current media queries.
 /// </summary>
-public class UserAlternativeEditProfileFooter: ComponentBase
+public class UserAlternativeEditProfileFooter: ComponentBase, IDisposable
 {
     [Inject]
     private IStringLocalizer<UserProfile> Loc { get; set; }
@@ -40,6 +41,11 @@ public class UserAlternativeEditProfileFooter: ComponentBase
         // The change arrives from the service rather than from a component event, so the re-render
         // has to be requested explicitly.
         StateHasChanged();
+    }
+
+    public void Dispose()
+    {
+        MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
