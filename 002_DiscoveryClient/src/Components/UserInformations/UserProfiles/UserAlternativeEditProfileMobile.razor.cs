@@ -75,7 +75,7 @@ public class UserAlternativeEditProfileMobile : ComponentBase
     {
         // Unlike the desktop selector, there is no create-mode branch. Only the collaborator name
         // is HTML-encoded inside the markup.
-        return IsSelfUser ? new MarkupString(Loc["ProfileEditSelector"]) : new MarkupString(string.Format(Loc["ProfileEditCollabSelector"], WebUtility.HtmlEncode(_userService.CurrentUser.CompleteName)));
+        return IsSelfUser ? new MarkupString(Loc["ProfileEditSelector"]) : new MarkupString(string.Format(Loc["ProfileEditCollabSelector"], WebUtility.HtmlEncode(UserModel.CompleteName)));
     }
 
     private string GetCurrentProfileClass(string profile)
