@@ -15,7 +15,7 @@ namespace Discovery.Client.Components.UserInformations.UserProfiles
     /// Profile card: profile icon and name, a Modify button, the benefit sections, and on larger
     /// screens the legend. The button moves below the body on mobile.
     /// </summary>
-    public class UserProfileDetail : ComponentBase
+    public class UserProfileDetail : ComponentBase, IDisposable
     {
         private UserProfileBenefits _profileBenefits = null!;
 
@@ -73,12 +73,17 @@ namespace Discovery.Client.Components.UserInformations.UserProfiles
         {
             EnumProfile = ProfileHelper.ProfileFromString(UserProfile);
             
-            // Subscribed on every initialization and never unsubscribed; the handler calls
+            // Subscribed on every initialization and unsubscribed in Dispose; the handler calls
             // StateHasChanged, so the component is re-rendered whenever the breakpoint changes.
             MediaQueriesService.MediaQueriesChanged += MediaQueriesService_MediaQueriesChanged;
             MediaQueries = MediaQueriesService.GetMediaQueries();
         }
         
+        public void Dispose()
+        {
+            MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
+        }
+
         private void MediaQueriesService_MediaQueriesChanged(MediaQueries mediaQueries)
         {
             MediaQueries = mediaQueries;
@@ -122,9 +127,9 @@ namespace Discovery.Client.Components.UserInformations.UserProfiles
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            // Modify is offered only when the logged-in user's profile string equals the Visitor
-            // name exactly; the comparison is ordinal and case-sensitive.
-            var canModify = LoggedUserProfile == Profile.Visitor.ToString();
+            // Modify is offered only when the logged-in user's profile string differs from the Visitor
+            // name; the comparison is ordinal and case-sensitive.
+            var canModify = LoggedUserProfile != Profile.Visitor.ToString();
 
             builder.OpenElement(0, "div");
             builder.AddAttribute(1, "class", "user-profile-detail-ctn");
