@@ -3,6 +3,7 @@ using Discovery.Client.Components.Inputs;
 using Discovery.Client.Components.Spacers;
 using Discovery.Client.Components.UserInformations.UserProfiles;
 using Discovery.Dto.Enumerations;
+using System;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -17,7 +18,7 @@ namespace Discovery.Client.Components.Users
     /// a drop-down on mobile, and once a profile is chosen shows its benefits. The layout follows
     /// the current media query and is rebuilt whenever it changes.
     /// </summary>
-    public class CreateUserProfile : ComponentBase
+    public class CreateUserProfile : ComponentBase, IDisposable
     {
 
         [Inject]
@@ -94,8 +95,7 @@ namespace Discovery.Client.Components.Users
             // The media queries must be set before the first render, because BuildRenderTree reads
             // IsMobile with no null check.
             MediaQueries = MediaQueriesService.GetMediaQueries()!;
-            // This handler is never removed. The service keeps a reference to this component after
-            // it leaves the page.
+            // This handler is removed in Dispose when the component leaves the page.
             MediaQueriesService.MediaQueriesChanged += MediaQueriesService_MediaQueriesChanged;
         }
 
@@ -114,6 +114,12 @@ namespace Discovery.Client.Components.Users
         {
             this.MediaQueries = mediaQueries;
             this.StateHasChanged();
+        }
+
+
+        public void Dispose()
+        {
+            MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
         }
 
 
