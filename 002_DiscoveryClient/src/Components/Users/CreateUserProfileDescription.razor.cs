@@ -17,7 +17,7 @@ namespace Discovery.Client.Components.Users
     /// Shows the benefits of the selected profile. On desktop it is a panel with an arrow pointing
     /// at the chosen radio; on mobile it is a button that opens a full-screen menu.
     /// </summary>
-    public class CreateUserProfileDescription : ComponentBase
+    public class CreateUserProfileDescription : ComponentBase, IDisposable
     {
         public ElementReference BodyElementReference { get; private set; }
 
@@ -126,6 +126,12 @@ namespace Discovery.Client.Components.Users
         {
             this.MediaQueries = mediaQueries;
             this.StateHasChanged();
+        }
+
+
+        public void Dispose()
+        {
+            MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
         }
 
 
