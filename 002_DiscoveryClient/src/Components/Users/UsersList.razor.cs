@@ -283,6 +283,11 @@ public partial class UsersList : ViewBase<IUsersListViewModel, UserModel>, IWith
         _modalAllowedUsers = _modalAllUsers;
         // The current primary cannot be chosen as its own replacement.
         _modalAllowedUsers.Remove($"{_currentPrimaryContactId}");
+        // Users currently selected stay excluded from the replacement candidates.
+        foreach (var user in ViewModel.Where(x => x.Selected))
+        {
+            _modalAllowedUsers.Remove($"{user.ContactId}");
+        }
     }
 
     protected override async Task OnAfterRenderAsync(bool firstRender)
