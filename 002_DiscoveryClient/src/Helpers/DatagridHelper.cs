@@ -111,7 +111,14 @@ public static class DatagridHelper
             case >= TypeCode.SByte and <= TypeCode.Int64:
                 if (long.TryParse(value, out var resLong))
                 {
-                    return Convert.ChangeType(resLong, dataType);
+                    try
+                    {
+                        return Convert.ChangeType(resLong, dataType);
+                    }
+                    catch (OverflowException)
+                    {
+                        return null;
+                    }
                 }
                 else
                 {
