@@ -6,7 +6,7 @@ public static class DateHelper
     /// Entries are "day/month" without leading zeros. The array is settable, so callers may replace
     /// it.
     /// </summary>
-    public static string[] NationalDaysOff { get; set; } = new string[] { "1/1", "1/4", "1/5", "8/5", "14/7", "15/8", "1/11", "11/11", "25/12" };
+    public static string[] NationalDaysOff { get; set; } = new string[] { "1/1", "1/5", "8/5", "14/7", "15/8", "1/11", "11/11", "25/12" };
 
     public static int GetValidityDayCount(this DateTime date)
     {
