@@ -104,9 +104,9 @@ public sealed class StatusCodeDownloadFileParameters : BaseErrorDownloadFilePara
             return true;
         }
 
-        // Also matches on the last two digits: a parameter built with 4 matches 404 and 504, and
-        // one built with 0 matches 200 and 500.
-        if (statusCode % 100 == StatusCode)
+        // Also matches on the hundreds digit: a parameter built with 4 matches 404 and 499, not
+        // 504. A parameter built with 0 (network failure) matches no answered request.
+        if (statusCode / 100 == StatusCode)
         {
             return true;
         }
