@@ -189,6 +189,7 @@ public partial class BillInformation : ComponentBase, IWithBreadcrumbPage, IWith
     public void Dispose()
     {
         (JSRuntime as IJSInProcessRuntime)?.InvokeVoid("hideKrToolbar");
+        MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
