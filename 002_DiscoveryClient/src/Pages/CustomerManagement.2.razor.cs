@@ -60,23 +60,27 @@ public partial class CustomerManagement : ComponentBase, IWithBreadcrumbPage
                 }).ToList()
             }).ToList();
 
+        _terminateContractRequestFailed = false;
         var modal = await _terminateContractModal.Show();
         // Cleared before the outcome is read, so the form is empty on the next opening either way.
         _customerManagementTerminateContractModalContent.Reset();
-        // The direct cast throws if the modal returns any other result type, and a false state,
-        // whatever its cause, shows the generic error notice.
-        if (((ModalBoolResult)modal).TypedState)
+        // Cancel, the close cross and a background click also give a false result; only a failed
+        // request shows the generic error notice.
+        if (modal is ModalBoolResult { TypedState: true })
             await ModalService.ShowSuccessModal(Loc["CustomerManagementTerminateContractTitle"],
                 Loc["CustomerManagementTerminateContractText"]);
-        else
+        else if (_terminateContractRequestFailed)
             await ModalService.ShowErrorModal(Loc["ErrorModalTitle"],
                 Loc["ErrorModalMessage500"]);
     }
+
+    private bool _terminateContractRequestFailed;
 
     private async Task<IModalResult> SaveTerminateContractAsync()
     {
         var result = await TerminateContractService.CustomerManagementTerminateContractRequest(
             _customerManagementTerminateContractModalContent.Model);
+        _terminateContractRequestFailed = !result;
         // Cleared whether the request succeeded or failed.
         _customerManagementTerminateContractModalContent.Reset();
         return new ModalBoolResult(result);
