@@ -15,7 +15,7 @@ using System.Security.Claims;
 namespace Discovery.Client.Pages
 {
     [Route("/clients/liste/detail-client/{Page}/{CustomerPcfCode}")]
-    public partial class CustomerManagementDetail : ComponentBase, IWithHeaderPage, IWithBreadcrumbPage
+    public partial class CustomerManagementDetail : ComponentBase, IWithHeaderPage, IWithBreadcrumbPage, IDisposable
     {
         [Inject] private IStringLocalizer<CustomerManagementDetail> Loc { get; set; } = default!;
         [Inject] private NavigationManager NavigationManager { get; set; } = default!;
@@ -94,9 +94,9 @@ namespace Discovery.Client.Pages
             string? defaultUrl = NavigationLinks.FirstOrDefault()?.Href;
 
 
-            // Redirects only when the first header link differs from the base URL, which avoids
-            // navigating to the page already shown.
-            if (defaultUrl is not null && defaultUrl != PageUrls.CustomerManagementDetailBase)
+            // Redirects only when the current URL matches none of the header links, which avoids
+            // navigating away from the tab already shown.
+            if (defaultUrl is not null && NavigationLinks.All(link => link.Href != CurrentRelativePathUrl))
             {
                 NavigationManager.NavigateTo(defaultUrl);
             }
@@ -107,6 +107,11 @@ namespace Discovery.Client.Pages
         {
             MediaQueries = mediaQueries;
             StateHasChanged();
+        }
+
+        public void Dispose()
+        {
+            MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
         }
         private async Task ApplyPolicy()
         {
