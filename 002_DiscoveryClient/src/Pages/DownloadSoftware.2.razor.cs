@@ -178,10 +178,10 @@ namespace Discovery.Client.Pages
                 __builder3.AddAttribute<ChangeEventArgs>(138, "OnChangeCallBack", EventCallback.Factory.Create<ChangeEventArgs>(
                     this, async delegate (ChangeEventArgs value)
                     {
-                        // The change callback filters on LastDownloadSoftware while the input
-                        // callback and the bound value use LastDownloadSoftwareFiltre, so typing
-                        // and committing the same text go through two different property names.
-                        await OnDataGridValueChangedWithFilterContext(filterContext, value, nameof(SoftwareModel.LastDownloadSoftware));
+                        // The change callback, the input callback and the bound value all use
+                        // LastDownloadSoftwareFiltre, so typing and committing the same text go
+                        // through the same property name.
+                        await OnDataGridValueChangedWithFilterContext(filterContext, value, nameof(SoftwareModel.LastDownloadSoftwareFiltre));
                     }));
                 __builder3.CloseComponent();
             };
