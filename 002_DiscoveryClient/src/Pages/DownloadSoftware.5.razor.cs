@@ -42,11 +42,12 @@ public partial class DownloadSoftware : ComponentBase, IWithBreadcrumbPage
     {
         await InitializeAsync();
 
-        // Only the unauthorized page is requested here, and the method does not return, so the
-        // software list, breadcrumb and filter choices below still load after navigation starts.
+        // Only the unauthorized page is requested here, and the method then returns, so the
+        // software list, breadcrumb and filter choices below are not loaded.
         if (!await ApplyPolicy("RvdOrExpertPolicy"))
         {
             await NavigationService.NavigateTo(PageUrls.Unauthorized, null, null, true);
+            return;
         }
 
         await GetSoftwaresAsync();
