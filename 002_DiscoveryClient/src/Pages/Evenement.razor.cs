@@ -27,7 +27,7 @@ namespace Discovery.Client.Pages;
 
 [Route("/activite/evenements/")]
 [Route("/ressources/evenements/")]
-public partial class Evenement : ComponentBase, IWithBreadcrumbPage
+public partial class Evenement : ComponentBase, IWithBreadcrumbPage, IDisposable
 {
     #region Services
     [Inject] private IEventService eventService { get; set; } = default!;
@@ -103,6 +103,11 @@ public partial class Evenement : ComponentBase, IWithBreadcrumbPage
         StateHasChanged();
     }
 
+    public void Dispose()
+    {
+        MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
+    }
+
     protected override async Task OnInitializedAsync()
     {
         await base.OnInitializedAsync();
@@ -128,9 +133,11 @@ public partial class Evenement : ComponentBase, IWithBreadcrumbPage
     /// Users who pass RvdOrExpertPolicy get the activite route, and everyone else gets the
     /// ressources route. Both routes are mapped to this page.
     /// </summary>
-    public Task<string> Url => ApplyPolicy("RvdOrExpertPolicy").Result == false
-        ? Task.FromResult(PageUrls.RessourcesEvenement)
-        : Task.FromResult(PageUrls.ActiviteEvenement);
+    public Task<string> Url => GetUrlAsync();
+
+    private async Task<string> GetUrlAsync() => await ApplyPolicy("RvdOrExpertPolicy") == false
+        ? PageUrls.RessourcesEvenement
+        : PageUrls.ActiviteEvenement;
 
     public Task<string> Title => Task.FromResult(Loc["BreadcrumbTitle"].Value);
 
