@@ -21,7 +21,7 @@ namespace Discovery.Client.Pages;
 
 [Authorize]
 [Route("/logiciels-services/mes-logiciels")]
-public partial class MySoftwaresAndServices : ComponentBase, IWithBreadcrumbPage
+public partial class MySoftwaresAndServices : ComponentBase, IWithBreadcrumbPage, IDisposable
 {
     [Inject] private IStringLocalizer<MySoftwaresAndServices> Loc { get; set; } = default!;
     [Inject] private IMediaQueriesService MediaQueriesService { get; set; } = default!;
@@ -108,6 +108,11 @@ public partial class MySoftwaresAndServices : ComponentBase, IWithBreadcrumbPage
         // The event arrives outside the render cycle, so a render is requested explicitly.
         MediaQueries = mediaQueries;
         StateHasChanged();
+    }
+
+    public void Dispose()
+    {
+        MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
@@ -197,6 +202,16 @@ public partial class MySoftwaresAndServices : ComponentBase, IWithBreadcrumbPage
         _models = null;
         StateHasChanged();
         _models = (await SoftwaresAndServicesService.GetAsync(null)).ToList();
+
+        _softwares = new[] { new SoftwaresAndServicesModel { ArticleLabel = Loc["AllMySoftwares"], ArticleCode = string.Empty } }
+                .Concat(_models.DistinctBy(d => d.ArticleCode).OrderByDescending(o => o.BuyDate))
+                .ToDictionary(k => k.ArticleCode, model => model.ArticleLabel.Length > SelectListLabelMaxLength
+                    ? model.ArticleLabel.Substring(0, 32) + "..."
+                    : model.ArticleLabel
+                );
+
+        Cache.Clear();
+        Cache.AddRange(_models!);
     }
     #endregion
 
