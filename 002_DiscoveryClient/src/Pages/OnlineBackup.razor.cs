@@ -49,6 +49,8 @@ public partial class OnlineBackup : ComponentBase, IWithBreadcrumbPage, IWithHea
     {
         await base.OnInitializedAsync();
         await ApplyPolicy();
+        if (_isUnauthorized)
+            return;
         await ((IWithBreadcrumbPage)this).SetupBreadcrumb();
         await ((IWithHeaderPage)this).SetupNavigationLinks();
         var renewNavLink = NavigationLinks.FirstOrDefault();
@@ -65,7 +67,7 @@ public partial class OnlineBackup : ComponentBase, IWithBreadcrumbPage, IWithHea
     {
         // The route without a tab segment leaves Page empty, so the user is sent to the default
         // tab.
-        if (string.IsNullOrWhiteSpace(Page))
+        if (string.IsNullOrWhiteSpace(Page) && !_isUnauthorized)
         {
             NavigationManager.NavigateTo(PageUrls.OnlineBackup);
         }
@@ -80,9 +82,12 @@ public partial class OnlineBackup : ComponentBase, IWithBreadcrumbPage, IWithHea
         var result = await AuthorizationService.AuthorizeAsync(user, "OnlineBackupPolicy");
         if (!result.Succeeded)
         {
+            _isUnauthorized = true;
             NavigationManager.NavigateTo(PageUrls.Unauthorized);
         }
     }
+
+    private bool _isUnauthorized;
 
     /// <summary>
     /// The breadcrumb points to the base URL, whichever tab is open.
