@@ -262,7 +262,7 @@ namespace Discovery.Client.Pages
                     ConsoleControlMode = viewMode.ToEnum<ConsoleControlMode>();
                 await SetParameters(Id);
                 Breadcrumb.Add($@"{SaasConsoleLocalizer["MyFolders"]}", NavigationHelper.AdminRoot.MyFolders, _canAccessConsole);
-                Breadcrumb.AddActive($@"{HAssociate.GetDescription(FolderDetailMode)} : {_myFolderDetails.PcfEmail}");
+                Breadcrumb.AddActive($@"{HAssociate.GetDescription(FolderDetailMode)} : {(FolderMode == FolderSaasConsoleMode.Dossier ? _myDossierDetails.PcfEmail : _myFolderDetails.PcfEmail)}");
             }
 
             else if (Mode == SaasConsoleMode.ExpertFolder && !string.IsNullOrEmpty(Id))
