@@ -17,7 +17,7 @@ namespace Discovery.Client.Pages;
 [Authorize(Policy = "TechnicalSupportPolicy")]
 [Route("/support-technique")]
 [Route("/support-technique/{Page}")]
-public class TechnicalSupport : ComponentBase, IWithHeaderPage
+public class TechnicalSupport : ComponentBase, IWithHeaderPage, IDisposable
 {
     private const string PageNavHeaderKey = "36B63C3B-AE8A-4DE7-8084-BE7DCF89697E";
     private const string PageNavHeaderMobileKey = "B63F244F-476A-410C-AFFD-E057A0D57888";
@@ -40,8 +40,7 @@ public class TechnicalSupport : ComponentBase, IWithHeaderPage
     protected override void OnInitialized()
     {
         base.OnInitialized();
-        // The subscription is never removed, so the service keeps this page alive and keeps
-        // calling it after it is gone.
+        // The subscription is removed in Dispose.
         MediaQueriesService.MediaQueriesChanged += MediaQueriesService_MediaQueriesChanged;
         // The initial value is read after subscribing, so a change that happens in between is not
         // missed.
@@ -59,6 +58,11 @@ public class TechnicalSupport : ComponentBase, IWithHeaderPage
         // The event can come from outside the render cycle, so a re-render is requested
         // explicitly.
         StateHasChanged();
+    }
+
+    public void Dispose()
+    {
+        MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
     }
 
 
