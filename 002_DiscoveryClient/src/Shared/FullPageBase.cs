@@ -117,5 +117,6 @@ public abstract partial class FullPageBase : ComponentBase, IWithBreadcrumbPage,
         // Only HideTitle is removed; the other layout keys stay in the bag.
         ViewBag.Remove("HideTitle");
         ViewBag.Refresh();
+        MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
     }
 }
