@@ -374,12 +374,16 @@ public partial class ActivationWizardModal : IWithBreadcrumbPage
                         PcfRs = Model.Contact.RaisonSociale,
                         PcfPartOuSoc = "SOC"
                     };
-                    var tierResult = await TierService.CreateTiersAsync(tier);
-
-
-                    if (tierResult.Item1.IsSuccess() && tierResult.Item2 != null)
+                    // A company created on an earlier attempt is reused rather than created again.
+                    if (string.IsNullOrEmpty(Model.Contact.PcfCode))
                     {
-                        Model.Contact.PcfCode = tierResult.Item2.PcfCode;
+                        var tierResult = await TierService.CreateTiersAsync(tier);
+                        if (tierResult.Item1.IsSuccess() && tierResult.Item2 != null)
+                            Model.Contact.PcfCode = tierResult.Item2.PcfCode;
+                    }
+
+                    if (!string.IsNullOrEmpty(Model.Contact.PcfCode))
+                    {
                         Model.Contact.CctType = "PRI";
                         // The contact is linked through the PcfCode just returned, so it must come
                         // after the tiers record is created.
@@ -393,7 +397,7 @@ public partial class ActivationWizardModal : IWithBreadcrumbPage
                             }
                             var address = new AddressModel
                             {
-                                PcfCode = tierResult.Item2.PcfCode,
+                                PcfCode = Model.Contact.PcfCode,
                                 AdrType = "004",
                                 AdrNom = "Société",
                                 AdrBatiment = Model.Contact.Batiment,
@@ -409,7 +413,7 @@ public partial class ActivationWizardModal : IWithBreadcrumbPage
 
                             // A failed address update only shows an error; the wizard still goes
                             // on.
-                            if (!await AddressService.UpdateAddress(tierResult.Item2.PcfCode, address))
+                            if (!await AddressService.UpdateAddress(Model.Contact.PcfCode, address))
                             {
                                 await ModalService.ShowErrorModal(Loc["TitleErrorAdresse"], Loc["TextErrorAdresse"]);
                             }
