@@ -350,7 +350,7 @@ namespace Discovery.Client.Components.UserInformations.PreferencesCenters
                         CurrentStepElementDataAttribute = TutorialManager.GetElementDataAttributes(TutorialSteps.LeftMenuHomepage),
                         NextClicks = new()
                         {
-                            new() { TargetQuerySelector = TutorialManager.GetElementDataAttributeQuerySelector(TutorialSteps.LeftMenuPreferencesCenter) },
+                            new() { TargetQuerySelector = TutorialManager.GetElementDataAttributeQuerySelector(TutorialSteps.LeftMenuPreferencesCenter2) },
                         }
                     },
 
