@@ -1,5 +1,6 @@
 using System.Linq.Expressions;
 using System.Net;
+using Discovery.BusinessLogic.Models;
 using Discovery.BusinessLogic.Services;
 using Discovery.Client.Components.Inputs.Helper;
 using Discovery.Client.Components.UserInformations.UserProfiles.AccessRights;
@@ -42,6 +43,9 @@ public class UserAlternativeEditProfile: ComponentBase
     [Parameter]
     public bool IsProfileMandatory { get; set; }
 
+    [Parameter]
+    public UserModel UserModel { get; set; }
+
     public string OveringProfile { get; set; }
     
     private string OriginProfile { get; set; }
@@ -66,7 +70,7 @@ public class UserAlternativeEditProfile: ComponentBase
         }
         
         // The resx text goes in as raw markup. Only the collaborator name is HTML-encoded.
-        return IsSelfUser ? new MarkupString(Loc["ProfileEditSelector"]) : new MarkupString(string.Format(Loc["ProfileEditCollabSelector"], WebUtility.HtmlEncode(_userService.CurrentUser.CompleteName)));
+        return IsSelfUser ? new MarkupString(Loc["ProfileEditSelector"]) : new MarkupString(string.Format(Loc["ProfileEditCollabSelector"], WebUtility.HtmlEncode(UserModel.CompleteName)));
     }
 
     private string GetCurrentProfileClass(string profile)

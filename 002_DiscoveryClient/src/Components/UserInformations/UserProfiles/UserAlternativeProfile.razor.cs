@@ -565,6 +565,7 @@ namespace Discovery.Client.Components.UserInformations.UserProfiles
                 subHeader.AddAttribute(137, "AccessCollapsible", _editAccessCollapsible);
                 subHeader.AddAttribute(138, "IsSelfUser", IsSelfUser);
                 subHeader.AddAttribute(139, "IsCreateUser", false);
+                subHeader.AddAttribute(139, "UserModel", ViewModel.Model);
                 // The dialog's content component is captured here. SaveProfileEditAsync reads the
                 // chosen profile from it, so it must exist before Save is pressed.
                 subHeader.AddComponentReferenceCapture(140, value => _profileEditModalContent = (UserAlternativeEditProfile)value);
