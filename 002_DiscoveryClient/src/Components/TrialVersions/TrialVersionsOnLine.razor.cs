@@ -249,7 +249,7 @@ public partial class TrialVersionsOnLine
                 f = new Privivan.Common.Paginate.Field(
                     field.Key,
                     condition,
-                    new[] { startStartDate, startEndDate.AddSeconds(86399) });
+                    new[] { startStartDate.ToUniversalTime(), startEndDate.AddSeconds(86399).ToUniversalTime() });
 
                 fields.Add(f);
             }
@@ -267,7 +267,7 @@ public partial class TrialVersionsOnLine
                 f = new Privivan.Common.Paginate.Field(
                     field.Key,
                     condition,
-                    new[] { endStartDate, endEndDate.AddSeconds(86399) });
+                    new[] { endStartDate.ToUniversalTime(), endEndDate.AddSeconds(86399).ToUniversalTime() });
 
                 fields.Add(f);
             }
