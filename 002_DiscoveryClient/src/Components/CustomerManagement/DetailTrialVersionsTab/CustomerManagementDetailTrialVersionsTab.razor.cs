@@ -286,7 +286,7 @@ public partial class CustomerManagementDetailTrialVersionsTab : ComponentBase
         // 23:59:59.
         return new Privivan.Common.Paginate.Field(propertyName, 
                                              Privivan.Common.Paginate.Condition.DateRange, 
-                                             new[] { fromValue, toValue.AddSeconds(86399)});
+                                             new[] { fromValue.ToUniversalTime(), toValue.AddSeconds(86399).ToUniversalTime() });
     }
 
     private async Task OnDataGridValueChangedWithFilterContext(DataGridColumn<CustomerManagementDetailTrialVersionModel> filterContext, Microsoft.AspNetCore.Components.ChangeEventArgs value, string propertyName)
