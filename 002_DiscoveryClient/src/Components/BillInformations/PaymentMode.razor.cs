@@ -21,7 +21,7 @@ using HeadTitle = Microsoft.AspNetCore.Components.Web.Extensions.Head.Title;
 
 namespace Discovery.Client.Components.BillInformations;
 
-public partial class PaymentMode : ComponentBase, IWithBreadcrumbPage
+public partial class PaymentMode : ComponentBase, IWithBreadcrumbPage, IDisposable
 {
 	private const string CssScope = "b-usfc0aajgg";
 
@@ -175,6 +175,11 @@ public partial class PaymentMode : ComponentBase, IWithBreadcrumbPage
 	private void MediaQueriesService_MediaQueriesChanged(MediaQueries obj)
 	{
 		MediaQueries = obj;
+	}
+
+	public void Dispose()
+	{
+		MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
 	}
 
 	public Task<string> Url => Task.FromResult(PageUrls.PaymentMode);
