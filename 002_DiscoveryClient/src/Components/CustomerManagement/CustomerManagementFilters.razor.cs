@@ -14,7 +14,7 @@ using ZalnoMex.Blazor.MVVM;
 
 namespace Discovery.Client.Components.CustomerManagement;
 
-public partial class CustomerManagementFilters : ComponentBase
+public partial class CustomerManagementFilters : ComponentBase, IDisposable
 {
     [Inject] private IStringLocalizer<CustomerManagementFilters> Loc { get; set; } = default!;
 
@@ -115,6 +115,11 @@ public partial class CustomerManagementFilters : ComponentBase
     private void MediaQueriesService_MediaQueriesChanged(MediaQueries obj)
     {
         MediaQueries = obj;
+    }
+
+    public void Dispose()
+    {
+        MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
     }
   #endregion
 
