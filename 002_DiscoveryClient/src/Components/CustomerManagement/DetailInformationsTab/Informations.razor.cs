@@ -20,7 +20,7 @@ using HeadTitle = Microsoft.AspNetCore.Components.Web.Extensions.Head.Title;
 /// <summary>
 /// Détails administratifs du client.
 /// </summary>
-public partial class Informations : ComponentBase, IWithBreadcrumbPage
+public partial class Informations : ComponentBase, IWithBreadcrumbPage, IDisposable
 {
     [Inject] private IStringLocalizer<Informations> Loc { get; set; } = default!;
     [Inject] private IMediaQueriesService MediaQueriesService { get; set; } = default!;
@@ -112,6 +112,11 @@ public partial class Informations : ComponentBase, IWithBreadcrumbPage
     {
         MediaQueries = mediaQueries;
         OnMediaQueriesChanged( mediaQueries );
+    }
+
+    public void Dispose()
+    {
+        MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
     }
 
     /// <summary>
