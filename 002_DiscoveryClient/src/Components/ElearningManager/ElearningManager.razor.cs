@@ -26,7 +26,7 @@ using System.Linq.Expressions;
 
 namespace Discovery.Client.Components.ElearningManager
 {
-    public class ElearningManager : ComponentBase
+    public class ElearningManager : ComponentBase, IDisposable
     {
         //PRIVATE
         //PrivateField
@@ -154,6 +154,11 @@ namespace Discovery.Client.Components.ElearningManager
             MediaQueries = mediaQueries;
 
             StateHasChanged();
+        }
+
+        public void Dispose()
+        {
+            MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
         }
 
         #region Datagrid
