@@ -10,7 +10,7 @@ using ZalnoMex.Blazor.MVVM;
 
 namespace Discovery.Client.Components.Inputs;
 
-public class DiscoveryUploadedFile : ComponentBase
+public class DiscoveryUploadedFile : ComponentBase, IDisposable
 {
     [Inject] private IMediaQueriesService MediaQueriesService { get; set; }
 
@@ -72,6 +72,11 @@ public class DiscoveryUploadedFile : ComponentBase
     {
         MediaQueries = mediaQueries;
         StateHasChanged();
+    }
+
+    public void Dispose()
+    {
+        MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
     }
 
     private async Task Downloader_StateChange(DownloadState arg)
