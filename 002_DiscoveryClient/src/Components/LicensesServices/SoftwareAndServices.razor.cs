@@ -28,7 +28,7 @@ namespace Discovery.Client.Components.LicensesServices;
 /// anything not desktop shows a compact mobile summary, and both manage-offer modals are rendered
 /// so their references exist before a button is clicked.
 /// </summary>
-public class SoftwareAndServices : ComponentBase
+public class SoftwareAndServices : ComponentBase, IDisposable
 {
     /// <summary>
     /// Added as an empty attribute to every element this component creates, so that CSS scoped
@@ -186,6 +186,11 @@ public class SoftwareAndServices : ComponentBase
     {
         MediaQueries = mediaQueries;
         StateHasChanged();
+    }
+
+    public void Dispose()
+    {
+        MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
     }
 
     /// <summary>
