@@ -22,7 +22,7 @@ namespace Discovery.Client.Components;
 /// Apps button in the top bar. It is active when the user passes any of three policies. Otherwise
 /// it renders greyed out with an explanatory tooltip.
 /// </summary>
-public class OnlineSoftwareWidget : ComponentBase
+public class OnlineSoftwareWidget : ComponentBase, IDisposable
 {
     [Inject]
     private IMediaQueriesService MediaQueriesService { get; set; }
@@ -67,6 +67,11 @@ public class OnlineSoftwareWidget : ComponentBase
     private void MediaQueriesService_MediaQueriesChanged(MediaQueries mediaQueries)
     {
         MediaQueries = mediaQueries;
+    }
+
+    public void Dispose()
+    {
+        MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
     }
 
     /// <summary>
