@@ -16,7 +16,7 @@ namespace Discovery.Client.Components.SearchBars
     /// Search field in the header. It is a round icon on mobile and an icon plus a text input
     /// otherwise. It is greyed out, and the input disabled, when inactive.
     /// </summary>
-    public class SearchBar : ComponentBase
+    public class SearchBar : ComponentBase, IDisposable
     {
         private string _cssClasses;
         private bool? _inactive;
@@ -62,6 +62,11 @@ namespace Discovery.Client.Components.SearchBars
         {
             _mediaQueries = mediaQueries;
             StateHasChanged();
+        }
+
+        public void Dispose()
+        {
+            MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
         }
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
