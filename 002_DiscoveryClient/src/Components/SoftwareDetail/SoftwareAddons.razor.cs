@@ -20,7 +20,7 @@ using CallToActionComponent = Privivan.Blazor.Components.CallToAction.CallToActi
 
 namespace Discovery.Client.Components.SoftwareDetail;
 
-public class SoftwareAddons : ComponentBase
+public class SoftwareAddons : ComponentBase, IDisposable
 {
     /// <summary>
     /// Every element rendered here carries this attribute so that the component's scoped CSS rules
@@ -149,6 +149,11 @@ public class SoftwareAddons : ComponentBase
     {
         MediaQueries = mediaQueries;
         StateHasChanged();
+    }
+
+    public void Dispose()
+    {
+        MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
     }
 
     private string GetJeDeclareButtonLabel(SoftwareAddonsModel model)
