@@ -17,7 +17,7 @@ using ZalnoMex.Blazor.MVVM;
 
 namespace Discovery.Client.Components.SoftwareDetail.SoftwareDownload;
 
-public partial class SoftwareDownload
+public partial class SoftwareDownload : IDisposable
 {
     private Modal? _callbackRequestModal;
 
@@ -106,6 +106,11 @@ public partial class SoftwareDownload
     {
         MediaQueries = mediaQueries;
         StateHasChanged();
+    }
+
+    public void Dispose()
+    {
+        MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
     }
 
     private async Task LoadDownloadUrls()
