@@ -13,7 +13,7 @@ using System.Threading.Tasks;
 
 namespace Discovery.Client.Components.TechnicalSupport.Activation;
 
-public partial class Activation: ComponentBase, IWithBreadcrumbPage
+public partial class Activation: ComponentBase, IWithBreadcrumbPage, IDisposable
 {
     [Inject] private IStringLocalizer<Activation> Loc { get; set; } = null!;
     [Inject] private IConfiguration Configuration { get; set; } = null!;
@@ -79,6 +79,11 @@ public partial class Activation: ComponentBase, IWithBreadcrumbPage
         // Re-render so the desktop form and the mobile notice swap immediately.
         MediaQueries = mediaQueries;
         StateHasChanged();
+    }
+
+    public void Dispose()
+    {
+        MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
     }
 
     public Task<string> Url => Task.FromResult(PageUrls.TechnicalSupportActivation);
