@@ -20,7 +20,7 @@ using System.Linq.Expressions;
 
 namespace Discovery.Client.Components.TechnicalSupport.CodeOfTheDay
 {
-    public partial class CodeOfTheDay : ComponentBase, IWithBreadcrumbPage
+    public partial class CodeOfTheDay : ComponentBase, IWithBreadcrumbPage, IDisposable
     {
         [Inject] private IStringLocalizer<CodeOfTheDay> Loc { get; set; } = null!;
         [Inject] private IMediaQueriesService MediaQueriesService { get; set; } = null!;
@@ -158,6 +158,11 @@ namespace Discovery.Client.Components.TechnicalSupport.CodeOfTheDay
             MediaQueries = mediaQueries;
 
             StateHasChanged();
+        }
+
+        public void Dispose()
+        {
+            MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
         }
 
         // Here we should call async service to take on the service what we write in invalid input
