@@ -9,7 +9,7 @@ namespace Discovery.Client.Components;
 /// <summary>
 /// Tutorials button in the top bar. Unlike the software widget, it has no access check.
 /// </summary>
-public class TutorialWidget : ComponentBase
+public class TutorialWidget : ComponentBase, IDisposable
 {
     [Inject]
     private IMediaQueriesService MediaQueriesService { get; set; }
@@ -30,6 +30,11 @@ public class TutorialWidget : ComponentBase
     private void MediaQueriesService_MediaQueriesChanged(MediaQueries mediaQueries)
     {
         MediaQueries = mediaQueries;
+    }
+
+    public void Dispose()
+    {
+        MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
