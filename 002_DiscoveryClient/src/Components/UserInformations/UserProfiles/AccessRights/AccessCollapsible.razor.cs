@@ -15,7 +15,7 @@ using Discovery.Client.Components.Spacers;
 
 namespace Discovery.Client.Components.UserInformations.UserProfiles.AccessRights
 {
-    public class AccessCollapsible: ComponentBase
+    public class AccessCollapsible: ComponentBase, IDisposable
     {
         /// <summary>
         /// Scope attribute placed on every element this component renders, so that the component's
@@ -105,6 +105,11 @@ namespace Discovery.Client.Components.UserInformations.UserProfiles.AccessRights
         {
             MediaQueries = mediaQueries;
             StateHasChanged();
+        }
+
+        public void Dispose()
+        {
+            MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
         }
 
         /// <summary>
