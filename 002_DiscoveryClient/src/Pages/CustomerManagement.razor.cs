@@ -30,7 +30,7 @@ namespace Discovery.Client.Pages;
 
 [Authorize]
 [Authorize(Policy = "CustomerManagementPolicy")]
-public partial class CustomerManagement : IWithBreadcrumbPage
+public partial class CustomerManagement : IWithBreadcrumbPage, IDisposable
 {
     [Inject] private IStringLocalizer<CustomerManagement> Loc { get; set; } = default!;
     [Inject] private IMediaQueriesService MediaQueriesService { get; set; } = default!;
@@ -179,6 +179,11 @@ public partial class CustomerManagement : IWithBreadcrumbPage
     {
         MediaQueries = mediaQueries;
         StateHasChanged();
+    }
+
+    public void Dispose()
+    {
+        MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
     }
 
     /// <summary>
