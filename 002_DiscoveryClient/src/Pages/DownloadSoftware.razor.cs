@@ -26,7 +26,7 @@ using Microsoft.JSInterop;
 namespace Discovery.Client.Pages;
 
 [Route("/telechargements-logiciels")]
-public partial class DownloadSoftware : ComponentBase, IWithBreadcrumbPage
+public partial class DownloadSoftware : ComponentBase, IWithBreadcrumbPage, IDisposable
 {
     [Inject] private IStringLocalizer<DownloadSoftware> Loc { get; set; } = default!;
     [Inject] private IMediaQueriesService MediaQueriesService { get; set; } = default!;
@@ -168,6 +168,11 @@ public partial class DownloadSoftware : ComponentBase, IWithBreadcrumbPage
     {
         MediaQueries = mediaQueries;
         StateHasChanged();
+    }
+
+    public void Dispose()
+    {
+        MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
     }
 
     public async Task GetSoftwaresAsync()
