@@ -58,7 +58,7 @@ namespace Discovery.Client.Pages;
 
 [Authorize]
 [Route("/")]
-public partial class Home : ComponentBase, IWithBreadcrumbPage
+public partial class Home : ComponentBase, IWithBreadcrumbPage, IDisposable
 {
     private const string CssScopeAttribute = "b-qleuy7ycfz";
 
@@ -208,6 +208,11 @@ public partial class Home : ComponentBase, IWithBreadcrumbPage
     {
         MediaQueries = mediaQueries;
         StateHasChanged();
+    }
+
+    public void Dispose()
+    {
+        MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
     }
 
     private async Task<bool> CanAccessSaasSoftware()
