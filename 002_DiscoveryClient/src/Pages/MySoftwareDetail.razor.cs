@@ -24,7 +24,7 @@ namespace Discovery.Client.Pages
     [Authorize]
     [Route("/logiciels-services/mes-logiciels/detail-logiciel/{Licence:int}")]
     public partial class MySoftwareDetail
-        : ComponentBase, IWithBreadcrumbPage
+        : ComponentBase, IWithBreadcrumbPage, IDisposable
     {
         [Inject] private IStringLocalizer<MySoftwareDetail> Loc { get; set; } = default!;
         [Inject] private IJSRuntime JSRuntime { get; set; } = default!;
@@ -129,6 +129,11 @@ namespace Discovery.Client.Pages
             // A re-render is needed so that BuildRenderTree switches between the collapsible
             // mobile layout and the desktop layout.
             StateHasChanged();
+        }
+
+        public void Dispose()
+        {
+            MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
         }
 
         /// <summary>
