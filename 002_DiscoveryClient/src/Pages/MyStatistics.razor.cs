@@ -16,7 +16,7 @@ namespace Discovery.Client.Pages;
 [Authorize]
 [Authorize(Policy = "RvdOrExpertPolicy")]
 [Route("/activite/mes-statistiques")]
-public partial class MyStatistics : ComponentBase, IWithBreadcrumbPage
+public partial class MyStatistics : ComponentBase, IWithBreadcrumbPage, IDisposable
 {
   /// <summary>
   /// Hand-built render trees get no CSS isolation attribute from the compiler, so this value is
@@ -75,6 +75,11 @@ public partial class MyStatistics : ComponentBase, IWithBreadcrumbPage
   private void MediaQueriesService_MediaQueriesChanged(MediaQueries mediaQueries)
   {
     MediaQueries = mediaQueries;
+  }
+
+  public void Dispose()
+  {
+    MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
   }
 
   protected override async Task OnInitializedAsync()
