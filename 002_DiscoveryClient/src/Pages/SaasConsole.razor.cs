@@ -40,7 +40,7 @@ namespace Discovery.Client.Pages;
 [Route("/administration-logiciels/dossiers-expert")]
 [Route("/administration-logiciels/dossiers-expert/detail-dossier/{Id}")]
 [Route("/administration-logiciels/dossiers-expert/detail-dossier/{Id}/attribution")]
-public partial class SaasConsole : ComponentBase, IWithHeaderPage, IWithBreadcrumbPage
+public partial class SaasConsole : ComponentBase, IWithHeaderPage, IWithBreadcrumbPage, IDisposable
 {
     [Inject] private NavigationManager NavigationManager { get; set; } = default!;
     [Inject] private IStringLocalizer<SaasConsole> Loc { get; set; } = default!;
@@ -265,6 +265,11 @@ public partial class SaasConsole : ComponentBase, IWithHeaderPage, IWithBreadcru
     {
         MediaQueries = mediaQueries;
         StateHasChanged();
+    }
+
+    public void Dispose()
+    {
+        MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
     }
 
     private async Task ApplyPolicy(string policyName)
