@@ -31,7 +31,7 @@ namespace Discovery.Client.Pages
     [Route("/mon-compte/collaborateurs/{Page}/{ContactId:int}")]
     [Route("/mon-compte/informations-personnelles/{Page}")]
     [Route("/mon-compte/informations-personnelles")]
-    public partial class UserInformations : ComponentBase, IWithBreadcrumbPage, IWithHeaderPage
+    public partial class UserInformations : ComponentBase, IWithBreadcrumbPage, IWithHeaderPage, IDisposable
     {
         private int _previousContactId = -1;
         private TaskCompletionSource<string> _getCurrentUserNameTcs = new TaskCompletionSource<string>();
@@ -128,6 +128,13 @@ namespace Discovery.Client.Pages
             MediaQueries = mediaQueries;
             StateHasChanged();
         }
+
+        public void Dispose()
+        {
+            MediaQueriesService.MediaQueriesChanged -= MediaQueriesService_MediaQueriesChanged;
+            UserService.PropertyChanged -= UserService_PropertyChanged;
+        }
+
         /// <summary>
         /// Consulting a colleague, meaning a nonzero ContactId that differs from the signed-in
         /// user's, selects the consult variant of the tutorial. Otherwise the user's own variant is
