@@ -104,6 +104,8 @@ public class CustomerDetailTests(WebApplicationFactory<Program> factory) : IClas
         using var _ = ctx;
         page.WaitForAssertion(() => Assert.Contains("12 rue des Ateliers", page.Markup), TimeSpan.FromSeconds(10));
         Assert.Contains("anne.blanc@menuiserie-blanc.test", page.Markup);
+        // The tab asked by its URL stays: the page leads to its first tab only from another URL.
+        Assert.EndsWith("/detail-client/informations/EXC001", ctx.Services.GetRequiredService<NavigationManager>().Uri);
 
         await page.InvokeAsync(() => page.FindAll("button").First(b => b.TextContent.Contains("ClientUpdateCtaText")).Click());
         page.WaitForElement(".modal-bg.visible .modal-footer button");
