@@ -64,12 +64,17 @@ public class OnlineBackupTests(WebApplicationFactory<Program> factory) : IClassF
         page.WaitForAssertion(() => page.FindAll(".modal-bg.visible .modal-footer button").Last(b => b.TextContent == "Confirm").Click(), TimeSpan.FromSeconds(5));
         page.WaitForAssertion(() => Assert.Equal(4, rows().Count), TimeSpan.FromSeconds(10));
         page.WaitForAssertion(() => Assert.Equal("5", page.FindAll("progress")[1].GetAttribute("value")));
+        // The licence's last backup deleted, its storage reads empty and the page still shows.
+        rows().Single(r => r.TextContent.Contains("Bilan trimestriel")).QuerySelectorAll(".grid-btns .icon.clickable")[1].Click();
+        page.WaitForAssertion(() => page.FindAll(".modal-bg.visible .modal-footer button").Last(b => b.TextContent == "Confirm").Click(), TimeSpan.FromSeconds(5));
+        page.WaitForAssertion(() => Assert.Equal(3, rows().Count), TimeSpan.FromSeconds(10));
+        page.WaitForAssertion(() => Assert.Equal("0", page.FindAll("progress")[1].GetAttribute("value")));
 
         lock (Store.Sync)
         {
             var backups = Store.OnlineBackupsOf("CLI001").Select(b => b.Backup).ToList();
             Assert.Equal("Clôture janvier 2025", backups.Single(b => b.Id == 1).CustomName);
-            Assert.DoesNotContain(backups, b => b.Id == 5);
+            Assert.DoesNotContain(backups, b => b.Id is 4 or 5);
             Assert.Contains(Store.Data.OnlineBackupEvents, e => e.PcfCode == "CLI001" && e.BackupEvent == BackupEvent.DeleteBackup && e.Title == "Sauvegarde du 30/04/2025");
         }
     }
