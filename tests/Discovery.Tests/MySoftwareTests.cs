@@ -46,7 +46,7 @@ public class MySoftwareTests(WebApplicationFactory<Program> factory) : IClassFix
         });
 
     [Fact]
-    public async Task The_list_shows_the_licences_filters_them_and_records_a_manage_offer_request()
+    public async Task The_list_shows_the_licences_filters_them_records_a_manage_offer_request_and_guides_an_activation()
     {
         using var ctx = await SignedInAsync(factory, Admin, PageUrls.MySoftwaresAndServices);
         var page = RenderWithModals<MySoftwaresAndServices>(ctx);
@@ -83,6 +83,12 @@ public class MySoftwareTests(WebApplicationFactory<Program> factory) : IClassFix
             Assert.True(Store.FindSoftware(500101)!.Software.LastComputerEditionDate > DateTime.UtcNow.AddMinutes(-5));
             Assert.Contains(Store.Data.Mails, m => m.To == Admin && m.Body.Contains("500101"));
         }
+
+        // Out of technical support, activating a local product without a retailer guides it; the
+        // activation site itself is not opened.
+        _ = page.InvokeAsync(() => page.Find("#licensesServices_softwareAndServices_activation").ClickAsync(new()));
+        page.WaitForAssertion(() => Assert.Contains(page.FindAll(".modal-bg.visible"), m => m.TextContent.Contains("LocalActivationModalTitle")), TimeSpan.FromSeconds(10));
+        Assert.Empty(page.FindAll(".modal-bg.visible iframe"));
     }
 
     [Fact]
