@@ -103,7 +103,7 @@ public class SaasConsoleFoldersTests(WebApplicationFactory<Program> factory) : I
     }
 
     [Fact]
-    public async Task The_expert_lists_its_clients_and_asks_to_associate_another_which_sends_a_ticket()
+    public async Task The_expert_lists_its_clients_asks_to_associate_another_which_sends_a_ticket_and_opens_a_filtered_one()
     {
         using var ctx = new PortalTestContext(factory).AddPolicies(PortalTestContext.ShellPolicies);
         await ctx.SignInAsync(Expert);
@@ -133,6 +133,12 @@ public class SaasConsoleFoldersTests(WebApplicationFactory<Program> factory) : I
             Assert.Equal("Un expert souhaite associer un client à son compte PRIVIVAN", ticket.Field("Subject"));
             Assert.Contains("Raison Sociale : Menuiserie Blanc", ticket.Field("Comment"));
         }
+
+        // Filtered, the list's one row leads to its own client, not to the one first shown there.
+        await page.InvokeAsync(() => page.Find("tr.datagrid-filter-row input").Input("Pharmacie"));
+        page.WaitForAssertion(() => Assert.Contains("Pharmacie Roux", Assert.Single(page.FindAll("tr.datagrid-row")).TextContent), TimeSpan.FromSeconds(10));
+        await page.InvokeAsync(() => page.Find("tr.datagrid-row .tracked-nav-link[href]").Click());
+        page.WaitForAssertion(() => Assert.EndsWith("/detail-client/SMI001", ctx.Services.GetRequiredService<NavigationManager>().Uri));
     }
 
     [Fact]
