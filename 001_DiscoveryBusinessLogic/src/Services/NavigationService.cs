@@ -1,617 +1,285 @@
 using System.Diagnostics.CodeAnalysis;
-using ZalnoMex.Blazor.MVVM;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Routing;
 
-namespace Discovery.BusinessLogic.Services
+namespace Discovery.BusinessLogic.Services;
+public struct BreadcrumbNode : IEquatable<BreadcrumbNode>, IEquatable<string>, IComparable<string>
 {
+    private const string DefaultPageTitle = "Sans titre";
+    private const string DefaultPageUrl = "/";
+    public BreadcrumbNode(string title, string url) {
+        if (string.IsNullOrWhiteSpace(title)) {
+            title = DefaultPageTitle;
+        }
+
+        if (string.IsNullOrWhiteSpace(url)) {
+            url = DefaultPageUrl;
+        }
+
+        Title = title;
+        Url = url;
+
+        // Checked after the blank-to-"/" default, so an empty url always passes.
+        if (!Uri.IsWellFormedUriString(url, UriKind.Relative)) {
+            throw new UriFormatException();
+        }
+    }
+
+    public string Title { get; }
+    public string Url { get; }
+
+    public int CompareTo(string other) => string.Compare(Url, other, ignoreCase: true);
+
+    public bool Equals(BreadcrumbNode other) => Equals(other.Url);
+
+    public bool Equals(string other) => CompareTo(other) == 0;
+
+    public override bool Equals(object obj) {
+        return obj is string s && Equals(s) || obj is BreadcrumbNode b && Equals(b);
+    }
+
     /// <summary>
-    /// Interface for pages with the possibility of appearing in breadcrumb
+    /// Lower-casing keeps the hash consistent with the case-insensitive equality.
     /// </summary>
-    /// <remarks>
-    /// This interface must also inherit from <see cref="IViewModel"/>, otherwise it will not work
-    /// </remarks>
-    public interface IWithBreadcrumbPage
-    {
-        /// <summary>
-        /// Navigation service
-        /// </summary>
-        INavigationService NavigationService { get; set; }
+    public override int GetHashCode() => HashCode.Combine(Url.ToLower());
 
-        /// <summary>
-        /// Gets the url to this page
-        /// </summary>
-        /// <remarks>
-        /// Can be a task or not. Uses a task in case parameterized URL requires asynchronous calculations
-        /// </remarks>
-        Task<string> Url { get; }
+    public static bool operator ==(BreadcrumbNode a, BreadcrumbNode b) => a.Equals(b);
+    public static bool operator !=(BreadcrumbNode a, BreadcrumbNode b) => !(a == b);
+    public static bool operator ==(BreadcrumbNode node, string other) => node.Equals(other);
+    public static bool operator !=(BreadcrumbNode node, string other) => !(node == other);
+}
 
-        /// <summary>
-        /// Gets the title of the page
-        /// </summary>
-        /// <remarks>
-        /// Can be a task or not. Uses a task in case title requires asynchronous calculations
-        /// </remarks>
-        Task<string> Title { get; }
+public class NavigationService : INavigationService, IDisposable
+{
+    public string NameOfLastPageUrl { get; set; }
+    public List<BreadcrumbNode> Breadcrumb { get; set; } = new List<BreadcrumbNode>() { new BreadcrumbNode("Accueil",PageUrls.Home) };
 
-        /// <summary>
-        /// Gets the urls to pages that might be ancestors of this page in the breadcrumb
-        /// </summary>
-        /// <remarks>
-        /// If the parent page in breadcrumb isn't one of the page listed by this method,
-        /// the previous page will be removed from the breadcrumb by calling <see cref="SetupBreadcrumb"/>.
-        /// <para>
-        /// You don't need to list the parent page if it's the current page. Everything
-        /// will be handled automatically.
-        /// </para>
-        /// </remarks>
-        IEnumerable<string> AllowedAncestorUrls { get; }
+    readonly Dictionary<LocationChangingKey, Func<LocationChangingEventArgs, Task>> _locationChangingHandlers = new Dictionary<LocationChangingKey, Func<LocationChangingEventArgs, Task>>(new LocationChangingKeyComparer());
+    readonly List<ITrackedNavLink> _linkComponents = new List<ITrackedNavLink>();
+    readonly object _syncRoot = new object();
+    readonly NavigationManager _navigationManager;
 
-        /// <summary>
-        /// Adds the current page to the navigation history and checks if the breadcrumb
-        /// should be modified
-        /// </summary>
-        /// <returns>A task</returns>
-        async Task SetupBreadcrumb() => await NavigationService.PushBreadcrumbPage(this, false);
+    string _fromUrl;
+    bool _pushingNode;
+    TaskCompletionSource _pushingNodeTcs;
+    bool _disposedValue;
 
-        /// <summary>
-        /// Gets the node infos for the page in the breadcrumb prior to the current page
-        /// </summary>
-        /// <returns>A task</returns>
-        async Task<BreadcrumbNode> GetPreviousPageInfo()
-        {
-            // The loop walks the breadcrumb from its newest entry back to its oldest. It finds
-            // this page's own entry, then returns the entry just before it. For example, with
-            // breadcrumb [A, B, C], calling this from B returns A. Calling it from A returns
-            // default, because nothing precedes A.
-            bool selectNode = false;
-            for (int i = NavigationService.Breadcrumb.Count - 1; i >= 0; i--)
-            {
-                if (selectNode)
-                {
-                    return NavigationService.Breadcrumb[i];
-                }
+    public event EventHandler<LocationChangedEventArgs> LocationChanged;
+    public event Action BreadcrumbChanged;
 
-                // Url is awaited again on each pass, so an asynchronous Url is recomputed for
-                // every node compared. Matching is exact string equality, so a URL differing only
-                // in case or a trailing slash does not match.
-                if (NavigationService.Breadcrumb[i].Url == await Url)
-                {
-                    // The flag is set rather than returning at once, so the next, older iteration
-                    // returns the preceding node. If the match is the last node examined (index
-                    // 0), the loop ends with the flag set and nothing returned.
-                    selectNode = true;
-                }
+    public string Uri => _navigationManager.Uri;
+    public string BaseUri => _navigationManager.BaseUri;
+
+    public NavigationService(NavigationManager navigationManager) {
+        _navigationManager = navigationManager;
+        _navigationManager.LocationChanged += NavigationManager_LocationChanged;
+    }
+
+    public Uri ToAbsoluteUri(string relativeUri) => _navigationManager.ToAbsoluteUri(relativeUri);
+
+    public string ToBaseRelativePath(string uri) => _navigationManager.ToBaseRelativePath(uri);
+
+    public async Task NavigateTo(string url, string fromUrl = null,
+                                 List<Func<Task>> beforeNavigates = null,
+                                 bool runValidationHandlers = true, bool forceLoad = false) {
+        // Handlers are keyed by the absolute URL of the page being left. A handler cancels by
+        // setting StopPropagation, and then neither beforeNavigates nor the navigation runs.
+        if (runValidationHandlers &&
+            TryGetLocationChangingHandler(Uri, out var onLocationChanging)) {
+
+            var args = new LocationChangingEventArgs(url);
+
+            await onLocationChanging.Invoke(args);
+
+            if (args.StopPropagation) {
+                return;
+            }
+        }
+
+        // These run in list order, each awaited, and only after validation has passed.
+        if (beforeNavigates is not null && beforeNavigates.Any()) {
+            foreach (var beforeNavigate in beforeNavigates) {
+                await beforeNavigate.Invoke();
             }
 
-            // This is reached when the page is not in the breadcrumb at all, or when it is the
-            // first entry. In both cases callers receive default(BreadcrumbNode), which is null if
-            // BreadcrumbNode is a reference type, and must handle that.
-            return default;
+        }
+
+        // Stored before navigating so the destination page's breadcrumb push can restrict its
+        // ancestors to this origin.
+        _fromUrl = fromUrl;
+        _navigationManager.NavigateTo(url, forceLoad);
+    }
+
+    public async Task<bool> CheckNavigation() {
+        if (TryGetLocationChangingHandler(Uri, out var onLocationChanging)) {
+
+            // No target URL is given here. A page without a handler may always be left.
+            var args = new LocationChangingEventArgs(null);
+            await onLocationChanging.Invoke(args);
+
+            return args.StopPropagation == false;
+        }
+
+        return true;
+    }
+
+    public void RegisterToLocationChanging(
+        string thisPageUrl,
+        Func<LocationChangingEventArgs, Task> handler,
+        NavLinkMatch match = NavLinkMatch.All) {
+        var absoluteThisPageUrl = ToAbsoluteUri(thisPageUrl).AbsoluteUri;
+        var key = new LocationChangingKey() { Uri = absoluteThisPageUrl, Match = match };
+        // The hash covers only Uri, so registering the same URL again with another match mode
+        // replaces the earlier handler.
+        _locationChangingHandlers[key] = handler;
+    }
+
+    public bool UnregisterToLocationChanging(string thisPageUrl) {
+        // The string converts to a key with NavLinkMatch.All, which matches the stored entry by
+        // URL alone.
+        return _locationChangingHandlers.Remove(ToAbsoluteUri(thisPageUrl).AbsoluteUri);
+    }
+
+    public void RegisterLinkComponent(ITrackedNavLink link) {
+        // Prevents a link from being refreshed twice per location change.
+        if (_linkComponents.Contains(link)) {
+            return;
+        }
+
+        _linkComponents.Add(link);
+    }
+
+    public void UnregisterLinkComponent(ITrackedNavLink link) {
+        _linkComponents.Remove(link);
+    }
+
+    public async Task PushBreadcrumbPage(IWithBreadcrumbPage page, bool isFullPageBase = false) {
+        string url = await page.Url;
+
+        // Push the breadcrumb node only for non-base pages (excluding the home page).
+        // Base pages on the other hand indicate that their hierarchy is root so
+        // we reset the breadcrumb to have only 'Home' page.
+        if (isFullPageBase == false) {
+            var node = Breadcrumb.FirstOrDefault(b => b.Url == url);
+
+            // FirstOrDefault yields a default node with a null Url when nothing matches, and
+            // comparing it with a null string counts as equal, so this test means "url is already
+            // in the trail".
+            if (node != (string)null) {
+                int index = Breadcrumb.IndexOf(node);
+                // Revisiting a page already in the trail cuts everything after it and adds
+                // nothing. For example, Home, A, B, C revisiting A gives Home, A (index 1, count
+                // 2).
+                Breadcrumb = Breadcrumb.GetRange(0, index + 1);
+                BreadcrumbChanged?.Invoke();
+                return;
+            }
+
+            var lastNode = Breadcrumb.LastOrDefault();
+
+            // set all allowed URLs that come from the new page (page).
+            var allowedAncestorUrls = GetAllowedAncestorsUrls(_fromUrl, page.AllowedAncestorUrls).ToArray();
+
+            // check the wildcard '*'.
+            // The wildcard in route is good in a way we reduce code to write.
+            // but the problem is some parts of the breadcrumb that are not supposed to be in fact in.
+            if (allowedAncestorUrls.Contains("*") == false) {
+                // Home is never popped, so the trail never empties. Nodes are dropped from the end
+                // until the last one is an allowed ancestor.
+                while (lastNode.Url != PageUrls.Home &&
+                       allowedAncestorUrls.Contains(lastNode.Url) == false) {
+                    Breadcrumb.RemoveAt(Breadcrumb.Count - 1);
+                    lastNode = Breadcrumb.LastOrDefault();
+                }
+            }
+            // The origin URL applies to one push only.
+            _fromUrl = null;
+        }
+        else {
+            // A base page is a root, so the trail restarts at Home before it is added.
+            Breadcrumb = new List<BreadcrumbNode>() { new("Accueil", PageUrls.Home) };
+        }
+
+        Breadcrumb.Add(new BreadcrumbNode(await page.Title, url));
+        BreadcrumbChanged?.Invoke();
+    }
+
+    static IEnumerable<string> GetAllowedAncestorsUrls(string fromUrl, IEnumerable<string> pageAllowedAncestorUrls) {
+        if (fromUrl is null) {
+            return pageAllowedAncestorUrls;
+        }
+
+        // When the caller named where it came from, only that URL counts as an allowed ancestor,
+        // and only if the page lists it. Otherwise the set is empty and the trail trims back to
+        // Home.
+        return pageAllowedAncestorUrls.Intersect(Enumerable.Repeat(fromUrl, 1));
+    }
+
+    private bool TryGetLocationChangingHandler(string uri, out Func<LocationChangingEventArgs, Task> handler) {
+        if (_locationChangingHandlers.TryGetValue(uri, out handler)) {
+            return true;
+        }
+
+        foreach (var entry in _locationChangingHandlers) {
+            if (entry.Key.Match == NavLinkMatch.Prefix &&
+                uri.StartsWith(entry.Key.Uri, StringComparison.Ordinal)) {
+                handler = entry.Value;
+                return true;
+            }
+        }
+
+        return false;
+    }
+
+    void NavigationManager_LocationChanged(object sender, LocationChangedEventArgs e) {
+        // Links are refreshed before LocationChanged subscribers run.
+        foreach (var navLink in _linkComponents.ToList()) {
+            navLink.Refresh();
+        }
+
+        LocationChanged?.Invoke(this, e);
+    }
+
+    protected virtual void Dispose(bool disposing) {
+        if (!_disposedValue) {
+            if (disposing) {
+                // Unsubscribing stops the NavigationManager from calling back into a disposed
+                // service.
+                _navigationManager.LocationChanged -= NavigationManager_LocationChanged;
+            }
+
+            _disposedValue = true;
         }
     }
 
-    /// <summary>
-    /// Supporting type for the LocationChanging event. Enables access to event-specific information.
-    /// </summary>
-    [ExcludeFromCodeCoverage]
-    public sealed class LocationChangingEventArgs : EventArgs
-    {
-        /// <summary>
-        /// Constructor
-        /// </summary>
-        /// <param name="requestedUrl">The new url</param>
-        public LocationChangingEventArgs(string requestedUrl)
-        {
-            // RequestedUrl is fixed at construction. Handlers can only influence navigation
-            // through StopPropagation.
-            RequestedUrl = requestedUrl;
-        }
-
-        /// <summary>
-        /// Gets the url that the browser will navigate to unless StopPropagation is set.
-        /// </summary>
-        public string RequestedUrl { get; }
-
-        /// <summary>
-        /// Gets or sets a flag to indicate whether location changing propagation should be prevented.
-        /// </summary>
-        public bool StopPropagation { get; set; }
+    public void Dispose() {
+        // Do not change this code. Put cleanup code in 'Dispose(bool disposing)' method
+        Dispose(disposing: true);
+        GC.SuppressFinalize(this);
     }
 
-    /// <summary>
-    /// A list of usable urls in the application
-    /// </summary>
-    public static class PageUrls
+    struct LocationChangingKey {
+        public string Uri { get; set; }
+        public NavLinkMatch Match { get; set; }
+
+        public static implicit operator string(LocationChangingKey locationChangingKey)
+            => locationChangingKey.Uri;
+
+        public static implicit operator LocationChangingKey(string uri)
+            => new LocationChangingKey() { Uri = uri, Match = NavLinkMatch.All };
+    }
+
+    class LocationChangingKeyComparer : IEqualityComparer<LocationChangingKey>
     {
-        /// <summary>
-        /// Home page
-        /// </summary>
-        public static string Home => "/";
-
-        /// <summary>
-        /// Base URL for user pages
-        /// </summary>
-        public static string MyAccount => "/mon-compte";
-
-        /// <summary>
-        /// Page Not found
-        /// </summary>
-        public static string NotFound => $"{MyAccount}/page-introuvable";
-
-        /// <summary>
-        /// Page Unauthorized
-        /// </summary>
-        public static string Unauthorized => $"{MyAccount}/acces-non-autorise";
-
-        /// <summary>
-        /// Page saas console
-        /// </summary>
-        public static string SaasConsole => "/administration-logiciels";
-
-        /// <summary>
-        /// Page user personal informations
-        /// </summary>
-        public static string PersonalInformations => $"{MyAccount}/informations-personnelles";
-
-        /// <summary>
-        /// Page user banking informations (bills and payment mode)
-        /// </summary>
-        public static string BillInformations => $"{MyAccount}/informations-facturation";
-
-        /// <summary>
-        /// Page Saas launcher
-        /// </summary>
-        public static string SaasLauncher => "/saas-launcher";
-
-        /// <summary>
-        /// Page my software and services
-        /// </summary>
-        public static string SoftwareAndService => "/logiciels-services";
-
-        /// <summary>
-        /// Customer management's page
-        /// </summary>
-        public static string CustomerManagement => "/clients/liste";
-
-        /// <summary>
-        /// Customer tags's page
-        /// </summary>
-        public static string CustomerTags => "/clients/tags";
-
-        /// <summary>
-        /// Page Activité
-        /// </summary>
-        public static string MyActivity => "/activite";
-
-        /// <summary>
-        /// Page Activité => support technique
-        /// </summary>
-        public static string TechnicalSupport => "/support-technique";
-
-        /// <summary>
-        /// Page sauvegardes en ligne
-        /// </summary>
-        public static string OnlineBackupBase => $"{SoftwareAndService}/sauvegarde-en-ligne";
-
-        /// <summary>
-        /// Page sauvegardes en ligne
-        /// </summary>
-        public static string OnlineBackup => $"{OnlineBackupBase}/sauvegardes";
-
-        /// <summary>
-        /// Page historique des sauvegardes
-        /// </summary>
-        public static string OnlineBackupHistory => $"{OnlineBackupBase}/historique";
-
-        /// <summary>
-        /// Page mes versions en essai
-        /// </summary>
-        public static string TrialVersionsBase => $"{SoftwareAndService}/mes-versions-essai";
-
-        /// <summary>
-        /// Page versions d'essai pour SaaS
-        /// </summary>
-        public static string TrialVersionsOnLine => $"{TrialVersionsBase}/saas";
-
-        /// <summary>
-        /// Page versions d'essai pour locales
-        /// </summary>
-        public static string TrialVersionsLicence => $"{TrialVersionsBase}/local";
-
-        /// <summary>
-        /// Page user Informations
-        /// </summary>
-        public static string PersonalInformationsInfos => $"{PersonalInformations}/infos";
-
-        /// <summary>
-        /// Page user preferences
-        /// </summary>
-        public static string PreferencesCenter => $"{PersonalInformations}/preferences";
-
-        /// <summary>
-        /// Page user profile
-        /// </summary>
-        public static string UserProfile => $"{PersonalInformations}/profil";
-
-        /// <summary>
-        /// Page users' management
-        /// </summary>
-        public static string Users => $"{MyAccount}/collaborateurs";
-
-        /// <summary>
-        /// Page user Informations
-        /// </summary>
-        public static string UsersPersonalInformationsInfos => $"{Users}/infos";
-
-        /// <summary>
-        /// Page user preferences
-        /// </summary>
-        public static string UsersPreferencesCenter => $"{Users}/preferences";
-
-        /// <summary>
-        /// Page user profile
-        /// </summary>
-        public static string UsersUserProfile => $"{Users}/profil";
-
-        /// <summary>
-        /// Bills page
-        /// </summary>
-        public static string Bills => $"{BillInformations}/factures";
-
-        /// <summary>
-        /// Credits page
-        /// </summary>
-        public static string Credits => $"{BillInformations}/avoirs";
-
-        /// <summary>
-        /// Payment mode page
-        /// </summary>
-        public static string PaymentMode => $"{BillInformations}/mode-paiement";
-
-        /// <summary>
-        /// Address page for user informations
-        /// </summary>
-        public static string BillAddress => $"{BillInformations}/adresse";
-
-        /// <summary>
-        /// Page user files
-        /// </summary>
-        public static string UserFiles => $"{SaasConsole}/files";
-
-        /// <summary>
-        /// Page user employees
-        /// </summary>
-        public static string UserEmployees => $"{SaasConsole}/employees";
-
-        /// <summary>
-        /// Page console des dossiers
-        /// </summary>
-        public static string Myfolders => $"{SaasConsole}/mes-dossiers";
-
-        /// <summary>
-        /// Page detail d'un dossier
-        /// </summary>
-        public static string FolderDetails => $"{Myfolders}/detail-dossier/{{0}}";
-
-        /// <summary>
-        /// Page rattachement des collaborateurs à un dossier
-        /// </summary>
-        public static string FolderAttributionCollabs => $"{FolderDetails}/attribution";
-
-        /// <summary>
-        /// Page dossier console experts
-        /// </summary>
-        public static string ExpertClientsList => $"{SaasConsole}/dossiers-clients";
-
-        /// <summary>
-        /// Detail client
-        /// </summary>
-        public static string ExpertClientsListDetailClient => $"{ExpertClientsList}/detail-client/{{0}}";
-
-        /// <summary>
-        /// Supervision : Detail d'un dossier
-        /// </summary>
-        public static string ExpertClientsListDetailDossier => $"{ExpertClientsListDetailClient}/dossier/{{1}}";
-
-        /// <summary>
-        /// Page rattachement collaborateur
-        /// </summary>
-        public static string ExpertClientsAttributionCollabs => $"{ExpertClientsListDetailDossier}/attribution";
-
-        /// <summary>
-        /// Page listant mes collaborateurs
-        /// </summary>
-        public static string MyCollabs => $"{SaasConsole}/mes-collaborateurs";
-
-        /// <summary>
-        /// Page supervision detail d'un collaborateur
-        /// </summary>
-        public static string MyCollabDetails => $"{MyCollabs}/detail-collaborateur/{{0}}";
-
-        /// <summary>
-        /// Page rattachement de dossier supervision
-        /// </summary>
-        public static string MyCollabsAttributionFolders => $"{MyCollabDetails}/attribution";
-
-        /// <summary>
-        /// Page listant tous les dossiers avec le possibiliée de les rattacher aux collaborateurs
-        /// </summary>
-        public static string FolderExpertList => $"{SaasConsole}/dossiers-expert";
-
-        /// <summary>
-        /// Page detail d'un dossier
-        /// </summary>
-        public static string FolderExpertDetailDossier => $"{FolderExpertList}/detail-dossier/{{0}}";
-
-        /// <summary>
-        /// Page rattachement de dossier expert
-        /// </summary>
-        public static string FolderExpertAttributionCollabs => $"{FolderExpertDetailDossier}/attribution";
-
-        /// <summary>
-        /// Page Base principale des logiciel et services
-        /// </summary>
-        public static string MySoftwaresAndServicesBase => $"{SoftwareAndService}/mes-logiciels";
-
-        /// <summary>
-        /// Page Mes logiciels
-        /// </summary>
-        public static string MySoftwaresAndServices => MySoftwaresAndServicesBase ?? "";
-
-        /// <summary>
-        /// Page du détail d'un logiciel
-        /// </summary>
-        public static string MySoftwareDetail => $"{MySoftwaresAndServicesBase}/detail-logiciel/{{0}}";
-
-        /// <summary>
-        /// Base Page Gestion des clients
-        /// </summary>
-        public static string CustomerManagementDetailBase => $"{CustomerManagement}/detail-client";
-
-        /// <summary>
-        /// Gestion des clients => Fiche client => Logiciels et Services
-        /// </summary>
-        public static string CustomerManagementDetailSoftwares => $"{CustomerManagementDetailBase}/logiciels-et-services/{{0}}";
-
-        /// <summary>
-        /// Gestion des clients => Fiche client => Informations
-        /// </summary>
-        public static string CustomerManagementDetailInformations => $"{CustomerManagementDetailBase}/informations/{{0}}";
-
-
-        /// <summary>
-        /// Gestion des clients => Fiche client => Versions d'essai
-        /// </summary>
-        public static string CustomerManagementDetailTrialVersions => $"{CustomerManagementDetailBase}/versions-essai/{{0}}";
-
-        /// <summary>
-        /// Page Event
-        /// </summary>
-        public static string Evenement => "/evenement";
-
-        /// <summary>
-        /// Page Ressource => Zone => Evenement
-        /// </summary>
-        public static string RessourcesEvenement => $"{"/ressources/evenements"}";
-
-        /// <summary>
-        /// Page Activité => Zone => Evenement
-        /// </summary>
-        public static string ActiviteEvenement => $"{"/activite/evenements"}";
-
-        /// <summary>
-        /// Page Activité => mes statistiques
-        /// </summary>
-        public static string MyStatistics => $"{MyActivity}/mes-statistiques";
-
-        /// <summary>
-        /// Page Activité => mes contacts
-        /// </summary>
-        public static string PrescriberContacts => $"{MyActivity}/mes-contacts";
-
-        /// <summary>
-        /// Page Mes logiciels => Je déclare
-        /// </summary>
-        public static string JeDeclare => $"{MySoftwaresAndServicesBase}/privivan-teledeclaration-je-declare";
-
-        /// <summary>
-        /// Composant Activation wizard
-        /// </summary>
-        public static string ComponentsActivationWizard => $"components/activation-wizard-modal";
-
-        /// <summary>
-        /// Page Support technique => Ma demande d'activation
-        /// </summary>
-        public static string TechnicalSupportActivation => $"{TechnicalSupport}/activation";
-
-        /// <summary>
-        /// Page Support technique => Code du jour
-        /// </summary>
-        public static string TechnicalSupportCodeOfTheDay => $"{TechnicalSupport}/code-du-jour";
-
-        /// <summary>
-        /// Page Support technique => Assistance contact
-        /// </summary>
-        public static string TechnicalSupportPrescriberAssistance => $"{TechnicalSupport}/PrescriberAssistance";
-
-        /// <summary>
-        /// Page "Assistance" => "Mes Contacts"
-        /// </summary>
-        public static string ClientContacts => "/assistance/ClientContacts";
-
-        /// <summary>
-        /// Page "Assistance" => "Outils de migration"
-        /// </summary>
-        public static string MigrationTools => $"/assistance/MigrationTools";
-
-        /// <summary>
-        /// Page article
-        /// </summary>
-        public static string Article => "/article";
-
-        /// <summary>
-        /// Page article => la base des formations
-        /// </summary>
-        public static string ArticleFormation => $"{Article}/formations";
-
-        /// <summary>
-        /// Page Formation => Catalogue
-        /// </summary>
-        public static string FormationCatalogue => $"{ArticleFormation}/catalogue";
-
-        /// <summary>
-        /// Page Formation => Webdemos
-        /// </summary>
-        public static string FormationWebDemo => $"{ArticleFormation}/web-demos";
-
-        /// <summary>
-        /// Page Support technique
-        /// </summary>
-        public static string ArticleSupportTechnique => $"{Article}/support-technique";
-
-        /// <summary>
-        /// Page Support technique => AssistanceMigration
-        /// </summary>
-        public static string SupportTechniqueMigration => $"{ArticleSupportTechnique}/migration";
-
-        /// <summary>
-        /// Page Support Tech Assistance => MigrationApiRest
-        /// </summary>
-        public static string SupportTechniqueApiRest => $"{ArticleSupportTechnique}/api-rest";
-
-        /// <summary>
-        /// Page Ressource
-        /// </summary>
-        public static string ArticleRessources => $"{Article}/ressources";
-
-        /// <summary>
-        /// Page Ressources => Informations logiciels
-        /// </summary>
-        public static string RessourcesBaseInfoLogiciel => $"{ArticleRessources}/infos-logiciels";
-
-        /// <summary>
-        /// Page Ressources => Informations logiciels pour les revendeurs
-        /// </summary>
-        public static string RessourcesRvdInfoLogiciel => $"{ArticleRessources}/infos-logiciels-partenaires-legalite";
-
-        /// <summary>
-        /// Page Ressources => Informations logiciels pour les experts comptable
-        /// </summary>
-        public static string RessourcesExpertInfoLogiciel => $"{ArticleRessources}/infos-logiciels-expert-comptable-legalite";
-
-        /// <summary>
-        /// Page Ressources => Commerciales et marketing
-        /// </summary>
-        public static string RessourcesCommercialesMarketing => $"{ArticleRessources}/commerciales-marketing";
-
-        /// <summary>
-        /// Page Ressources => Commerciales revendeurs
-        /// </summary>
-        public static string RessourcesBaseCommerciales => $"{ArticleRessources}/commerciales-partenaires";
-
-        /// <summary>
-        /// Page Ressources => Commerciales revendeurs => Tarifs et remises
-        /// </summary>
-        public static string RessourcesCommerciales => $"{ArticleRessources}/commerciales-partenaires-tarifs-remises";
-
-        /// <summary>
-        /// Page Ressources => Outils marketing
-        /// </summary>
-        public static string RessourcesOutilsMarketing => $"{ArticleRessources}/outils-marketing";
-
-        /// <summary>
-        /// Page Article activite
-        /// </summary>
-        public static string ArticleActivite => $"{Article}/activite";
-
-        /// <summary>
-        /// Page Article activite => Certifications
-        /// </summary>
-        public static string ActiviteCertification => $"{ArticleActivite}/certifications";
-
-        /// <summary>
-        /// Page Article activite => Base accompagnement
-        /// </summary>
-        public static string ActiviteBaseAccompagnement => $"{ArticleActivite}/accompagnement";
-
-        /// <summary>
-        /// Page Article activite => Accompagnement
-        /// </summary>
-        public static string ActiviteAccompagnement => $"{ArticleActivite}/accompagnement-privivan";
-
-        /// <summary>
-        /// Page Article activite => Trophées
-        /// </summary>
-        public static string ActiviteTrophees => $"{ArticleActivite}/trophees";
-
-        /// <summary>
-        /// Page Article logiciels services
-        /// </summary>
-        public static string SoftwareAndServices => $"{Article}/logiciels-services";
-
-        /// <summary>
-        /// Page Article logiciels services => Parrainage
-        /// </summary>
-        public static string Amplify => $"{SoftwareAndServices}/parrainage";
-
-        /// <summary>
-        /// Page Article activite => Programme de parrainage
-        /// </summary>
-        public static string SponsorshipProgram => $"{ArticleActivite}/programme-parrainage";
-
-        /// <summary>
-        /// Page pour tester les logiciels en mode Saas
-        /// </summary>
-        /// <returns> page for testing SaaS software </returns>
-        public static string ProspectsTrials => "prospects/versions-essai";
-
-        /// <summary>
-        /// Used to redirect to esaas for a software
-        /// </summary>
-        public static string SoftwaresUpload => "SoftwaresUpload";
-
-        /// <summary>
-        /// Used to redirect to esaas webinar page
-        /// </summary>
-        public static string RetailerWebinars => "RetailerWebinars";
-
-        /// <summary>
-        /// Used to redirect to esaas client news page
-        /// </summary>
-        public static string ClientNews => "ClientNews";
-
-        /// <summary>
-        /// Used to redirect to esaas contact page
-        /// </summary>
-        public static string ProspectContact => "ProspectContact";
-
-        /// <summary>
-        /// Used to redirect to esaas elearning training page
-        /// </summary>
-        public static string Elearning => "formations/e-learning";
-
-        /// <summary>
-        /// Page télécharger les logiciels
-        /// </summary>
-        public static string DownloadSoftware => $"/telechargements-logiciels";
-
-        /// <summary>
-        /// Page Ressources => Contacts
-        /// </summary>
-        public static string RessourcesContacts => $"/ressources/contacts";
-
-        /// <summary>
-        /// Page Support technique => Assistance
-        /// </summary>
-        public static string SupportTechAssistanceContacts => $"{TechnicalSupport}/assistance";
-
-        /// <summary>
-        /// Page Assistance => Assistance
-        /// </summary>
-        public static string AssistanceContacts => $"/assistance/contacts";
-
-        /// <summary>
-        /// Page Activité => contacts
-        /// </summary>
-        public static string ActiviteContacts => $"{MyActivity}/contacts";
+        public bool Equals(LocationChangingKey x, LocationChangingKey y) {
+            // The match mode of the second key decides whether a prefix test or an exact ordinal
+            // comparison is used.
+            if (y.Match == NavLinkMatch.Prefix)
+                return y.Uri.StartsWith(x.Uri);
+
+            return (string)x == (string)y;
+        }
+
+        public int GetHashCode([DisallowNull] LocationChangingKey obj) => obj.Uri.GetHashCode();
     }
 }
