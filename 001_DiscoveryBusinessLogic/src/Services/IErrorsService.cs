@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 
 namespace Discovery.BusinessLogic.Services;
 
-// The members of IErrorsService are declared once, in IErrorsService.2.cs.
+// The members of IErrorsService are declared once, in IErrorsService.Members.cs.
 public partial interface IErrorsService
 {
 }
