@@ -107,14 +107,14 @@ public class Carousel<TViewModel, TModel> : ViewBase<TViewModel, TModel>
         var offset = TotalItemsWidth() + GetLeftOffset();
         if (offset > CarouselWidth)
         {
-            var lastWidth = ItemDimensions[ItemIndex].Width;
+            var currentWidth = ItemDimensions[ItemIndex].Width;
             var remainingOffset = offset - CarouselWidth;
 
             // If more than the current item's width is hidden, a full one-item step is possible and 0
             // is returned; otherwise the exact shortfall is returned so the final slide stops
             // flush with the right edge. Example: widths 100, 120, 80, CarouselWidth 250, index 0:
             // hidden 50 is at most 100, so remaining is 50.
-            if (remainingOffset > lastWidth)
+            if (remainingOffset > currentWidth)
                 remaining = 0;
             else
                 remaining = remainingOffset;
