@@ -60,14 +60,14 @@ public class Softwares : ComponentBase, IDisposable
     /// <summary>
     /// Enumerated only when not loading, so the null list is never iterated.
     /// </summary>
-    private IEnumerable<SoftwaresAndServicesModel> ModelsToShow => (IEnumerable<SoftwaresAndServicesModel>)_models;
+    private IEnumerable<SoftwaresAndServicesModel> ModelsToShow => _models;
 
     protected override void OnInitialized()
     {
         base.OnInitialized();
         // Subscribed before reading the current value, so a change between the two is not lost.
         // The handler only stores the value and does not trigger a re-render.
-        MediaQueriesService.MediaQueriesChanged += new Action<MediaQueries>(MediaQueriesService_MediaQueriesChanged);
+        MediaQueriesService.MediaQueriesChanged += MediaQueriesService_MediaQueriesChanged;
         MediaQueries = MediaQueriesService.GetMediaQueries();
     }
 
@@ -88,11 +88,11 @@ public class Softwares : ComponentBase, IDisposable
         // An empty cached PCF code means the detail page was not set up, so the user is sent back
         // to the customer list instead of loading.
         if (string.IsNullOrEmpty(CustomerManagementDetailPageCache.PcfCode))
-            await NavigationService.NavigateTo(PageUrls.CustomerManagement, (string)null, (List<Func<Task>>)null, true);
+            await NavigationService.NavigateTo(PageUrls.CustomerManagement, null, null, true);
         else
         {
             // Loads with the CustomerPcfCode parameter, not the cached code checked above.
-            _models = (await SoftwaresAndServicesService.GetAsync(CustomerPcfCode)).ToList<SoftwaresAndServicesModel>();
+            _models = (await SoftwaresAndServicesService.GetAsync(CustomerPcfCode)).ToList();
             StateHasChanged();
         }
     }
@@ -102,7 +102,7 @@ public class Softwares : ComponentBase, IDisposable
         // Toggling the collapsible again after the first load does not refetch.
         if (_models != null)
             return;
-        _models = (await SoftwaresAndServicesService.GetAsync(CustomerPcfCode)).ToList<SoftwaresAndServicesModel>();
+        _models = (await SoftwaresAndServicesService.GetAsync(CustomerPcfCode)).ToList();
     }
 
     /// <summary>
@@ -114,9 +114,9 @@ public class Softwares : ComponentBase, IDisposable
     private async Task OnActivation(int licence)
     {
         // Clearing the list first shows the loader while the data is reloaded after an activation.
-        _models = (List<SoftwaresAndServicesModel>)null;
+        _models = null;
         StateHasChanged();
-        _models = (await SoftwaresAndServicesService.GetAsync(CustomerPcfCode)).ToList<SoftwaresAndServicesModel>();
+        _models = (await SoftwaresAndServicesService.GetAsync(CustomerPcfCode)).ToList();
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder __builder)
