@@ -102,7 +102,7 @@ namespace Discovery.Client.Components.ConsoleSaas.FolderDetails
         /// Button click handler for the management modal's close button: returns true (close
         /// allowed) unless there is a view model with unsaved changes, in which case it blocks.
         /// </summary>
-        private static async Task<IModalResult> btcnClicked(IModalOptions options, IModal modal)
+        private static async Task<IModalResult> CanCloseManagementModal(IModalOptions options, IModal modal)
         {
             if (options.Properties.TryGetValue("ViewModel", out var passVm))
             {
@@ -648,7 +648,7 @@ namespace Discovery.Client.Components.ConsoleSaas.FolderDetails
                     }
 
                     return true;
-                }, btcnClicked, "btn-round s cta-3 material-icons close");
+                }, CanCloseManagementModal, "btn-round s cta-3 material-icons close");
 
                 ModalService.ShowModal(ManagedUserTemplate, new ModalOptions(ModalType.Full, Loc["SaasCollabManagement"], xButton)
                 {
