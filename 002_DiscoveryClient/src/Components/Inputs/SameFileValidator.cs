@@ -96,9 +96,10 @@ namespace Discovery.Client.Components.Inputs
 
                 MessageStore.Add(previousField, ErrorMessage);
                 MessageStore.Add(currentField, ErrorMessage);
-
-                CurrentEditContext.NotifyValidationStateChanged();
             }
+
+            // Announced either way, so messages of a pair that no longer shares a file go away.
+            CurrentEditContext.NotifyValidationStateChanged();
         }
     }
 }
