@@ -90,9 +90,7 @@ namespace Discovery.Client.Pages
 
         public async Task<IModalResult> DetachCustomerCallBack()
         {
-            var licences = _grid.SelectedRows.SelectMany(r => r.Detail).Select(d => d.LicenceNumber).ToList();
-            // Only an exact 200 counts as success; every other status code gives a false result.
-            var res = await CustomerManagementService.AddSoftwareDownloadProhibition(licences) == 200;
+            var res = await CustomerManagementService.DetachCustomersAsync(_detachCustomerModalContent.Model);
             return new ModalBoolResult(res);
         }
 
