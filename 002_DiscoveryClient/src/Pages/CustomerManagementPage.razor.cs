@@ -240,20 +240,21 @@ namespace Discovery.Client.Pages
                     }).ToList()
                 }).ToList();
 
+            _terminateContractRequestFailed = false;
             IModalResult modalResult = await _terminateContractModal.Show(null);
 
             // Modal content is reset after it closes, whatever the result, so the next opening
             // starts without the previous entries.
             _customerManagementTerminateContractModalContent.Reset();
 
-            // Any result that is not true, including a cancel, shows the generic error modal,
-            // because only a true typed state counts as success. The cast throws if the modal
-            // returns a different result type.
+            // Only a true typed state counts as success; a cancel gives false too, so the generic
+            // error modal shows only when the request failed. The cast throws if the modal returns
+            // a different result type.
             if (((ModalBoolResult)modalResult).TypedState)
             {
                 await ModalService.ShowSuccessModal(Loc["CustomerManagementTerminateContractTitle"], Loc["CustomerManagementTerminateContractText"]);
             }
-            else
+            else if (_terminateContractRequestFailed)
             {
                 await ModalService.ShowErrorModal(Loc["ErrorModalTitle"], Loc["ErrorModalMessage500"]);
             }
