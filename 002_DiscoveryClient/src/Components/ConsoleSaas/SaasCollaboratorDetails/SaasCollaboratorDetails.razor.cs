@@ -202,9 +202,9 @@ public partial class SaasCollaboratorDetails : ViewBase<ISaasCollaboratorDetails
     {
         if (!string.IsNullOrEmpty(NavigationService.NameOfLastPageUrl) && NavigationService.NameOfLastPageUrl.Equals("ExpertClientsListDetailDossier"))
         {
-            // Coming back from a client-folder detail page (the name set in GetFolderDetailsUrl's
-            // client branch) opens the client-folders tab, so the user lands on the list they
-            // left.
+            // Coming back from a client-folder detail page (the name FolderDetails sets when a
+            // collaborator is opened from a client folder) opens the client-folders tab, so the
+            // user lands on the list they left.
             return false;
         }
         else if (_lastBreadcrumbUrl.Equals(string.Format(PageUrls.MyCollabsAttributionFolders, ViewModel.Email)))
