@@ -98,6 +98,7 @@ namespace Discovery.Client.Pages
         {
             var terminationService = await TerminateContractService
                 .CustomerManagementTerminateContractRequest(_customerManagementTerminateContractModalContent.Model);
+            _terminateContractRequestFailed = !terminationService;
             // The form is cleared after the request whether it succeeded or not.
             _customerManagementTerminateContractModalContent.Reset();
             return new ModalBoolResult(terminationService);
